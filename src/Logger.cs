@@ -1,0 +1,66 @@
+using System;
+using System.IO;
+using StringStore;
+
+namespace App
+{
+    public static class Logger
+    {
+        /// <summary>
+        /// Every item must be non-null, since GetType is called on each one.
+        /// </summary>
+        public static void Print(params object[] list)
+        {
+            string message = StringTable.GetString4();
+            string file, line;
+
+            // process message list
+            for(int i = 0; i < list.Length; i++)
+            {
+                object item = list[i];
+                if (item.GetType().ToString() == StringTable.GetString426())
+                    message += item as string;
+                else
+                    message += item.ToString();
+            }
+
+            file = EngineState.Context.hw;
+            int position = EngineState.Context.ho;
+            // Only the file name is kept, without its directory part.
+            if (EngineState.ShortNames)
+                file = Path.GetFileName(file);
+            // A position of 0 or more picks the longer format, which also reads the tops of ht and
+            // hs.
+            if (position >= 0)
+                line = String.Format(StringTable.GetString427(), file, EngineState.Context.ia, message, EngineState.Context.ht.Peek(), EngineState.Context.hs.Peek());
+            else
+                line = String.Format(StringTable.GetString428(), file, EngineState.Context.ia, message);
+
+            Console.WriteLine(line);
+            // Each printed line raises Extent by one, so Extent counts lines printed since the
+            // last Reset.
+            EngineState.SetExtent(EngineState.GetExtent() + 1);
+        }
+
+        public static void Note(params object[] list)
+        {
+            string message = StringTable.GetString4();
+            string file;
+
+            // process message list
+            for (int i = 0; i < list.Length; i++)
+            {
+                object item = list[i];
+                if (item.GetType().ToString() == StringTable.GetString426())
+                    message += item as string;
+                else
+                    message += item.ToString();
+            }
+
+            file = EngineState.Context.hw; // filename
+            String.Format(StringTable.GetString429(), file, EngineState.Context.ia, message);
+            // Notes raise Dirty rather than Extent.
+            EngineState.Dirty++;
+        }
+    }
+}
