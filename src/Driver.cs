@@ -46,8 +46,8 @@ namespace App
             TokenReader = new Tokenizer();
             // Context and TokenReader are the same object, and the code uses both names.
             EngineState.Context = TokenReader;
-            PrimaryEmitter = new DefaultEmitter();
-            ListingOutput = new ListingEmitter();
+            PrimaryEmitter = new InstructionEncoder();
+            ListingOutput = new InstructionEncoder();
             MapOutput = new MapEmitter();
             // OutputBuffer is scratch space for expansion text. ScopeOffsets is indexed by
             // ScopeDepth, so expansions nest at most 16383 deep.
@@ -269,6 +269,8 @@ namespace App
                             EngineState.Ceiling = (int)(TokenReader.Evaluate(false));
                         }
                     }
+                    else
+                        TokenReader.UngetToken();
                     return;
                 case TokenKind.DevicePending:
                     EngineState.Pending = 1;
@@ -281,6 +283,8 @@ namespace App
                     {
                         EngineState.Anchor = (int)(TokenReader.Evaluate(false));
                     }
+                    else
+                        TokenReader.UngetToken();
                     return;
                 case TokenKind.DeviceAnchor:
                     TokenReader.SetScanMode(ScanMode.Extended);
@@ -307,6 +311,8 @@ namespace App
                     {
                         EngineState.Anchor = (int)(TokenReader.Evaluate(false));
                     }
+                    else
+                        TokenReader.UngetToken();
                     EngineState.Level = 0;
                     return;
                 case TokenKind.DeviceNone:
@@ -331,16 +337,16 @@ namespace App
                 EngineState.Line = EngineState.Limit;
                 return;
             }
-            if (t < EngineState.Pool.LogicalBase)
+            if (t < EngineState.Pool.Group)
             {
                 Logger.Print(StringStore.StringTable.GetString431());
                 return;
             }
             EngineState.Limit = (int)t;
-            // Example: LogicalBase 0xC000, PhysicalBase 0x14000 and an origin of 0xC010 give Line
-            // 0x14010. A value below LogicalBase is refused, and the counters stay as they were.
-            int offset = EngineState.Limit - EngineState.Pool.LogicalBase;
-            EngineState.Line = EngineState.Pool.PhysicalBase + offset;
+            // Example: Group 0xC000, Address 0x14000 and an origin of 0xC010 give Line
+            // 0x14010. A value below Group is refused, and the counters stay as they were.
+            int offset = EngineState.Limit - EngineState.Pool.Group;
+            EngineState.Line = EngineState.Pool.Address + offset;
         }
 
         public static void AlignOrigin()
@@ -890,6 +896,7 @@ namespace App
             ByteBuffer u = EngineState.Context.Source;
             u.Position = EngineState.Context.Offset;
             u.SkipLineBreak();
+            EngineState.Context.Offset = u.Position;
             EngineState.Context.LineNumber++;
             EngineState.Context.LinesProcessed++;
             // Value is the offset of the first byte after the MACRO line's break, and Owner is the
@@ -1396,7 +1403,7 @@ namespace App
                 {
                     if ((t.Kind & EntryKind.Address) != 0)
                     {
-                        EntryStore.SetScope(string.Copy(t.Name));
+                        EntryStore.Prefix = string.Copy(t.Name);
                     }
                 }
                 u = EngineState.Context.NextToken();
@@ -2806,9 +2813,10 @@ namespace App
             // Pass 1 runs with Phase 1 through RunSecondPass. It defines every label and advances
             // the counters by instruction and data sizes without storing a byte.
             RunSecondPass();
-            // Errors in pass 1 stop the run before pass 2.
+            // Errors in pass 1 stop the run before pass 2, with exit code -1.
             if (EngineState.GetExtent() != 0)
             {
+                System.Environment.ExitCode = -1;
                 return;
             }
 
@@ -2854,6 +2862,7 @@ namespace App
             }
             if (EngineState.GetExtent() != 0)
             {
+                System.Environment.ExitCode = -1;
                 return;
             }
 

@@ -68,7 +68,7 @@ namespace App
         public static int Reserve = 0;
         public static int Spare = 0;
 
-        public static ParseContext Context = null;
+        public static Tokenizer Context = null;
 
         public static int Total = 0;
         public static SymbolTable Config = null;
@@ -87,7 +87,7 @@ namespace App
         public static string Header = null;
         public static string Footer = null;
 
-        public static Profile Mode = Profile.A;
+        public static BankMode Mode = BankMode.Flat;
 
         public static bool Verbose = false;
         public static bool Trace = false;
@@ -139,7 +139,7 @@ namespace App
             Reserve = 0;
             Spare = 0;
             Total = 0;
-            Mode = Profile.A;
+            Mode = BankMode.Flat;
             Verbose = false;
 
             // Prefix gets the table string, not null as at startup.

@@ -1,12 +1,12 @@
 /*
  * Encodes one assembly statement at a time into up to four Z80 machine-code bytes packed into a
- * uint, lowest byte first. EmitOpcode and SkipEncoding both call EncodeStatement, which dispatches
+ * uint, lowest byte first. Emit and Measure both call EncodeStatement, which dispatches
  * on the statement token to a per-instruction encoder; most encoders get their operands from
  * ParseOperandPair and ParseOperand, which classify the tokens coming from EngineState.Context
  * into an OperandKind plus a 16-bit value. Each encoder then either finds the code in a fixed
  * table indexed by operand kinds or ORs immediates, displacements and addresses into a base value.
  * It returns an N whose A holds the bytes and whose lq holds the byte count, or -1 after logging
- * an error. EmitOpcode writes those bytes and advances EngineState.Limit and Line once per byte,
+ * an error. Emit writes those bytes and advances EngineState.Limit and Line once per byte,
  * and the relative-branch encoders take offsets from Limit + 2, so Limit must not be advanced for
  * a statement before it is encoded.
  */
@@ -15,7 +15,7 @@ namespace App {
     /// The only instance fields are the opcode tables at the end, and the methods here only read
     /// them, so every result depends on the token stream, EngineState and those tables.
     /// </summary>
-    public class InstructionEncoder : O {
+    public class InstructionEncoder : InstructionEmitter {
 
         /// <summary>
         /// Classifies one operand into an m, setting A to an OperandKind and lo to its value,
@@ -32,30 +32,30 @@ namespace App {
             parm.lo = 0;
             parm.a = OperandKind.A;
             parm.lp = 0;
-            // ia is saved here and compared after the Context.l() call; every accepted path
-            // requires it to be unchanged, and a changed ia goes straight to the OperandKind.p
+            // LineNumber is saved here and compared after the Context.NextToken() call; every accepted path
+            // requires it to be unchanged, and a changed LineNumber goes straight to the OperandKind.p
             // error at the end.
-            int start = EngineState.Context.ia;
-            TokenKind token = EngineState.Context.l();
-            if (EngineState.Context.ia == start) {
-                // For these twelve token kinds, Context.I() is called and the long from
-                // Context.A(false) becomes an immediate; the cast to ushort keeps it modulo 65536,
+            int start = EngineState.Context.LineNumber;
+            TokenKind token = EngineState.Context.NextToken();
+            if (EngineState.Context.LineNumber == start) {
+                // For these twelve token kinds, Context.UngetToken() is called and the long from
+                // Context.Evaluate(false) becomes an immediate; the cast to ushort keeps it modulo 65536,
                 // so 70000 becomes 4464 and -1 becomes 65535.
-                if (token == TokenKind.d || token == TokenKind.C || token == TokenKind.l || token == TokenKind.L || token == TokenKind.aj || token == TokenKind.aK || token == TokenKind.ac || token == TokenKind.o || token == TokenKind.Y || token == TokenKind.az || token == TokenKind.am || token == TokenKind.aN) {
-                    EngineState.Context.I();
-                    long value = EngineState.Context.A(false);
+                if (token == TokenKind.d || token == TokenKind.Identifier || token == TokenKind.l || token == TokenKind.L || token == TokenKind.aj || token == TokenKind.aK || token == TokenKind.ac || token == TokenKind.o || token == TokenKind.Y || token == TokenKind.az || token == TokenKind.am || token == TokenKind.aN) {
+                    EngineState.Context.UngetToken();
+                    long value = EngineState.Context.Evaluate(false);
                     parm.A = OperandKind.O;
                     parm.lo = (ushort)value;
                     return parm;
-                } else if (token == TokenKind.c) {
+                } else if (token == TokenKind.StringLiteral) {
                     parm.A = OperandKind.O;
                     parm.lo = 0;
-                    int length = EngineState.Context.ic.Length;
+                    int length = EngineState.Context.TokenText.Length;
                     if (length == 1) {
-                        parm.lo = EngineState.Context.ic[0];
+                        parm.lo = EngineState.Context.TokenText[0];
                     } else if (length == 2) {
-                        parm.lo = (ushort)(EngineState.Context.ic[0] << 8);
-                        parm.lo |= EngineState.Context.ic[1];
+                        parm.lo = (ushort)(EngineState.Context.TokenText[0] << 8);
+                        parm.lo |= EngineState.Context.TokenText[1];
                     } else {
                         // Any other length, including zero, logs an error but still returns kind O
                         // with value 0, so callers see an ordinary immediate of 0 rather than
@@ -64,42 +64,42 @@ namespace App {
                     }
                     return parm;
                 } else if (token == TokenKind.K) {
-                    TokenKind inner = EngineState.Context.l();
+                    TokenKind inner = EngineState.Context.NextToken();
                     if (inner == TokenKind.dn) {
-                        if (EngineState.Context.A(')')) {
+                        if (EngineState.Context.Accept(')')) {
                             parm.A = OperandKind.k;
                             return parm;
                         }
                     } else if (inner == TokenKind.dO) {
-                        if (EngineState.Context.A(')')) {
+                        if (EngineState.Context.Accept(')')) {
                             parm.A = OperandKind.L;
                             return parm;
                         }
                     } else if (inner == TokenKind.@do) {
-                        if (EngineState.Context.A(')')) {
+                        if (EngineState.Context.Accept(')')) {
                             parm.A = OperandKind.l;
                             return parm;
                         }
                     } else if (inner == TokenKind.dQ) {
-                        if (EngineState.Context.A(')')) {
+                        if (EngineState.Context.Accept(')')) {
                             parm.A = OperandKind.n;
                             return parm;
                         }
                     } else if (inner == TokenKind.dP || inner == TokenKind.dp) {
                         long offset = 0L;
-                        TokenKind next = EngineState.Context.l();
+                        TokenKind next = EngineState.Context.NextToken();
                         if (next == TokenKind.l || next == TokenKind.L) {
-                            offset = EngineState.Context.A(false);
+                            offset = EngineState.Context.Evaluate(false);
                             // Example: an L token followed by 3 gives an offset of -3, which the
                             // masking below stores as 253.
                             if (next == TokenKind.L) {
                                 offset = -offset;
                             }
-                            next = EngineState.Context.l();
+                            next = EngineState.Context.NextToken();
                         }
                         // Only the low eight bits of the displacement are kept and no range check
                         // is made here, so 300 would be stored as 44.
-                        if (next == TokenKind.k && EngineState.Context.ia == start) {
+                        if (next == TokenKind.k && EngineState.Context.LineNumber == start) {
                             parm.lo = (ushort)(offset & 255L);
                             // dP yields OperandKind.M and dp yields m; the encoders place lo as
                             // byte 2 of the instruction for these kinds.
@@ -111,11 +111,11 @@ namespace App {
                             }
                             return parm;
                         }
-                    } else if ((inner == TokenKind.d || inner == TokenKind.C) && EngineState.Context.ia == start) {
-                        EngineState.Context.I();
-                        long address = EngineState.Context.A(false);
-                        inner = EngineState.Context.l();
-                        if (inner == TokenKind.k && EngineState.Context.ia == start) {
+                    } else if ((inner == TokenKind.d || inner == TokenKind.Identifier) && EngineState.Context.LineNumber == start) {
+                        EngineState.Context.UngetToken();
+                        long address = EngineState.Context.Evaluate(false);
+                        inner = EngineState.Context.NextToken();
+                        if (inner == TokenKind.k && EngineState.Context.LineNumber == start) {
                             parm.lo = (ushort)(address & 65535L);
                             parm.A = OperandKind.o;
                             return parm;
@@ -224,19 +224,19 @@ namespace App {
             // The presets ensure that a one-operand or failed parse still returns a defined second
             // kind and a value of zero.
             pair.A = OperandKind.A; pair.lo = 0; pair.a = OperandKind.A; pair.lp = 0;
-            int start = EngineState.Context.ia;
+            int start = EngineState.Context.LineNumber;
             first = this.ParseOperand();
             // A failed first operand is returned at once with kind p, already logged, so no second
             // operand is attempted.
             if (first.A == OperandKind.p) {
                 return first;
             }
-            TokenKind token = EngineState.Context.l();
-            // A second operand is read only if ia still equals its value from before the first
-            // operand, and either this token is R or Context.ie is dQ. Otherwise Context.I() is
+            TokenKind token = EngineState.Context.NextToken();
+            // A second operand is read only if LineNumber still equals its value from before the first
+            // operand, and either this token is Comma or Context.ie is dQ. Otherwise Context.UngetToken() is
             // called and the first operand is returned alone.
-            if (EngineState.Context.ia != start || token != TokenKind.R && EngineState.Context.ie != TokenKind.dQ) {
-                EngineState.Context.I();
+            if (EngineState.Context.LineNumber != start || token != TokenKind.Comma && EngineState.Context.ie != TokenKind.dQ) {
+                EngineState.Context.UngetToken();
                 return first;
             }
             // When Context.ie is dQ, the second operand is set to kind N with value 0 without
@@ -282,7 +282,7 @@ namespace App {
                 }
             } else {
                 // Reached when either kind lies outside 0..12. Each inner case fixes the byte
-                // count that EmitOpcode will write, and an unmatched inner case breaks out to the
+                // count that Emit will write, and an unmatched inner case breaks out to the
                 // error.
                 switch (parm.A) {
                     case OperandKind.a:
@@ -798,7 +798,7 @@ namespace App {
         private N EncodeDjnz() {
             N seq = new N();
             seq.A = 0u;
-            int start = EngineState.Context.ia;
+            int start = EngineState.Context.LineNumber;
             seq.lq = 0;
             m parm = this.ParseOperandPair();
             seq.lq = -1;
@@ -806,17 +806,17 @@ namespace App {
                 // Example: with Limit 0x8000 (32768), target 0x8010 (32784) gives 32784 - 32770 =
                 // 14, and target 0x7FF0 gives -18.
                 int offset = parm.lo - (EngineState.Limit + 2);
-                // The -128..127 range is enforced only when EngineState.Width is 2; with any other
-                // Width an out-of-range offset is truncated to eight bits below.
+                // The -128..127 range is enforced only when EngineState.Phase is 2; with any other
+                // Phase an out-of-range offset is truncated to eight bits below.
                 if (offset < -128 || offset > 127) {
-                    if (EngineState.Width == 2) {
-                        // ia is set back to its value from before the operand for the duration of
+                    if (EngineState.Phase == 2) {
+                        // LineNumber is set back to its value from before the operand for the duration of
                         // Logger.Print and then restored, so processing continues from where
                         // parsing stopped.
-                        int end = EngineState.Context.ia;
-                        EngineState.Context.ia = start;
+                        int end = EngineState.Context.LineNumber;
+                        EngineState.Context.LineNumber = start;
                         Logger.Print(new object[] { StringStore.StringTable.GetString571() });
-                        EngineState.Context.ia = end;
+                        EngineState.Context.LineNumber = end;
                         return seq;
                     }
                 }
@@ -826,18 +826,18 @@ namespace App {
                 seq.lq = 2;
             } else {
                 // A non-immediate operand, including one that ParseOperand already reported, logs
-                // this further message using the same ia save and restore.
-                int end = EngineState.Context.ia;
-                EngineState.Context.ia = start;
+                // this further message using the same LineNumber save and restore.
+                int end = EngineState.Context.LineNumber;
+                EngineState.Context.LineNumber = start;
                 Logger.Print(new object[] { StringStore.StringTable.GetString572() });
-                EngineState.Context.ia = end;
+                EngineState.Context.LineNumber = end;
             }
             return seq;
         }
 
         /// <summary>
         /// Encodes a relative jump with an optional condition. A condition token picks the base
-        /// code and must be followed by a comma. The target must then start with a d or C token and
+        /// code and must be followed by a comma. The target must then start with a d or Identifier token and
         /// is turned into an offset from EngineState.Limit + 2, as in EncodeDjnz.
         /// </summary>
         private N EncodeJr() {
@@ -845,10 +845,10 @@ namespace App {
             N seq = new N();
             seq.A = 0u;
             seq.lq = -1;
-            int start = EngineState.Context.ia;
+            int start = EngineState.Context.LineNumber;
             // Four tokens act as conditions, with bases 56, 48, 40 and 32. For any other token,
-            // Context.I() is called and the unconditional base 24 is used.
-            TokenKind token = EngineState.Context.l();
+            // Context.UngetToken() is called and the unconditional base 24 is used.
+            TokenKind token = EngineState.Context.NextToken();
             switch (token) {
                 case TokenKind.du:
                     seq.A = 56u;
@@ -867,34 +867,34 @@ namespace App {
                     conditional = true;
                     break;
                 default:
-                    EngineState.Context.I();
+                    EngineState.Context.UngetToken();
                     seq.A = 24u;
                     break;
             }
             // A condition with no comma after it is an error; lq is still -1 here, so nothing is
             // emitted.
-            if (conditional && !EngineState.Context.A(',')) {
-                int end = EngineState.Context.ia;
-                EngineState.Context.ia = start;
+            if (conditional && !EngineState.Context.Accept(',')) {
+                int end = EngineState.Context.LineNumber;
+                EngineState.Context.LineNumber = start;
                 Logger.Print(new object[] { StringStore.StringTable.GetString573() });
-                EngineState.Context.ia = end;
+                EngineState.Context.LineNumber = end;
                 return seq;
             }
-            token = EngineState.Context.l();
-            // The target is taken from Context.A(false) directly rather than through ParseOperand,
+            token = EngineState.Context.NextToken();
+            // The target is taken from Context.Evaluate(false) directly rather than through ParseOperand,
             // so it is not cut to 16 bits before the subtraction; the long difference is then cast
             // to int.
-            if (token == TokenKind.d || token == TokenKind.C) {
-                EngineState.Context.I();
-                int offset = (int)(EngineState.Context.A(false) - (EngineState.Limit + 2));
-                // As in EncodeDjnz, the range check applies only when EngineState.Width is 2.
+            if (token == TokenKind.d || token == TokenKind.Identifier) {
+                EngineState.Context.UngetToken();
+                int offset = (int)(EngineState.Context.Evaluate(false) - (EngineState.Limit + 2));
+                // As in EncodeDjnz, the range check applies only when EngineState.Phase is 2.
                 // Example: Limit 100 and target 90 give 90 - 102 = -12, stored as 244 in byte 1.
-                if (EngineState.Width == 2) {
+                if (EngineState.Phase == 2) {
                     if (offset > 127 || offset < -128) {
-                        int end = EngineState.Context.ia;
-                        EngineState.Context.ia = start;
+                        int end = EngineState.Context.LineNumber;
+                        EngineState.Context.LineNumber = start;
                         Logger.Print(new object[] { StringStore.StringTable.GetString574() });
-                        EngineState.Context.ia = end;
+                        EngineState.Context.LineNumber = end;
                         return seq;
                     }
                 }
@@ -903,10 +903,10 @@ namespace App {
                 seq.A |= (uint)((offset & 255) << 8);
                 seq.lq = 2;
             } else {
-                int end = EngineState.Context.ia;
-                EngineState.Context.ia = start;
+                int end = EngineState.Context.LineNumber;
+                EngineState.Context.LineNumber = start;
                 Logger.Print(new object[] { StringStore.StringTable.GetString575() });
-                EngineState.Context.ia = end;
+                EngineState.Context.LineNumber = end;
             }
             return seq;
         }
@@ -929,6 +929,7 @@ namespace App {
             }
             // Example: first kind 1 reads incOpcodes[1] = 4, one byte; kind 9 reads 11485
             // (0x2CDD), whose nonzero high byte makes it two bytes.
+            if (parm.A == OperandKind.p) return seq;
             uint code = incOpcodes[(int)parm.A];
             if (code == 0u) {
                 switch (parm.A) {
@@ -974,6 +975,7 @@ namespace App {
                 seq.lq = -1;
                 return seq;
             }
+            if (parm.A == OperandKind.p) return seq;
             uint code = decOpcodes[(int)parm.A];
             if (code == 0u) {
                 switch (parm.A) {
@@ -1159,6 +1161,7 @@ namespace App {
                 seq.lq = 2;
                 return seq;
             }
+            if (parm.A == OperandKind.p) return seq;
             uint code = subOpcodes[(int)parm.A];
             if (code == 0u) {
                 switch (parm.A) {
@@ -1202,6 +1205,7 @@ namespace App {
             // parm.a must not be the empty marker, so kind a on its own does not enter this branch
             // and ends at the error.
             if (parm.A == OperandKind.a && parm.a != OperandKind.A) {
+                if (parm.a == OperandKind.p) return seq;
                 uint code = sbcOpcodes[(int)parm.a];
                 if (code != 0u) {
                     seq.A = code;
@@ -1265,6 +1269,7 @@ namespace App {
                 seq.lq = -1;
                 return seq;
             }
+            if (parm.A == OperandKind.p) return seq;
             uint code = andOpcodes[(int)parm.A];
             if (code == 0u) {
                 switch (parm.A) {
@@ -1307,6 +1312,7 @@ namespace App {
                 seq.lq = -1;
                 return seq;
             }
+            if (parm.A == OperandKind.p) return seq;
             uint code = xorOpcodes[(int)parm.A];
             if (code == 0u) {
                 switch (parm.A) {
@@ -1348,6 +1354,7 @@ namespace App {
                 seq.lq = -1;
                 return seq;
             }
+            if (parm.A == OperandKind.p) return seq;
             uint code = orOpcodes[(int)parm.A];
             if (code == 0u) {
                 switch (parm.A) {
@@ -1385,6 +1392,7 @@ namespace App {
             m parm = this.ParseOperandPair();
             seq.lq = -1;
             seq.A = 0u;
+            if (parm.A == OperandKind.p) return seq;
             uint code = cpOpcodes[(int)parm.A];
             if (code == 0u) {
                 switch (parm.A) {
@@ -1422,6 +1430,7 @@ namespace App {
             m parm = this.ParseOperandPair();
             seq.lq = -1;
             seq.A = 0u;
+            if (parm.A == OperandKind.p) return seq;
             uint code = pushOpcodes[(int)parm.A];
             if (code == 0u) {
                 if (parm.A == OperandKind.O) {
@@ -1452,6 +1461,7 @@ namespace App {
             m parm = this.ParseOperandPair();
             seq.lq = -1;
             seq.A = 0u;
+            if (parm.A == OperandKind.p) return seq;
             uint code = popOpcodes[(int)parm.A];
             if (code == 0u) {
                 Logger.Print(new object[] { StringStore.StringTable.GetString593() });
@@ -1467,17 +1477,17 @@ namespace App {
 
         /// <summary>
         /// Encodes a return that is either unconditional or guarded by one of eight condition
-        /// tokens. If ia changes across the Context.l() call, Context.I() is called and the single
+        /// tokens. If LineNumber changes across the Context.NextToken() call, Context.UngetToken() is called and the single
         /// byte 201 is returned without examining the token.
         /// </summary>
         private N EncodeRet() {
             N seq = new N();
             seq.lq = -1;
             seq.A = 0u;
-            int start = EngineState.Context.ia;
-            TokenKind token = EngineState.Context.l();
-            if (EngineState.Context.ia != start) {
-                EngineState.Context.I();
+            int start = EngineState.Context.LineNumber;
+            TokenKind token = EngineState.Context.NextToken();
+            if (EngineState.Context.LineNumber != start) {
+                EngineState.Context.UngetToken();
                 seq.A = 201u;
                 seq.lq = 1;
                 return seq;
@@ -1518,8 +1528,8 @@ namespace App {
                     seq.lq = 1;
                     return seq;
             }
-            // An unrecognised token with ia unchanged calls Context.I() and logs an error.
-            EngineState.Context.I();
+            // An unrecognised token with LineNumber unchanged calls Context.UngetToken() and logs an error.
+            EngineState.Context.UngetToken();
             Logger.Print(new object[] { StringStore.StringTable.GetString594() });
             seq.lq = -1;
             return seq;
@@ -1527,30 +1537,30 @@ namespace App {
 
         /// <summary>
         /// Three shapes: an absolute target, a bracketed indirect target, and a condition, comma
-        /// and target. A d or C token starts the absolute form; otherwise a true Context.A(',')
+        /// and target. A d or Identifier token starts the absolute form; otherwise a true Context.Accept(',')
         /// selects the conditional form and a false one the bracketed form.
         /// </summary>
         private N EncodeJp() {
             N seq = new N();
             seq.lq = -1;
             seq.A = 0u;
-            TokenKind token = EngineState.Context.l();
-            if (token == TokenKind.d || token == TokenKind.C) {
-                EngineState.Context.I();
-                long address = EngineState.Context.A(false);
+            TokenKind token = EngineState.Context.NextToken();
+            if (token == TokenKind.d || token == TokenKind.Identifier) {
+                EngineState.Context.UngetToken();
+                long address = EngineState.Context.Evaluate(false);
                 // Only the low 16 bits of the long are used: address 0x1234 gives 195 | 0x3400 |
                 // 0x120000 = 0x1234C3, emitted as 0xC3, 0x34, 0x12.
                 seq.A = 195u | (uint)((address & 255L) << 8) | (uint)((address & 65280L) << 8);
                 seq.lq = 3;
                 return seq;
             }
-            if (!EngineState.Context.A(',')) {
+            if (!EngineState.Context.Accept(',')) {
                 // Bracketed form: after token K, the inner token must be followed by a true
-                // Context.A(')'), and it picks a one- or two-byte code that carries no operand
+                // Context.Accept(')'), and it picks a one- or two-byte code that carries no operand
                 // value.
                 if (token == TokenKind.K) {
-                    TokenKind target = EngineState.Context.l();
-                    if (EngineState.Context.A(')')) {
+                    TokenKind target = EngineState.Context.NextToken();
+                    if (EngineState.Context.Accept(')')) {
                         switch (target) {
                             case TokenKind.@do:
                                 seq.A = 233u;
@@ -1559,19 +1569,19 @@ namespace App {
                             case TokenKind.dP:
                                 seq.A = 59869u;
                                 seq.lq = 2;
-                                // A second Context.A(')') call follows the two-byte forms; its
+                                // A second Context.Accept(')') call follows the two-byte forms; its
                                 // result is ignored, so the code is returned either way.
-                                EngineState.Context.A(')');
+                                EngineState.Context.Accept(')');
                                 return seq;
                             case TokenKind.dp:
                                 seq.A = 59901u;
                                 seq.lq = 2;
-                                EngineState.Context.A(')');
+                                EngineState.Context.Accept(')');
                                 return seq;
                             case TokenKind.du:
                                 seq.A = 39149u;
                                 seq.lq = 2;
-                                EngineState.Context.A(')');
+                                EngineState.Context.Accept(')');
                                 return seq;
                         }
                     }
@@ -1580,7 +1590,7 @@ namespace App {
                 // Conditional form: the address is obtained before the condition token is checked.
                 // Each condition selects a base from 194 to 250 in steps of 8, and the address is
                 // packed low byte first as in the plain form.
-                long address = EngineState.Context.A(false);
+                long address = EngineState.Context.Evaluate(false);
                 switch (token) {
                     case TokenKind.EA:
                         seq.A = 194u | (uint)((address & 255L) << 8) | (uint)((address & 65280L) << 8);
@@ -1615,8 +1625,8 @@ namespace App {
                         seq.lq = 3;
                         return seq;
                     default:
-                        // An unknown condition calls Context.I() and falls through to the error.
-                        EngineState.Context.I();
+                        // An unknown condition calls Context.UngetToken() and falls through to the error.
+                        EngineState.Context.UngetToken();
                         break;
                 }
             }
@@ -1634,16 +1644,16 @@ namespace App {
             N seq = new N();
             seq.lq = -1;
             seq.A = 0u;
-            TokenKind token = EngineState.Context.l();
-            if (token == TokenKind.d || token == TokenKind.C) {
-                EngineState.Context.I();
-                long address = EngineState.Context.A(false);
+            TokenKind token = EngineState.Context.NextToken();
+            if (token == TokenKind.d || token == TokenKind.Identifier) {
+                EngineState.Context.UngetToken();
+                long address = EngineState.Context.Evaluate(false);
                 seq.A = 205u | (uint)((address & 255L) << 8) | (uint)((address & 65280L) << 8);
                 seq.lq = 3;
                 return seq;
             }
-            if (EngineState.Context.A(',')) {
-                long address = EngineState.Context.A(false);
+            if (EngineState.Context.Accept(',')) {
+                long address = EngineState.Context.Evaluate(false);
                 switch (token) {
                     case TokenKind.EA:
                         seq.A = 196u | (uint)((address & 255L) << 8) | (uint)((address & 65280L) << 8);
@@ -1678,7 +1688,7 @@ namespace App {
                         seq.lq = 3;
                         return seq;
                     default:
-                        EngineState.Context.I();
+                        EngineState.Context.UngetToken();
                         break;
                 }
             }
@@ -1697,10 +1707,10 @@ namespace App {
             // to -1.
             seq.lq = 1;
             seq.A = 0u;
-            TokenKind token = EngineState.Context.l();
-            if (token == TokenKind.d || token == TokenKind.C) {
-                EngineState.Context.I();
-                long vector = EngineState.Context.A(false);
+            TokenKind token = EngineState.Context.NextToken();
+            if (token == TokenKind.d || token == TokenKind.Identifier) {
+                EngineState.Context.UngetToken();
+                long vector = EngineState.Context.Evaluate(false);
                 switch (vector) {
                     case 0L:
                         seq.A = 199u;
@@ -1728,9 +1738,9 @@ namespace App {
                         return seq;
                 }
             } else {
-                // A token that does not start an expression calls Context.I() and reports the same
+                // A token that does not start an expression calls Context.UngetToken() and reports the same
                 // error as an unlisted value.
-                EngineState.Context.I();
+                EngineState.Context.UngetToken();
             }
             Logger.Print(new object[] { StringStore.StringTable.GetString597() });
             seq.lq = -1;
@@ -1738,7 +1748,7 @@ namespace App {
         }
 
         /// <summary>
-        /// Requires a true Context.A('(') first. Inside the bracket, a du token leads to the
+        /// Requires a true Context.Accept('(') first. Inside the bracket, a du token leads to the
         /// register-source forms, and anything else is treated as a port expression for the
         /// two-byte immediate-port form.
         /// </summary>
@@ -1746,13 +1756,13 @@ namespace App {
             N seq = new N();
             seq.lq = -1;
             seq.A = 0u;
-            if (EngineState.Context.A('(')) {
-                TokenKind token = EngineState.Context.l();
+            if (EngineState.Context.Accept('(')) {
+                TokenKind token = EngineState.Context.NextToken();
                 if (token == TokenKind.du) {
                     // After ')' and ',' succeed, the source register token picks one fixed
                     // two-byte code; no operand value is encoded.
-                    if (EngineState.Context.A(')') && EngineState.Context.A(',')) {
-                        token = EngineState.Context.l();
+                    if (EngineState.Context.Accept(')') && EngineState.Context.Accept(',')) {
+                        token = EngineState.Context.NextToken();
                         switch (token) {
                             case TokenKind.aF:
                                 seq.A = 31213u;
@@ -1785,8 +1795,8 @@ namespace App {
                         }
                     }
                 } else {
-                    EngineState.Context.I();
-                    long port = EngineState.Context.A(false);
+                    EngineState.Context.UngetToken();
+                    long port = EngineState.Context.Evaluate(false);
                     // Ports outside 0..255 log their own error and return with lq -1 before the
                     // closing bracket is checked.
                     if (port < 0L || port > 255L) {
@@ -1795,7 +1805,7 @@ namespace App {
                     }
                     // The source after the comma must be the aF token; port 0xFE gives 211 |
                     // 0xFE00 = 0xFED3.
-                    if (EngineState.Context.A(')') && EngineState.Context.A(',') && EngineState.Context.l() == TokenKind.aF) {
+                    if (EngineState.Context.Accept(')') && EngineState.Context.Accept(',') && EngineState.Context.NextToken() == TokenKind.aF) {
                         seq.A = 211u | (uint)(port << 8);
                         seq.lq = 2;
                         return seq;
@@ -1816,10 +1826,10 @@ namespace App {
             N seq = new N();
             seq.lq = -1;
             seq.A = 0u;
-            TokenKind target = EngineState.Context.l();
-            if (EngineState.Context.A(',') && EngineState.Context.A('(')) {
-                if (EngineState.Context.l() == TokenKind.du) {
-                    if (EngineState.Context.A(')')) {
+            TokenKind target = EngineState.Context.NextToken();
+            if (EngineState.Context.Accept(',') && EngineState.Context.Accept('(')) {
+                if (EngineState.Context.NextToken() == TokenKind.du) {
+                    if (EngineState.Context.Accept(')')) {
                         switch (target) {
                             case TokenKind.aF:
                                 seq.A = 30957u;
@@ -1852,12 +1862,12 @@ namespace App {
                         }
                     }
                 } else {
-                    EngineState.Context.I();
+                    EngineState.Context.UngetToken();
                     // The port is not range-checked here. port << 8 is cast to uint and only two
                     // bytes are emitted, so only the port's low eight bits reach the output; for
                     // example, 0x1FE emits 0xDB, 0xFE.
-                    long port = EngineState.Context.A(false);
-                    if (EngineState.Context.A(')')) {
+                    long port = EngineState.Context.Evaluate(false);
+                    if (EngineState.Context.Accept(')')) {
                         seq.A = 219u | (uint)(port << 8);
                         seq.lq = 2;
                         return seq;
@@ -1910,6 +1920,7 @@ namespace App {
             m parm = this.ParseOperandPair();
             seq.lq = -1;
             seq.A = 0u;
+            if (parm.A == OperandKind.p) return seq;
             uint code = opcodes[(int)parm.A];
             if (code == 0u) {
                 Logger.Print(new object[] { StringStore.StringTable.GetString602() });
@@ -1938,10 +1949,11 @@ namespace App {
             m parm = this.ParseOperandPair();
             seq.lq = -1;
             seq.A = 0u;
-            // Bit numbers above 7 give code 0 and the error, and so do negative values, which the
+            // Bit numbers above 7 give code 0 and the error, as do a missing or failed second operand
+            // and negative values, which the
             // ushort cast in ParseOperand turns into large ones. Example: bit 3 with kind 22 reads
             // index 3 * 29 + 22 = 109 of the bit table, 24267 (0x5ECB), emitted as 0xCB, 0x5E.
-            uint code = parm.lo <= 7 ? opcodes[parm.lo * 29 + (int)parm.a] : 0u;
+            uint code = parm.lo <= 7 && parm.a > OperandKind.A && parm.a < OperandKind.p ? opcodes[parm.lo * 29 + (int)parm.a] : 0u;
             if (code == 0u) {
                 Logger.Print(new object[] { StringStore.StringTable.GetString602() });
                 return seq;
@@ -1977,9 +1989,9 @@ namespace App {
                 seq.lq = 3;
                 return seq;
             }
-            // Register numbers or values above 255 are rejected only when EngineState.Width is 2;
+            // Register numbers or values above 255 are rejected only when EngineState.Phase is 2;
             // otherwise each is cut to its low byte.
-            if (EngineState.Width == 2) {
+            if (EngineState.Phase == 2) {
                 if (parm.lo > 255 || parm.lp > 255) {
                     Logger.Print(new object[] { StringStore.StringTable.GetString604() });
                     return seq;
@@ -2053,7 +2065,7 @@ namespace App {
         /// </summary>
         private N EncodeStatement(TokenKind token) {
             N seq = new N();
-            // The defaults give lq 0, which EmitOpcode skips just as it skips a failure.
+            // The defaults give lq 0, which Emit skips just as it skips a failure.
             seq.lq = 0;
             seq.A = 0u;
             switch (token) {
@@ -2130,7 +2142,7 @@ namespace App {
                     return this.EncodeBitOperation(bitOpcodes);
                 case TokenKind.DM:
                     return this.EncodeBitOperation(resOpcodes);
-                case TokenKind.Dl:
+                case TokenKind.Set:
                     return this.EncodeBitOperation(setOpcodes);
                 case TokenKind.DW:
                     return this.EncodeInterruptMode();
@@ -2298,7 +2310,7 @@ namespace App {
                     break;
                 case TokenKind.dc:
                     if (EngineState.Sequence != 0) {
-                        seq.A = 44269u;
+                        seq.A = 47085u;
                         seq.lq = 2;
                         return seq;
                     }
@@ -2400,10 +2412,10 @@ namespace App {
                     }
                     break;
             }
-            // Unknown or disabled tokens log a message formatted with Context.ic, then Context.L()
+            // Unknown or disabled tokens log a message formatted with Context.TokenText, then Context.SkipToEndOfLine()
             // is called; seq still has lq 0.
-            Logger.Print(new object[] { string.Format(StringStore.StringTable.GetString608(), EngineState.Context.ic) });
-            EngineState.Context.L();
+            Logger.Print(new object[] { string.Format(StringStore.StringTable.GetString608(), EngineState.Context.TokenText) });
+            EngineState.Context.SkipToEndOfLine();
             return seq;
         }
 
@@ -2412,7 +2424,7 @@ namespace App {
         /// low byte of A. For each byte written, EngineState.Limit and EngineState.Line each go up
         /// by one, so a three-byte result advances both by 3. Returns the token it was given.
         /// </summary>
-        public TokenKind EmitOpcode(TokenKind token) {
+        public override TokenKind Emit(TokenKind token) {
             N seq = this.EncodeStatement(token);
             // Both a failure (-1) and an empty result (0) skip emission and leave the counters
             // unchanged.
@@ -2436,21 +2448,21 @@ namespace App {
         /// bytes; EngineState.Limit and EngineState.Line are each increased by seq.lq in a single
         /// step.
         /// </summary>
-        public TokenKind SkipEncoding(TokenKind token) {
+        public override TokenKind Measure(TokenKind token) {
             N seq = this.EncodeStatement(token);
             EngineState.Limit += seq.lq;
             EngineState.Line += seq.lq;
             return token;
         }
 
-        public void ClearEncoder() {
+        public override void Prepare() {
         }
 
         /// <summary>
-        /// Only forwards to ClearEncoder, whose body is empty, so a reset changes no state.
+        /// Only forwards to Prepare, whose body is empty, so a reset changes no state.
         /// </summary>
-        public void ResetEncoder() {
-            this.ClearEncoder();
+        public override void Reset() {
+            this.Prepare();
         }
 
         /// <summary>

@@ -24,7 +24,7 @@ namespace App
                     message += item.ToString();
             }
 
-            file = EngineState.Context.hw;
+            file = EngineState.Context.FileName;
             int position = EngineState.Context.ho;
             // Only the file name is kept, without its directory part.
             if (EngineState.ShortNames)
@@ -32,9 +32,9 @@ namespace App
             // A position of 0 or more picks the longer format, which also reads the tops of ht and
             // hs.
             if (position >= 0)
-                line = String.Format(StringTable.GetString427(), file, EngineState.Context.ia, message, EngineState.Context.ht.Peek(), EngineState.Context.hs.Peek());
+                line = String.Format(StringTable.GetString427(), file, EngineState.Context.LineNumber, message, EngineState.Context.ht.Peek(), EngineState.Context.hs.Peek());
             else
-                line = String.Format(StringTable.GetString428(), file, EngineState.Context.ia, message);
+                line = String.Format(StringTable.GetString428(), file, EngineState.Context.LineNumber, message);
 
             Console.WriteLine(line);
             // Each printed line raises Extent by one, so Extent counts lines printed since the
@@ -57,8 +57,8 @@ namespace App
                     message += item.ToString();
             }
 
-            file = EngineState.Context.hw; // filename
-            String.Format(StringTable.GetString429(), file, EngineState.Context.ia, message);
+            file = EngineState.Context.FileName; // filename
+            String.Format(StringTable.GetString429(), file, EngineState.Context.LineNumber, message);
             // Notes raise Dirty rather than Extent.
             EngineState.Dirty++;
         }
