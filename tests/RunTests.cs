@@ -1,0 +1,27 @@
+using Xunit;
+
+namespace Program.Tests
+{
+    public class RunTests
+    {
+        [Fact]
+        public void NoArgumentsPrintsBannerAndUsage()
+        {
+            var run = new Assembler().Run();
+            var lines = run.Output.Split('\n').Select(l => l.TrimEnd('\r')).ToArray();
+            Assert.StartsWith(";490", lines[0]);
+            Assert.Contains(";493", lines);
+            Assert.Contains(";499", lines);
+            Assert.Equal(0, run.ExitCode);
+        }
+
+        [Fact]
+        public void AssemblesSourceToRawBytesWithSummary()
+        {
+            byte[] bytes = Assembler.Bytes(" org 8000h\nstart: ld a,5\n jr start\n", out var run);
+            Assert.Equal("3E0518FC", Assembler.Hex(bytes));
+            Assert.Contains(";503 3 0 0", run.Output);
+            Assert.Equal(0, run.ExitCode);
+        }
+    }
+}
