@@ -33,6 +33,10 @@ namespace App
         /// </summary>
         public TokenKind ie;
         /// <summary>
+        /// Set when the last Evaluate met a label not defined yet.
+        /// </summary>
+        public bool Unresolved;
+        /// <summary>
         /// Files and lines the current source frames were entered from, the latest on top.
         /// </summary>
         public Stack<string> ht = new Stack<string>();
@@ -399,6 +403,7 @@ namespace App
         public long Evaluate(bool required)
         {
             strict = required;
+            Unresolved = false;
             return Binary(0);
         }
 
@@ -504,6 +509,7 @@ namespace App
                         {
                             return entry.Value;
                         }
+                        Unresolved = true;
                         if (strict || EngineState.Phase == 2)
                         {
                             Logger.Print("undefined label " + TokenText);
