@@ -2090,7 +2090,7 @@ namespace App
                 x = EngineState.Context.Accept('#');
                 if (x)
                 {
-                    if (EngineState.Context.NextToken() != TokenKind.HashSign && !x)
+                    if (!x && EngineState.Context.NextToken() != TokenKind.HashSign)
                     {
                         Logger.Print(StringStore.StringTable.GetString473());
                         return;
