@@ -23,5 +23,20 @@ namespace Program.Tests
             Assert.Contains(";503 3 0 0", run.Output);
             Assert.Equal(0, run.ExitCode);
         }
+
+        [Fact]
+        public void OutputNameDefaultsToSourceNameWithSuffix()
+        {
+            var run = new Assembler().File("prog.asm", " db 7\n").Run("prog.asm");
+            Assert.Equal(new byte[] { 7 }, run.Read("prog.asm;489"));
+        }
+
+        [Fact]
+        public void MissingSourceIsReported()
+        {
+            var run = new Assembler().Run("none.asm", "x.bin");
+            Assert.Contains(";501", run.Output);
+            Assert.False(File.Exists(run.PathOf("x.bin")));
+        }
     }
 }
