@@ -356,7 +356,7 @@ namespace App
             EngineState.Context.UngetToken();
             long t = EngineState.Context.Evaluate(false);
             // Power-of-two test: 256 & 255 is 0, so 256 passes, while 48 & 47 is 32, so 48 fails.
-            if ((t & (t - 1)) != 0)
+            if (t <= 0 || (t & (t - 1)) != 0)
             {
                 Logger.Print(StringStore.StringTable.GetString432());
                 return;
@@ -560,7 +560,7 @@ namespace App
                     y -= (int)u;
                 }
             }
-            if (y == -1)
+            if (y < 0)
             {
                 Logger.Print(StringStore.StringTable.GetString442() + t + StringStore.StringTable.GetString441());
                 return;
@@ -1480,7 +1480,7 @@ namespace App
                 TokenReader.NextLine();
             }
 
-            Entry y = EntryStore.AddEntry(u, (int)v, EntryKind.Loop | EntryKind.Referenced, false);
+            Entry y = EntryStore.AddEntry(u, (int)v, EntryKind.Loop | EntryKind.Referenced, true);
             if (y == null)
             {
                 Logger.Print(StringStore.StringTable.GetString456() + u + StringStore.StringTable.GetString457() + t.ToString());
@@ -1591,7 +1591,6 @@ namespace App
                 bool isDD = false;
                 while (u == EngineState.Context.LineNumber || isDD)
                 {
-                    t = EngineState.Context.NextToken();
                     if (t == TokenKind.Comma)
                     {
                         isDD = true;
@@ -1600,6 +1599,7 @@ namespace App
                     {
                         isDD = false;
                     }
+                    t = EngineState.Context.NextToken();
                 }
 
                 EngineState.Context.UngetToken();
@@ -2355,7 +2355,13 @@ namespace App
 
                     case TokenKind.EndIf:
                         PopScope();
-                        return t;
+                        // A stray ENDIF, reported by PopScope, does not end the source.
+                        if (EngineState.Visited >= 0)
+                        {
+                            return t;
+                        }
+                        EngineState.Visited = 0;
+                        break;
 
                     case TokenKind.Save:
                         ParseSaveRange();
@@ -2559,7 +2565,13 @@ namespace App
 
                     case TokenKind.EndIf:
                         PopScope();
-                        return t;
+                        // A stray ENDIF, reported by PopScope, does not end the source.
+                        if (EngineState.Visited >= 0)
+                        {
+                            return t;
+                        }
+                        EngineState.Visited = 0;
+                        break;
 
                     case TokenKind.Device:
                         ParseSection();

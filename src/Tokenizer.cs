@@ -112,12 +112,13 @@ namespace App
 
         /// <summary>
         /// Returns to the state under the top frame and gives its item (null for a source frame).
-        /// The result is the number of frames left less one, or -2 when there was none.
+        /// The result is the number of frames left less one, or -2 when there was none to take.
         /// </summary>
         public int PopFrame(out object item)
         {
             item = null;
-            if (frames.Count == 0)
+            // NEXT takes only a FOR frame, never the source it stands in.
+            if (frames.Count == 0 || (ie == TokenKind.Next && frames.Peek().source))
             {
                 return -2;
             }
@@ -246,6 +247,11 @@ namespace App
         {
             if (AtEnd())
             {
+                // The end of the source also ends a last line that has no line break.
+                if (Offset > 0 && Source.Data[Offset - 1] != '\n' && Source.Data[Offset - 1] != '\r')
+                {
+                    LineNumber++;
+                }
                 TokenText = "";
                 return TokenKind.EndOfFile;
             }
