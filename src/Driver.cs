@@ -2796,6 +2796,8 @@ namespace App
             EngineState.Line = 0;
             EngineState.Mask = 0;
             EngineState.Scale = 1;
+            EngineState.Slot = 0;
+            EngineState.Quota = 0;
             EngineState.Config = new SymbolTable();
             EngineState.Config.HasChanges = true;
 
@@ -2845,6 +2847,8 @@ namespace App
             EngineState.Line = 0;
             EngineState.Mask = 0;
             EngineState.Scale = 1;
+            EngineState.Slot = 0;
+            EngineState.Quota = 0;
             EngineState.Config.HasChanges = false;
             TokenReader.SetScanMode(ScanMode.Standard);
             PrimaryEmitter.Reset();
