@@ -91,7 +91,7 @@ namespace App
                 // An address past Memory's length drops the byte and leaves the bounds unchanged.
                 // The message prints once until Trace is cleared, which Main does before each
                 // pass.
-                if (t > Memory.GetLength())
+                if (t >= Memory.GetLength())
                 {
                     if (!EngineState.Trace)
                     {
@@ -220,7 +220,7 @@ namespace App
                     EngineState.Scale = 0;
                     EngineState.Window = 1;
                     EngineState.Rank = 0;
-                    EngineState.Rank = 0;
+                    EngineState.Tier = 0;
                     return;
                 case TokenKind.DeviceQuota:
                     TokenReader.SetScanMode(ScanMode.Alternate);
@@ -229,7 +229,7 @@ namespace App
                     EngineState.Scale = 0;
                     EngineState.Window = 0;
                     EngineState.Rank = 0;
-                    EngineState.Rank = 0;
+                    EngineState.Tier = 0;
                     // Paged mode makes ConvertAddress translate the addresses used for label
                     // records and symbol entries.
                     EngineState.Mode = BankMode.Paged;
@@ -243,7 +243,7 @@ namespace App
                     EngineState.Scale = 0;
                     EngineState.Window = 0;
                     EngineState.Rank = 0;
-                    EngineState.Rank = 0;
+                    EngineState.Tier = 0;
                     EngineState.Mode = BankMode.Paged;
                     return;
                 // Stride and Cursor choose the final output in Main. Cursor selects SaveChrFile;
@@ -1973,7 +1973,7 @@ namespace App
                 int gameNameLen = gameName.Length;
                 for (int t = 0; t < gameNameLen; t++)
                 {
-                    StoreByte(4102 + t, (int)gameName[t]);
+                    StoreByte(4103 + t, (int)gameName[t]);
                 }
             }
             if (EngineState.Level != 0)
@@ -2036,7 +2036,7 @@ namespace App
         /// </summary>
         public static void WriteRawFile(string t)
         {
-            int u = EngineState.Reserve - EngineState.Floor + 1;
+            int u = System.Math.Max(0, EngineState.Reserve - EngineState.Floor + 1);
             ushort v = (ushort)EngineState.Floor;
             int w = u;
             if (EngineState.Stride == 1)
@@ -2849,6 +2849,7 @@ namespace App
             EngineState.Scale = 1;
             EngineState.Slot = 0;
             EngineState.Quota = 0;
+            EngineState.Mode = BankMode.Flat;
             EngineState.Config.HasChanges = false;
             TokenReader.SetScanMode(ScanMode.Standard);
             PrimaryEmitter.Reset();
@@ -2898,7 +2899,7 @@ namespace App
                     int gameNameLen = gameName.Length;
                     for (int v = 0; v < gameNameLen; v++)
                     {
-                        StoreByte(4102 + v, (int)gameName[v]);
+                        StoreByte(4103 + v, (int)gameName[v]);
                     }
                 }
                 if (EngineState.Level != 0)
