@@ -32,6 +32,29 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void DefinesTakeDecimalHexAndNegativeValuesAndRefuseLettersWithoutHex()
+        {
+            // The define option's name is hidden, so the rules are driven after a run has set up.
+            new Assembler().File("prog.asm", " nop\n").Run("prog.asm", "prog.bin");
+            foreach (string define in new[] { "X=$1F", "Y=-$10", "Z", "W=12", "Q=1A" })
+            {
+                App.Driver.ParseDefine(define);
+            }
+            Assert.Equal(new long[] { 31, -16, 1, 12 }, new[] { "X", "Y", "Z", "W" }.Select(n => App.EntryStore.FindEntry(n).Value));
+            Assert.Null(App.EntryStore.FindEntry("Q"));
+        }
+
+        [Fact]
+        public void SymbolListHoldsEntriesAndLabelRecords()
+        {
+            var run = new Assembler().File("prog.asm", " org 8000h\nstart: nop\n").Run("prog.asm", "prog.bin");
+            App.EntryStore.SaveToFile(run.Dir + "/", "syms", App.EngineState.Config);
+            string text = File.ReadAllText(run.PathOf("syms"));
+            Assert.Contains(";518 32768 32768 -1 START", text);
+            Assert.Contains(";515 32768 2 0", text);
+        }
+
+        [Fact]
         public void MissingSourceIsReported()
         {
             var run = new Assembler().Run("none.asm", "x.bin");
