@@ -2785,6 +2785,7 @@ namespace App
                 return;
             }
             ParseCommandLine(t);
+            int sequence = EngineState.Sequence;
 
             PrimaryEmitter.Prepare();
             ListingOutput.Prepare();
@@ -2811,7 +2812,7 @@ namespace App
             EngineState.Base = 0;
             EngineState.Spare = 0;
             EngineState.Phase = 1;
-            EngineState.Sequence = 0;
+            EngineState.Sequence = sequence;
             EngineState.Sign = 0;
 
             EngineState.Depth = 1;
@@ -2820,6 +2821,7 @@ namespace App
             {
                 System.Console.WriteLine(StringStore.StringTable.GetString501() + EngineState.Header);
                 System.Console.WriteLine();
+                System.Environment.ExitCode = -1;
                 return;
             }
 
@@ -2859,7 +2861,7 @@ namespace App
             EngineState.Base = 0;
             EngineState.Phase = 2;
             EngineState.Phase = 2;
-            EngineState.Sequence = 0;
+            EngineState.Sequence = sequence;
             EngineState.Sign = 0;
             EngineState.Depth = 1;
 

@@ -198,7 +198,6 @@ namespace App
                 case TokenKind.StringLiteral:
                 case TokenKind.l:
                 case TokenKind.L:
-                case TokenKind.aj:
                 case TokenKind.aK:
                 case TokenKind.ac:
                 case TokenKind.o:

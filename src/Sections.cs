@@ -118,6 +118,7 @@ namespace App
                     Logger.Print(new object[] { string.Format(StringTable.GetString512(), name, 
                                                              EngineState.Context.LineNumber,
                                                              EngineState.Context.FileName) });
+                    LastCreated = null;
                     return null;
                 }
 

@@ -291,7 +291,7 @@ namespace App
                 case ')': return TokenKind.k;
                 case '+': return TokenKind.l;
                 case '-': return TokenKind.L;
-                case '$': return TokenKind.aj;
+                case '$': tokenValue = EngineState.Limit; return TokenKind.d;
                 case '~': return TokenKind.aK;
                 case '!': return TokenKind.ac;
                 case '<': return TokenKind.o;
@@ -528,8 +528,6 @@ namespace App
                         return TokenText.Length == 1 ? TokenText[0] : (TokenText[0] << 8) | TokenText[1];
                     }
                     break;
-                case TokenKind.aj:
-                    return EngineState.Limit;
                 case TokenKind.l:
                     return Unary();
                 case TokenKind.L:
@@ -551,6 +549,12 @@ namespace App
                         }
                         return value;
                     }
+            }
+            // A name defined from the command line may spell a keyword (NEG).
+            Entry named = EntryStore.FindEntry(TokenText);
+            if (named != null)
+            {
+                return named.Value;
             }
             Logger.Print("expression expected");
             UngetToken();

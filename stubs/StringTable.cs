@@ -2,6 +2,8 @@
 // hidden strings and decodes nothing: each GetStringN gives ";N" (read as a comment where a string
 // ends up in source text) and one " {k}" slot for each argument its callers format into it.
 // GetString4 is the empty string and 509 to 511 the local-label marks, as Driver.cs spells them.
+// The option names 485, 487 and 488 give "-N": ParseCommandLine compares only arguments that
+// start with '-', so the stand-in puts that '-' before the number.
 namespace StringStore
 {
     public static class StringTable
@@ -75,9 +77,9 @@ namespace StringStore
         public static string GetString482() { return ";482"; }
         public static string GetString483() { return ";483"; }
         public static string GetString484() { return ";484"; }
-        public static string GetString485() { return ";485"; }
-        public static string GetString487() { return ";487"; }
-        public static string GetString488() { return ";488"; }
+        public static string GetString485() { return "-485"; }
+        public static string GetString487() { return "-487"; }
+        public static string GetString488() { return "-488"; }
         public static string GetString489() { return ";489"; }
         public static string GetString490() { return ";490"; }
         public static string GetString491() { return ";491"; }

@@ -155,6 +155,9 @@ namespace Program.Tests
             ";428 prog.asm 4 ;432" })]
         [InlineData(" org 8000h\n align 3\n align 0\n db 1\n align 48\n", null, new[] {
             ";428 prog.asm 2 ;432", ";428 prog.asm 3 ;432", ";428 prog.asm 5 ;432" })]
+        // A local label in a macro expanded before any global label.
+        [InlineData("wait macro\n.l djnz .l\n endm\n wait\n", null, new[] {
+            ";427 ;450WAIT;441 1 ;512 .L 1 ;450WAIT;441 prog.asm 4" })]
         public void ErrorsAreReportedOnceAndAssemblyGoesOn(string source, string include, string[] expected)
         {
             var run = new Assembler().File("data.bin", Data).File("prog.asm", source);

@@ -32,26 +32,34 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void DefinesTakeDecimalHexAndNegativeValuesAndRefuseLettersWithoutHex()
+        public void SymbolListOptionWritesEntriesAndPagedLabelRecords()
         {
-            // The define option's name is hidden, so the rules are driven after a run has set up.
-            new Assembler().File("prog.asm", " nop\n").Run("prog.asm", "prog.bin");
-            foreach (string define in new[] { "X=$1F", "Y=-$10", "Z", "W=12", "Q=1A" })
-            {
-                App.Driver.ParseDefine(define);
-            }
-            Assert.Equal(new long[] { 31, -16, 1, 12 }, new[] { "X", "Y", "Z", "W" }.Select(n => App.EntryStore.FindEntry(n).Value));
-            Assert.Null(App.EntryStore.FindEntry("Q"));
+            const string source = " device quota\n org $6000\nstart: nop\nnext1: ld a,1\n";
+            var run = new Assembler().File("q.asm", source).Run("q.asm", "q.bin", "-485");
+            string[] lines = File.ReadAllLines(run.PathOf("q.bin;505"));
+            Assert.Contains(";518 24577 90113 -1 NEXT1", lines);
+            Assert.Contains(";515 90113 4 0", lines);
+            run = new Assembler().File("q.asm", source).Run("q.asm", "q.bin");
+            Assert.False(File.Exists(run.PathOf("q.bin;505")));
         }
 
         [Fact]
-        public void SymbolListHoldsEntriesAndLabelRecords()
+        public void DefineOptionsTakeNameDecimalHexAndNegativeValuesAndRefuseLettersWithoutHex()
         {
-            var run = new Assembler().File("prog.asm", " org 8000h\nstart: nop\n").Run("prog.asm", "prog.bin");
-            App.EntryStore.SaveToFile(run.Dir + "/", "syms", App.EngineState.Config);
-            string text = File.ReadAllText(run.PathOf("syms"));
-            Assert.Contains(";518 32768 32768 -1 START", text);
-            Assert.Contains(";515 32768 2 0", text);
+            const string source = " ifdef FLAG\n db COUNT, HX, NEG & $ff\n else\n db 0\n endif\n";
+            var run = new Assembler().File("d.asm", source)
+                .Run("d.asm", "d.bin", "-488", "FLAG", "-488", "COUNT=5", "-488", "HX=$1F", "-488", "NEG=-3");
+            Assert.Equal("051FFD", Assembler.Hex(run.Read("d.bin")));
+            run = new Assembler().File("d.asm", source).Run("d.asm", "d.bin", "-488", "BAD=1A");
+            Assert.Contains(run.Output.Split('\n'), l => l.StartsWith(";484"));
+            Assert.Equal("00", Assembler.Hex(run.Read("d.bin")));
+        }
+
+        [Fact]
+        public void Z80NOptionLetsQuotaTakeZ80NInstructions()
+        {
+            var run = new Assembler().File("prog.asm", " device quota\n org $8000\n ldix\n ld a,1\n").Run("prog.asm", "prog.bin", "-487");
+            Assert.Equal("EDA43E01", Assembler.Hex(run.Read("prog.bin")));
         }
 
         [Fact]
@@ -59,6 +67,7 @@ namespace Program.Tests
         {
             var run = new Assembler().Run("none.asm", "x.bin");
             Assert.Contains(";501", run.Output);
+            Assert.Equal(-1, run.ExitCode);
             Assert.False(File.Exists(run.PathOf("x.bin")));
         }
     }

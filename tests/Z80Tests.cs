@@ -90,6 +90,8 @@ namespace Program.Tests
                 "00C35F80CD0080C25F80CA5F80D25F80DA5F80E25F80EA5F80F25F80FA5F80C40080CC0080D40080DC0080E40080EC00" +
                 "80F40080FC0080E9DDE9FDE9C0C8D0D8E0E8F0F8C9ED4DED45C7CFD7DFE7EFF7FF100C18AB200828A7300438A310A100",
                 Code(src));
+            // '$', the current address, as a target.
+            Assert.Equal("18FEC30580CD0580200010FE", Code(" org $8000\n jr $\n jp $+3\n call $\n jr nz,$+2\n djnz $\n"));
         }
 
         [Fact]
