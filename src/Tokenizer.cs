@@ -25,6 +25,9 @@ namespace App
         public string FileName;
         public int LineNumber;
         public int LinesProcessed;
+        /// <summary>
+        /// Saved and put back by the FOR loop; nothing reads it, so the reader does not track it.
+        /// </summary>
         public int Column;
         public string TokenText;
         public int TokenStart;
@@ -143,7 +146,6 @@ namespace App
             t.Start = TokenStart;
             t.Text = TokenText;
             t.Line = LineNumber;
-            t.Column = Column;
             t.Label = FileName;
             t.Index = LinesProcessed;
             return t;
@@ -156,7 +158,6 @@ namespace App
             TokenStart = t.Start;
             TokenText = t.Text;
             LineNumber = t.Line;
-            Column = t.Column;
             FileName = t.Label;
             LinesProcessed = t.Index;
         }
@@ -233,12 +234,6 @@ namespace App
                 NextLine();
             }
             TokenStart = Offset;
-            int lineStart = Offset;
-            while (lineStart > 0 && Source.Data[lineStart - 1] != '\n' && Source.Data[lineStart - 1] != '\r')
-            {
-                lineStart--;
-            }
-            Column = Offset - lineStart + 1;
             ie = Scan();
             return ie;
         }
