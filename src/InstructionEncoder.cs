@@ -1819,8 +1819,8 @@ namespace App {
 
         /// <summary>
         /// Takes the destination TokenKind first, then requires ',' and '('. A du token inside the
-        /// bracket selects a two-byte code by destination; otherwise a port expression closed by
-        /// ')' produces 219 followed by the port byte.
+        /// bracket selects a two-byte code by destination; otherwise, for A only, a port expression
+        /// closed by ')' produces 219 followed by the port byte.
         /// </summary>
         private N EncodeIn() {
             N seq = new N();
@@ -1867,7 +1867,7 @@ namespace App {
                     // bytes are emitted, so only the port's low eight bits reach the output; for
                     // example, 0x1FE emits 0xDB, 0xFE.
                     long port = EngineState.Context.Evaluate(false);
-                    if (EngineState.Context.Accept(')')) {
+                    if (EngineState.Context.Accept(')') && target == TokenKind.aF) {
                         seq.A = 219u | (uint)(port << 8);
                         seq.lq = 2;
                         return seq;
@@ -2446,12 +2446,14 @@ namespace App {
         /// <summary>
         /// Runs the same encoding, including operand parsing and error logging, but writes no
         /// bytes; EngineState.Limit and EngineState.Line are each increased by seq.lq in a single
-        /// step.
+        /// step, and left unchanged on a failure (-1), as in Emit.
         /// </summary>
         public override TokenKind Measure(TokenKind token) {
             N seq = this.EncodeStatement(token);
-            EngineState.Limit += seq.lq;
-            EngineState.Line += seq.lq;
+            if (seq.lq > 0) {
+                EngineState.Limit += seq.lq;
+                EngineState.Line += seq.lq;
+            }
             return token;
         }
 

@@ -58,7 +58,7 @@ namespace App
             }
 
             file = EngineState.Context.FileName; // filename
-            String.Format(StringTable.GetString429(), file, EngineState.Context.LineNumber, message);
+            Console.WriteLine(String.Format(StringTable.GetString429(), file, EngineState.Context.LineNumber, message));
             // Notes raise Dirty rather than Extent.
             EngineState.Dirty++;
         }
