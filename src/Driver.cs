@@ -661,16 +661,17 @@ namespace App
         }
 
         /// <summary>
-        /// Reads raw bytes from the reader's offset, skipping spaces, tabs and line breaks. It then
-        /// gathers hex digits into Prefix until the first non-hex byte and moves the reader's
-        /// Offset past what it read.
+        /// Reads raw bytes from the reader's offset, skipping spaces, tabs and line breaks and one
+        /// byte other than a hex digit that opens the text, such as a quote. It then gathers hex
+        /// digits into Prefix until the first non-hex byte, taken only when it is the opening one,
+        /// and moves the reader's Offset past what it read.
         /// </summary>
         public static void ReadHexText()
         {
             ByteBuffer u = EngineState.Context.Source;
             u.Position = EngineState.Context.Offset;
             EngineState.Prefix = StringStore.StringTable.GetString4();
-            int v;
+            int v = 0;
 
             while (!u.IsAtEnd())
             {
@@ -681,6 +682,10 @@ namespace App
                 }
                 else
                 {
+                    if (v < 128 && Tokenizer.HexValues[v] != -1)
+                    {
+                        u.Position--;
+                    }
                     break;
                 }
             }
@@ -698,6 +703,10 @@ namespace App
                 // Bytes of 128 and above stop the scan before they can index HexValues.
                 if (w >= 128 || Tokenizer.HexValues[w] == -1)
                 {
+                    if (w != v)
+                    {
+                        u.Position--;
+                    }
                     break;
                 }
                 EngineState.Prefix += ((char)w).ToString();
@@ -942,6 +951,7 @@ namespace App
             int w = 0;
             int x;
             int y = w;
+            System.Array.Clear(EngineState.Labels);
             EngineState.Labels[0] = StringStore.StringTable.GetString4();
             x = 0;
 
@@ -1221,8 +1231,8 @@ namespace App
                 else
                 {
                     // Addresses from 0x1C000 upward use (t - 16384) / 16384, so 0x1C000 gives page
-                    // 6.
-                    v = (t - 16384) / 16384;
+                    // 6. Addresses below 0x4000 give page 0.
+                    v = System.Math.Max(0, (t - 16384) / 16384);
                 }
                 v <<= 1;
                 if ((w & 8192) != 0)
@@ -1257,7 +1267,7 @@ namespace App
             }
             if (x)
             {
-                Logger.Print(string.Format(StringStore.StringTable.GetString451(), EntryStore.LastCreated.Name, EntryStore.LastCreated.Revision, EntryStore.LastCreated.Group));
+                Logger.Print(string.Format(StringStore.StringTable.GetString451(), v, EngineState.Context.LineNumber, EngineState.Context.FileName));
                 return;
             }
             string y = v;
@@ -1564,7 +1574,13 @@ namespace App
                 else if (t != TokenKind.Comma)
                 {
                     EngineState.Context.UngetToken();
+                    int w = EngineState.Context.Offset;
                     System.Console.Write(EngineState.Context.Evaluate(false));
+                    // Evaluate puts back an item that is no expression; it is passed over.
+                    if (EngineState.Context.Offset == w)
+                    {
+                        EngineState.Context.NextToken();
+                    }
                 }
                 t = EngineState.Context.NextToken();
             }
@@ -1623,8 +1639,13 @@ namespace App
                 {
                     isNL = false;
                     EngineState.Context.UngetToken();
+                    int w = EngineState.Context.Offset;
                     v = EngineState.Context.Evaluate(false);
                     System.Console.Write(v);
+                    if (EngineState.Context.Offset == w)
+                    {
+                        EngineState.Context.NextToken();
+                    }
                 }
                 t = EngineState.Context.NextToken();
             }
@@ -2491,6 +2512,12 @@ namespace App
 
                     case TokenKind.EndMacro:
                         {
+                            // An ENDM outside an expansion has no frame of its own to leave.
+                            if (ScopeDepth == 0)
+                            {
+                                Logger.Print("ENDM without MACRO");
+                                break;
+                            }
                             object u;
                             int w = EngineState.Context.PopFrame(out u);
                             ScopeDepth--;

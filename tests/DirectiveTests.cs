@@ -149,6 +149,11 @@ namespace Program.Tests
             ";427 inc.asm 3 ;446 prog.asm 2", ";428 prog.asm 3 ;432" })]
         [InlineData(" org 8000h\n endif\n align 3\n", null, new[] {
             ";428 prog.asm 2 ;461", ";428 prog.asm 3 ;432" })]
+        [InlineData(" org 8000h\n endm\n align 3\n", null, new[] {
+            ";428 prog.asm 2 ENDM without MACRO", ";428 prog.asm 3 ;432" })]
+        // PRINT (pass 1) and DISPLAY (pass 2) pass over an item that is no expression.
+        [InlineData(" print a, 2\n align 3\n", null, new[] { ";428 prog.asm 1 expression expected", ";428 prog.asm 2 ;432" })]
+        [InlineData(" display a, 2\n nop\n", null, new[] { ";428 prog.asm 1 expression expected" })]
         // NEXT with no FOR, at the top and inside an included file (which still runs to its end).
         [InlineData(" org 8000h\n next\n include \"inc.asm\"\n align 3\n", " next\n align 5\n", new[] {
             ";428 prog.asm 2 ;4582", ";427 inc.asm 1 ;4581 prog.asm 3", ";427 inc.asm 2 ;432 prog.asm 3",

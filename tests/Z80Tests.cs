@@ -130,12 +130,13 @@ namespace Program.Tests
         {
             byte[] bytes = Assembler.Bytes(
                 "size equ 3\nval = 40h\ncnt set 1\n org 100h\nstart: db 1, \"AB\", 'c', val, cnt, size*2\n" +
-                "cnt set cnt+1\n dw 1234h, start, later, -1\n db cnt\n ds size\n ds 2, 0EEh\n hex \"0102aBfF\"\n" +
+                "cnt set cnt+1\n dw 1234h, start, later, -1\n db cnt\n ds size\n ds 2, 0EEh\n hex \"0102aBfF\"\n hex 0A0B\n" +
                 " org 120h\nlater: ld a,cnt\n ld hl,later\n", out var run);
-            // 100h: DB, DW, DB, DS 3, DS 2 with fill, HEX; zeros up to the second ORG at 120h.
-            Assert.Equal("01414263400106" + "341200012001FFFF" + "02" + "000000" + "EEEE" + "0102ABFF" +
-                "00000000000000" + "3E02" + "212001", Assembler.Hex(bytes));
-            Assert.Contains(";503 14 0 0", run.Output);
+            // 100h: DB, DW, DB, DS 3, DS 2 with fill, HEX quoted and bare; zeros up to the second ORG
+            // at 120h.
+            Assert.Equal("01414263400106" + "341200012001FFFF" + "02" + "000000" + "EEEE" + "0102ABFF" + "0A0B" +
+                "0000000000" + "3E02" + "212001", Assembler.Hex(bytes));
+            Assert.Contains(";503 15 0 0", run.Output);
             Assert.Equal(0, run.ExitCode);
         }
 
