@@ -3,14 +3,15 @@ using StringStore;
 namespace App
 {
     /// <summary>
-    /// Every cell starts with Kind and Tag at Sigil.A, Source at Sentinel.A and no Grid.
+    /// Every cell starts with Kind and Device at TokenKind.None, Modes at ScanMode.None and no
+    /// Grid.
     /// </summary>
     public class Cell
     {
-        public Sigil Kind = Sigil.A;
-        public Sentinel Source = Sentinel.A;
+        public TokenKind Kind = TokenKind.None;
+        public ScanMode Modes = ScanMode.None;
         public CellGrid Grid = null;
-        public Sigil Tag = Sigil.A;
+        public TokenKind Device = TokenKind.None;
 
     }
 

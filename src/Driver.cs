@@ -4,8 +4,8 @@ using System.Linq;
 namespace App
 {
     /// <summary>
-    /// Two-pass driver with all state static. Pass 1 (RunSecondPass) fixes symbols and sizes. Pass
-    /// 2 (RunPass) stores bytes into Memory and writes the output files.
+    /// Two-pass driver with all state static. Pass 1 (RunFirstPass) fixes symbols and sizes. Pass
+    /// 2 (RunSecondPass) stores bytes into Memory and writes the output files.
     /// </summary>
     class Driver
     {
@@ -18,56 +18,56 @@ namespace App
 
         public static Tokenizer TokenReader;
 
-        public static int OutputOffset;
+        public static int ExpansionOffset;
 
-        public static int ScopeDepth;
+        public static int MacroDepth;
 
-        public static byte[] OutputBuffer;
+        public static byte[] ExpansionBuffer;
 
-        public static int[] ScopeOffsets;
+        public static int[] SavedExpansionOffsets;
 
-        public static List<ByteBuffer> Segments;
+        public static List<ByteBuffer> Expansions;
 
         public static ByteBuffer Memory;
 
-        public static InstructionEmitter PrimaryEmitter;
+        public static InstructionEmitter Z80Output;
 
-        public static InstructionEmitter ListingOutput;
+        public static InstructionEmitter Z80NOutput;
 
-        public static InstructionEmitter MapOutput;
+        public static InstructionEmitter Mos6502Output;
 
         public static void Initialize()
         {
             EntryStore.ResetStore();
-            CellRegistry.Initialize();
+            BankRegistry.Initialize();
             EngineState.Reset();
             FileCache.Initialize();
 
             TokenReader = new Tokenizer();
             // Context and TokenReader are the same object, and the code uses both names.
             EngineState.Context = TokenReader;
-            PrimaryEmitter = new InstructionEncoder();
-            ListingOutput = new InstructionEncoder();
-            MapOutput = new MapEmitter();
-            // OutputBuffer is scratch space for expansion text. ScopeOffsets is indexed by
-            // ScopeDepth, so expansions nest at most 16383 deep.
-            OutputBuffer = new byte[2097152];
-            ScopeOffsets = new int[16384];
-            Segments = new List<ByteBuffer>();
+            Z80Output = new InstructionEncoder();
+            Z80NOutput = new InstructionEncoder();
+            Mos6502Output = new Mos6502Emitter();
+            // ExpansionBuffer is scratch space for expansion text. SavedExpansionOffsets is indexed by
+            // MacroDepth, so expansions nest at most 16383 deep.
+            ExpansionBuffer = new byte[2097152];
+            SavedExpansionOffsets = new int[16384];
+            Expansions = new List<ByteBuffer>();
 
             TokenReader.Reset();
-            OutputOffset = 0;
-            ScopeDepth = 0;
+            ExpansionOffset = 0;
+            MacroDepth = 0;
             // Flag value 0 belongs to code outside any macro, and each expansion takes the next
             // Depth.
-            EngineState.Depth = 1;
-            EngineState.Buffer[0] = 0;
+            EngineState.NextExpansion = 1;
+            EngineState.SavedExpansions[0] = 0;
             EngineState.Pending = 0;
             EngineState.Rank = 0;
             EngineState.Tier = 0;
             EngineState.Window = 0;
-            // This is the base entry: leaving the outermost expansion returns OutputOffset to 0.
-            ScopeOffsets[0] = OutputOffset;
+            // This is the base entry: leaving the outermost expansion returns ExpansionOffset to 0.
+            SavedExpansionOffsets[0] = ExpansionOffset;
         }
 
         private static string labelFile;
@@ -93,23 +93,23 @@ namespace App
                 // pass.
                 if (t >= Memory.GetLength())
                 {
-                    if (!EngineState.Trace)
+                    if (!EngineState.OverflowReported)
                     {
                         Logger.Print(StringStore.StringTable.GetString430());
                     }
-                    EngineState.Trace = true;
+                    EngineState.OverflowReported = true;
 
                     return;
                 }
                 Memory.WriteByteAt(t, u);
             }
-            if (t < EngineState.Floor)
+            if (t < EngineState.LowestWritten)
             {
-                EngineState.Floor = t;
+                EngineState.LowestWritten = t;
             }
-            if (t > EngineState.Reserve)
+            if (t > EngineState.HighestWritten)
             {
-                EngineState.Reserve = t;
+                EngineState.HighestWritten = t;
             }
         }
 
@@ -128,8 +128,8 @@ namespace App
         {
             if (!string.IsNullOrEmpty(labelFile) && labelLine != -1)
             {
-                int current_pc = ConvertAddress(EngineState.Line);
-                EngineState.Config.AddRecord(current_pc, labelLine, labelFile);
+                int current_pc = ConvertAddress(EngineState.MemoryOffset);
+                EngineState.LabelRecords.AddRecord(current_pc, labelLine, labelFile);
                 labelFile = StringStore.StringTable.GetString4();
                 labelLine = -1;
             }
@@ -138,13 +138,13 @@ namespace App
         public static void EmitByte(int t)
         {
             FlushLabel();
-            StoreByte(EngineState.Line, t);
+            StoreByte(EngineState.MemoryOffset, t);
         }
 
         public static void EmitByte(long t)
         {
             FlushLabel();
-            StoreByte(EngineState.Line, (int)t);
+            StoreByte(EngineState.MemoryOffset, (int)t);
         }
 
         /// <summary>
@@ -154,22 +154,22 @@ namespace App
         public static void EmitWord(int t)
         {
             FlushLabel();
-            StoreByte(EngineState.Line, t & 255);
-            StoreByte(EngineState.Line + 1, (t >> 8) & 255);
+            StoreByte(EngineState.MemoryOffset, t & 255);
+            StoreByte(EngineState.MemoryOffset + 1, (t >> 8) & 255);
         }
 
         public static void EmitWord(long t)
         {
             FlushLabel();
-            StoreByte(EngineState.Line, (int)t & 255);
-            StoreByte(EngineState.Line + 1, (int)(t >> 8) & 255);
+            StoreByte(EngineState.MemoryOffset, (int)t & 255);
+            StoreByte(EngineState.MemoryOffset + 1, (int)(t >> 8) & 255);
         }
 
         /// <summary>
         /// The device flags choose which emitters the default branch of both pass loops feeds, and
         /// how the reader scans. Flags that a case does not assign keep their values.
         /// </summary>
-        public static void ParseSection()
+        public static void ParseDevice()
         {
             TokenKind t = TokenReader.NextToken();
             switch (t)
@@ -246,7 +246,7 @@ namespace App
                     EngineState.Tier = 0;
                     EngineState.Mode = BankMode.Paged;
                     return;
-                // Stride and Cursor choose the final output in Main. Cursor selects SaveChrFile;
+                // Stride and Cursor choose the final output in Main. Cursor selects SaveSnapshotFile;
                 // otherwise WriteRawFile runs, and it puts the start address first when Stride is
                 // 1.
                 case TokenKind.DeviceStride:
@@ -263,10 +263,10 @@ namespace App
                     // save routines and loader bytes use these.
                     if (t == TokenKind.Assign)
                     {
-                        EngineState.Anchor = (int)(TokenReader.Evaluate(false));
+                        EngineState.StartAddress = (int)(TokenReader.Evaluate(false));
                         if (TokenReader.Accept(':'))
                         {
-                            EngineState.Ceiling = (int)(TokenReader.Evaluate(false));
+                            EngineState.StackPointer = (int)(TokenReader.Evaluate(false));
                         }
                     }
                     else
@@ -281,7 +281,7 @@ namespace App
                     t = TokenReader.NextToken();
                     if (t == TokenKind.Assign)
                     {
-                        EngineState.Anchor = (int)(TokenReader.Evaluate(false));
+                        EngineState.StartAddress = (int)(TokenReader.Evaluate(false));
                     }
                     else
                         TokenReader.UngetToken();
@@ -297,19 +297,19 @@ namespace App
                     t = TokenReader.NextToken();
                     if (t == TokenKind.Assign)
                     {
-                        EngineState.Anchor = (int)(TokenReader.Evaluate(false));
+                        EngineState.StartAddress = (int)(TokenReader.Evaluate(false));
                     }
                     else
                         TokenReader.UngetToken();
                     return;
-                // Step, Level and Slot each select one block of loader bytes. WriteNesHeader
+                // Step, Level and Slot each select one block of loader bytes. ParseSaveProgram
                 // stores them, and so does Main when Anchor is not -1.
                 case TokenKind.DeviceStep:
                     EngineState.Step = 1;
                     t = TokenReader.NextToken();
                     if (t == TokenKind.Assign)
                     {
-                        EngineState.Anchor = (int)(TokenReader.Evaluate(false));
+                        EngineState.StartAddress = (int)(TokenReader.Evaluate(false));
                     }
                     else
                         TokenReader.UngetToken();
@@ -326,32 +326,32 @@ namespace App
         /// </summary>
         public static void SetOrigin()
         {
-            EngineState.Position = EngineState.Limit;
+            EngineState.PreviousAddress = EngineState.Address;
             EngineState.Context.NextToken();
             EngineState.Context.UngetToken();
             long t = EngineState.Context.Evaluate(false);
             // With no Pool, both counters take the value.
-            if (EngineState.Pool == null)
+            if (EngineState.CurrentBank == null)
             {
-                EngineState.Limit = (int)t;
-                EngineState.Line = EngineState.Limit;
+                EngineState.Address = (int)t;
+                EngineState.MemoryOffset = EngineState.Address;
                 return;
             }
-            if (t < EngineState.Pool.Group)
+            if (t < EngineState.CurrentBank.Origin)
             {
                 Logger.Print(StringStore.StringTable.GetString431());
                 return;
             }
-            EngineState.Limit = (int)t;
+            EngineState.Address = (int)t;
             // Example: Group 0xC000, Address 0x14000 and an origin of 0xC010 give Line
             // 0x14010. A value below Group is refused, and the counters stay as they were.
-            int offset = EngineState.Limit - EngineState.Pool.Group;
-            EngineState.Line = EngineState.Pool.Address + offset;
+            int offset = EngineState.Address - EngineState.CurrentBank.Origin;
+            EngineState.MemoryOffset = EngineState.CurrentBank.MemoryOffset + offset;
         }
 
         public static void AlignOrigin()
         {
-            EngineState.Position = EngineState.Limit;
+            EngineState.PreviousAddress = EngineState.Address;
             EngineState.Context.NextToken();
             EngineState.Context.UngetToken();
             long t = EngineState.Context.Evaluate(false);
@@ -364,18 +364,18 @@ namespace App
             // Rounds up: Position 0x8003 with t = 256 gives 0x8100, and Spare grows by 253, which
             // Main reports as a total. Line is rounded on its own to its next multiple, so it may
             // move by a different amount.
-            int im = (EngineState.Position + (((int)t) - 1)) & ~(((int)t) - 1);
-            EngineState.Spare += (im - EngineState.Position);
-            int pc = (EngineState.Line + (((int)t) - 1) & ~(((int)t) - 1));
-            EngineState.Limit = im;
-            EngineState.Line = pc;
+            int im = (EngineState.PreviousAddress + (((int)t) - 1)) & ~(((int)t) - 1);
+            EngineState.AlignPadding += (im - EngineState.PreviousAddress);
+            int pc = (EngineState.MemoryOffset + (((int)t) - 1) & ~(((int)t) - 1));
+            EngineState.Address = im;
+            EngineState.MemoryOffset = pc;
         }
 
         /// <summary>
         /// A name alone selects an existing cell. "name, address, size" derives page and offset
         /// from the address. "name, page:offset, size" gives them directly.
         /// </summary>
-        public static void ParseByteFill()
+        public static void ParseBank()
         {
             if (EngineState.Context.NextToken() != TokenKind.Identifier)
             {
@@ -465,11 +465,11 @@ namespace App
                     return;
                 }
                 int s = (int)(EngineState.Context.Evaluate(false));
-                CellRegistry.CreateCell(t, u, v, s);
+                BankRegistry.CreateBank(t, u, v, s);
                 return;
             }
 
-            CellRegistry.SelectCell(t);
+            BankRegistry.SelectBank(t);
         }
 
         /// <summary>
@@ -477,15 +477,15 @@ namespace App
         /// </summary>
         public static void SetLocation()
         {
-            EngineState.Position = EngineState.Limit;
-            EngineState.Limit = (int)(EngineState.Context.Evaluate(false));
+            EngineState.PreviousAddress = EngineState.Address;
+            EngineState.Address = (int)(EngineState.Context.Evaluate(false));
         }
 
         /// <summary>
         /// Pushes the named source file. The pass loop reads it next and returns to this file at
         /// its EndOfFile. A file that does not load is reported, and assembly goes on.
         /// </summary>
-        public static void EmitSymbolValue()
+        public static void IncludeSource()
         {
             EngineState.Context.NextToken();
             Package u = FileCache.LoadFile(EngineState.Context.TokenText);
@@ -501,7 +501,7 @@ namespace App
         /// Handles "file"[, offset[, length]]. Pass 1 only advances the counters, and pass 2 reads
         /// and stores the bytes.
         /// </summary>
-        public static void IncludeBinaryRange()
+        public static void IncludeBinary()
         {
             string t;
             long u = 0;
@@ -567,7 +567,7 @@ namespace App
             }
             // Pass 1 must advance by the same y that pass 2 emits, because labels after the
             // include depend on it.
-            if (EngineState.Phase == 2)
+            if (EngineState.Pass == 2)
             {
                 byte[] iu_ = new byte[y];
                 try
@@ -587,14 +587,14 @@ namespace App
                 for (w = 0; w < length; w++)
                 {
                     EmitByte(iu_[w]);
-                    EngineState.Limit++;
-                    EngineState.Line++;
+                    EngineState.Address++;
+                    EngineState.MemoryOffset++;
                 }
             }
             else
             {
-                EngineState.Limit += y;
-                EngineState.Line += y;
+                EngineState.Address += y;
+                EngineState.MemoryOffset += y;
             }
         }
 
@@ -602,7 +602,7 @@ namespace App
         /// The first two bytes of the file are not emitted, so an n-byte file advances both
         /// counters by n - 2 in both passes.
         /// </summary>
-        public static void IncludeBinary()
+        public static void IncludeProgram()
         {
             string t;
             int u = 0;
@@ -626,7 +626,7 @@ namespace App
                 return;
             }
 
-            if (EngineState.Phase == 2)
+            if (EngineState.Pass == 2)
             {
                 byte[] iu_;
                 try
@@ -643,18 +643,18 @@ namespace App
                 {
                     EmitByte(iu_[u]);
 
-                    EngineState.Limit++;
-                    EngineState.Line++;
+                    EngineState.Address++;
+                    EngineState.MemoryOffset++;
                 }
             }
             else
             {
-                EngineState.Limit += (v - 2);
-                EngineState.Line += (v - 2);
+                EngineState.Address += (v - 2);
+                EngineState.MemoryOffset += (v - 2);
             }
         }
 
-        public static int SkipExpression()
+        public static int PopSource()
         {
             object u;
             return EngineState.Context.PopFrame(out u);
@@ -670,7 +670,7 @@ namespace App
         {
             ByteBuffer u = EngineState.Context.Source;
             u.Position = EngineState.Context.Offset;
-            EngineState.Prefix = StringStore.StringTable.GetString4();
+            EngineState.HexDigits = StringStore.StringTable.GetString4();
             int v = 0;
 
             while (!u.IsAtEnd())
@@ -709,7 +709,7 @@ namespace App
                     }
                     break;
                 }
-                EngineState.Prefix += ((char)w).ToString();
+                EngineState.HexDigits += ((char)w).ToString();
             } while (!u.IsAtEnd());
             EngineState.Context.Offset = u.Position;
         }
@@ -720,7 +720,7 @@ namespace App
         public static int CountHexBytes()
         {
             ReadHexText();
-            return (EngineState.Prefix.Length / 2);
+            return (EngineState.HexDigits.Length / 2);
         }
 
         public static int EmitHexBytes()
@@ -729,23 +729,23 @@ namespace App
 
             ReadHexText();
             int u;
-            u = EngineState.Prefix.Length;
+            u = EngineState.HexDigits.Length;
             t = 0;
 
-            while (t != EngineState.Prefix.Length)
+            while (t != EngineState.HexDigits.Length)
             {
-                int v = Tokenizer.HexValues[EngineState.Prefix[t++]] << 4;
+                int v = Tokenizer.HexValues[EngineState.HexDigits[t++]] << 4;
                 // An odd final digit is dropped without being emitted, which keeps the count equal
                 // to CountHexBytes.
-                if (t == EngineState.Prefix.Length)
+                if (t == EngineState.HexDigits.Length)
                 {
                     break;
                 }
-                v |= Tokenizer.HexValues[EngineState.Prefix[t++]];
+                v |= Tokenizer.HexValues[EngineState.HexDigits[t++]];
 
                 EmitByte(v);
-                EngineState.Limit++;
-                EngineState.Line++;
+                EngineState.Address++;
+                EngineState.MemoryOffset++;
             }
 
             return u / 2;
@@ -805,13 +805,13 @@ namespace App
             else
                 EngineState.Context.UngetToken();
 
-            if (EngineState.Phase == 2)
+            if (EngineState.Pass == 2)
             {
                 for (t = 0; t < u; t++)
                 {
                     EmitByte(v & 255);
-                    EngineState.Limit++;
-                    EngineState.Line++;
+                    EngineState.Address++;
+                    EngineState.MemoryOffset++;
                 }
             }
             return u;
@@ -835,8 +835,8 @@ namespace App
                     while (t_ != string_.Length)
                     {
                         EmitByte((int)string_[t_++]);
-                        EngineState.Limit++;
-                        EngineState.Line++;
+                        EngineState.Address++;
+                        EngineState.MemoryOffset++;
                     }
                     if (EngineState.Context.NextToken() != TokenKind.Comma)
                     {
@@ -850,8 +850,8 @@ namespace App
                     int v = (int)(EngineState.Context.Evaluate(false));
                     u++;
                     EmitByte(v);
-                    EngineState.Limit++;
-                    EngineState.Line++;
+                    EngineState.Address++;
+                    EngineState.MemoryOffset++;
                     if (t == EngineState.Context.LineNumber)
                     {
                         if (EngineState.Context.NextToken() != TokenKind.Comma)
@@ -875,8 +875,8 @@ namespace App
                 u++;
                 // The ushort cast keeps the low 16 bits, so -1 is stored as FF FF.
                 EmitWord((ushort)v);
-                EngineState.Limit += 2;
-                EngineState.Line += 2;
+                EngineState.Address += 2;
+                EngineState.MemoryOffset += 2;
                 if (t == EngineState.Context.LineNumber)
                 {
                     if (EngineState.Context.NextToken() == TokenKind.Comma)
@@ -912,7 +912,7 @@ namespace App
             // buffer those offsets index. ExpandMacro reads the body back from Owner between Value
             // and Size.
             t.Value = u.Position;
-            t.Owner = u;
+            t.Body = u;
             v = EngineState.Context.NextToken();
             // Tokens are read only to find ENDM. Nothing in the body is defined or assembled while
             // it is captured.
@@ -923,10 +923,10 @@ namespace App
                 {
                     // Size is taken after the ENDM token has been read, so the stored body ends
                     // with ENDM itself. When an expansion is replayed, reaching that ENDM is what
-                    // makes the pass loops pop the frame and restore ScopeDepth, OutputOffset and
+                    // makes the pass loops pop the frame and restore MacroDepth, ExpansionOffset and
                     // the flags.
-                    t.Size = u.Position;
-                    int w = (int)(t.Size - t.Value);
+                    t.End = u.Position;
+                    int w = (int)(t.End - t.Value);
                     byte[] x = new byte[w];
                     System.Array.Copy(u.Data, t.Value, x, 0L, w);
                     ByteBuffer.BytesToString(x);
@@ -951,8 +951,8 @@ namespace App
             int w = 0;
             int x;
             int y = w;
-            System.Array.Clear(EngineState.Labels);
-            EngineState.Labels[0] = StringStore.StringTable.GetString4();
+            System.Array.Clear(EngineState.MacroArguments);
+            EngineState.MacroArguments[0] = StringStore.StringTable.GetString4();
             x = 0;
 
             while (!u.IsAtEnd())
@@ -972,7 +972,7 @@ namespace App
                 {
                     y++;
                     w++;
-                    EngineState.Labels[y] = StringStore.StringTable.GetString4();
+                    EngineState.MacroArguments[y] = StringStore.StringTable.GetString4();
                     x = 0;
                     continue;
                 }
@@ -983,7 +983,7 @@ namespace App
                     v = u.ReadByte();
                     while (v != 39)
                     {
-                        EngineState.Labels[y] += ((char)v).ToString();
+                        EngineState.MacroArguments[y] += ((char)v).ToString();
                         v = u.ReadByte();
                         x++;
                         // The 4096 count is per argument and is reset at each comma. Passing it
@@ -997,7 +997,7 @@ namespace App
                 }
                 if (v == 34)
                 {
-                    EngineState.Labels[y] += ((char)v).ToString();
+                    EngineState.MacroArguments[y] += ((char)v).ToString();
                     x++;
                     if (x == 4096)
                     {
@@ -1006,7 +1006,7 @@ namespace App
                     v = u.ReadByte();
                     while (v != 34)
                     {
-                        EngineState.Labels[y] += ((char)v).ToString();
+                        EngineState.MacroArguments[y] += ((char)v).ToString();
                         v = u.ReadByte();
                         x++;
                         if (x == 4096)
@@ -1014,7 +1014,7 @@ namespace App
                             Logger.Print(StringStore.StringTable.GetString447());
                         }
                     }
-                    EngineState.Labels[y] += ((char)v).ToString();
+                    EngineState.MacroArguments[y] += ((char)v).ToString();
                     x++;
                     if (x == 4096)
                     {
@@ -1022,7 +1022,7 @@ namespace App
                     }
                     continue;
                 }
-                EngineState.Labels[y] += ((char)v).ToString();
+                EngineState.MacroArguments[y] += ((char)v).ToString();
                 x++;
                 if (x == 4096)
                 {
@@ -1040,21 +1040,21 @@ namespace App
         public static void ExpandMacro(Entry t)
         {
             int u, v;
-            int w = v = OutputOffset;
-            // Each expansion saves the current flag value in Buffer and the OutputBuffer offset in
-            // ScopeOffsets at its new depth. The ENDM case in both pass loops restores them on the
+            int w = v = ExpansionOffset;
+            // Each expansion saves the current flag value in Buffer and the ExpansionBuffer offset in
+            // SavedExpansionOffsets at its new depth. The ENDM case in both pass loops restores them on the
             // way out. SetFlags receives a different Depth value for each expansion.
-            ScopeDepth++;
-            EngineState.Buffer[ScopeDepth] = EngineState.Depth;
-            ScopeOffsets[ScopeDepth] = OutputOffset;
-            EngineState.SetFlags(EngineState.Depth++);
+            MacroDepth++;
+            EngineState.SavedExpansions[MacroDepth] = EngineState.NextExpansion;
+            SavedExpansionOffsets[MacroDepth] = ExpansionOffset;
+            EngineState.SetExpansion(EngineState.NextExpansion++);
 
             ReadArgumentList();
             int x, y, z, aa;
 
-            ByteBuffer u_ = t.Owner;
+            ByteBuffer u_ = t.Body;
             u_.Position = (int)(t.Value);
-            u = (int)(t.Size);
+            u = (int)(t.End);
             z = y = w;
             string ac = StringStore.StringTable.GetString4();
             while (u_.Position != u)
@@ -1140,36 +1140,36 @@ namespace App
                     }
                     // An argument slot that was never filled is reported with the macro name, and
                     // nothing is inserted for it.
-                    if (EngineState.Labels[aa] == null)
+                    if (EngineState.MacroArguments[aa] == null)
                     {
                         Logger.Print(StringStore.StringTable.GetString449() + t.Name);
                     }
                     else
                     {
-                        for (int ab = 0; ab < EngineState.Labels[aa].Length; ab++)
+                        for (int ab = 0; ab < EngineState.MacroArguments[aa].Length; ab++)
                         {
-                            OutputBuffer[y++] = (byte)(EngineState.Labels[aa][ab]);
-                            ac += EngineState.Labels[aa][ab].ToString();
+                            ExpansionBuffer[y++] = (byte)(EngineState.MacroArguments[aa][ab]);
+                            ac += EngineState.MacroArguments[aa][ab].ToString();
                             v++;
                         }
                     }
                 }
                 else
                 {
-                    OutputBuffer[y++] = (byte)x;
+                    ExpansionBuffer[y++] = (byte)x;
                     ac += ((char)x).ToString();
                     v++;
                 }
             }
 
-            // The text is copied out of OutputBuffer with the platform line break appended, so the
+            // The text is copied out of ExpansionBuffer with the platform line break appended, so the
             // last body line is terminated. The copy keeps the pushed source apart from later
-            // writes to OutputBuffer. For example, 40 bytes of expansion with a two-character line
+            // writes to ExpansionBuffer. For example, 40 bytes of expansion with a two-character line
             // break give a 42-byte buffer.
             int nn = y - z;
             nn += System.Environment.NewLine.Length;
             byte[] newMem = new byte[nn];
-            System.Array.Copy(OutputBuffer, z, newMem, 0, nn);
+            System.Array.Copy(ExpansionBuffer, z, newMem, 0, nn);
             if (System.Environment.NewLine.Length == 1)
             {
                 newMem[nn - 1] = (byte)(System.Environment.NewLine[0]);
@@ -1180,13 +1180,13 @@ namespace App
                 newMem[nn - 1] = (byte)(System.Environment.NewLine[1]);
             }
             ByteBuffer memb = new ByteBuffer(newMem);
-            // Segments holds every expansion buffer for the rest of the run.
-            Segments.Add(memb);
+            // Expansions holds every expansion buffer for the rest of the run.
+            Expansions.Add(memb);
 
             string name = StringStore.StringTable.GetString450() + t.Name + StringStore.StringTable.GetString441();
-            // OutputOffset moves past this expansion's text, so a nested expansion writes its text
+            // ExpansionOffset moves past this expansion's text, so a nested expansion writes its text
             // behind it.
-            OutputOffset = v;
+            ExpansionOffset = v;
 
             EngineState.Context.PushSource(name, memb, memb.GetLength(), 0, false);
         }
@@ -1299,7 +1299,7 @@ namespace App
                         ExpandMacro(EntryStore.LastCreated);
                         return;
                     }
-                    Logger.Print(string.Format(StringStore.StringTable.GetString452(), EntryStore.LastCreated.Name, EntryStore.LastCreated.Revision, EntryStore.LastCreated.Group));
+                    Logger.Print(string.Format(StringStore.StringTable.GetString452(), EntryStore.LastCreated.Name, EntryStore.LastCreated.LineNumber, EntryStore.LastCreated.FileName));
                     return;
                 }
                 u = EngineState.Context.NextToken();
@@ -1313,8 +1313,8 @@ namespace App
                 Logger.Print(EntryStore.LastCreated.Name);
                 return;
             }
-            t.Revision = EngineState.Context.LineNumber;
-            t.Group = EngineState.Context.FileName;
+            t.LineNumber = EngineState.Context.LineNumber;
+            t.FileName = EngineState.Context.FileName;
             u = EngineState.Context.NextToken();
             // The colon after a label is optional.
             if (u == TokenKind.Colon)
@@ -1327,7 +1327,7 @@ namespace App
                 // elsewhere. The name is reported but still defined as a constant.
                 if (y.Contains('@') || y.Contains('.') || y.Contains('!'))
                 {
-                    Logger.Print(string.Format(StringStore.StringTable.GetString453(), y, EntryStore.LastCreated.Revision, EntryStore.LastCreated.Group));
+                    Logger.Print(string.Format(StringStore.StringTable.GetString453(), y, EntryStore.LastCreated.LineNumber, EntryStore.LastCreated.FileName));
                 }
                 t.Value = EngineState.Context.Evaluate(true);
                 t.Kind |= EntryKind.Constant;
@@ -1343,16 +1343,16 @@ namespace App
             // moves Mark to 7. A word reserve of 3 would move Mark to 10.
             if (u == TokenKind.ReserveByte)
             {
-                t.Value = EngineState.Mark;
+                t.Value = EngineState.StructOffset;
                 t.Kind |= EntryKind.Field;
-                EngineState.Mark += (int)(EngineState.Context.Evaluate(true));
+                EngineState.StructOffset += (int)(EngineState.Context.Evaluate(true));
                 return;
             }
             if (u == TokenKind.ReserveWord)
             {
-                t.Value = EngineState.Mark;
+                t.Value = EngineState.StructOffset;
                 t.Kind |= EntryKind.Field;
-                EngineState.Mark += (int)(EngineState.Context.Evaluate(true) << 1);
+                EngineState.StructOffset += (int)(EngineState.Context.Evaluate(true) << 1);
                 return;
             }
             if (u == TokenKind.Macro)
@@ -1364,8 +1364,8 @@ namespace App
             // Plain label: the token is put back so the rest of the line is assembled. Value holds
             // the logical address, and Status holds the paged one.
             EngineState.Context.UngetToken();
-            t.Value = EngineState.Limit;
-            t.Status = ConvertAddress(EngineState.Line);
+            t.Value = EngineState.Address;
+            t.PagedAddress = ConvertAddress(EngineState.MemoryOffset);
             t.Kind |= EntryKind.Address;
         }
 
@@ -1442,15 +1442,15 @@ namespace App
         /// A struct starts at Mark 0 or at a given start. The expression is read only if it is on
         /// the same line as the keyword, which is checked by peeking.
         /// </summary>
-        public static void SetOffset()
+        public static void StartStruct()
         {
-            EngineState.Mark = 0;
+            EngineState.StructOffset = 0;
             int t = EngineState.Context.LineNumber;
             EngineState.Context.NextToken();
             EngineState.Context.UngetToken();
             if (t == EngineState.Context.LineNumber)
             {
-                EngineState.Mark = (int)(EngineState.Context.Evaluate(false));
+                EngineState.StructOffset = (int)(EngineState.Context.Evaluate(false));
             }
         }
 
@@ -1458,7 +1458,7 @@ namespace App
         /// Handles FOR name = start TO end [STEP step]. The entry holds start in Value, end in Size
         /// and step in Limit, each truncated to 32 bits. PushFrame marks the point NEXT returns to.
         /// </summary>
-        public static void DefineSymbolRange()
+        public static void ParseFor()
         {
             int t = EngineState.Context.LineNumber;
             TokenReader.NextToken();
@@ -1496,8 +1496,8 @@ namespace App
                 Logger.Print(StringStore.StringTable.GetString456() + u + StringStore.StringTable.GetString457() + t.ToString());
                 return;
             }
-            y.Size = w;
-            y.Limit = x;
+            y.End = w;
+            y.Step = x;
 
             TokenReader.PushFrame(y);
         }
@@ -1506,7 +1506,7 @@ namespace App
         /// PopFrame can move the reader, so the position after NEXT is saved first and put back
         /// when the loop ends.
         /// </summary>
-        public static void AdvanceCounter()
+        public static void ParseNext()
         {
             object u;
             ByteBuffer u_ = TokenReader.Source;
@@ -1527,17 +1527,17 @@ namespace App
             // The end test happens only here, so the body always runs once: FOR i = 5 TO 1 runs
             // once with i = 5. With 1 TO 3, the body sees 1, 2 and 3, and the loop ends when i
             // would become 4. With STEP -1, 3 TO 1 sees 3, 2 and 1.
-            long new_adr = t.Value + t.Limit;
+            long new_adr = t.Value + t.Step;
             bool broke = false;
-            if (t.Limit < 0)
+            if (t.Step < 0)
             {
-                if (new_adr < t.Size)
+                if (new_adr < t.End)
                 {
                     broke = true;
                 }
             }
             else
-                if (new_adr > t.Size)
+                if (new_adr > t.End)
                 broke = true;
 
             t.Value = new_adr;
@@ -1560,7 +1560,7 @@ namespace App
         /// Writes strings and expression values to the console on one line, skipping commas. Both
         /// pass loops call it, so the output appears once per pass.
         /// </summary>
-        public static void PrintValues()
+        public static void ParsePrint()
         {
             TokenKind t;
             int u = EngineState.Context.LineNumber;
@@ -1595,13 +1595,13 @@ namespace App
         /// Prints only in pass 2; pass 1 just consumes the tokens. A comma at the end of a line
         /// continues the list on the next line.
         /// </summary>
-        public static void PrintLine()
+        public static void ParseDisplay()
         {
             TokenKind t;
             int u = EngineState.Context.LineNumber;
             long v;
 
-            if (EngineState.Phase == 1)
+            if (EngineState.Pass == 1)
             {
                 t = EngineState.Context.NextToken();
                 bool isDD = false;
@@ -1660,7 +1660,7 @@ namespace App
         /// the else part. Nested conditionals are skipped with t false, so their ELSEs are ignored.
         /// Each ENDIF reached here takes back one Visited increment.
         /// </summary>
-        public static TokenKind ParseBlock(bool t)
+        public static TokenKind SkipBlock(bool t)
         {
             TokenKind u;
             int v = EngineState.Context.LineNumber;
@@ -1669,7 +1669,7 @@ namespace App
                 u = EngineState.Context.NextToken();
                 if (u == TokenKind.Else && t == true)
                 {
-                    u = RunPassForMode();
+                    u = RunCurrentPass();
                     if (u != TokenKind.EndIf)
                         Logger.Print(StringStore.StringTable.GetString459() + v.ToString());
                     return u;
@@ -1681,13 +1681,13 @@ namespace App
                 }
                 if (u == TokenKind.EndIf)
                 {
-                    EngineState.Visited--;
+                    EngineState.IfDepth--;
                     return u;
                 }
                 if (u == TokenKind.IfDef || u == TokenKind.IfNotDef || u == TokenKind.If)
                 {
-                    EngineState.Visited++;
-                    u = ParseBlock(false);
+                    EngineState.IfDepth++;
+                    u = SkipBlock(false);
                     if (u != TokenKind.EndIf)
                         Logger.Print(StringStore.StringTable.GetString459() + v.ToString());
                 }
@@ -1740,42 +1740,42 @@ namespace App
             }
 
             // Epoch keeps the depth outside this IF. The increment is taken back by the matching
-            // ENDIF, either in PopScope or in ParseBlock.
-            EngineState.Epoch = EngineState.Visited;
-            EngineState.Visited++;
+            // ENDIF, either in ParseEndIf or in SkipBlock.
+            EngineState.OuterIfDepth = EngineState.IfDepth;
+            EngineState.IfDepth++;
 
             if (u)
             {
-                ParseBlock(true);
+                SkipBlock(true);
                 return;
             }
-            // For the taken branch, the pass loop returns at ELSE, after ParseStatement has
+            // For the taken branch, the pass loop returns at ELSE, after SkipElse has
             // skipped the else part, or at ENDIF.
-            RunPassForMode();
+            RunCurrentPass();
         }
 
         /// <summary>
         /// An ENDIF with no open conditional drives Visited below zero, which is reported.
         /// </summary>
-        public static void PopScope()
+        public static void ParseEndIf()
         {
-            EngineState.Visited--;
-            if (EngineState.Visited < 0)
+            EngineState.IfDepth--;
+            if (EngineState.IfDepth < 0)
             {
                 Logger.Print(StringStore.StringTable.GetString461());
             }
         }
 
-        public static void ParseStatement()
+        public static void SkipElse()
         {
-            ParseBlock(false);
+            SkipBlock(false);
         }
 
         /// <summary>
         /// Takes "file", a start and a second value. Pass 1 checks only the token kinds, and pass 2
         /// writes from Memory without checking them.
         /// </summary>
-        public static void ParseSaveRange()
+        public static void ParseSave()
         {
             string t;
             TokenKind u = EngineState.Context.NextToken();
@@ -1787,7 +1787,7 @@ namespace App
             TokenKind x = EngineState.Context.NextToken();
             int y = (int)(EngineState.Context.Evaluate(false));
 
-            if (EngineState.Phase == 2)
+            if (EngineState.Pass == 2)
             {
                 FileCache.WriteSegment(t, Memory, w, y);
                 return;
@@ -1800,20 +1800,20 @@ namespace App
             Logger.Print(StringStore.StringTable.GetString462());
         }
 
-        public static void SaveInesFile(string t)
+        public static void SaveNextFile(string t)
         {
             // No file is written when GetExtent is nonzero, which is the same test Main uses to
             // stop.
-            if (EngineState.GetExtent() > 0)
+            if (EngineState.GetErrorCount() > 0)
             {
                 return;
             }
 
-            SaveFile u = new SaveFile();
+            NextFile u = new NextFile();
 
             // Example: Reserve 0xFFFF gives (65535 + 16483) >> 14 = 5, and 0x1FFFF gives 9. Any
             // result below 5 becomes 7, and 48 or more sets ModeByte.
-            int v = (EngineState.Reserve + 16483) >> 14;
+            int v = (EngineState.HighestWritten + 16483) >> 14;
             if (v < 5)
             {
                 v = 7;
@@ -1826,9 +1826,9 @@ namespace App
                 u.ModeByte = 1;
             }
 
-            u.SlotByte = (byte)(w);
-            u.FirstWord = (ushort)(EngineState.Ceiling);
-            u.SecondWord = (ushort)(EngineState.Anchor);
+            u.BankCount = (byte)(w);
+            u.StackPointer = (ushort)(EngineState.StackPointer);
+            u.ProgramCounter = (ushort)(EngineState.StartAddress);
 
             int x;
 
@@ -1845,7 +1845,7 @@ namespace App
         /// Takes "file", an anchor and an optional ceiling; an omitted ceiling keeps the current
         /// Ceiling. Pass 1 checks the name and comma, and pass 2 stores both values and writes.
         /// </summary>
-        public static void ParseInesDirective()
+        public static void ParseSaveImage()
         {
             string t;
             TokenKind u = EngineState.Context.NextToken();
@@ -1855,7 +1855,7 @@ namespace App
             int w = (int)(EngineState.Context.Evaluate(false));
 
             TokenKind y = EngineState.Context.NextToken();
-            int x = EngineState.Ceiling;
+            int x = EngineState.StackPointer;
             if (y != TokenKind.Comma)
             {
                 EngineState.Context.UngetToken();
@@ -1865,11 +1865,11 @@ namespace App
                 x = (int)(EngineState.Context.Evaluate(false));
             }
 
-            if (EngineState.Phase == 2)
+            if (EngineState.Pass == 2)
             {
-                EngineState.Anchor = w;
-                EngineState.Ceiling = x;
-                SaveInesFile(t);
+                EngineState.StartAddress = w;
+                EngineState.StackPointer = x;
+                SaveNextFile(t);
                 return;
             }
             else if (u == TokenKind.StringLiteral && v == TokenKind.Comma)
@@ -1880,7 +1880,7 @@ namespace App
             Logger.Print(StringStore.StringTable.GetString463());
         }
 
-        public static void ParseOutputDirective()
+        public static void ParseSaveSnapshot()
         {
             string t;
             TokenKind u = TokenReader.NextToken();
@@ -1896,7 +1896,7 @@ namespace App
             long w = TokenReader.Evaluate(false);
 
             TokenKind y = TokenReader.NextToken();
-            int x = EngineState.Ceiling;
+            int x = EngineState.StackPointer;
             if (y != TokenKind.Comma)
             {
                 TokenReader.UngetToken();
@@ -1906,11 +1906,11 @@ namespace App
                 x = (int)(TokenReader.Evaluate(false));
             }
 
-            if (EngineState.Phase == 2)
+            if (EngineState.Pass == 2)
             {
-                EngineState.Anchor = (int)(w);
-                EngineState.Ceiling = x;
-                SaveChrFile(t);
+                EngineState.StartAddress = (int)(w);
+                EngineState.StackPointer = x;
+                SaveSnapshotFile(t);
                 return;
             }
             if (u != TokenKind.StringLiteral)
@@ -1925,17 +1925,17 @@ namespace App
             }
         }
 
-        public static void SaveChrFile(string t)
+        public static void SaveSnapshotFile(string t)
         {
             // w is the 16K bank of the highest written address: 0xFFFF gives 3 and 0x23FFF gives
             // 8. Above 8, nothing is written. Up to 3, 48K are copied from offset 16384. From 4 to
             // 8, HasExtension is set and 128K are copied from the same start.
-            int w = EngineState.Reserve >> 14;
+            int w = EngineState.HighestWritten >> 14;
             if (w <= 8)
             {
-                SaveStateFile z = new SaveStateFile();
+                SnapshotFile z = new SnapshotFile();
                 // Anchor is truncated to 16 bits.
-                z.Crc = (ushort)EngineState.Anchor;
+                z.ProgramCounter = (ushort)EngineState.StartAddress;
                 z.Tail2 = 2;
                 if (w <= 3)
                 {
@@ -1962,21 +1962,21 @@ namespace App
         /// Footer is replaced, so Main's final output after pass 2 also goes to this name. Pass 1
         /// only parses.
         /// </summary>
-        public static void WriteNesHeader()
+        public static void ParseSaveProgram()
         {
             if (TokenReader.NextToken() != TokenKind.StringLiteral)
             {
                 Logger.Print(StringStore.StringTable.GetString468());
                 return;
             }
-            EngineState.Footer = TokenReader.TokenText;
+            EngineState.OutputName = TokenReader.TokenText;
             if (TokenReader.NextToken() != TokenKind.Comma)
             {
                 Logger.Print(StringStore.StringTable.GetString469());
                 return;
             }
-            EngineState.Anchor = (int)(TokenReader.Evaluate(false));
-            if (EngineState.Phase == 1)
+            EngineState.StartAddress = (int)(TokenReader.Evaluate(false));
+            if (EngineState.Pass == 1)
             {
                 return;
             }
@@ -1990,7 +1990,7 @@ namespace App
                 StoreByte(4102, 32);
                 // Anchor is written as decimal text, so 32768 stores five bytes: '3', '2', '7',
                 // '6', '8'.
-                string gameName = EngineState.Anchor.ToString();
+                string gameName = EngineState.StartAddress.ToString();
                 int gameNameLen = gameName.Length;
                 for (int t = 0; t < gameNameLen; t++)
                 {
@@ -2005,7 +2005,7 @@ namespace App
                 StoreByte(2052, 7);
                 StoreByte(2053, 158);
                 StoreByte(2054, 32);
-                string gameName = EngineState.Anchor.ToString();
+                string gameName = EngineState.StartAddress.ToString();
                 int gameNameLen = gameName.Length;
                 for (int t = 0; t < gameNameLen; t++)
                 {
@@ -2030,7 +2030,7 @@ namespace App
                 StoreByte(8206, 158);
                 StoreByte(8207, 32);
 
-                string gameName = EngineState.Anchor.ToString();
+                string gameName = EngineState.StartAddress.ToString();
                 int gameNameLen = gameName.Length;
                 int xx = 8208;
                 for (int t = 0; t < gameNameLen; t++)
@@ -2048,7 +2048,7 @@ namespace App
             // The loader bytes went through StoreByte, so Floor and Reserve include them. Stride 1
             // puts the start address before the data.
             EngineState.Stride = 1;
-            WriteRawFile(EngineState.Footer);
+            WriteRawFile(EngineState.OutputName);
         }
 
         /// <summary>
@@ -2057,8 +2057,8 @@ namespace App
         /// </summary>
         public static void WriteRawFile(string t)
         {
-            int u = System.Math.Max(0, EngineState.Reserve - EngineState.Floor + 1);
-            ushort v = (ushort)EngineState.Floor;
+            int u = System.Math.Max(0, EngineState.HighestWritten - EngineState.LowestWritten + 1);
+            ushort v = (ushort)EngineState.LowestWritten;
             int w = u;
             if (EngineState.Stride == 1)
             {
@@ -2071,7 +2071,7 @@ namespace App
                 x[y++] = (byte)(v & 255);
                 x[y++] = (byte)((v >> 8) & 255);
             }
-            int z = EngineState.Floor;
+            int z = EngineState.LowestWritten;
             for (int aa = 0; aa < u; aa++)
             {
                 x[y++] = Memory.Data[z + aa];
@@ -2087,16 +2087,16 @@ namespace App
             }
         }
 
-        public static void ParseStringDirective()
+        public static void ParseCommand()
         {
             string t;
             // Each use gets its own source name from Total. Main resets Total before each pass, so
             // the names match between passes.
-            string v = StringStore.StringTable.GetString471() + EngineState.Total.ToString();
+            string v = StringStore.StringTable.GetString471() + EngineState.CommandCount.ToString();
             int u;
             bool x;
 
-            EngineState.Total++;
+            EngineState.CommandCount++;
             x = EngineState.Context.Accept('"');
             // Double-quoted form: the text plus a suffix is pushed as source for the pass loop to
             // read next. Then either '#' sets Ceiling or 'K' moves both counters to a bank.
@@ -2116,7 +2116,7 @@ namespace App
                         Logger.Print(StringStore.StringTable.GetString473());
                         return;
                     }
-                    EngineState.Ceiling = (int)(EngineState.Context.Evaluate(false));
+                    EngineState.StackPointer = (int)(EngineState.Context.Evaluate(false));
                     return;
                 }
                 else if (EngineState.Context.Accept('K') == true)
@@ -2152,9 +2152,9 @@ namespace App
                             z = 7;
                             break;
                     }
-                    EngineState.Position = EngineState.Limit;
-                    EngineState.Limit = z * 16384 + 16384;
-                    EngineState.Line = EngineState.Limit;
+                    EngineState.PreviousAddress = EngineState.Address;
+                    EngineState.Address = z * 16384 + 16384;
+                    EngineState.MemoryOffset = EngineState.Address;
                     return;
                 }
 
@@ -2210,7 +2210,7 @@ namespace App
                 int ac = (int)(FileCache.GetFileSize(ab));
                 object ad;
 
-                if (EngineState.Phase == 2)
+                if (EngineState.Pass == 2)
                 {
                     Package ae = FileCache.LoadFile(ab);
                     if (ae != null)
@@ -2235,18 +2235,18 @@ namespace App
         }
 
         /// <summary>
-        /// Pass 2 loop, which stores bytes and writes files. The dispatch matches RunSecondPass,
+        /// Pass 2 loop, which stores bytes and writes files. The dispatch matches RunFirstPass,
         /// except that identifiers are looked up instead of defined and data directives store
         /// bytes.
         /// </summary>
-        public static TokenKind RunPass()
+        public static TokenKind RunSecondPass()
         {
             TokenKind t = TokenKind.None;
             while (t != TokenKind.EndOfFile)
             {
-                if (EngineState.Revision == 1)
+                if (EngineState.TraceAddresses == 1)
                 {
-                    System.Console.WriteLine(string.Format(StringStore.StringTable.GetString481(), EngineState.Limit, EngineState.Context.LineNumber));
+                    System.Console.WriteLine(string.Format(StringStore.StringTable.GetString481(), EngineState.Address, EngineState.Context.LineNumber));
                 }
                 t = EngineState.Context.NextToken();
 
@@ -2260,43 +2260,43 @@ namespace App
                         break;
 
                     case TokenKind.For:
-                        DefineSymbolRange();
+                        ParseFor();
                         break;
 
                     case TokenKind.Next:
-                        AdvanceCounter();
+                        ParseNext();
                         break;
 
                     case TokenKind.Print:
-                        PrintValues();
+                        ParsePrint();
                         break;
 
                     case TokenKind.Display:
-                        PrintLine();
+                        ParseDisplay();
                         break;
 
                     case TokenKind.StructStart:
-                        SetOffset();
+                        StartStruct();
                         break;
 
                     case TokenKind.StructEnd:
-                        EngineState.Mark = 0;
+                        EngineState.StructOffset = 0;
                         break;
 
                     case TokenKind.Include:
-                        EmitSymbolValue();
+                        IncludeSource();
                         break;
 
                     case TokenKind.IncludeBinary:
-                        IncludeBinaryRange();
-                        break;
-
-                    case TokenKind.IncludeProgram:
                         IncludeBinary();
                         break;
 
+                    case TokenKind.IncludeProgram:
+                        IncludeProgram();
+                        break;
+
                     case TokenKind.Command:
-                        ParseStringDirective();
+                        ParseCommand();
                         break;
 
                     case TokenKind.Org:
@@ -2312,14 +2312,14 @@ namespace App
                         break;
 
                     case TokenKind.Bank:
-                        ParseByteFill();
+                        ParseBank();
                         break;
 
                     case TokenKind.EndOfFile:
                         {
                             // A result below -1 means the outermost source has ended. Otherwise
                             // the reader is back in the including file and the loop continues.
-                            if (SkipExpression() < -1)
+                            if (PopSource() < -1)
                             {
                                 return TokenKind.None;
                             }
@@ -2331,9 +2331,9 @@ namespace App
                         {
                             object u;
                             int w = EngineState.Context.PopFrame(out u);
-                            ScopeDepth--;
-                            OutputOffset = ScopeOffsets[ScopeDepth];
-                            EngineState.SetFlags(EngineState.Buffer[ScopeDepth]);
+                            MacroDepth--;
+                            ExpansionOffset = SavedExpansionOffsets[MacroDepth];
+                            EngineState.SetExpansion(EngineState.SavedExpansions[MacroDepth]);
                             if (w < -1)
                             {
                                 return TokenKind.None;
@@ -2371,37 +2371,37 @@ namespace App
                     // ELSE and ENDIF return to ParseConditional, which called this loop for the
                     // branch being assembled.
                     case TokenKind.Else:
-                        ParseStatement();
+                        SkipElse();
                         return t;
 
                     case TokenKind.EndIf:
-                        PopScope();
-                        // A stray ENDIF, reported by PopScope, does not end the source.
-                        if (EngineState.Visited >= 0)
+                        ParseEndIf();
+                        // A stray ENDIF, reported by ParseEndIf, does not end the source.
+                        if (EngineState.IfDepth >= 0)
                         {
                             return t;
                         }
-                        EngineState.Visited = 0;
+                        EngineState.IfDepth = 0;
                         break;
 
                     case TokenKind.Save:
-                        ParseSaveRange();
+                        ParseSave();
                         break;
 
                     case TokenKind.SaveSnapshot:
-                        ParseOutputDirective();
+                        ParseSaveSnapshot();
                         break;
 
                     case TokenKind.SaveImage:
-                        ParseInesDirective();
+                        ParseSaveImage();
                         break;
 
                     case TokenKind.SaveProgram:
-                        WriteNesHeader();
+                        ParseSaveProgram();
                         break;
 
                     case TokenKind.Device:
-                        ParseSection();
+                        ParseDevice();
                         break;
 
                     case TokenKind.Colon:
@@ -2412,15 +2412,15 @@ namespace App
                         // receive the same instruction token.
                         if (EngineState.Scale != 0 || EngineState.Rank != 0 || EngineState.Tier != 0 || EngineState.Window != 0)
                         {
-                            PrimaryEmitter.Emit(t);
+                            Z80Output.Emit(t);
                         }
                         if (EngineState.Slot != 0)
                         {
-                            MapOutput.Emit(t);
+                            Mos6502Output.Emit(t);
                         }
                         if (EngineState.Quota != 0)
                         {
-                            ListingOutput.Emit(t);
+                            Z80NOutput.Emit(t);
                         }
                         break;
                 }
@@ -2429,10 +2429,10 @@ namespace App
         }
 
         /// <summary>
-        /// Pass 1 loop. Each case must move Limit and Line by exactly the amount its RunPass
+        /// Pass 1 loop. Each case must move Limit and Line by exactly the amount its RunSecondPass
         /// counterpart emits. Otherwise every label after it is off by the difference in pass 2.
         /// </summary>
-        public static TokenKind RunSecondPass()
+        public static TokenKind RunFirstPass()
         {
             TokenKind t = TokenKind.None;
             while (t != TokenKind.EndOfFile)
@@ -2445,43 +2445,43 @@ namespace App
                         break;
 
                     case TokenKind.For:
-                        DefineSymbolRange();
+                        ParseFor();
                         break;
 
                     case TokenKind.Next:
-                        AdvanceCounter();
+                        ParseNext();
                         break;
 
                     case TokenKind.Print:
-                        PrintValues();
+                        ParsePrint();
                         break;
 
                     case TokenKind.Display:
-                        PrintLine();
+                        ParseDisplay();
                         break;
 
                     case TokenKind.StructStart:
-                        SetOffset();
+                        StartStruct();
                         break;
 
                     case TokenKind.StructEnd:
-                        EngineState.Mark = 0;
+                        EngineState.StructOffset = 0;
                         break;
 
                     case TokenKind.Include:
-                        EmitSymbolValue();
+                        IncludeSource();
                         break;
 
                     case TokenKind.IncludeBinary:
-                        IncludeBinaryRange();
-                        break;
-
-                    case TokenKind.IncludeProgram:
                         IncludeBinary();
                         break;
 
+                    case TokenKind.IncludeProgram:
+                        IncludeProgram();
+                        break;
+
                     case TokenKind.Command:
-                        ParseStringDirective();
+                        ParseCommand();
                         break;
 
                     case TokenKind.Org:
@@ -2497,12 +2497,12 @@ namespace App
                         break;
 
                     case TokenKind.Bank:
-                        ParseByteFill();
+                        ParseBank();
                         break;
 
                     case TokenKind.EndOfFile:
                         {
-                            if (SkipExpression() < -1)
+                            if (PopSource() < -1)
                             {
                                 return t;
                             }
@@ -2513,21 +2513,21 @@ namespace App
                     case TokenKind.EndMacro:
                         {
                             // An ENDM outside an expansion has no frame of its own to leave.
-                            if (ScopeDepth == 0)
+                            if (MacroDepth == 0)
                             {
                                 Logger.Print("ENDM without MACRO");
                                 break;
                             }
                             object u;
                             int w = EngineState.Context.PopFrame(out u);
-                            ScopeDepth--;
-                            OutputOffset = ScopeOffsets[ScopeDepth];
-                            EngineState.SetFlags(EngineState.Buffer[ScopeDepth]);
+                            MacroDepth--;
+                            ExpansionOffset = SavedExpansionOffsets[MacroDepth];
+                            EngineState.SetExpansion(EngineState.SavedExpansions[MacroDepth]);
                             // Leaving the outermost expansion clears the flags outright in this
-                            // pass. RunPass only restores the saved value.
-                            if (ScopeDepth == 0)
+                            // pass. RunSecondPass only restores the saved value.
+                            if (MacroDepth == 0)
                             {
-                                EngineState.SetFlags(0);
+                                EngineState.SetExpansion(0);
                             }
                             if (w < -1)
                             {
@@ -2542,16 +2542,16 @@ namespace App
                             // This uses the same digit scan as EmitHexBytes and counts whole pairs
                             // only. An odd trailing digit therefore adds nothing in either pass.
                             int u = CountHexBytes();
-                            EngineState.Limit += u;
-                            EngineState.Line += u;
+                            EngineState.Address += u;
+                            EngineState.MemoryOffset += u;
                             break;
                         }
 
                     case TokenKind.Byte:
                         {
                             int u = CountTextBytes();
-                            EngineState.Limit += u;
-                            EngineState.Line += u;
+                            EngineState.Address += u;
+                            EngineState.MemoryOffset += u;
                             break;
                         }
 
@@ -2560,19 +2560,19 @@ namespace App
                             // Word reuses the item count of Byte and doubles it, because EmitWords
                             // writes two bytes per item.
                             int u = CountTextBytes();
-                            EngineState.Limit += (u << 1);
-                            EngineState.Line += (u << 1);
+                            EngineState.Address += (u << 1);
+                            EngineState.MemoryOffset += (u << 1);
                             break;
                         }
 
                     case TokenKind.Space:
                         {
                             // EmitRepeat stores nothing in Phase 1 and leaves the counters to this
-                            // caller. In Phase 2 it advances them itself, and RunPass ignores its
+                            // caller. In Phase 2 it advances them itself, and RunSecondPass ignores its
                             // result.
                             int u = EmitRepeat();
-                            EngineState.Limit += u;
-                            EngineState.Line += u;
+                            EngineState.Address += u;
+                            EngineState.MemoryOffset += u;
                             break;
                         }
 
@@ -2587,37 +2587,37 @@ namespace App
                         break;
 
                     case TokenKind.Else:
-                        ParseStatement();
+                        SkipElse();
                         return t;
 
                     case TokenKind.EndIf:
-                        PopScope();
-                        // A stray ENDIF, reported by PopScope, does not end the source.
-                        if (EngineState.Visited >= 0)
+                        ParseEndIf();
+                        // A stray ENDIF, reported by ParseEndIf, does not end the source.
+                        if (EngineState.IfDepth >= 0)
                         {
                             return t;
                         }
-                        EngineState.Visited = 0;
+                        EngineState.IfDepth = 0;
                         break;
 
                     case TokenKind.Device:
-                        ParseSection();
+                        ParseDevice();
                         break;
 
                     case TokenKind.Save:
-                        ParseSaveRange();
+                        ParseSave();
                         break;
 
                     case TokenKind.SaveSnapshot:
-                        ParseOutputDirective();
+                        ParseSaveSnapshot();
                         break;
 
                     case TokenKind.SaveImage:
-                        ParseInesDirective();
+                        ParseSaveImage();
                         break;
 
                     case TokenKind.SaveProgram:
-                        WriteNesHeader();
+                        ParseSaveProgram();
                         break;
 
                     // Unsupported tokens are reported only in this pass.
@@ -2633,15 +2633,15 @@ namespace App
                         {
                             // t takes the result of Measure, so a measurer can replace the token.
                             // Returning EndOfFile ends this loop.
-                            t = PrimaryEmitter.Measure(t);
+                            t = Z80Output.Measure(t);
                         }
                         if (EngineState.Slot != 0)
                         {
-                            t = MapOutput.Measure(t);
+                            t = Mos6502Output.Measure(t);
                         }
                         if (EngineState.Quota != 0)
                         {
-                            t = ListingOutput.Measure(t);
+                            t = Z80NOutput.Measure(t);
                         }
                         break;
                 }
@@ -2651,15 +2651,15 @@ namespace App
 
         /// <summary>
         /// Lets a conditional assemble its branch with the loop of the current pass. Phase 1 goes
-        /// to RunSecondPass, and any other phase goes to RunPass.
+        /// to RunFirstPass, and any other phase goes to RunSecondPass.
         /// </summary>
-        public static TokenKind RunPassForMode()
+        public static TokenKind RunCurrentPass()
         {
-            if (EngineState.Phase == 1)
+            if (EngineState.Pass == 1)
             {
-                return RunSecondPass();
+                return RunFirstPass();
             }
-            return RunPass();
+            return RunSecondPass();
         }
 
         /// <summary>
@@ -2678,9 +2678,9 @@ namespace App
             if (u == v && u != 0)
             {
                 Entry w = EntryStore.AddEntry(t, 1, EntryKind.Constant, false);
-                w.Size = 0;
-                w.Group = StringStore.StringTable.GetString483();
-                w.Revision = 0;
+                w.End = 0;
+                w.FileName = StringStore.StringTable.GetString483();
+                w.LineNumber = 0;
             }
             else if (u < v && t[u] == '=')
             {
@@ -2734,9 +2734,9 @@ namespace App
                 }
 
                 Entry ad = EntryStore.AddEntry(x, y, EntryKind.Constant, false);
-                ad.Size = 0;
-                ad.Group = StringStore.StringTable.GetString483();
-                ad.Revision = 0;
+                ad.End = 0;
+                ad.FileName = StringStore.StringTable.GetString483();
+                ad.LineNumber = 0;
             }
         }
 
@@ -2756,7 +2756,7 @@ namespace App
                     // This option also makes Main save the symbol list after pass 2.
                     if (t[u] == StringStore.StringTable.GetString485())
                     {
-                        EngineState.Generation = 1;
+                        EngineState.WriteSymbolList = 1;
                         EngineState.Version = 3;
                     }
                     if (t[u] == StringStore.StringTable.GetString487())
@@ -2774,19 +2774,19 @@ namespace App
                 {
                     if (u > v)
                     {
-                        EngineState.Header = StringStore.StringTable.GetString4();
-                        EngineState.Footer = StringStore.StringTable.GetString4();
+                        EngineState.SourceName = StringStore.StringTable.GetString4();
+                        EngineState.OutputName = StringStore.StringTable.GetString4();
                         break;
                     }
-                    EngineState.Header = t[u++];
+                    EngineState.SourceName = t[u++];
                     if (u < v)
                     {
-                        EngineState.Footer = t[u++];
+                        EngineState.OutputName = t[u++];
                     }
                     else
                     {
-                        EngineState.Footer = EngineState.Header;
-                        EngineState.Footer += StringStore.StringTable.GetString489();
+                        EngineState.OutputName = EngineState.SourceName;
+                        EngineState.OutputName += StringStore.StringTable.GetString489();
                     }
                 }
             }
@@ -2814,50 +2814,50 @@ namespace App
             ParseCommandLine(t);
             int sequence = EngineState.Sequence;
 
-            PrimaryEmitter.Prepare();
-            ListingOutput.Prepare();
-            EngineState.Trace = false;
+            Z80Output.Prepare();
+            Z80NOutput.Prepare();
+            EngineState.OverflowReported = false;
             System.Console.WriteLine(StringStore.StringTable.GetString500());
-            EngineState.Total = 0;
+            EngineState.CommandCount = 0;
             EngineState.Height = 1;
-            EngineState.Limit = 0;
-            EngineState.Line = 0;
+            EngineState.Address = 0;
+            EngineState.MemoryOffset = 0;
             EngineState.Mask = 0;
             EngineState.Scale = 1;
             EngineState.Slot = 0;
             EngineState.Quota = 0;
-            EngineState.Config = new SymbolTable();
-            EngineState.Config.HasChanges = true;
+            EngineState.LabelRecords = new LabelRecordTable();
+            EngineState.LabelRecords.HasChanges = true;
 
             TokenReader.SetScanMode(ScanMode.Standard);
 
-            PrimaryEmitter.Reset();
-            ListingOutput.Reset();
+            Z80Output.Reset();
+            Z80NOutput.Reset();
 
-            MapOutput.Reset();
+            Mos6502Output.Reset();
 
             EngineState.Base = 0;
-            EngineState.Spare = 0;
-            EngineState.Phase = 1;
+            EngineState.AlignPadding = 0;
+            EngineState.Pass = 1;
             EngineState.Sequence = sequence;
             EngineState.Sign = 0;
 
-            EngineState.Depth = 1;
-            Package u = FileCache.LoadFile(EngineState.Header);
+            EngineState.NextExpansion = 1;
+            Package u = FileCache.LoadFile(EngineState.SourceName);
             if (u == null)
             {
-                System.Console.WriteLine(StringStore.StringTable.GetString501() + EngineState.Header);
+                System.Console.WriteLine(StringStore.StringTable.GetString501() + EngineState.SourceName);
                 System.Console.WriteLine();
                 System.Environment.ExitCode = -1;
                 return;
             }
 
             EngineState.Context.PushSource(u.Key, u.Reader, u.Length(), 0, true);
-            // Pass 1 runs with Phase 1 through RunSecondPass. It defines every label and advances
+            // Pass 1 runs with Phase 1 through RunFirstPass. It defines every label and advances
             // the counters by instruction and data sizes without storing a byte.
-            RunSecondPass();
+            RunFirstPass();
             // Errors in pass 1 stop the run before pass 2, with exit code -1.
-            if (EngineState.GetExtent() != 0)
+            if (EngineState.GetErrorCount() != 0)
             {
                 System.Environment.ExitCode = -1;
                 return;
@@ -2868,53 +2868,53 @@ namespace App
             // from the same counters and flags. A field added to the pass 1 reset list must be
             // added here too. Otherwise labels fixed in pass 1 will not match the addresses pass 2
             // emits at.
-            EngineState.Trace = false;
-            CellRegistry.ClearCells();
-            EngineState.Total = 0;
+            EngineState.OverflowReported = false;
+            BankRegistry.ClearBanks();
+            EngineState.CommandCount = 0;
             EngineState.Height = 1;
-            EngineState.Limit = 0;
-            EngineState.Line = 0;
+            EngineState.Address = 0;
+            EngineState.MemoryOffset = 0;
             EngineState.Mask = 0;
             EngineState.Scale = 1;
             EngineState.Slot = 0;
             EngineState.Quota = 0;
             EngineState.Mode = BankMode.Flat;
-            EngineState.Config.HasChanges = false;
+            EngineState.LabelRecords.HasChanges = false;
             TokenReader.SetScanMode(ScanMode.Standard);
-            PrimaryEmitter.Reset();
-            ListingOutput.Reset();
-            MapOutput.Reset();
-            EngineState.Spare = 0;
+            Z80Output.Reset();
+            Z80NOutput.Reset();
+            Mos6502Output.Reset();
+            EngineState.AlignPadding = 0;
             EngineState.Base = 0;
-            EngineState.Phase = 2;
-            EngineState.Phase = 2;
+            EngineState.Pass = 2;
+            EngineState.Pass = 2;
             EngineState.Sequence = sequence;
             EngineState.Sign = 0;
-            EngineState.Depth = 1;
+            EngineState.NextExpansion = 1;
 
             // Memory exists only from here on. It is null during pass 1, so every path that stores
-            // bytes must be guarded by Phase == 2 or be reachable only from RunPass.
+            // bytes must be guarded by Phase == 2 or be reachable only from RunSecondPass.
             Memory = new ByteBuffer(4194304);
 
             EngineState.Context.LinesProcessed = 0;
-            u = FileCache.LoadFile(EngineState.Header);
+            u = FileCache.LoadFile(EngineState.SourceName);
             EngineState.Context.PushSource(u.Key, u.Reader, u.Length(), 0, true);
-            RunPass();
+            RunSecondPass();
 
-            System.Console.WriteLine(StringStore.StringTable.GetString503(), EngineState.Context.LinesProcessed, EngineState.GetExtent(), EngineState.Dirty);
-            if (EngineState.Spare != 0)
+            System.Console.WriteLine(StringStore.StringTable.GetString503(), EngineState.Context.LinesProcessed, EngineState.GetErrorCount(), EngineState.NoteCount);
+            if (EngineState.AlignPadding != 0)
             {
-                System.Console.WriteLine(StringStore.StringTable.GetString504(), EngineState.Spare);
+                System.Console.WriteLine(StringStore.StringTable.GetString504(), EngineState.AlignPadding);
             }
-            if (EngineState.GetExtent() != 0)
+            if (EngineState.GetErrorCount() != 0)
             {
                 System.Environment.ExitCode = -1;
                 return;
             }
 
-            // These are the same loader bytes as in WriteNesHeader, stored after all source has
+            // These are the same loader bytes as in ParseSaveProgram, stored after all source has
             // been assembled and only when Anchor is not -1.
-            if (EngineState.Anchor != -1)
+            if (EngineState.StartAddress != -1)
             {
                 if (EngineState.Step != 0)
                 {
@@ -2924,7 +2924,7 @@ namespace App
                     StoreByte(4100, 0);
                     StoreByte(4101, 158);
                     StoreByte(4102, 32);
-                    string gameName = EngineState.Anchor.ToString();
+                    string gameName = EngineState.StartAddress.ToString();
                     int gameNameLen = gameName.Length;
                     for (int v = 0; v < gameNameLen; v++)
                     {
@@ -2939,7 +2939,7 @@ namespace App
                     StoreByte(2052, 7);
                     StoreByte(2053, 158);
                     StoreByte(2054, 32);
-                    string gameName = EngineState.Anchor.ToString();
+                    string gameName = EngineState.StartAddress.ToString();
                     int gameNameLen = gameName.Length;
                     for (int v = 0; v < gameNameLen; v++)
                     {
@@ -2964,7 +2964,7 @@ namespace App
                     StoreByte(8206, 158);
                     StoreByte(8207, 32);
 
-                    string gameName = EngineState.Anchor.ToString();
+                    string gameName = EngineState.StartAddress.ToString();
                     int gameNameLen = gameName.Length;
                     int xx = 8208;
                     for (int v = 0; v < gameNameLen; v++)
@@ -2978,24 +2978,24 @@ namespace App
                 }
             }
 
-            // Cursor chooses SaveChrFile. Otherwise a raw file is written, with the address prefix
+            // Cursor chooses SaveSnapshotFile. Otherwise a raw file is written, with the address prefix
             // when Stride is 1.
             if (EngineState.Cursor != 0)
             {
-                SaveChrFile(EngineState.Footer);
+                SaveSnapshotFile(EngineState.OutputName);
             }
             else
             {
-                WriteRawFile(EngineState.Footer);
+                WriteRawFile(EngineState.OutputName);
             }
 
-            if (EngineState.Generation == 1)
+            if (EngineState.WriteSymbolList == 1)
             {
                 EngineState.Version = 3;
-                EntryStore.SaveToFile(EngineState.Footer, StringStore.StringTable.GetString505(), EngineState.Config);
+                EntryStore.SaveToFile(EngineState.OutputName, StringStore.StringTable.GetString505(), EngineState.LabelRecords);
             }
 
-            if (EngineState.GetExtent() != 0)
+            if (EngineState.GetErrorCount() != 0)
             {
                 // A nonzero extent sets exit code -1, even if files were already written.
                 System.Environment.ExitCode = -1;

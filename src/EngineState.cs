@@ -8,23 +8,23 @@ namespace App
         public const int SmallBlockSize = 8192;
         public const int LargeBlockSize = 16384;
         public const int MediumBlockSize = 4096;
-        public static int Flags = 0;
+        public static int Expansion = 0;
 
-        public static int GetFlags() { return Flags; }
-        public static void SetFlags(int value) { Flags = value; }
+        public static int GetExpansion() { return Expansion; }
+        public static void SetExpansion(int value) { Expansion = value; }
 
-        public static Cell2 Pool = null;
+        public static Bank CurrentBank = null;
 
-        public static int Position = 0;
-        public static int Line = 0;
-        public static int Depth = 0;
-        public static int[] Buffer = null;
+        public static int PreviousAddress = 0;
+        public static int MemoryOffset = 0;
+        public static int NextExpansion = 0;
+        public static int[] SavedExpansions = null;
         public static int Base = 0;
 
-        public static int Limit = 0;
-        public static int Mark = 0;
+        public static int Address = 0;
+        public static int StructOffset = 0;
 
-        public static int Phase = 0;
+        public static int Pass = 0;
         public static int Mask = 0;
 
         public static int Width = 0;
@@ -53,67 +53,67 @@ namespace App
         public static int Sequence = 0;
         public static int Sign = 0;
 
-        public static int Anchor = -1;
-        public static string Prefix = null;
+        public static int StartAddress = -1;
+        public static string HexDigits = null;
 
         /// <summary>
         /// 16386 is LargeBlockSize plus 2.
         /// </summary>
-        public static int Ceiling = 16386;
+        public static int StackPointer = 16386;
         /// <summary>
         /// 8192 * 4096 = 33554432, well inside the int range.
         /// </summary>
-        public static int Floor = (8192 * 4096);
+        public static int LowestWritten = (8192 * 4096);
 
-        public static int Reserve = 0;
-        public static int Spare = 0;
+        public static int HighestWritten = 0;
+        public static int AlignPadding = 0;
 
         public static Tokenizer Context = null;
 
-        public static int Total = 0;
-        public static SymbolTable Config = null;
+        public static int CommandCount = 0;
+        public static LabelRecordTable LabelRecords = null;
 
-        public static int Extent = 0;
-        public static int Dirty = 0;
+        public static int ErrorCount = 0;
+        public static int NoteCount = 0;
 
-        public static string[] Labels = null;
-        public static int Visited = 0;
+        public static string[] MacroArguments = null;
+        public static int IfDepth = 0;
 
-        public static int Epoch = 0;
-        public static int Revision = 0;
+        public static int OuterIfDepth = 0;
+        public static int TraceAddresses = 0;
 
-        public static int Generation = 0;
+        public static int WriteSymbolList = 0;
         public static int Version = 0;
-        public static string Header = null;
-        public static string Footer = null;
+        public static string SourceName = null;
+        public static string OutputName = null;
 
         public static BankMode Mode = BankMode.Flat;
 
         public static bool Verbose = false;
-        public static bool Trace = false;
+        public static bool OverflowReported = false;
         public static bool ShortNames = false;
 
-        public static int GetExtent() { return Extent; }
-        public static void SetExtent(int value) { Extent = value; }
+        public static int GetErrorCount() { return ErrorCount; }
+        public static void SetErrorCount(int value) { ErrorCount = value; }
 
         /// <summary>
-        /// Reset leaves Context, Config, Line, Depth, Base, Mark, Phase, Mask, Width, Height,
-        /// Index, Slot, Header, Footer and ShortNames as they were.
+        /// Reset leaves Context, LabelRecords, MemoryOffset, NextExpansion, Base, StructOffset, Pass, Mask, Width, Height,
+        /// Index, Slot, SourceName, OutputName and ShortNames as they were.
         /// </summary>
         public static void Reset()
         {
-            SetFlags(0);
+            SetExpansion(0);
 
-            Pool = null;
+            CurrentBank = null;
 
-            Position = 0;
-            Limit = 0;
+            PreviousAddress = 0;
+            Address = 0;
             // A fresh buffer of LargeBlockSize ints replaces the old one, so nothing written
             // before survives.
-            Buffer = new int[16384];
+            SavedExpansions = new int[16384];
 
             // Room for 64 labels, all null until set.
-            Labels = new string[64];
+            MacroArguments = new string[64];
             Active = 1;
             Stride = 0;
             Cursor = 0;
@@ -130,31 +130,31 @@ namespace App
             Sequence = 0;
             Sign = 0;
 
-            // Anchor goes back to -1, the same value it is given at startup.
-            Anchor = -1;
+            // StartAddress goes back to -1, the same value it is given at startup.
+            StartAddress = -1;
 
-            Ceiling = 16386;
-            Floor = (8192 * 4096);
+            StackPointer = 16386;
+            LowestWritten = (8192 * 4096);
 
-            Reserve = 0;
-            Spare = 0;
-            Total = 0;
+            HighestWritten = 0;
+            AlignPadding = 0;
+            CommandCount = 0;
             Mode = BankMode.Flat;
             Verbose = false;
 
-            // Prefix gets the table string, not null as at startup.
-            Prefix = StringTable.GetString4();
+            // HexDigits gets the table string, not null as at startup.
+            HexDigits = StringTable.GetString4();
 
-            Trace = false;
+            OverflowReported = false;
 
-            // Zeroing Extent also clears the count of lines printed by Logger.Print.
-            SetExtent(0);
-            Dirty = 0;
-            Visited = 0;
-            Epoch = 0;
-            Revision = 0;
+            // Zeroing ErrorCount also clears the count of lines printed by Logger.Print.
+            SetErrorCount(0);
+            NoteCount = 0;
+            IfDepth = 0;
+            OuterIfDepth = 0;
+            TraceAddresses = 0;
             Version = 0;
-            Generation = 0;
+            WriteSymbolList = 0;
         }
     }
 }

@@ -158,19 +158,19 @@ namespace App
         }
     }
 
-    public class SaveFile // Executable file with a 512 byte header.
+    public class NextFile // Executable file with a 512 byte header.
     {
         public byte[] Magic;                    //   4 bytes, "Next"
         public byte[] Version;                  //   4 bytes, "V1.0"
 
         public byte ModeByte;                   //   1 byte
-        public byte SlotByte;                   //   1 byte
+        public byte BankCount;                   //   1 byte
 
         public byte HeaderFlagsA;               //   1 byte
         public byte HeaderFlagsB;               //   1 byte
 
-        public ushort FirstWord;                //   2 bytes, low byte first
-        public ushort SecondWord;               //   2 bytes, low byte first
+        public ushort StackPointer;                //   2 bytes, low byte first
+        public ushort ProgramCounter;               //   2 bytes, low byte first
         public ushort ThirdWord;                //   2 bytes, low byte first
 
         public byte[] Reserved;                 // 112 bytes
@@ -182,7 +182,7 @@ namespace App
 
         public byte[] TrailerData;              // 378 bytes
 
-        public SaveFile()
+        public NextFile()
         {
             Magic = new byte[4];
             Version = new byte[4];
@@ -233,18 +233,18 @@ namespace App
             data[k++] = Version[3];
 
             data[k++] = ModeByte;
-            data[k++] = SlotByte;
+            data[k++] = BankCount;
 
             data[k++] = HeaderFlagsA;
             data[k++] = HeaderFlagsB;
 
             // The three words are stored low byte first. For example, 0x8000 is written as 0x00
             // then 0x80.
-            data[k++] = (byte)(FirstWord & 0xff);
-            data[k++] = (byte)((FirstWord >> 8) & 0xff);
+            data[k++] = (byte)(StackPointer & 0xff);
+            data[k++] = (byte)((StackPointer >> 8) & 0xff);
 
-            data[k++] = (byte)(SecondWord & 0xff);
-            data[k++] = (byte)((SecondWord >> 8) & 0xff);
+            data[k++] = (byte)(ProgramCounter & 0xff);
+            data[k++] = (byte)((ProgramCounter >> 8) & 0xff);
 
             data[k++] = (byte)(ThirdWord & 0xff);
             data[k++] = (byte)((ThirdWord >> 8) & 0xff);
@@ -505,7 +505,7 @@ namespace App
         }
     }
 
-    public class SaveStateFile // Memory snapshot file.
+    public class SnapshotFile // Memory snapshot file.
     {
         public bool HasExtension;               // Extended format with additional memory banks.
         public byte Marker;
@@ -521,13 +521,13 @@ namespace App
         public byte Flag1;
         public byte Flag2;
         public ushort Offset;
-        public ushort Pointer;
+        public ushort StackPointer;
         public byte Tail1;
         public byte Tail2;
-        public ushort Crc;
+        public ushort ProgramCounter;
         public byte[] Buffer;
 
-        public SaveStateFile()
+        public SnapshotFile()
         {
             HasExtension = false;
             Checksum1 = 10072;
@@ -544,7 +544,7 @@ namespace App
             Limit = 65340;
             Tail2 = 7;
             Tail1 = 1;
-            Pointer = (ushort)EngineState.Ceiling;
+            StackPointer = (ushort)EngineState.StackPointer;
             // 49152 bytes of base memory plus 81920 bytes for the extension.
             Buffer = new byte[131072];
         }
@@ -554,7 +554,7 @@ namespace App
         public void Save(string path)
         {
             // The 27-byte header is followed by 49152 bytes of memory (Buffer[0..49151]). The
-            // extension adds the Crc word, two zero bytes and 81920 more bytes, giving 131103
+            // extension adds the ProgramCounter word, two zero bytes and 81920 more bytes, giving 131103
             // bytes in total.
             int size = 27 + 49152;
 
@@ -593,23 +593,23 @@ namespace App
             data[k++] = (byte)(Offset & 0xff);
             data[k++] = (byte)((Offset >> 8) & 0xff);
 
-            // Without the extension, Crc is pushed into memory below Pointer.
+            // Without the extension, ProgramCounter is pushed into memory below StackPointer.
 
             if (!HasExtension)
             {
-                // This changes the Pointer field itself, so every call without the extension moves
-                // it down 2 more and pushes Crc again. Buffer[0] stands for address 16384. For
-                // example, Pointer 32768 becomes 32766, with Crc's low byte at Buffer[16382] and
-                // its high byte at Buffer[16383]. Pointer must be at least 16386 here, or the
+                // This changes the StackPointer field itself, so every call without the extension moves
+                // it down 2 more and pushes ProgramCounter again. Buffer[0] stands for address 16384. For
+                // example, StackPointer 32768 becomes 32766, with ProgramCounter's low byte at Buffer[16382] and
+                // its high byte at Buffer[16383]. StackPointer must be at least 16386 here, or the
                 // index goes negative and throws outside the try.
-                Pointer -= 2;
-                Buffer[Pointer - 16384 + 1] = (byte)((Crc >> 8) & 0xff);
-                Buffer[Pointer - 16384] = (byte)(Crc & 0xff);
+                StackPointer -= 2;
+                Buffer[StackPointer - 16384 + 1] = (byte)((ProgramCounter >> 8) & 0xff);
+                Buffer[StackPointer - 16384] = (byte)(ProgramCounter & 0xff);
             }
 
-            // This is written after any push, so the file records the lowered Pointer.
-            data[k++] = (byte)(Pointer & 0xff);
-            data[k++] = (byte)((Pointer >> 8) & 0xff);
+            // This is written after any push, so the file records the lowered StackPointer.
+            data[k++] = (byte)(StackPointer & 0xff);
+            data[k++] = (byte)((StackPointer >> 8) & 0xff);
             data[k++] = Tail1;
             data[k++] = Tail2;
 
@@ -617,8 +617,8 @@ namespace App
 
             if (HasExtension)
             {
-                data[k++] = (byte)(Crc & 0xff);
-                data[k++] = (byte)((Crc >> 8) & 0xff);
+                data[k++] = (byte)(ProgramCounter & 0xff);
+                data[k++] = (byte)((ProgramCounter >> 8) & 0xff);
                 data[k++] = 0;
                 data[k++] = 0;
 

@@ -1,8 +1,8 @@
 namespace App
 {
     /// <summary>
-    /// What the pass loops feed each instruction token to: Measure in pass 1 moves Limit and Line
-    /// by the statement's size, Emit in pass 2 stores its bytes.
+    /// What the pass loops feed each instruction token to: Measure in pass 1 moves Address and
+    /// MemoryOffset by the statement's size, Emit in pass 2 stores its bytes.
     /// </summary>
     public abstract class InstructionEmitter
     {
@@ -16,22 +16,23 @@ namespace App
     }
 
     /// <summary>
-    /// One parsed operand pair: kind A with value lo, kind a with value lp.
+    /// One parsed operand pair: kind First with value FirstValue, kind Second with value
+    /// SecondValue.
     /// </summary>
-    public class m
+    public class OperandPair
     {
-        public OperandKind A;
-        public ushort lo;
-        public OperandKind a;
-        public ushort lp;
+        public OperandKind First;
+        public ushort FirstValue;
+        public OperandKind Second;
+        public ushort SecondValue;
     }
 
     /// <summary>
-    /// An encoded statement: up to four bytes in A, lowest first, and their count in lq.
+    /// An encoded statement: up to four bytes in Bytes, lowest first, and their count in Length.
     /// </summary>
-    public class N
+    public class MachineCode
     {
-        public uint A;
-        public int lq;
+        public uint Bytes;
+        public int Length;
     }
 }

@@ -5,8 +5,8 @@
  * ParseOperandPair and ParseOperand, which classify the tokens coming from EngineState.Context
  * into an OperandKind plus a 16-bit value. Each encoder then either finds the code in a fixed
  * table indexed by operand kinds or ORs immediates, displacements and addresses into a base value.
- * It returns an N whose A holds the bytes and whose lq holds the byte count, or -1 after logging
- * an error. Emit writes those bytes and advances EngineState.Limit and Line once per byte,
+ * It returns an N whose A holds the bytes and whose Length holds the byte count, or -1 after logging
+ * an error. Emit writes those bytes and advances EngineState.Address and Line once per byte,
  * and the relative-branch encoders take offsets from Limit + 2, so Limit must not be advanced for
  * a statement before it is encoded.
  */
@@ -18,22 +18,22 @@ namespace App {
     public class InstructionEncoder : InstructionEmitter {
 
         /// <summary>
-        /// Classifies one operand into an m, setting A to an OperandKind and lo to its value,
-        /// address or displacement, and leaving a and lp at their starting values. Any token
-        /// sequence it does not recognise ends at the shared exit, which sets A to OperandKind.p
+        /// Classifies one operand into an m, setting A to an OperandKind and FirstValue to its value,
+        /// address or displacement, and leaving a and SecondValue at their starting values. Any token
+        /// sequence it does not recognise ends at the shared exit, which sets A to OperandKind.Error
         /// and logs one message.
         /// </summary>
-        private m ParseOperand() {
-            m parm = new m();
-            // This file uses OperandKind.A to mark an absent operand: ParseOperandPair leaves a at
+        private OperandPair ParseOperand() {
+            OperandPair parm = new OperandPair();
+            // This file uses OperandKind.None to mark an absent operand: ParseOperandPair leaves a at
             // this value when no second operand follows, and the single-operand encoders reject
             // any other value in a.
-            parm.A = OperandKind.A;
-            parm.lo = 0;
-            parm.a = OperandKind.A;
-            parm.lp = 0;
+            parm.First = OperandKind.None;
+            parm.FirstValue = 0;
+            parm.Second = OperandKind.None;
+            parm.SecondValue = 0;
             // LineNumber is saved here and compared after the Context.NextToken() call; every accepted path
-            // requires it to be unchanged, and a changed LineNumber goes straight to the OperandKind.p
+            // requires it to be unchanged, and a changed LineNumber goes straight to the OperandKind.Error
             // error at the end.
             int start = EngineState.Context.LineNumber;
             TokenKind token = EngineState.Context.NextToken();
@@ -41,83 +41,83 @@ namespace App {
                 // For these twelve token kinds, Context.UngetToken() is called and the long from
                 // Context.Evaluate(false) becomes an immediate; the cast to ushort keeps it modulo 65536,
                 // so 70000 becomes 4464 and -1 becomes 65535.
-                if (token == TokenKind.d || token == TokenKind.Identifier || token == TokenKind.l || token == TokenKind.L || token == TokenKind.aj || token == TokenKind.aK || token == TokenKind.ac || token == TokenKind.o || token == TokenKind.Y || token == TokenKind.az || token == TokenKind.am || token == TokenKind.aN) {
+                if (token == TokenKind.Number || token == TokenKind.Identifier || token == TokenKind.Plus || token == TokenKind.Minus || token == TokenKind.aj || token == TokenKind.Tilde || token == TokenKind.Exclamation || token == TokenKind.LessThan || token == TokenKind.GreaterThan || token == TokenKind.az || token == TokenKind.am || token == TokenKind.aN) {
                     EngineState.Context.UngetToken();
                     long value = EngineState.Context.Evaluate(false);
-                    parm.A = OperandKind.O;
-                    parm.lo = (ushort)value;
+                    parm.First = OperandKind.Immediate;
+                    parm.FirstValue = (ushort)value;
                     return parm;
                 } else if (token == TokenKind.StringLiteral) {
-                    parm.A = OperandKind.O;
-                    parm.lo = 0;
+                    parm.First = OperandKind.Immediate;
+                    parm.FirstValue = 0;
                     int length = EngineState.Context.TokenText.Length;
                     if (length == 1) {
-                        parm.lo = EngineState.Context.TokenText[0];
+                        parm.FirstValue = EngineState.Context.TokenText[0];
                     } else if (length == 2) {
-                        parm.lo = (ushort)(EngineState.Context.TokenText[0] << 8);
-                        parm.lo |= EngineState.Context.TokenText[1];
+                        parm.FirstValue = (ushort)(EngineState.Context.TokenText[0] << 8);
+                        parm.FirstValue |= EngineState.Context.TokenText[1];
                     } else {
                         // Any other length, including zero, logs an error but still returns kind O
                         // with value 0, so callers see an ordinary immediate of 0 rather than
-                        // OperandKind.p.
+                        // OperandKind.Error.
                         Logger.Print(new object[] { StringStore.StringTable.GetString568() });
                     }
                     return parm;
-                } else if (token == TokenKind.K) {
+                } else if (token == TokenKind.LeftParen) {
                     TokenKind inner = EngineState.Context.NextToken();
-                    if (inner == TokenKind.dn) {
+                    if (inner == TokenKind.RegisterBC) {
                         if (EngineState.Context.Accept(')')) {
-                            parm.A = OperandKind.k;
+                            parm.First = OperandKind.IndirectBC;
                             return parm;
                         }
-                    } else if (inner == TokenKind.dO) {
+                    } else if (inner == TokenKind.RegisterDE) {
                         if (EngineState.Context.Accept(')')) {
-                            parm.A = OperandKind.L;
+                            parm.First = OperandKind.IndirectDE;
                             return parm;
                         }
-                    } else if (inner == TokenKind.@do) {
+                    } else if (inner == TokenKind.RegisterHL) {
                         if (EngineState.Context.Accept(')')) {
-                            parm.A = OperandKind.l;
+                            parm.First = OperandKind.IndirectHL;
                             return parm;
                         }
-                    } else if (inner == TokenKind.dQ) {
+                    } else if (inner == TokenKind.RegisterSP) {
                         if (EngineState.Context.Accept(')')) {
-                            parm.A = OperandKind.n;
+                            parm.First = OperandKind.IndirectSP;
                             return parm;
                         }
-                    } else if (inner == TokenKind.dP || inner == TokenKind.dp) {
+                    } else if (inner == TokenKind.RegisterIX || inner == TokenKind.RegisterIY) {
                         long offset = 0L;
                         TokenKind next = EngineState.Context.NextToken();
-                        if (next == TokenKind.l || next == TokenKind.L) {
+                        if (next == TokenKind.Plus || next == TokenKind.Minus) {
                             offset = EngineState.Context.Evaluate(false);
                             // Example: an L token followed by 3 gives an offset of -3, which the
                             // masking below stores as 253.
-                            if (next == TokenKind.L) {
+                            if (next == TokenKind.Minus) {
                                 offset = -offset;
                             }
                             next = EngineState.Context.NextToken();
                         }
                         // Only the low eight bits of the displacement are kept and no range check
                         // is made here, so 300 would be stored as 44.
-                        if (next == TokenKind.k && EngineState.Context.LineNumber == start) {
-                            parm.lo = (ushort)(offset & 255L);
-                            // dP yields OperandKind.M and dp yields m; the encoders place lo as
+                        if (next == TokenKind.RightParen && EngineState.Context.LineNumber == start) {
+                            parm.FirstValue = (ushort)(offset & 255L);
+                            // dP yields OperandKind.IndexedIX and dp yields m; the encoders place FirstValue as
                             // byte 2 of the instruction for these kinds.
-                            if (inner == TokenKind.dP) {
-                                parm.A = OperandKind.M;
+                            if (inner == TokenKind.RegisterIX) {
+                                parm.First = OperandKind.IndexedIX;
                             }
-                            if (inner == TokenKind.dp) {
-                                parm.A = OperandKind.m;
+                            if (inner == TokenKind.RegisterIY) {
+                                parm.First = OperandKind.IndexedIY;
                             }
                             return parm;
                         }
-                    } else if ((inner == TokenKind.d || inner == TokenKind.Identifier) && EngineState.Context.LineNumber == start) {
+                    } else if ((inner == TokenKind.Number || inner == TokenKind.Identifier) && EngineState.Context.LineNumber == start) {
                         EngineState.Context.UngetToken();
                         long address = EngineState.Context.Evaluate(false);
                         inner = EngineState.Context.NextToken();
-                        if (inner == TokenKind.k && EngineState.Context.LineNumber == start) {
-                            parm.lo = (ushort)(address & 65535L);
-                            parm.A = OperandKind.o;
+                        if (inner == TokenKind.RightParen && EngineState.Context.LineNumber == start) {
+                            parm.FirstValue = (ushort)(address & 65535L);
+                            parm.First = OperandKind.Address;
                             return parm;
                         }
                     }
@@ -126,133 +126,133 @@ namespace App {
                     // value attached. Any token not listed, and any bracketed form whose closing
                     // check failed, falls through to the p error.
                     switch (token) {
-                        case TokenKind.dN:
-                            parm.A = OperandKind.h;
+                        case TokenKind.RegisterAF:
+                            parm.First = OperandKind.AF;
                             return parm;
-                        case TokenKind.dn:
-                            parm.A = OperandKind.I;
+                        case TokenKind.RegisterBC:
+                            parm.First = OperandKind.BC;
                             return parm;
-                        case TokenKind.dO:
-                            parm.A = OperandKind.i;
+                        case TokenKind.RegisterDE:
+                            parm.First = OperandKind.DE;
                             return parm;
-                        case TokenKind.@do:
-                            parm.A = OperandKind.J;
+                        case TokenKind.RegisterHL:
+                            parm.First = OperandKind.HL;
                             return parm;
-                        case TokenKind.dP:
-                            parm.A = OperandKind.j;
+                        case TokenKind.RegisterIX:
+                            parm.First = OperandKind.IX;
                             return parm;
-                        case TokenKind.dp:
-                            parm.A = OperandKind.K;
+                        case TokenKind.RegisterIY:
+                            parm.First = OperandKind.IY;
                             return parm;
-                        case TokenKind.dQ:
-                            parm.A = OperandKind.N;
+                        case TokenKind.RegisterSP:
+                            parm.First = OperandKind.SP;
                             return parm;
-                        case TokenKind.dq:
-                            parm.A = OperandKind.k;
+                        case TokenKind.IndirectBC:
+                            parm.First = OperandKind.IndirectBC;
                             return parm;
-                        case TokenKind.dR:
-                            parm.A = OperandKind.L;
+                        case TokenKind.IndirectDE:
+                            parm.First = OperandKind.IndirectDE;
                             return parm;
-                        case TokenKind.dr:
-                            parm.A = OperandKind.l;
+                        case TokenKind.IndirectHL:
+                            parm.First = OperandKind.IndirectHL;
                             return parm;
-                        case TokenKind.dS:
-                            parm.A = OperandKind.n;
+                        case TokenKind.IndirectSP:
+                            parm.First = OperandKind.IndirectSP;
                             return parm;
-                        case TokenKind.aF:
-                            parm.A = OperandKind.a;
+                        case TokenKind.RegisterA:
+                            parm.First = OperandKind.A;
                             return parm;
                         case TokenKind.dt:
-                            parm.A = OperandKind.H;
+                            parm.First = OperandKind.Unused;
                             return parm;
-                        case TokenKind.dU:
-                            parm.A = OperandKind.B;
+                        case TokenKind.RegisterB:
+                            parm.First = OperandKind.B;
                             return parm;
-                        case TokenKind.du:
-                            parm.A = OperandKind.b;
+                        case TokenKind.RegisterC:
+                            parm.First = OperandKind.C;
                             return parm;
-                        case TokenKind.dV:
-                            parm.A = OperandKind.C;
+                        case TokenKind.RegisterD:
+                            parm.First = OperandKind.D;
                             return parm;
-                        case TokenKind.dv:
-                            parm.A = OperandKind.c;
+                        case TokenKind.RegisterE:
+                            parm.First = OperandKind.E;
                             return parm;
-                        case TokenKind.dW:
-                            parm.A = OperandKind.D;
+                        case TokenKind.RegisterH:
+                            parm.First = OperandKind.H;
                             return parm;
-                        case TokenKind.dw:
-                            parm.A = OperandKind.d;
+                        case TokenKind.RegisterL:
+                            parm.First = OperandKind.L;
                             return parm;
-                        case TokenKind.dx:
-                            parm.A = OperandKind.e;
+                        case TokenKind.RegisterI:
+                            parm.First = OperandKind.I;
                             return parm;
-                        case TokenKind.dY:
-                            parm.A = OperandKind.F;
+                        case TokenKind.RegisterIXL:
+                            parm.First = OperandKind.IXL;
                             return parm;
-                        case TokenKind.dy:
-                            parm.A = OperandKind.f;
+                        case TokenKind.RegisterIXH:
+                            parm.First = OperandKind.IXH;
                             return parm;
-                        case TokenKind.dZ:
-                            parm.A = OperandKind.G;
+                        case TokenKind.RegisterIYL:
+                            parm.First = OperandKind.IYL;
                             return parm;
-                        case TokenKind.dz:
-                            parm.A = OperandKind.g;
+                        case TokenKind.RegisterIYH:
+                            parm.First = OperandKind.IYH;
                             return parm;
-                        case TokenKind.dX:
-                            parm.A = OperandKind.E;
+                        case TokenKind.RegisterR:
+                            parm.First = OperandKind.R;
                             return parm;
                     }
                 }
             }
             // Single failure exit. Kind p is what ParseOperandPair tests to stop before trying a
             // second operand.
-            parm.A = OperandKind.p;
+            parm.First = OperandKind.Error;
             Logger.Print(new object[] { StringStore.StringTable.GetString529() });
             return parm;
         }
 
         /// <summary>
-        /// Reads one or two operands and merges them into one m: A and lo describe the first
-        /// operand, a and lp the second. With one operand, a stays OperandKind.A, which
+        /// Reads one or two operands and merges them into one m: A and FirstValue describe the first
+        /// operand, a and SecondValue the second. With one operand, a stays OperandKind.None, which
         /// single-operand encoders test to reject extra operands and which the two-kind tables use
         /// as a column index.
         /// </summary>
-        private m ParseOperandPair() {
-            m first;
-            m second = new m();
-            m pair = new m();
+        private OperandPair ParseOperandPair() {
+            OperandPair first;
+            OperandPair second = new OperandPair();
+            OperandPair pair = new OperandPair();
             // The presets ensure that a one-operand or failed parse still returns a defined second
             // kind and a value of zero.
-            pair.A = OperandKind.A; pair.lo = 0; pair.a = OperandKind.A; pair.lp = 0;
+            pair.First = OperandKind.None; pair.FirstValue = 0; pair.Second = OperandKind.None; pair.SecondValue = 0;
             int start = EngineState.Context.LineNumber;
             first = this.ParseOperand();
             // A failed first operand is returned at once with kind p, already logged, so no second
             // operand is attempted.
-            if (first.A == OperandKind.p) {
+            if (first.First == OperandKind.Error) {
                 return first;
             }
             TokenKind token = EngineState.Context.NextToken();
             // A second operand is read only if LineNumber still equals its value from before the first
-            // operand, and either this token is Comma or Context.ie is dQ. Otherwise Context.UngetToken() is
+            // operand, and either this token is Comma or Context.LastKind is dQ. Otherwise Context.UngetToken() is
             // called and the first operand is returned alone.
-            if (EngineState.Context.LineNumber != start || token != TokenKind.Comma && EngineState.Context.ie != TokenKind.dQ) {
+            if (EngineState.Context.LineNumber != start || token != TokenKind.Comma && EngineState.Context.LastKind != TokenKind.RegisterSP) {
                 EngineState.Context.UngetToken();
                 return first;
             }
-            // When Context.ie is dQ, the second operand is set to kind N with value 0 without
+            // When Context.LastKind is dQ, the second operand is set to kind N with value 0 without
             // calling ParseOperand again.
-            if (EngineState.Context.ie == TokenKind.dQ) {
-                second.A = OperandKind.N;
-                second.lo = 0;
+            if (EngineState.Context.LastKind == TokenKind.RegisterSP) {
+                second.First = OperandKind.SP;
+                second.FirstValue = 0;
             } else {
                 second = this.ParseOperand();
             }
-            // The second operand's kind and value move into a and lp; the second parse's own a and
-            // lp are discarded.
-            pair.A = first.A;
-            pair.lo = first.lo;
-            pair.a = second.A;
-            pair.lp = second.lo;
+            // The second operand's kind and value move into a and SecondValue; the second parse's own a and
+            // SecondValue are discarded.
+            pair.First = first.First;
+            pair.FirstValue = first.FirstValue;
+            pair.Second = second.First;
+            pair.SecondValue = second.FirstValue;
             return pair;
         }
 
@@ -260,23 +260,23 @@ namespace App {
         /// Encodes the load statement from the operand pair. Pairs whose kinds both lie in 0..12
         /// are looked up in loadOpcodes. All other pairs go through a nested switch on the first
         /// kind and then the second, where values are ORed into fixed bases. A pair matched in
-        /// neither place logs an error and returns lq -1.
+        /// neither place logs an error and returns Length -1.
         /// </summary>
-        private N EncodeLoad() {
-            N seq = new N();
-            m parm = this.ParseOperandPair();
-            seq.lq = -1;
+        private MachineCode EncodeLoad() {
+            MachineCode seq = new MachineCode();
+            OperandPair parm = this.ParseOperandPair();
+            seq.Length = -1;
             // Example: kinds 2 and 5 read loadOpcodes[2 * 13 + 5], index 31, which holds 76 as a
             // one-byte code. A zero entry does not fall into the switch; it goes straight to the
             // error at the end.
-            if ((int)parm.A >= 0 && (int)parm.A <= 12 && (int)parm.a >= 0 && (int)parm.a <= 12) {
-                seq.A = loadOpcodes[(int)parm.A * 13 + (int)parm.a];
-                if (seq.A != 0u) {
-                    seq.lq = 1;
+            if ((int)parm.First >= 0 && (int)parm.First <= 12 && (int)parm.Second >= 0 && (int)parm.Second <= 12) {
+                seq.Bytes = loadOpcodes[(int)parm.First * 13 + (int)parm.Second];
+                if (seq.Bytes != 0u) {
+                    seq.Length = 1;
                     // A nonzero second byte makes the code two bytes long; for example, 24557 is
                     // 0x5FED and is emitted as 0xED, then 0x5F.
-                    if ((seq.A & 65280u) != 0u) {
-                        seq.lq++;
+                    if ((seq.Bytes & 65280u) != 0u) {
+                        seq.Length++;
                     }
                     return seq;
                 }
@@ -284,466 +284,466 @@ namespace App {
                 // Reached when either kind lies outside 0..12. Each inner case fixes the byte
                 // count that Emit will write, and an unmatched inner case breaks out to the
                 // error.
-                switch (parm.A) {
-                    case OperandKind.a:
-                        switch (parm.a) {
-                            case OperandKind.k:
-                                seq.A = 10u;
-                                seq.lq = 1;
+                switch (parm.First) {
+                    case OperandKind.A:
+                        switch (parm.Second) {
+                            case OperandKind.IndirectBC:
+                                seq.Bytes = 10u;
+                                seq.Length = 1;
                                 return seq;
-                            case OperandKind.L:
-                                seq.A = 26u;
-                                seq.lq = 1;
+                            case OperandKind.IndirectDE:
+                                seq.Bytes = 26u;
+                                seq.Length = 1;
                                 return seq;
-                            case OperandKind.l:
-                                seq.A = 126u;
-                                seq.lq = 1;
+                            case OperandKind.IndirectHL:
+                                seq.Bytes = 126u;
+                                seq.Length = 1;
                                 return seq;
-                            case OperandKind.M:
+                            case OperandKind.IndexedIX:
                                 // Displacement form: the two base bytes come first and the low
-                                // byte of lp goes into byte 2, so 32477 (0x7EDD) with displacement
+                                // byte of SecondValue goes into byte 2, so 32477 (0x7EDD) with displacement
                                 // 5 becomes 0x057EDD, emitted as 0xDD, 0x7E, 0x05.
-                                seq.A = 32477u | (parm.lp & 255u) << 16;
-                                seq.lq = 3;
+                                seq.Bytes = 32477u | (parm.SecondValue & 255u) << 16;
+                                seq.Length = 3;
                                 return seq;
-                            case OperandKind.m:
-                                seq.A = 32509u | (parm.lp & 255u) << 16;
-                                seq.lq = 3;
+                            case OperandKind.IndexedIY:
+                                seq.Bytes = 32509u | (parm.SecondValue & 255u) << 16;
+                                seq.Length = 3;
                                 return seq;
-                            case OperandKind.O:
-                                // Immediate form: only the low byte of lp follows the one-byte
+                            case OperandKind.Immediate:
+                                // Immediate form: only the low byte of SecondValue follows the one-byte
                                 // base, so 0x1234 gives 0x343E; no range check is made.
-                                seq.A = 62u | (parm.lp & 255u) << 8;
-                                seq.lq = 2;
+                                seq.Bytes = 62u | (parm.SecondValue & 255u) << 8;
+                                seq.Length = 2;
                                 return seq;
-                            case OperandKind.o:
-                                // Address form: lp's low byte moves to byte 1 and its high byte to
+                            case OperandKind.Address:
+                                // Address form: SecondValue's low byte moves to byte 1 and its high byte to
                                 // byte 2, so address 0x4000 gives 0x40003A, emitted as 0x3A, 0x00,
                                 // 0x40.
-                                seq.A = 58u | (parm.lp & 255u) << 8 | (parm.lp & 65280u) << 8;
-                                seq.lq = 3;
+                                seq.Bytes = 58u | (parm.SecondValue & 255u) << 8 | (parm.SecondValue & 65280u) << 8;
+                                seq.Length = 3;
                                 return seq;
                         }
                         break;
                     // The register cases B through d all follow one pattern: the bracketed l kind
-                    // as one byte, the two displacement kinds with lp in byte 2, and an immediate
-                    // with lp's low byte in byte 1. Only the base values differ.
+                    // as one byte, the two displacement kinds with SecondValue in byte 2, and an immediate
+                    // with SecondValue's low byte in byte 1. Only the base values differ.
                     case OperandKind.B:
-                        switch (parm.a) {
-                            case OperandKind.l:
-                                seq.A = 70u;
-                                seq.lq = 1;
+                        switch (parm.Second) {
+                            case OperandKind.IndirectHL:
+                                seq.Bytes = 70u;
+                                seq.Length = 1;
                                 return seq;
-                            case OperandKind.M:
-                                seq.A = 18141u | (parm.lp & 255u) << 16;
-                                seq.lq = 3;
+                            case OperandKind.IndexedIX:
+                                seq.Bytes = 18141u | (parm.SecondValue & 255u) << 16;
+                                seq.Length = 3;
                                 return seq;
-                            case OperandKind.m:
-                                seq.A = 18173u | (parm.lp & 255u) << 16;
-                                seq.lq = 3;
+                            case OperandKind.IndexedIY:
+                                seq.Bytes = 18173u | (parm.SecondValue & 255u) << 16;
+                                seq.Length = 3;
                                 return seq;
-                            case OperandKind.O:
-                                seq.A = 6u | (parm.lp & 255u) << 8;
-                                seq.lq = 2;
-                                return seq;
-                        }
-                        break;
-                    case OperandKind.b:
-                        switch (parm.a) {
-                            case OperandKind.l:
-                                seq.A = 78u;
-                                seq.lq = 1;
-                                return seq;
-                            case OperandKind.M:
-                                seq.A = 20189u | (parm.lp & 255u) << 16;
-                                seq.lq = 3;
-                                return seq;
-                            case OperandKind.m:
-                                seq.A = 20221u | (parm.lp & 255u) << 16;
-                                seq.lq = 3;
-                                return seq;
-                            case OperandKind.O:
-                                seq.A = 14u | (parm.lp & 255u) << 8;
-                                seq.lq = 2;
+                            case OperandKind.Immediate:
+                                seq.Bytes = 6u | (parm.SecondValue & 255u) << 8;
+                                seq.Length = 2;
                                 return seq;
                         }
                         break;
                     case OperandKind.C:
-                        switch (parm.a) {
-                            case OperandKind.l:
-                                seq.A = 86u;
-                                seq.lq = 1;
+                        switch (parm.Second) {
+                            case OperandKind.IndirectHL:
+                                seq.Bytes = 78u;
+                                seq.Length = 1;
                                 return seq;
-                            case OperandKind.M:
-                                seq.A = 22237u | (parm.lp & 255u) << 16;
-                                seq.lq = 3;
+                            case OperandKind.IndexedIX:
+                                seq.Bytes = 20189u | (parm.SecondValue & 255u) << 16;
+                                seq.Length = 3;
                                 return seq;
-                            case OperandKind.m:
-                                seq.A = 22269u | (parm.lp & 255u) << 16;
-                                seq.lq = 3;
+                            case OperandKind.IndexedIY:
+                                seq.Bytes = 20221u | (parm.SecondValue & 255u) << 16;
+                                seq.Length = 3;
                                 return seq;
-                            case OperandKind.O:
-                                seq.A = 22u | (parm.lp & 255u) << 8;
-                                seq.lq = 2;
-                                return seq;
-                        }
-                        break;
-                    case OperandKind.c:
-                        switch (parm.a) {
-                            case OperandKind.l:
-                                seq.A = 94u;
-                                seq.lq = 1;
-                                return seq;
-                            case OperandKind.M:
-                                seq.A = 24285u | (parm.lp & 255u) << 16;
-                                seq.lq = 3;
-                                return seq;
-                            case OperandKind.m:
-                                seq.A = 24317u | (parm.lp & 255u) << 16;
-                                seq.lq = 3;
-                                return seq;
-                            case OperandKind.O:
-                                seq.A = 30u | (parm.lp & 255u) << 8;
-                                seq.lq = 2;
+                            case OperandKind.Immediate:
+                                seq.Bytes = 14u | (parm.SecondValue & 255u) << 8;
+                                seq.Length = 2;
                                 return seq;
                         }
                         break;
                     case OperandKind.D:
-                        switch (parm.a) {
-                            case OperandKind.l:
-                                seq.A = 102u;
-                                seq.lq = 1;
+                        switch (parm.Second) {
+                            case OperandKind.IndirectHL:
+                                seq.Bytes = 86u;
+                                seq.Length = 1;
                                 return seq;
-                            case OperandKind.M:
-                                seq.A = 26333u | (parm.lp & 255u) << 16;
-                                seq.lq = 3;
+                            case OperandKind.IndexedIX:
+                                seq.Bytes = 22237u | (parm.SecondValue & 255u) << 16;
+                                seq.Length = 3;
                                 return seq;
-                            case OperandKind.m:
-                                seq.A = 26365u | (parm.lp & 255u) << 16;
-                                seq.lq = 3;
+                            case OperandKind.IndexedIY:
+                                seq.Bytes = 22269u | (parm.SecondValue & 255u) << 16;
+                                seq.Length = 3;
                                 return seq;
-                            case OperandKind.O:
-                                seq.A = 38u | (parm.lp & 255u) << 8;
-                                seq.lq = 2;
-                                return seq;
-                        }
-                        break;
-                    case OperandKind.d:
-                        switch (parm.a) {
-                            case OperandKind.l:
-                                seq.A = 110u;
-                                seq.lq = 1;
-                                return seq;
-                            case OperandKind.M:
-                                seq.A = 28381u | (parm.lp & 255u) << 16;
-                                seq.lq = 3;
-                                return seq;
-                            case OperandKind.m:
-                                seq.A = 28413u | (parm.lp & 255u) << 16;
-                                seq.lq = 3;
-                                return seq;
-                            case OperandKind.O:
-                                seq.A = 46u | (parm.lp & 255u) << 8;
-                                seq.lq = 2;
+                            case OperandKind.Immediate:
+                                seq.Bytes = 22u | (parm.SecondValue & 255u) << 8;
+                                seq.Length = 2;
                                 return seq;
                         }
                         break;
-                    case OperandKind.F:
+                    case OperandKind.E:
+                        switch (parm.Second) {
+                            case OperandKind.IndirectHL:
+                                seq.Bytes = 94u;
+                                seq.Length = 1;
+                                return seq;
+                            case OperandKind.IndexedIX:
+                                seq.Bytes = 24285u | (parm.SecondValue & 255u) << 16;
+                                seq.Length = 3;
+                                return seq;
+                            case OperandKind.IndexedIY:
+                                seq.Bytes = 24317u | (parm.SecondValue & 255u) << 16;
+                                seq.Length = 3;
+                                return seq;
+                            case OperandKind.Immediate:
+                                seq.Bytes = 30u | (parm.SecondValue & 255u) << 8;
+                                seq.Length = 2;
+                                return seq;
+                        }
+                        break;
+                    case OperandKind.H:
+                        switch (parm.Second) {
+                            case OperandKind.IndirectHL:
+                                seq.Bytes = 102u;
+                                seq.Length = 1;
+                                return seq;
+                            case OperandKind.IndexedIX:
+                                seq.Bytes = 26333u | (parm.SecondValue & 255u) << 16;
+                                seq.Length = 3;
+                                return seq;
+                            case OperandKind.IndexedIY:
+                                seq.Bytes = 26365u | (parm.SecondValue & 255u) << 16;
+                                seq.Length = 3;
+                                return seq;
+                            case OperandKind.Immediate:
+                                seq.Bytes = 38u | (parm.SecondValue & 255u) << 8;
+                                seq.Length = 2;
+                                return seq;
+                        }
+                        break;
+                    case OperandKind.L:
+                        switch (parm.Second) {
+                            case OperandKind.IndirectHL:
+                                seq.Bytes = 110u;
+                                seq.Length = 1;
+                                return seq;
+                            case OperandKind.IndexedIX:
+                                seq.Bytes = 28381u | (parm.SecondValue & 255u) << 16;
+                                seq.Length = 3;
+                                return seq;
+                            case OperandKind.IndexedIY:
+                                seq.Bytes = 28413u | (parm.SecondValue & 255u) << 16;
+                                seq.Length = 3;
+                                return seq;
+                            case OperandKind.Immediate:
+                                seq.Bytes = 46u | (parm.SecondValue & 255u) << 8;
+                                seq.Length = 2;
+                                return seq;
+                        }
+                        break;
+                    case OperandKind.IXL:
                         // These four first kinds accept only an immediate, whose low byte is
                         // placed after the two-byte base, making three bytes.
-                        if (parm.a == OperandKind.O) {
-                            seq.A = 11997u | (parm.lp & 255u) << 16;
-                            seq.lq = 3;
+                        if (parm.Second == OperandKind.Immediate) {
+                            seq.Bytes = 11997u | (parm.SecondValue & 255u) << 16;
+                            seq.Length = 3;
                             return seq;
                         }
                         break;
-                    case OperandKind.f:
-                        if (parm.a == OperandKind.O) {
-                            seq.A = 9949u | (parm.lp & 255u) << 16;
-                            seq.lq = 3;
+                    case OperandKind.IXH:
+                        if (parm.Second == OperandKind.Immediate) {
+                            seq.Bytes = 9949u | (parm.SecondValue & 255u) << 16;
+                            seq.Length = 3;
                             return seq;
                         }
                         break;
-                    case OperandKind.G:
-                        if (parm.a == OperandKind.O) {
-                            seq.A = 12029u | (parm.lp & 255u) << 16;
-                            seq.lq = 3;
+                    case OperandKind.IYL:
+                        if (parm.Second == OperandKind.Immediate) {
+                            seq.Bytes = 12029u | (parm.SecondValue & 255u) << 16;
+                            seq.Length = 3;
                             return seq;
                         }
                         break;
-                    case OperandKind.g:
-                        if (parm.a == OperandKind.O) {
-                            seq.A = 9981u | (parm.lp & 255u) << 16;
-                            seq.lq = 3;
+                    case OperandKind.IYH:
+                        if (parm.Second == OperandKind.Immediate) {
+                            seq.Bytes = 9981u | (parm.SecondValue & 255u) << 16;
+                            seq.Length = 3;
                             return seq;
                         }
                         break;
-                    case OperandKind.I:
-                        switch (parm.a) {
-                            case OperandKind.O:
+                    case OperandKind.BC:
+                        switch (parm.Second) {
+                            case OperandKind.Immediate:
                                 // A 16-bit immediate after a one-byte base: 0xABCD gives 0xABCD01,
                                 // emitted as 0x01, 0xCD, 0xAB.
-                                seq.A = 1u | (parm.lp & 255u) << 8 | (parm.lp & 65280u) << 8;
-                                seq.lq = 3;
+                                seq.Bytes = 1u | (parm.SecondValue & 255u) << 8 | (parm.SecondValue & 65280u) << 8;
+                                seq.Length = 3;
                                 return seq;
-                            case OperandKind.o:
+                            case OperandKind.Address:
                                 // With a two-byte base the address is shifted by 16 rather than 8,
                                 // giving four bytes: 19437 (0x4BED) with address 0x1234 becomes
                                 // 0x12344BED.
-                                seq.A = 19437u | (parm.lp & 255u) << 16 | (parm.lp & 65280u) << 16;
-                                seq.lq = 4;
+                                seq.Bytes = 19437u | (parm.SecondValue & 255u) << 16 | (parm.SecondValue & 65280u) << 16;
+                                seq.Length = 4;
                                 return seq;
                         }
                         break;
-                    case OperandKind.i:
-                        switch (parm.a) {
-                            case OperandKind.O:
-                                seq.A = 17u | (parm.lp & 255u) << 8 | (parm.lp & 65280u) << 8;
-                                seq.lq = 3;
+                    case OperandKind.DE:
+                        switch (parm.Second) {
+                            case OperandKind.Immediate:
+                                seq.Bytes = 17u | (parm.SecondValue & 255u) << 8 | (parm.SecondValue & 65280u) << 8;
+                                seq.Length = 3;
                                 return seq;
-                            case OperandKind.o:
-                                seq.A = 23533u | (parm.lp & 255u) << 16 | (parm.lp & 65280u) << 16;
-                                seq.lq = 4;
+                            case OperandKind.Address:
+                                seq.Bytes = 23533u | (parm.SecondValue & 255u) << 16 | (parm.SecondValue & 65280u) << 16;
+                                seq.Length = 4;
                                 return seq;
                         }
                         break;
-                    case OperandKind.J:
-                        switch (parm.a) {
-                            case OperandKind.N:
+                    case OperandKind.HL:
+                        switch (parm.Second) {
+                            case OperandKind.SP:
                                 // This pair encodes only when EngineState.Sequence is 0, unlike
                                 // the other Sequence checks in this file, which require a nonzero
                                 // value; otherwise the case breaks out to the error.
                                 if (EngineState.Sequence == 0) {
-                                    seq.A = 9709u;
-                                    seq.lq = 2;
+                                    seq.Bytes = 9709u;
+                                    seq.Length = 2;
                                     return seq;
                                 }
                                 break;
-                            case OperandKind.O:
-                                seq.A = 33u | (parm.lp & 255u) << 8 | (parm.lp & 65280u) << 8;
-                                seq.lq = 3;
+                            case OperandKind.Immediate:
+                                seq.Bytes = 33u | (parm.SecondValue & 255u) << 8 | (parm.SecondValue & 65280u) << 8;
+                                seq.Length = 3;
                                 return seq;
-                            case OperandKind.o:
-                                seq.A = 42u | (parm.lp & 255u) << 8 | (parm.lp & 65280u) << 8;
-                                seq.lq = 3;
+                            case OperandKind.Address:
+                                seq.Bytes = 42u | (parm.SecondValue & 255u) << 8 | (parm.SecondValue & 65280u) << 8;
+                                seq.Length = 3;
                                 return seq;
                         }
                         break;
                     // Kinds j and K take their immediate or address after a two-byte base, so both
                     // of their forms are four bytes long.
-                    case OperandKind.j:
-                        switch (parm.a) {
-                            case OperandKind.O:
-                                seq.A = 8669u | (parm.lp & 255u) << 16 | (parm.lp & 65280u) << 16;
-                                seq.lq = 4;
+                    case OperandKind.IX:
+                        switch (parm.Second) {
+                            case OperandKind.Immediate:
+                                seq.Bytes = 8669u | (parm.SecondValue & 255u) << 16 | (parm.SecondValue & 65280u) << 16;
+                                seq.Length = 4;
                                 return seq;
-                            case OperandKind.o:
-                                seq.A = 10973u | (parm.lp & 255u) << 16 | (parm.lp & 65280u) << 16;
-                                seq.lq = 4;
+                            case OperandKind.Address:
+                                seq.Bytes = 10973u | (parm.SecondValue & 255u) << 16 | (parm.SecondValue & 65280u) << 16;
+                                seq.Length = 4;
                                 return seq;
                         }
                         break;
-                    case OperandKind.K:
-                        switch (parm.a) {
-                            case OperandKind.O:
-                                seq.A = 8701u | (parm.lp & 255u) << 16 | (parm.lp & 65280u) << 16;
-                                seq.lq = 4;
+                    case OperandKind.IY:
+                        switch (parm.Second) {
+                            case OperandKind.Immediate:
+                                seq.Bytes = 8701u | (parm.SecondValue & 255u) << 16 | (parm.SecondValue & 65280u) << 16;
+                                seq.Length = 4;
                                 return seq;
-                            case OperandKind.o:
-                                seq.A = 11005u | (parm.lp & 255u) << 16 | (parm.lp & 65280u) << 16;
-                                seq.lq = 4;
+                            case OperandKind.Address:
+                                seq.Bytes = 11005u | (parm.SecondValue & 255u) << 16 | (parm.SecondValue & 65280u) << 16;
+                                seq.Length = 4;
                                 return seq;
                         }
                         break;
                     // Kinds k and L as the first operand accept only kind a as the second, as a
                     // single byte.
-                    case OperandKind.k:
-                        if (parm.a == OperandKind.a) {
-                            seq.A = 2u;
-                            seq.lq = 1;
+                    case OperandKind.IndirectBC:
+                        if (parm.Second == OperandKind.A) {
+                            seq.Bytes = 2u;
+                            seq.Length = 1;
                             return seq;
                         }
                         break;
-                    case OperandKind.L:
-                        if (parm.a == OperandKind.a) {
-                            seq.A = 18u;
-                            seq.lq = 1;
+                    case OperandKind.IndirectDE:
+                        if (parm.Second == OperandKind.A) {
+                            seq.Bytes = 18u;
+                            seq.Length = 1;
                             return seq;
                         }
                         break;
                     // First kind l accepts the seven register kinds a, B, b, C, c, D and d as
-                    // single-byte codes, or an immediate byte taken from lp.
-                    case OperandKind.l:
-                        switch (parm.a) {
-                            case OperandKind.a:
-                                seq.A = 119u;
-                                seq.lq = 1;
+                    // single-byte codes, or an immediate byte taken from SecondValue.
+                    case OperandKind.IndirectHL:
+                        switch (parm.Second) {
+                            case OperandKind.A:
+                                seq.Bytes = 119u;
+                                seq.Length = 1;
                                 return seq;
                             case OperandKind.B:
-                                seq.A = 112u;
-                                seq.lq = 1;
-                                return seq;
-                            case OperandKind.b:
-                                seq.A = 113u;
-                                seq.lq = 1;
+                                seq.Bytes = 112u;
+                                seq.Length = 1;
                                 return seq;
                             case OperandKind.C:
-                                seq.A = 114u;
-                                seq.lq = 1;
-                                return seq;
-                            case OperandKind.c:
-                                seq.A = 115u;
-                                seq.lq = 1;
+                                seq.Bytes = 113u;
+                                seq.Length = 1;
                                 return seq;
                             case OperandKind.D:
-                                seq.A = 116u;
-                                seq.lq = 1;
+                                seq.Bytes = 114u;
+                                seq.Length = 1;
                                 return seq;
-                            case OperandKind.d:
-                                seq.A = 117u;
-                                seq.lq = 1;
+                            case OperandKind.E:
+                                seq.Bytes = 115u;
+                                seq.Length = 1;
                                 return seq;
-                            case OperandKind.O:
-                                seq.A = 54u | (parm.lp & 255u) << 8;
-                                seq.lq = 2;
+                            case OperandKind.H:
+                                seq.Bytes = 116u;
+                                seq.Length = 1;
+                                return seq;
+                            case OperandKind.L:
+                                seq.Bytes = 117u;
+                                seq.Length = 1;
+                                return seq;
+                            case OperandKind.Immediate:
+                                seq.Bytes = 54u | (parm.SecondValue & 255u) << 8;
+                                seq.Length = 2;
                                 return seq;
                         }
                         break;
-                    case OperandKind.M:
-                        switch (parm.a) {
-                            case OperandKind.a:
+                    case OperandKind.IndexedIX:
+                        switch (parm.Second) {
+                            case OperandKind.A:
                                 // For first kinds M and m the displacement belongs to the first
-                                // operand, so lo is used here instead of lp.
-                                seq.A = 30685u | (parm.lo & 255u) << 16;
-                                seq.lq = 3;
+                                // operand, so FirstValue is used here instead of SecondValue.
+                                seq.Bytes = 30685u | (parm.FirstValue & 255u) << 16;
+                                seq.Length = 3;
                                 return seq;
                             case OperandKind.B:
-                                seq.A = 28893u | (parm.lo & 255u) << 16;
-                                seq.lq = 3;
-                                return seq;
-                            case OperandKind.b:
-                                seq.A = 29149u | (parm.lo & 255u) << 16;
-                                seq.lq = 3;
+                                seq.Bytes = 28893u | (parm.FirstValue & 255u) << 16;
+                                seq.Length = 3;
                                 return seq;
                             case OperandKind.C:
-                                seq.A = 29405u | (parm.lo & 255u) << 16;
-                                seq.lq = 3;
-                                return seq;
-                            case OperandKind.c:
-                                seq.A = 29661u | (parm.lo & 255u) << 16;
-                                seq.lq = 3;
+                                seq.Bytes = 29149u | (parm.FirstValue & 255u) << 16;
+                                seq.Length = 3;
                                 return seq;
                             case OperandKind.D:
-                                seq.A = 29917u | (parm.lo & 255u) << 16;
-                                seq.lq = 3;
+                                seq.Bytes = 29405u | (parm.FirstValue & 255u) << 16;
+                                seq.Length = 3;
                                 return seq;
-                            case OperandKind.d:
-                                seq.A = 30173u | (parm.lo & 255u) << 16;
-                                seq.lq = 3;
+                            case OperandKind.E:
+                                seq.Bytes = 29661u | (parm.FirstValue & 255u) << 16;
+                                seq.Length = 3;
                                 return seq;
-                            case OperandKind.O:
-                                // Both operands carry values here: displacement lo goes into byte
-                                // 2 and immediate lp into byte 3, so displacement 2 and value 0x80
+                            case OperandKind.H:
+                                seq.Bytes = 29917u | (parm.FirstValue & 255u) << 16;
+                                seq.Length = 3;
+                                return seq;
+                            case OperandKind.L:
+                                seq.Bytes = 30173u | (parm.FirstValue & 255u) << 16;
+                                seq.Length = 3;
+                                return seq;
+                            case OperandKind.Immediate:
+                                // Both operands carry values here: displacement FirstValue goes into byte
+                                // 2 and immediate SecondValue into byte 3, so displacement 2 and value 0x80
                                 // with base 14045 (0x36DD) give 0x800236DD.
-                                seq.A = 14045u | (parm.lo & 255u) << 16 | (parm.lp & 255u) << 24;
-                                seq.lq = 4;
+                                seq.Bytes = 14045u | (parm.FirstValue & 255u) << 16 | (parm.SecondValue & 255u) << 24;
+                                seq.Length = 4;
                                 return seq;
                         }
                         break;
-                    case OperandKind.m:
-                        switch (parm.a) {
-                            case OperandKind.a:
-                                seq.A = 30717u | (parm.lo & 255u) << 16;
-                                seq.lq = 3;
+                    case OperandKind.IndexedIY:
+                        switch (parm.Second) {
+                            case OperandKind.A:
+                                seq.Bytes = 30717u | (parm.FirstValue & 255u) << 16;
+                                seq.Length = 3;
                                 return seq;
                             case OperandKind.B:
-                                seq.A = 28925u | (parm.lo & 255u) << 16;
-                                seq.lq = 3;
-                                return seq;
-                            case OperandKind.b:
-                                seq.A = 29181u | (parm.lo & 255u) << 16;
-                                seq.lq = 3;
+                                seq.Bytes = 28925u | (parm.FirstValue & 255u) << 16;
+                                seq.Length = 3;
                                 return seq;
                             case OperandKind.C:
-                                seq.A = 29437u | (parm.lo & 255u) << 16;
-                                seq.lq = 3;
-                                return seq;
-                            case OperandKind.c:
-                                seq.A = 29693u | (parm.lo & 255u) << 16;
-                                seq.lq = 3;
+                                seq.Bytes = 29181u | (parm.FirstValue & 255u) << 16;
+                                seq.Length = 3;
                                 return seq;
                             case OperandKind.D:
-                                seq.A = 29949u | (parm.lo & 255u) << 16;
-                                seq.lq = 3;
+                                seq.Bytes = 29437u | (parm.FirstValue & 255u) << 16;
+                                seq.Length = 3;
                                 return seq;
-                            case OperandKind.d:
-                                seq.A = 30205u | (parm.lo & 255u) << 16;
-                                seq.lq = 3;
+                            case OperandKind.E:
+                                seq.Bytes = 29693u | (parm.FirstValue & 255u) << 16;
+                                seq.Length = 3;
                                 return seq;
-                            case OperandKind.O:
-                                seq.A = 14077u | (parm.lo & 255u) << 16 | (parm.lp & 255u) << 24;
-                                seq.lq = 4;
+                            case OperandKind.H:
+                                seq.Bytes = 29949u | (parm.FirstValue & 255u) << 16;
+                                seq.Length = 3;
+                                return seq;
+                            case OperandKind.L:
+                                seq.Bytes = 30205u | (parm.FirstValue & 255u) << 16;
+                                seq.Length = 3;
+                                return seq;
+                            case OperandKind.Immediate:
+                                seq.Bytes = 14077u | (parm.FirstValue & 255u) << 16 | (parm.SecondValue & 255u) << 24;
+                                seq.Length = 4;
                                 return seq;
                         }
                         break;
                     // First kind N accepts three register kinds with fixed codes, a 16-bit
                     // immediate in three bytes, or a bracketed address in four.
-                    case OperandKind.N:
-                        switch (parm.a) {
-                            case OperandKind.J:
-                                seq.A = 249u;
-                                seq.lq = 1;
+                    case OperandKind.SP:
+                        switch (parm.Second) {
+                            case OperandKind.HL:
+                                seq.Bytes = 249u;
+                                seq.Length = 1;
                                 return seq;
-                            case OperandKind.j:
-                                seq.A = 63965u;
-                                seq.lq = 2;
+                            case OperandKind.IX:
+                                seq.Bytes = 63965u;
+                                seq.Length = 2;
                                 return seq;
-                            case OperandKind.K:
-                                seq.A = 63997u;
-                                seq.lq = 2;
+                            case OperandKind.IY:
+                                seq.Bytes = 63997u;
+                                seq.Length = 2;
                                 return seq;
-                            case OperandKind.O:
-                                seq.A = 49u | (parm.lp & 255u) << 8 | (parm.lp & 65280u) << 8;
-                                seq.lq = 3;
+                            case OperandKind.Immediate:
+                                seq.Bytes = 49u | (parm.SecondValue & 255u) << 8 | (parm.SecondValue & 65280u) << 8;
+                                seq.Length = 3;
                                 return seq;
-                            case OperandKind.o:
-                                seq.A = 31725u | (parm.lp & 255u) << 16 | (parm.lp & 65280u) << 16;
-                                seq.lq = 4;
+                            case OperandKind.Address:
+                                seq.Bytes = 31725u | (parm.SecondValue & 255u) << 16 | (parm.SecondValue & 65280u) << 16;
+                                seq.Length = 4;
                                 return seq;
                         }
                         break;
                     // With an address as the first operand, the address is the first operand's
-                    // value lo. It is packed low byte first after a one- or two-byte base, the
+                    // value FirstValue. It is packed low byte first after a one- or two-byte base, the
                     // same way as the address loads above.
-                    case OperandKind.o:
-                        switch (parm.a) {
-                            case OperandKind.a:
-                                seq.A = 50u | (parm.lo & 255u) << 8 | (parm.lo & 65280u) << 8;
-                                seq.lq = 3;
+                    case OperandKind.Address:
+                        switch (parm.Second) {
+                            case OperandKind.A:
+                                seq.Bytes = 50u | (parm.FirstValue & 255u) << 8 | (parm.FirstValue & 65280u) << 8;
+                                seq.Length = 3;
                                 return seq;
-                            case OperandKind.I:
-                                seq.A = 17389u | (parm.lo & 255u) << 16 | (parm.lo & 65280u) << 16;
-                                seq.lq = 4;
+                            case OperandKind.BC:
+                                seq.Bytes = 17389u | (parm.FirstValue & 255u) << 16 | (parm.FirstValue & 65280u) << 16;
+                                seq.Length = 4;
                                 return seq;
-                            case OperandKind.i:
-                                seq.A = 21485u | (parm.lo & 255u) << 16 | (parm.lo & 65280u) << 16;
-                                seq.lq = 4;
+                            case OperandKind.DE:
+                                seq.Bytes = 21485u | (parm.FirstValue & 255u) << 16 | (parm.FirstValue & 65280u) << 16;
+                                seq.Length = 4;
                                 return seq;
-                            case OperandKind.J:
-                                seq.A = 34u | (parm.lo & 255u) << 8 | (parm.lo & 65280u) << 8;
-                                seq.lq = 3;
+                            case OperandKind.HL:
+                                seq.Bytes = 34u | (parm.FirstValue & 255u) << 8 | (parm.FirstValue & 65280u) << 8;
+                                seq.Length = 3;
                                 return seq;
-                            case OperandKind.N:
-                                seq.A = 29677u | (parm.lo & 255u) << 16 | (parm.lo & 65280u) << 16;
-                                seq.lq = 4;
+                            case OperandKind.SP:
+                                seq.Bytes = 29677u | (parm.FirstValue & 255u) << 16 | (parm.FirstValue & 65280u) << 16;
+                                seq.Length = 4;
                                 return seq;
-                            case OperandKind.j:
-                                seq.A = 8925u | (parm.lo & 255u) << 16 | (parm.lo & 65280u) << 16;
-                                seq.lq = 4;
+                            case OperandKind.IX:
+                                seq.Bytes = 8925u | (parm.FirstValue & 255u) << 16 | (parm.FirstValue & 65280u) << 16;
+                                seq.Length = 4;
                                 return seq;
-                            case OperandKind.K:
-                                seq.A = 8957u | (parm.lo & 255u) << 16 | (parm.lo & 65280u) << 16;
-                                seq.lq = 4;
+                            case OperandKind.IY:
+                                seq.Bytes = 8957u | (parm.FirstValue & 255u) << 16 | (parm.FirstValue & 65280u) << 16;
+                                seq.Length = 4;
                                 return seq;
                         }
                         break;
@@ -752,8 +752,8 @@ namespace App {
             // Reached by a zero table entry, an unmatched switch case or an unlisted first kind; A
             // is reset to 0 so no partial code is returned.
             Logger.Print(new object[] { StringStore.StringTable.GetString569() });
-            seq.A = 0u;
-            seq.lq = -1;
+            seq.Bytes = 0u;
+            seq.Length = -1;
             return seq;
         }
 
@@ -762,54 +762,54 @@ namespace App {
         /// and no operand values. Swapping the two operands of any pair does not match and logs an
         /// error.
         /// </summary>
-        private N EncodeExchange() {
-            N seq = new N();
-            seq.A = 0u;
-            seq.lq = 0;
-            m parm = this.ParseOperandPair();
-            seq.lq = -1;
-            if (parm.A == OperandKind.h && parm.a == OperandKind.h) {
-                seq.A = 8u;
-                seq.lq = 1;
-            } else if (parm.A == OperandKind.i && parm.a == OperandKind.J) {
-                seq.A = 235u;
-                seq.lq = 1;
-            } else if (parm.A == OperandKind.n && parm.a == OperandKind.J) {
-                seq.A = 227u;
-                seq.lq = 1;
-            } else if (parm.A == OperandKind.n && parm.a == OperandKind.j) {
-                seq.A = 58333u;
-                seq.lq = 2;
-            } else if (parm.A == OperandKind.n && parm.a == OperandKind.K) {
-                seq.A = 58365u;
-                seq.lq = 2;
+        private MachineCode EncodeExchange() {
+            MachineCode seq = new MachineCode();
+            seq.Bytes = 0u;
+            seq.Length = 0;
+            OperandPair parm = this.ParseOperandPair();
+            seq.Length = -1;
+            if (parm.First == OperandKind.AF && parm.Second == OperandKind.AF) {
+                seq.Bytes = 8u;
+                seq.Length = 1;
+            } else if (parm.First == OperandKind.DE && parm.Second == OperandKind.HL) {
+                seq.Bytes = 235u;
+                seq.Length = 1;
+            } else if (parm.First == OperandKind.IndirectSP && parm.Second == OperandKind.HL) {
+                seq.Bytes = 227u;
+                seq.Length = 1;
+            } else if (parm.First == OperandKind.IndirectSP && parm.Second == OperandKind.IX) {
+                seq.Bytes = 58333u;
+                seq.Length = 2;
+            } else if (parm.First == OperandKind.IndirectSP && parm.Second == OperandKind.IY) {
+                seq.Bytes = 58365u;
+                seq.Length = 2;
             } else {
                 Logger.Print(new object[] { StringStore.StringTable.GetString570() });
-                seq.lq = -1;
+                seq.Length = -1;
             }
             return seq;
         }
 
         /// <summary>
         /// Encodes a relative branch to a single immediate target. The offset is the target minus
-        /// EngineState.Limit + 2, the address just past this two-byte instruction, and the target
+        /// EngineState.Address + 2, the address just past this two-byte instruction, and the target
         /// has already been cut to 16 bits by ParseOperand.
         /// </summary>
-        private N EncodeDjnz() {
-            N seq = new N();
-            seq.A = 0u;
+        private MachineCode EncodeDjnz() {
+            MachineCode seq = new MachineCode();
+            seq.Bytes = 0u;
             int start = EngineState.Context.LineNumber;
-            seq.lq = 0;
-            m parm = this.ParseOperandPair();
-            seq.lq = -1;
-            if (parm.A == OperandKind.O) {
+            seq.Length = 0;
+            OperandPair parm = this.ParseOperandPair();
+            seq.Length = -1;
+            if (parm.First == OperandKind.Immediate) {
                 // Example: with Limit 0x8000 (32768), target 0x8010 (32784) gives 32784 - 32770 =
                 // 14, and target 0x7FF0 gives -18.
-                int offset = parm.lo - (EngineState.Limit + 2);
-                // The -128..127 range is enforced only when EngineState.Phase is 2; with any other
+                int offset = parm.FirstValue - (EngineState.Address + 2);
+                // The -128..127 range is enforced only when EngineState.Pass is 2; with any other
                 // Phase an out-of-range offset is truncated to eight bits below.
                 if (offset < -128 || offset > 127) {
-                    if (EngineState.Phase == 2) {
+                    if (EngineState.Pass == 2) {
                         // LineNumber is set back to its value from before the operand for the duration of
                         // Logger.Print and then restored, so processing continues from where
                         // parsing stopped.
@@ -822,8 +822,8 @@ namespace App {
                 }
                 // The offset keeps its low eight bits in byte 1: -18 & 255 is 238, so the result
                 // is 0xEE10, emitted as 0x10, 0xEE.
-                seq.A = (uint)(16 | (offset & 255) << 8);
-                seq.lq = 2;
+                seq.Bytes = (uint)(16 | (offset & 255) << 8);
+                seq.Length = 2;
             } else {
                 // A non-immediate operand, including one that ParseOperand already reported, logs
                 // this further message using the same LineNumber save and restore.
@@ -838,40 +838,40 @@ namespace App {
         /// <summary>
         /// Encodes a relative jump with an optional condition. A condition token picks the base
         /// code and must be followed by a comma. The target must then start with a d or Identifier token and
-        /// is turned into an offset from EngineState.Limit + 2, as in EncodeDjnz.
+        /// is turned into an offset from EngineState.Address + 2, as in EncodeDjnz.
         /// </summary>
-        private N EncodeJr() {
+        private MachineCode EncodeJr() {
             bool conditional = false;
-            N seq = new N();
-            seq.A = 0u;
-            seq.lq = -1;
+            MachineCode seq = new MachineCode();
+            seq.Bytes = 0u;
+            seq.Length = -1;
             int start = EngineState.Context.LineNumber;
             // Four tokens act as conditions, with bases 56, 48, 40 and 32. For any other token,
             // Context.UngetToken() is called and the unconditional base 24 is used.
             TokenKind token = EngineState.Context.NextToken();
             switch (token) {
-                case TokenKind.du:
-                    seq.A = 56u;
+                case TokenKind.RegisterC:
+                    seq.Bytes = 56u;
                     conditional = true;
                     break;
-                case TokenKind.Ea:
-                    seq.A = 48u;
+                case TokenKind.ConditionNC:
+                    seq.Bytes = 48u;
                     conditional = true;
                     break;
-                case TokenKind.EB:
-                    seq.A = 40u;
+                case TokenKind.ConditionZ:
+                    seq.Bytes = 40u;
                     conditional = true;
                     break;
-                case TokenKind.EA:
-                    seq.A = 32u;
+                case TokenKind.ConditionNZ:
+                    seq.Bytes = 32u;
                     conditional = true;
                     break;
                 default:
                     EngineState.Context.UngetToken();
-                    seq.A = 24u;
+                    seq.Bytes = 24u;
                     break;
             }
-            // A condition with no comma after it is an error; lq is still -1 here, so nothing is
+            // A condition with no comma after it is an error; Length is still -1 here, so nothing is
             // emitted.
             if (conditional && !EngineState.Context.Accept(',')) {
                 int end = EngineState.Context.LineNumber;
@@ -884,12 +884,12 @@ namespace App {
             // The target is taken from Context.Evaluate(false) directly rather than through ParseOperand,
             // so it is not cut to 16 bits before the subtraction; the long difference is then cast
             // to int.
-            if (token == TokenKind.d || token == TokenKind.Identifier) {
+            if (token == TokenKind.Number || token == TokenKind.Identifier) {
                 EngineState.Context.UngetToken();
-                int offset = (int)(EngineState.Context.Evaluate(false) - (EngineState.Limit + 2));
-                // As in EncodeDjnz, the range check applies only when EngineState.Phase is 2.
+                int offset = (int)(EngineState.Context.Evaluate(false) - (EngineState.Address + 2));
+                // As in EncodeDjnz, the range check applies only when EngineState.Pass is 2.
                 // Example: Limit 100 and target 90 give 90 - 102 = -12, stored as 244 in byte 1.
-                if (EngineState.Phase == 2) {
+                if (EngineState.Pass == 2) {
                     if (offset > 127 || offset < -128) {
                         int end = EngineState.Context.LineNumber;
                         EngineState.Context.LineNumber = start;
@@ -900,8 +900,8 @@ namespace App {
                 }
                 // The offset is ORed into byte 1 on top of the base already chosen, so conditional
                 // and plain jumps share this path.
-                seq.A |= (uint)((offset & 255) << 8);
-                seq.lq = 2;
+                seq.Bytes |= (uint)((offset & 255) << 8);
+                seq.Length = 2;
             } else {
                 int end = EngineState.Context.LineNumber;
                 EngineState.Context.LineNumber = start;
@@ -913,49 +913,49 @@ namespace App {
 
         /// <summary>
         /// Single-operand increment. A second operand is rejected, then incOpcodes is indexed by
-        /// the first kind. Zero entries are either the displacement kinds M and m, built from lo,
+        /// the first kind. Zero entries are either the displacement kinds M and m, built from FirstValue,
         /// or errors.
         /// </summary>
-        private N EncodeInc() {
-            N seq = new N();
-            m parm = this.ParseOperandPair();
-            seq.A = 0u;
-            seq.lq = -1;
-            if (parm.a != OperandKind.A) {
+        private MachineCode EncodeInc() {
+            MachineCode seq = new MachineCode();
+            OperandPair parm = this.ParseOperandPair();
+            seq.Bytes = 0u;
+            seq.Length = -1;
+            if (parm.Second != OperandKind.None) {
                 Logger.Print(new object[] { StringStore.StringTable.GetString576() });
-                seq.A = 0u;
-                seq.lq = -1;
+                seq.Bytes = 0u;
+                seq.Length = -1;
                 return seq;
             }
             // Example: first kind 1 reads incOpcodes[1] = 4, one byte; kind 9 reads 11485
             // (0x2CDD), whose nonzero high byte makes it two bytes.
-            if (parm.A == OperandKind.p) return seq;
-            uint code = incOpcodes[(int)parm.A];
+            if (parm.First == OperandKind.Error) return seq;
+            uint code = incOpcodes[(int)parm.First];
             if (code == 0u) {
-                switch (parm.A) {
-                    case OperandKind.M:
-                        // 13533 is 0x34DD, and the displacement from lo fills byte 2, so
+                switch (parm.First) {
+                    case OperandKind.IndexedIX:
+                        // 13533 is 0x34DD, and the displacement from FirstValue fills byte 2, so
                         // displacement 0xFE gives 0xFE34DD.
-                        seq.A = 13533u | (parm.lo & 255u) << 16;
-                        seq.lq = 3;
+                        seq.Bytes = 13533u | (parm.FirstValue & 255u) << 16;
+                        seq.Length = 3;
                         break;
-                    case OperandKind.m:
-                        seq.A = 13565u | (parm.lo & 255u) << 16;
-                        seq.lq = 3;
+                    case OperandKind.IndexedIY:
+                        seq.Bytes = 13565u | (parm.FirstValue & 255u) << 16;
+                        seq.Length = 3;
                         break;
                     default:
                         Logger.Print(new object[] { StringStore.StringTable.GetString577() });
-                        seq.lq = -1;
+                        seq.Length = -1;
                         break;
                 }
                 return seq;
             }
             // The cast to ushort keeps the two low bytes; no entry in incOpcodes is longer than
             // two bytes.
-            seq.A = (ushort)code;
-            seq.lq = 1;
+            seq.Bytes = (ushort)code;
+            seq.Length = 1;
             if ((code & 65280u) != 0u) {
-                seq.lq = 2;
+                seq.Length = 2;
             }
             return seq;
         }
@@ -965,39 +965,39 @@ namespace App {
         /// and 13821, with the same rules for a second operand, zero entries and one- versus
         /// two-byte codes.
         /// </summary>
-        private N EncodeDec() {
-            N seq = new N();
-            m parm = this.ParseOperandPair();
-            seq.lq = -1;
-            seq.A = 0u;
-            if (parm.a != OperandKind.A) {
+        private MachineCode EncodeDec() {
+            MachineCode seq = new MachineCode();
+            OperandPair parm = this.ParseOperandPair();
+            seq.Length = -1;
+            seq.Bytes = 0u;
+            if (parm.Second != OperandKind.None) {
                 Logger.Print(new object[] { StringStore.StringTable.GetString578() });
-                seq.lq = -1;
+                seq.Length = -1;
                 return seq;
             }
-            if (parm.A == OperandKind.p) return seq;
-            uint code = decOpcodes[(int)parm.A];
+            if (parm.First == OperandKind.Error) return seq;
+            uint code = decOpcodes[(int)parm.First];
             if (code == 0u) {
-                switch (parm.A) {
-                    case OperandKind.M:
-                        seq.A = 13789u | (parm.lo & 255u) << 16;
-                        seq.lq = 3;
+                switch (parm.First) {
+                    case OperandKind.IndexedIX:
+                        seq.Bytes = 13789u | (parm.FirstValue & 255u) << 16;
+                        seq.Length = 3;
                         break;
-                    case OperandKind.m:
-                        seq.A = 13821u | (parm.lo & 255u) << 16;
-                        seq.lq = 3;
+                    case OperandKind.IndexedIY:
+                        seq.Bytes = 13821u | (parm.FirstValue & 255u) << 16;
+                        seq.Length = 3;
                         break;
                     default:
                         Logger.Print(new object[] { StringStore.StringTable.GetString579() });
-                        seq.lq = -1;
+                        seq.Length = -1;
                         break;
                 }
                 return seq;
             }
-            seq.A = code;
-            seq.lq = 1;
+            seq.Bytes = code;
+            seq.Length = 1;
             if ((code & 65280u) != 0u) {
-                seq.lq = 2;
+                seq.Length = 2;
             }
             return seq;
         }
@@ -1007,89 +1007,89 @@ namespace App {
         /// when EngineState.Sequence is nonzero, then a 29 by 29 table indexed by both kinds, and
         /// finally a displacement or immediate second operand after a first operand of kind a.
         /// </summary>
-        private N EncodeAdd() {
-            N seq = new N();
-            m parm = this.ParseOperandPair();
-            seq.lq = -1;
-            // A lone immediate uses the first operand's value lo as the byte after 198 (0xC6), so
+        private MachineCode EncodeAdd() {
+            MachineCode seq = new MachineCode();
+            OperandPair parm = this.ParseOperandPair();
+            seq.Length = -1;
+            // A lone immediate uses the first operand's value FirstValue as the byte after 198 (0xC6), so
             // 5 gives 0x05C6.
-            if (parm.A == OperandKind.O && parm.a == OperandKind.A) {
-                seq.A = 198u | (parm.lo & 255u) << 8;
-                seq.lq = 2;
+            if (parm.First == OperandKind.Immediate && parm.Second == OperandKind.None) {
+                seq.Bytes = 198u | (parm.FirstValue & 255u) << 8;
+                seq.Length = 2;
                 return seq;
             }
             // These six pairs exist only when EngineState.Sequence is nonzero; with Sequence 0
             // they continue to the table lookup.
             if (EngineState.Sequence != 0) {
-                if (parm.A == OperandKind.J && parm.a == OperandKind.a) {
-                    seq.A = 12781u;
-                    seq.lq = 2;
+                if (parm.First == OperandKind.HL && parm.Second == OperandKind.A) {
+                    seq.Bytes = 12781u;
+                    seq.Length = 2;
                     return seq;
                 }
-                if (parm.A == OperandKind.i && parm.a == OperandKind.a) {
-                    seq.A = 13037u;
-                    seq.lq = 2;
+                if (parm.First == OperandKind.DE && parm.Second == OperandKind.A) {
+                    seq.Bytes = 13037u;
+                    seq.Length = 2;
                     return seq;
                 }
-                if (parm.A == OperandKind.I && parm.a == OperandKind.a) {
-                    seq.A = 13293u;
-                    seq.lq = 2;
+                if (parm.First == OperandKind.BC && parm.Second == OperandKind.A) {
+                    seq.Bytes = 13293u;
+                    seq.Length = 2;
                     return seq;
                 }
-                if (parm.A == OperandKind.J && parm.a == OperandKind.O) {
+                if (parm.First == OperandKind.HL && parm.Second == OperandKind.Immediate) {
                     // A 16-bit immediate from the second operand follows the two-byte base, low
                     // byte first: value 0x0100 with 13549 (0x34ED) gives 0x010034ED.
-                    seq.A = 13549u | (parm.lp & 255u) << 16 | (parm.lp & 65280u) << 16;
-                    seq.lq = 4;
+                    seq.Bytes = 13549u | (parm.SecondValue & 255u) << 16 | (parm.SecondValue & 65280u) << 16;
+                    seq.Length = 4;
                     return seq;
                 }
-                if (parm.A == OperandKind.i && parm.a == OperandKind.O) {
-                    seq.A = 13805u | (parm.lp & 255u) << 16 | (parm.lp & 65280u) << 16;
-                    seq.lq = 4;
+                if (parm.First == OperandKind.DE && parm.Second == OperandKind.Immediate) {
+                    seq.Bytes = 13805u | (parm.SecondValue & 255u) << 16 | (parm.SecondValue & 65280u) << 16;
+                    seq.Length = 4;
                     return seq;
                 }
-                if (parm.A == OperandKind.I && parm.a == OperandKind.O) {
-                    seq.A = 14061u | (parm.lp & 255u) << 16 | (parm.lp & 65280u) << 16;
-                    seq.lq = 4;
+                if (parm.First == OperandKind.BC && parm.Second == OperandKind.Immediate) {
+                    seq.Bytes = 14061u | (parm.SecondValue & 255u) << 16 | (parm.SecondValue & 65280u) << 16;
+                    seq.Length = 4;
                     return seq;
                 }
             }
             // The table is skipped only for kind a with no second operand. Every other pair is
             // looked up at row first kind, column second kind.
-            if (parm.A != OperandKind.a || parm.a != OperandKind.A) {
+            if (parm.First != OperandKind.A || parm.Second != OperandKind.None) {
                 // Index is first * 29 + second; for example, kinds 0 and 22 give index 22, which
                 // holds 134, a one-byte code.
-                uint code = addOpcodes[(int)parm.A * 29 + (int)parm.a];
+                uint code = addOpcodes[(int)parm.First * 29 + (int)parm.Second];
                 if (code != 0u) {
-                    seq.A = code;
-                    seq.lq = 1;
+                    seq.Bytes = code;
+                    seq.Length = 1;
                     if ((code & 65280u) != 0u) {
-                        seq.lq = 2;
+                        seq.Length = 2;
                     }
                     return seq;
                 }
                 // If the table entry is zero and the first kind is a, the displacement and
-                // immediate forms take their value from the second operand's lp.
-                if (parm.A == OperandKind.a) {
-                    switch (parm.a) {
-                        case OperandKind.M:
-                            seq.A = 34525u | (parm.lp & 255u) << 16;
-                            seq.lq = 3;
+                // immediate forms take their value from the second operand's SecondValue.
+                if (parm.First == OperandKind.A) {
+                    switch (parm.Second) {
+                        case OperandKind.IndexedIX:
+                            seq.Bytes = 34525u | (parm.SecondValue & 255u) << 16;
+                            seq.Length = 3;
                             return seq;
-                        case OperandKind.m:
-                            seq.A = 34557u | (parm.lp & 255u) << 16;
-                            seq.lq = 3;
+                        case OperandKind.IndexedIY:
+                            seq.Bytes = 34557u | (parm.SecondValue & 255u) << 16;
+                            seq.Length = 3;
                             return seq;
-                        case OperandKind.O:
-                            seq.A = 198u | (parm.lp & 255u) << 8;
-                            seq.lq = 2;
+                        case OperandKind.Immediate:
+                            seq.Bytes = 198u | (parm.SecondValue & 255u) << 8;
+                            seq.Length = 2;
                             return seq;
                     }
                 }
             }
             Logger.Print(new object[] { StringStore.StringTable.GetString580() });
-            seq.A = 0u;
-            seq.lq = -1;
+            seq.Bytes = 0u;
+            seq.Length = -1;
             return seq;
         }
 
@@ -1098,45 +1098,45 @@ namespace App {
         /// then adcOpcodes at first * 29 + second, then displacement or immediate second operands
         /// after a first operand of kind a.
         /// </summary>
-        private N EncodeAdc() {
-            N seq = new N();
-            m parm = this.ParseOperandPair();
-            seq.lq = -1;
-            if (parm.A == OperandKind.O && parm.a == OperandKind.A) {
-                seq.A = 206u | (parm.lo & 255u) << 8;
-                seq.lq = 2;
+        private MachineCode EncodeAdc() {
+            MachineCode seq = new MachineCode();
+            OperandPair parm = this.ParseOperandPair();
+            seq.Length = -1;
+            if (parm.First == OperandKind.Immediate && parm.Second == OperandKind.None) {
+                seq.Bytes = 206u | (parm.FirstValue & 255u) << 8;
+                seq.Length = 2;
                 return seq;
             }
-            if (parm.A != OperandKind.a || parm.a != OperandKind.A) {
-                uint code = adcOpcodes[(int)parm.A * 29 + (int)parm.a];
+            if (parm.First != OperandKind.A || parm.Second != OperandKind.None) {
+                uint code = adcOpcodes[(int)parm.First * 29 + (int)parm.Second];
                 if (code != 0u) {
-                    seq.A = code;
-                    seq.lq = 1;
+                    seq.Bytes = code;
+                    seq.Length = 1;
                     if ((code & 65280u) != 0u) {
-                        seq.lq = 2;
+                        seq.Length = 2;
                     }
                     return seq;
                 }
-                if (parm.A == OperandKind.a) {
-                    switch (parm.a) {
-                        case OperandKind.M:
-                            seq.A = 36573u | (parm.lp & 255u) << 16;
-                            seq.lq = 3;
+                if (parm.First == OperandKind.A) {
+                    switch (parm.Second) {
+                        case OperandKind.IndexedIX:
+                            seq.Bytes = 36573u | (parm.SecondValue & 255u) << 16;
+                            seq.Length = 3;
                             return seq;
-                        case OperandKind.m:
-                            seq.A = 36605u | (parm.lp & 255u) << 16;
-                            seq.lq = 3;
+                        case OperandKind.IndexedIY:
+                            seq.Bytes = 36605u | (parm.SecondValue & 255u) << 16;
+                            seq.Length = 3;
                             return seq;
-                        case OperandKind.O:
-                            seq.A = 206u | (parm.lp & 255u) << 8;
-                            seq.lq = 2;
+                        case OperandKind.Immediate:
+                            seq.Bytes = 206u | (parm.SecondValue & 255u) << 8;
+                            seq.Length = 2;
                             return seq;
                     }
                 }
             }
             Logger.Print(new object[] { StringStore.StringTable.GetString581() });
-            seq.lq = -1;
-            seq.A = 0u;
+            seq.Length = -1;
+            seq.Bytes = 0u;
             return seq;
         }
 
@@ -1144,44 +1144,44 @@ namespace App {
         /// One-operand form only. A second operand is rejected first, and then the code comes from
         /// an immediate, the subOpcodes entry for the first kind, or a displacement form.
         /// </summary>
-        private N EncodeSub() {
-            N seq = new N();
-            m parm = this.ParseOperandPair();
-            seq.lq = -1;
-            seq.A = 0u;
-            if (parm.a != OperandKind.A) {
+        private MachineCode EncodeSub() {
+            MachineCode seq = new MachineCode();
+            OperandPair parm = this.ParseOperandPair();
+            seq.Length = -1;
+            seq.Bytes = 0u;
+            if (parm.Second != OperandKind.None) {
                 Logger.Print(new object[] { StringStore.StringTable.GetString582() });
-                seq.lq = -1;
+                seq.Length = -1;
                 return seq;
             }
-            // parm.a is already known to be OperandKind.A here, so only the first kind is tested;
+            // parm.Second is already known to be OperandKind.None here, so only the first kind is tested;
             // immediate 0x20 gives 0x20D6.
-            if (parm.A == OperandKind.O && parm.a == OperandKind.A) {
-                seq.A = 214u | (parm.lo & 255u) << 8;
-                seq.lq = 2;
+            if (parm.First == OperandKind.Immediate && parm.Second == OperandKind.None) {
+                seq.Bytes = 214u | (parm.FirstValue & 255u) << 8;
+                seq.Length = 2;
                 return seq;
             }
-            if (parm.A == OperandKind.p) return seq;
-            uint code = subOpcodes[(int)parm.A];
+            if (parm.First == OperandKind.Error) return seq;
+            uint code = subOpcodes[(int)parm.First];
             if (code == 0u) {
-                switch (parm.A) {
-                    case OperandKind.M:
-                        seq.A = 38621u | (parm.lo & 255u) << 16;
-                        seq.lq = 3;
+                switch (parm.First) {
+                    case OperandKind.IndexedIX:
+                        seq.Bytes = 38621u | (parm.FirstValue & 255u) << 16;
+                        seq.Length = 3;
                         return seq;
-                    case OperandKind.m:
-                        seq.A = 38653u | (parm.lo & 255u) << 16;
-                        seq.lq = 3;
+                    case OperandKind.IndexedIY:
+                        seq.Bytes = 38653u | (parm.FirstValue & 255u) << 16;
+                        seq.Length = 3;
                         return seq;
                 }
                 Logger.Print(new object[] { StringStore.StringTable.GetString583() });
-                seq.lq = -1;
+                seq.Length = -1;
                 return seq;
             }
-            seq.A = code;
-            seq.lq = 1;
+            seq.Bytes = code;
+            seq.Length = 1;
             if ((code & 65280u) != 0u) {
-                seq.lq = 2;
+                seq.Length = 2;
             }
             return seq;
         }
@@ -1192,108 +1192,108 @@ namespace App {
         /// four kinds with fixed two-byte codes. sbcOpcodes is indexed by the second kind, unlike
         /// the single-operand tables.
         /// </summary>
-        private N EncodeSbc() {
-            N seq = new N();
-            m parm = this.ParseOperandPair();
-            seq.A = 0u;
-            seq.lq = -1;
-            if (parm.A == OperandKind.O && parm.a == OperandKind.A) {
-                seq.A = 222u | (parm.lo & 255u) << 8;
-                seq.lq = 2;
+        private MachineCode EncodeSbc() {
+            MachineCode seq = new MachineCode();
+            OperandPair parm = this.ParseOperandPair();
+            seq.Bytes = 0u;
+            seq.Length = -1;
+            if (parm.First == OperandKind.Immediate && parm.Second == OperandKind.None) {
+                seq.Bytes = 222u | (parm.FirstValue & 255u) << 8;
+                seq.Length = 2;
                 return seq;
             }
-            // parm.a must not be the empty marker, so kind a on its own does not enter this branch
+            // parm.Second must not be the empty marker, so kind a on its own does not enter this branch
             // and ends at the error.
-            if (parm.A == OperandKind.a && parm.a != OperandKind.A) {
-                if (parm.a == OperandKind.p) return seq;
-                uint code = sbcOpcodes[(int)parm.a];
+            if (parm.First == OperandKind.A && parm.Second != OperandKind.None) {
+                if (parm.Second == OperandKind.Error) return seq;
+                uint code = sbcOpcodes[(int)parm.Second];
                 if (code != 0u) {
-                    seq.A = code;
-                    seq.lq = 1;
+                    seq.Bytes = code;
+                    seq.Length = 1;
                     if ((code & 65280u) != 0u) {
-                        seq.lq = 2;
+                        seq.Length = 2;
                     }
                     return seq;
                 }
-                switch (parm.a) {
-                    case OperandKind.M:
-                        seq.A = 40669u | (parm.lp & 255u) << 16;
-                        seq.lq = 3;
+                switch (parm.Second) {
+                    case OperandKind.IndexedIX:
+                        seq.Bytes = 40669u | (parm.SecondValue & 255u) << 16;
+                        seq.Length = 3;
                         return seq;
-                    case OperandKind.m:
-                        seq.A = 40701u | (parm.lp & 255u) << 16;
-                        seq.lq = 3;
+                    case OperandKind.IndexedIY:
+                        seq.Bytes = 40701u | (parm.SecondValue & 255u) << 16;
+                        seq.Length = 3;
                         return seq;
-                    case OperandKind.O:
-                        seq.A = 222u | (parm.lp & 255u) << 8;
-                        seq.lq = 2;
+                    case OperandKind.Immediate:
+                        seq.Bytes = 222u | (parm.SecondValue & 255u) << 8;
+                        seq.Length = 2;
                         return seq;
                 }
-            } else if (parm.A == OperandKind.J) {
-                switch (parm.a) {
-                    case OperandKind.I:
-                        seq.A = 17133u;
-                        seq.lq = 2;
+            } else if (parm.First == OperandKind.HL) {
+                switch (parm.Second) {
+                    case OperandKind.BC:
+                        seq.Bytes = 17133u;
+                        seq.Length = 2;
                         return seq;
-                    case OperandKind.i:
-                        seq.A = 21229u;
-                        seq.lq = 2;
+                    case OperandKind.DE:
+                        seq.Bytes = 21229u;
+                        seq.Length = 2;
                         return seq;
-                    case OperandKind.J:
-                        seq.A = 25325u;
-                        seq.lq = 2;
+                    case OperandKind.HL:
+                        seq.Bytes = 25325u;
+                        seq.Length = 2;
                         return seq;
-                    case OperandKind.N:
-                        seq.A = 29421u;
-                        seq.lq = 2;
+                    case OperandKind.SP:
+                        seq.Bytes = 29421u;
+                        seq.Length = 2;
                         return seq;
                 }
             }
             Logger.Print(new object[] { StringStore.StringTable.GetString584() });
-            seq.lq = -1;
+            seq.Length = -1;
             return seq;
         }
 
         /// <summary>
         /// andOpcodes is indexed by the first kind after any second operand is rejected. On a zero
-        /// entry, M and m take their displacement from lo, an immediate takes its low byte from lo,
+        /// entry, M and m take their displacement from FirstValue, an immediate takes its low byte from FirstValue,
         /// and anything else is an error.
         /// </summary>
-        private N EncodeAnd() {
-            N seq = new N();
-            m parm = this.ParseOperandPair();
-            seq.lq = -1;
-            seq.A = 0u;
-            if (parm.a != OperandKind.A) {
+        private MachineCode EncodeAnd() {
+            MachineCode seq = new MachineCode();
+            OperandPair parm = this.ParseOperandPair();
+            seq.Length = -1;
+            seq.Bytes = 0u;
+            if (parm.Second != OperandKind.None) {
                 Logger.Print(new object[] { StringStore.StringTable.GetString585() });
-                seq.lq = -1;
+                seq.Length = -1;
                 return seq;
             }
-            if (parm.A == OperandKind.p) return seq;
-            uint code = andOpcodes[(int)parm.A];
+            if (parm.First == OperandKind.Error) return seq;
+            uint code = andOpcodes[(int)parm.First];
             if (code == 0u) {
-                switch (parm.A) {
-                    case OperandKind.M:
-                        seq.A = 42717u | (parm.lo & 255u) << 16;
-                        seq.lq = 3;
+                switch (parm.First) {
+                    case OperandKind.IndexedIX:
+                        seq.Bytes = 42717u | (parm.FirstValue & 255u) << 16;
+                        seq.Length = 3;
                         return seq;
-                    case OperandKind.m:
-                        seq.A = 42749u | (parm.lo & 255u) << 16;
-                        seq.lq = 3;
+                    case OperandKind.IndexedIY:
+                        seq.Bytes = 42749u | (parm.FirstValue & 255u) << 16;
+                        seq.Length = 3;
                         return seq;
-                    case OperandKind.O:
-                        seq.A = 230u | (parm.lo & 255u) << 8;
-                        seq.lq = 2;
+                    case OperandKind.Immediate:
+                        seq.Bytes = 230u | (parm.FirstValue & 255u) << 8;
+                        seq.Length = 2;
                         return seq;
                 }
                 Logger.Print(new object[] { StringStore.StringTable.GetString586() });
-                seq.lq = -1;
+                seq.Length = -1;
                 return seq;
             }
-            seq.A = code;
-            seq.lq = 1;
+            seq.Bytes = code;
+            seq.Length = 1;
             if ((code & 65280u) != 0u) {
-                seq.lq = 2;
+                seq.Length = 2;
             }
             return seq;
         }
@@ -1302,41 +1302,41 @@ namespace App {
         /// Same shape as EncodeAnd, using xorOpcodes and its own bases; immediate 0x0F gives
         /// 0x0FEE.
         /// </summary>
-        private N EncodeXor() {
-            N seq = new N();
-            m parm = this.ParseOperandPair();
-            seq.lq = -1;
-            seq.A = 0u;
-            if (parm.a != OperandKind.A) {
+        private MachineCode EncodeXor() {
+            MachineCode seq = new MachineCode();
+            OperandPair parm = this.ParseOperandPair();
+            seq.Length = -1;
+            seq.Bytes = 0u;
+            if (parm.Second != OperandKind.None) {
                 Logger.Print(new object[] { StringStore.StringTable.GetString587() });
-                seq.lq = -1;
+                seq.Length = -1;
                 return seq;
             }
-            if (parm.A == OperandKind.p) return seq;
-            uint code = xorOpcodes[(int)parm.A];
+            if (parm.First == OperandKind.Error) return seq;
+            uint code = xorOpcodes[(int)parm.First];
             if (code == 0u) {
-                switch (parm.A) {
-                    case OperandKind.M:
-                        seq.A = 44765u | (parm.lo & 255u) << 16;
-                        seq.lq = 3;
+                switch (parm.First) {
+                    case OperandKind.IndexedIX:
+                        seq.Bytes = 44765u | (parm.FirstValue & 255u) << 16;
+                        seq.Length = 3;
                         return seq;
-                    case OperandKind.m:
-                        seq.A = 44797u | (parm.lo & 255u) << 16;
-                        seq.lq = 3;
+                    case OperandKind.IndexedIY:
+                        seq.Bytes = 44797u | (parm.FirstValue & 255u) << 16;
+                        seq.Length = 3;
                         return seq;
-                    case OperandKind.O:
-                        seq.A = 238u | (parm.lo & 255u) << 8;
-                        seq.lq = 2;
+                    case OperandKind.Immediate:
+                        seq.Bytes = 238u | (parm.FirstValue & 255u) << 8;
+                        seq.Length = 2;
                         return seq;
                 }
                 Logger.Print(new object[] { StringStore.StringTable.GetString588() });
-                seq.lq = -1;
+                seq.Length = -1;
                 return seq;
             }
-            seq.A = code;
-            seq.lq = 1;
+            seq.Bytes = code;
+            seq.Length = 1;
             if ((code & 65280u) != 0u) {
-                seq.lq = 2;
+                seq.Length = 2;
             }
             return seq;
         }
@@ -1344,41 +1344,41 @@ namespace App {
         /// <summary>
         /// Same shape as EncodeAnd, using orOpcodes; immediate 1 gives 0x01F6.
         /// </summary>
-        private N EncodeOr() {
-            N seq = new N();
-            m parm = this.ParseOperandPair();
-            seq.lq = -1;
-            seq.A = 0u;
-            if (parm.a != OperandKind.A) {
+        private MachineCode EncodeOr() {
+            MachineCode seq = new MachineCode();
+            OperandPair parm = this.ParseOperandPair();
+            seq.Length = -1;
+            seq.Bytes = 0u;
+            if (parm.Second != OperandKind.None) {
                 Logger.Print(new object[] { StringStore.StringTable.GetString589() });
-                seq.lq = -1;
+                seq.Length = -1;
                 return seq;
             }
-            if (parm.A == OperandKind.p) return seq;
-            uint code = orOpcodes[(int)parm.A];
+            if (parm.First == OperandKind.Error) return seq;
+            uint code = orOpcodes[(int)parm.First];
             if (code == 0u) {
-                switch (parm.A) {
-                    case OperandKind.M:
-                        seq.A = 46813u | (parm.lo & 255u) << 16;
-                        seq.lq = 3;
+                switch (parm.First) {
+                    case OperandKind.IndexedIX:
+                        seq.Bytes = 46813u | (parm.FirstValue & 255u) << 16;
+                        seq.Length = 3;
                         return seq;
-                    case OperandKind.m:
-                        seq.A = 46845u | (parm.lo & 255u) << 16;
-                        seq.lq = 3;
+                    case OperandKind.IndexedIY:
+                        seq.Bytes = 46845u | (parm.FirstValue & 255u) << 16;
+                        seq.Length = 3;
                         return seq;
-                    case OperandKind.O:
-                        seq.A = 246u | (parm.lo & 255u) << 8;
-                        seq.lq = 2;
+                    case OperandKind.Immediate:
+                        seq.Bytes = 246u | (parm.FirstValue & 255u) << 8;
+                        seq.Length = 2;
                         return seq;
                 }
                 Logger.Print(new object[] { StringStore.StringTable.GetString590() });
-                seq.lq = -1;
+                seq.Length = -1;
                 return seq;
             }
-            seq.A = code;
-            seq.lq = 1;
+            seq.Bytes = code;
+            seq.Length = 1;
             if ((code & 65280u) != 0u) {
-                seq.lq = 2;
+                seq.Length = 2;
             }
             return seq;
         }
@@ -1387,66 +1387,66 @@ namespace App {
         /// Like EncodeAnd, but with no check on the second operand: whatever ParseOperandPair
         /// placed in a is ignored, and only the first kind selects the code.
         /// </summary>
-        private N EncodeCp() {
-            N seq = new N();
-            m parm = this.ParseOperandPair();
-            seq.lq = -1;
-            seq.A = 0u;
-            if (parm.A == OperandKind.p) return seq;
-            uint code = cpOpcodes[(int)parm.A];
+        private MachineCode EncodeCp() {
+            MachineCode seq = new MachineCode();
+            OperandPair parm = this.ParseOperandPair();
+            seq.Length = -1;
+            seq.Bytes = 0u;
+            if (parm.First == OperandKind.Error) return seq;
+            uint code = cpOpcodes[(int)parm.First];
             if (code == 0u) {
-                switch (parm.A) {
-                    case OperandKind.M:
-                        seq.A = 48861u | (parm.lo & 255u) << 16;
-                        seq.lq = 3;
+                switch (parm.First) {
+                    case OperandKind.IndexedIX:
+                        seq.Bytes = 48861u | (parm.FirstValue & 255u) << 16;
+                        seq.Length = 3;
                         return seq;
-                    case OperandKind.m:
-                        seq.A = 48893u | (parm.lo & 255u) << 16;
-                        seq.lq = 3;
+                    case OperandKind.IndexedIY:
+                        seq.Bytes = 48893u | (parm.FirstValue & 255u) << 16;
+                        seq.Length = 3;
                         return seq;
-                    case OperandKind.O:
-                        seq.A = 254u | (parm.lo & 255u) << 8;
-                        seq.lq = 2;
+                    case OperandKind.Immediate:
+                        seq.Bytes = 254u | (parm.FirstValue & 255u) << 8;
+                        seq.Length = 2;
                         return seq;
                 }
                 Logger.Print(new object[] { StringStore.StringTable.GetString591() });
-                seq.lq = -1;
+                seq.Length = -1;
                 return seq;
             }
-            seq.A = code;
-            seq.lq = 1;
+            seq.Bytes = code;
+            seq.Length = 1;
             if ((code & 65280u) != 0u) {
-                seq.lq = 2;
+                seq.Length = 2;
             }
             return seq;
         }
 
         /// <summary>
         /// Looks up pushOpcodes by the first kind. A zero entry is valid only for an immediate,
-        /// which gives a four-byte code; any other zero entry logs an error and leaves lq at -1.
+        /// which gives a four-byte code; any other zero entry logs an error and leaves Length at -1.
         /// </summary>
-        private N EncodePush() {
-            N seq = new N();
-            m parm = this.ParseOperandPair();
-            seq.lq = -1;
-            seq.A = 0u;
-            if (parm.A == OperandKind.p) return seq;
-            uint code = pushOpcodes[(int)parm.A];
+        private MachineCode EncodePush() {
+            MachineCode seq = new MachineCode();
+            OperandPair parm = this.ParseOperandPair();
+            seq.Length = -1;
+            seq.Bytes = 0u;
+            if (parm.First == OperandKind.Error) return seq;
+            uint code = pushOpcodes[(int)parm.First];
             if (code == 0u) {
-                if (parm.A == OperandKind.O) {
+                if (parm.First == OperandKind.Immediate) {
                     // This immediate is packed high byte first: 0x1234 with base 35565 (0x8AED)
                     // gives 0x34128AED, emitted as 0xED, 0x8A, 0x12, 0x34. That is the reverse of
                     // the order used for the other 16-bit operands in this file.
-                    seq.A = 35565u | (parm.lo & 255u) << 24 | (parm.lo & 65280u) << 8;
-                    seq.lq = 4;
+                    seq.Bytes = 35565u | (parm.FirstValue & 255u) << 24 | (parm.FirstValue & 65280u) << 8;
+                    seq.Length = 4;
                     return seq;
                 }
                 Logger.Print(new object[] { StringStore.StringTable.GetString592() });
             } else {
-                seq.A = code;
-                seq.lq = 1;
+                seq.Bytes = code;
+                seq.Length = 1;
                 if ((code & 65280u) != 0u) {
-                    seq.lq = 2;
+                    seq.Length = 2;
                 }
             }
             return seq;
@@ -1456,20 +1456,20 @@ namespace App {
         /// Table lookup only: popOpcodes by first kind, one or two bytes depending on the high
         /// byte, and an error for a zero entry.
         /// </summary>
-        private N EncodePop() {
-            N seq = new N();
-            m parm = this.ParseOperandPair();
-            seq.lq = -1;
-            seq.A = 0u;
-            if (parm.A == OperandKind.p) return seq;
-            uint code = popOpcodes[(int)parm.A];
+        private MachineCode EncodePop() {
+            MachineCode seq = new MachineCode();
+            OperandPair parm = this.ParseOperandPair();
+            seq.Length = -1;
+            seq.Bytes = 0u;
+            if (parm.First == OperandKind.Error) return seq;
+            uint code = popOpcodes[(int)parm.First];
             if (code == 0u) {
                 Logger.Print(new object[] { StringStore.StringTable.GetString593() });
             } else {
-                seq.A = code;
-                seq.lq = 1;
+                seq.Bytes = code;
+                seq.Length = 1;
                 if ((code & 65280u) != 0u) {
-                    seq.lq = 2;
+                    seq.Length = 2;
                 }
             }
             return seq;
@@ -1480,58 +1480,58 @@ namespace App {
         /// tokens. If LineNumber changes across the Context.NextToken() call, Context.UngetToken() is called and the single
         /// byte 201 is returned without examining the token.
         /// </summary>
-        private N EncodeRet() {
-            N seq = new N();
-            seq.lq = -1;
-            seq.A = 0u;
+        private MachineCode EncodeRet() {
+            MachineCode seq = new MachineCode();
+            seq.Length = -1;
+            seq.Bytes = 0u;
             int start = EngineState.Context.LineNumber;
             TokenKind token = EngineState.Context.NextToken();
             if (EngineState.Context.LineNumber != start) {
                 EngineState.Context.UngetToken();
-                seq.A = 201u;
-                seq.lq = 1;
+                seq.Bytes = 201u;
+                seq.Length = 1;
                 return seq;
             }
             // Each condition token maps to one of the eight single-byte codes from 192 to 248 in
             // steps of 8.
             switch (token) {
-                case TokenKind.EA:
-                    seq.A = 192u;
-                    seq.lq = 1;
+                case TokenKind.ConditionNZ:
+                    seq.Bytes = 192u;
+                    seq.Length = 1;
                     return seq;
-                case TokenKind.EB:
-                    seq.A = 200u;
-                    seq.lq = 1;
+                case TokenKind.ConditionZ:
+                    seq.Bytes = 200u;
+                    seq.Length = 1;
                     return seq;
-                case TokenKind.Ea:
-                    seq.A = 208u;
-                    seq.lq = 1;
+                case TokenKind.ConditionNC:
+                    seq.Bytes = 208u;
+                    seq.Length = 1;
                     return seq;
-                case TokenKind.du:
-                    seq.A = 216u;
-                    seq.lq = 1;
+                case TokenKind.RegisterC:
+                    seq.Bytes = 216u;
+                    seq.Length = 1;
                     return seq;
-                case TokenKind.Eb:
-                    seq.A = 232u;
-                    seq.lq = 1;
+                case TokenKind.ConditionPE:
+                    seq.Bytes = 232u;
+                    seq.Length = 1;
                     return seq;
-                case TokenKind.EC:
-                    seq.A = 224u;
-                    seq.lq = 1;
+                case TokenKind.ConditionPO:
+                    seq.Bytes = 224u;
+                    seq.Length = 1;
                     return seq;
-                case TokenKind.Ec:
-                    seq.A = 240u;
-                    seq.lq = 1;
+                case TokenKind.ConditionP:
+                    seq.Bytes = 240u;
+                    seq.Length = 1;
                     return seq;
-                case TokenKind.ED:
-                    seq.A = 248u;
-                    seq.lq = 1;
+                case TokenKind.ConditionM:
+                    seq.Bytes = 248u;
+                    seq.Length = 1;
                     return seq;
             }
             // An unrecognised token with LineNumber unchanged calls Context.UngetToken() and logs an error.
             EngineState.Context.UngetToken();
             Logger.Print(new object[] { StringStore.StringTable.GetString594() });
-            seq.lq = -1;
+            seq.Length = -1;
             return seq;
         }
 
@@ -1540,47 +1540,47 @@ namespace App {
         /// and target. A d or Identifier token starts the absolute form; otherwise a true Context.Accept(',')
         /// selects the conditional form and a false one the bracketed form.
         /// </summary>
-        private N EncodeJp() {
-            N seq = new N();
-            seq.lq = -1;
-            seq.A = 0u;
+        private MachineCode EncodeJp() {
+            MachineCode seq = new MachineCode();
+            seq.Length = -1;
+            seq.Bytes = 0u;
             TokenKind token = EngineState.Context.NextToken();
-            if (token == TokenKind.d || token == TokenKind.Identifier) {
+            if (token == TokenKind.Number || token == TokenKind.Identifier) {
                 EngineState.Context.UngetToken();
                 long address = EngineState.Context.Evaluate(false);
                 // Only the low 16 bits of the long are used: address 0x1234 gives 195 | 0x3400 |
                 // 0x120000 = 0x1234C3, emitted as 0xC3, 0x34, 0x12.
-                seq.A = 195u | (uint)((address & 255L) << 8) | (uint)((address & 65280L) << 8);
-                seq.lq = 3;
+                seq.Bytes = 195u | (uint)((address & 255L) << 8) | (uint)((address & 65280L) << 8);
+                seq.Length = 3;
                 return seq;
             }
             if (!EngineState.Context.Accept(',')) {
                 // Bracketed form: after token K, the inner token must be followed by a true
                 // Context.Accept(')'), and it picks a one- or two-byte code that carries no operand
                 // value.
-                if (token == TokenKind.K) {
+                if (token == TokenKind.LeftParen) {
                     TokenKind target = EngineState.Context.NextToken();
                     if (EngineState.Context.Accept(')')) {
                         switch (target) {
-                            case TokenKind.@do:
-                                seq.A = 233u;
-                                seq.lq = 1;
+                            case TokenKind.RegisterHL:
+                                seq.Bytes = 233u;
+                                seq.Length = 1;
                                 return seq;
-                            case TokenKind.dP:
-                                seq.A = 59869u;
-                                seq.lq = 2;
+                            case TokenKind.RegisterIX:
+                                seq.Bytes = 59869u;
+                                seq.Length = 2;
                                 // A second Context.Accept(')') call follows the two-byte forms; its
                                 // result is ignored, so the code is returned either way.
                                 EngineState.Context.Accept(')');
                                 return seq;
-                            case TokenKind.dp:
-                                seq.A = 59901u;
-                                seq.lq = 2;
+                            case TokenKind.RegisterIY:
+                                seq.Bytes = 59901u;
+                                seq.Length = 2;
                                 EngineState.Context.Accept(')');
                                 return seq;
-                            case TokenKind.du:
-                                seq.A = 39149u;
-                                seq.lq = 2;
+                            case TokenKind.RegisterC:
+                                seq.Bytes = 39149u;
+                                seq.Length = 2;
                                 EngineState.Context.Accept(')');
                                 return seq;
                         }
@@ -1592,37 +1592,37 @@ namespace App {
                 // packed low byte first as in the plain form.
                 long address = EngineState.Context.Evaluate(false);
                 switch (token) {
-                    case TokenKind.EA:
-                        seq.A = 194u | (uint)((address & 255L) << 8) | (uint)((address & 65280L) << 8);
-                        seq.lq = 3;
+                    case TokenKind.ConditionNZ:
+                        seq.Bytes = 194u | (uint)((address & 255L) << 8) | (uint)((address & 65280L) << 8);
+                        seq.Length = 3;
                         return seq;
-                    case TokenKind.EB:
-                        seq.A = 202u | (uint)((address & 255L) << 8) | (uint)((address & 65280L) << 8);
-                        seq.lq = 3;
+                    case TokenKind.ConditionZ:
+                        seq.Bytes = 202u | (uint)((address & 255L) << 8) | (uint)((address & 65280L) << 8);
+                        seq.Length = 3;
                         return seq;
-                    case TokenKind.Ea:
-                        seq.A = 210u | (uint)((address & 255L) << 8) | (uint)((address & 65280L) << 8);
-                        seq.lq = 3;
+                    case TokenKind.ConditionNC:
+                        seq.Bytes = 210u | (uint)((address & 255L) << 8) | (uint)((address & 65280L) << 8);
+                        seq.Length = 3;
                         return seq;
-                    case TokenKind.du:
-                        seq.A = 218u | (uint)((address & 255L) << 8) | (uint)((address & 65280L) << 8);
-                        seq.lq = 3;
+                    case TokenKind.RegisterC:
+                        seq.Bytes = 218u | (uint)((address & 255L) << 8) | (uint)((address & 65280L) << 8);
+                        seq.Length = 3;
                         return seq;
-                    case TokenKind.Eb:
-                        seq.A = 234u | (uint)((address & 255L) << 8) | (uint)((address & 65280L) << 8);
-                        seq.lq = 3;
+                    case TokenKind.ConditionPE:
+                        seq.Bytes = 234u | (uint)((address & 255L) << 8) | (uint)((address & 65280L) << 8);
+                        seq.Length = 3;
                         return seq;
-                    case TokenKind.EC:
-                        seq.A = 226u | (uint)((address & 255L) << 8) | (uint)((address & 65280L) << 8);
-                        seq.lq = 3;
+                    case TokenKind.ConditionPO:
+                        seq.Bytes = 226u | (uint)((address & 255L) << 8) | (uint)((address & 65280L) << 8);
+                        seq.Length = 3;
                         return seq;
-                    case TokenKind.Ec:
-                        seq.A = 242u | (uint)((address & 255L) << 8) | (uint)((address & 65280L) << 8);
-                        seq.lq = 3;
+                    case TokenKind.ConditionP:
+                        seq.Bytes = 242u | (uint)((address & 255L) << 8) | (uint)((address & 65280L) << 8);
+                        seq.Length = 3;
                         return seq;
-                    case TokenKind.ED:
-                        seq.A = 250u | (uint)((address & 255L) << 8) | (uint)((address & 65280L) << 8);
-                        seq.lq = 3;
+                    case TokenKind.ConditionM:
+                        seq.Bytes = 250u | (uint)((address & 255L) << 8) | (uint)((address & 65280L) << 8);
+                        seq.Length = 3;
                         return seq;
                     default:
                         // An unknown condition calls Context.UngetToken() and falls through to the error.
@@ -1631,7 +1631,7 @@ namespace App {
                 }
             }
             Logger.Print(new object[] { StringStore.StringTable.GetString595() });
-            seq.lq = -1;
+            seq.Length = -1;
             return seq;
         }
 
@@ -1640,52 +1640,52 @@ namespace App {
         /// form and 196 to 252 for the conditions. There is no bracketed form, so everything else
         /// is an error.
         /// </summary>
-        private N EncodeCall() {
-            N seq = new N();
-            seq.lq = -1;
-            seq.A = 0u;
+        private MachineCode EncodeCall() {
+            MachineCode seq = new MachineCode();
+            seq.Length = -1;
+            seq.Bytes = 0u;
             TokenKind token = EngineState.Context.NextToken();
-            if (token == TokenKind.d || token == TokenKind.Identifier) {
+            if (token == TokenKind.Number || token == TokenKind.Identifier) {
                 EngineState.Context.UngetToken();
                 long address = EngineState.Context.Evaluate(false);
-                seq.A = 205u | (uint)((address & 255L) << 8) | (uint)((address & 65280L) << 8);
-                seq.lq = 3;
+                seq.Bytes = 205u | (uint)((address & 255L) << 8) | (uint)((address & 65280L) << 8);
+                seq.Length = 3;
                 return seq;
             }
             if (EngineState.Context.Accept(',')) {
                 long address = EngineState.Context.Evaluate(false);
                 switch (token) {
-                    case TokenKind.EA:
-                        seq.A = 196u | (uint)((address & 255L) << 8) | (uint)((address & 65280L) << 8);
-                        seq.lq = 3;
+                    case TokenKind.ConditionNZ:
+                        seq.Bytes = 196u | (uint)((address & 255L) << 8) | (uint)((address & 65280L) << 8);
+                        seq.Length = 3;
                         return seq;
-                    case TokenKind.EB:
-                        seq.A = 204u | (uint)((address & 255L) << 8) | (uint)((address & 65280L) << 8);
-                        seq.lq = 3;
+                    case TokenKind.ConditionZ:
+                        seq.Bytes = 204u | (uint)((address & 255L) << 8) | (uint)((address & 65280L) << 8);
+                        seq.Length = 3;
                         return seq;
-                    case TokenKind.Ea:
-                        seq.A = 212u | (uint)((address & 255L) << 8) | (uint)((address & 65280L) << 8);
-                        seq.lq = 3;
+                    case TokenKind.ConditionNC:
+                        seq.Bytes = 212u | (uint)((address & 255L) << 8) | (uint)((address & 65280L) << 8);
+                        seq.Length = 3;
                         return seq;
-                    case TokenKind.du:
-                        seq.A = 220u | (uint)((address & 255L) << 8) | (uint)((address & 65280L) << 8);
-                        seq.lq = 3;
+                    case TokenKind.RegisterC:
+                        seq.Bytes = 220u | (uint)((address & 255L) << 8) | (uint)((address & 65280L) << 8);
+                        seq.Length = 3;
                         return seq;
-                    case TokenKind.Eb:
-                        seq.A = 236u | (uint)((address & 255L) << 8) | (uint)((address & 65280L) << 8);
-                        seq.lq = 3;
+                    case TokenKind.ConditionPE:
+                        seq.Bytes = 236u | (uint)((address & 255L) << 8) | (uint)((address & 65280L) << 8);
+                        seq.Length = 3;
                         return seq;
-                    case TokenKind.EC:
-                        seq.A = 228u | (uint)((address & 255L) << 8) | (uint)((address & 65280L) << 8);
-                        seq.lq = 3;
+                    case TokenKind.ConditionPO:
+                        seq.Bytes = 228u | (uint)((address & 255L) << 8) | (uint)((address & 65280L) << 8);
+                        seq.Length = 3;
                         return seq;
-                    case TokenKind.Ec:
-                        seq.A = 244u | (uint)((address & 255L) << 8) | (uint)((address & 65280L) << 8);
-                        seq.lq = 3;
+                    case TokenKind.ConditionP:
+                        seq.Bytes = 244u | (uint)((address & 255L) << 8) | (uint)((address & 65280L) << 8);
+                        seq.Length = 3;
                         return seq;
-                    case TokenKind.ED:
-                        seq.A = 252u | (uint)((address & 255L) << 8) | (uint)((address & 65280L) << 8);
-                        seq.lq = 3;
+                    case TokenKind.ConditionM:
+                        seq.Bytes = 252u | (uint)((address & 255L) << 8) | (uint)((address & 65280L) << 8);
+                        seq.Length = 3;
                         return seq;
                     default:
                         EngineState.Context.UngetToken();
@@ -1693,7 +1693,7 @@ namespace App {
                 }
             }
             Logger.Print(new object[] { StringStore.StringTable.GetString596() });
-            seq.lq = -1;
+            seq.Length = -1;
             return seq;
         }
 
@@ -1701,40 +1701,40 @@ namespace App {
         /// Accepts only one of the eight multiples of 8 from 0 to 56; the one-byte code is 199 plus
         /// the value, so 24 gives 223.
         /// </summary>
-        private N EncodeRst() {
-            N seq = new N();
-            // lq starts at 1 so the matching cases only need to set A; the failure path resets it
+        private MachineCode EncodeRst() {
+            MachineCode seq = new MachineCode();
+            // Length starts at 1 so the matching cases only need to set A; the failure path resets it
             // to -1.
-            seq.lq = 1;
-            seq.A = 0u;
+            seq.Length = 1;
+            seq.Bytes = 0u;
             TokenKind token = EngineState.Context.NextToken();
-            if (token == TokenKind.d || token == TokenKind.Identifier) {
+            if (token == TokenKind.Number || token == TokenKind.Identifier) {
                 EngineState.Context.UngetToken();
                 long vector = EngineState.Context.Evaluate(false);
                 switch (vector) {
                     case 0L:
-                        seq.A = 199u;
+                        seq.Bytes = 199u;
                         return seq;
                     case 8L:
-                        seq.A = 207u;
+                        seq.Bytes = 207u;
                         return seq;
                     case 16L:
-                        seq.A = 215u;
+                        seq.Bytes = 215u;
                         return seq;
                     case 24L:
-                        seq.A = 223u;
+                        seq.Bytes = 223u;
                         return seq;
                     case 32L:
-                        seq.A = 231u;
+                        seq.Bytes = 231u;
                         return seq;
                     case 40L:
-                        seq.A = 239u;
+                        seq.Bytes = 239u;
                         return seq;
                     case 48L:
-                        seq.A = 247u;
+                        seq.Bytes = 247u;
                         return seq;
                     case 56L:
-                        seq.A = 255u;
+                        seq.Bytes = 255u;
                         return seq;
                 }
             } else {
@@ -1743,7 +1743,7 @@ namespace App {
                 EngineState.Context.UngetToken();
             }
             Logger.Print(new object[] { StringStore.StringTable.GetString597() });
-            seq.lq = -1;
+            seq.Length = -1;
             return seq;
         }
 
@@ -1752,52 +1752,52 @@ namespace App {
         /// register-source forms, and anything else is treated as a port expression for the
         /// two-byte immediate-port form.
         /// </summary>
-        private N EncodeOut() {
-            N seq = new N();
-            seq.lq = -1;
-            seq.A = 0u;
+        private MachineCode EncodeOut() {
+            MachineCode seq = new MachineCode();
+            seq.Length = -1;
+            seq.Bytes = 0u;
             if (EngineState.Context.Accept('(')) {
                 TokenKind token = EngineState.Context.NextToken();
-                if (token == TokenKind.du) {
+                if (token == TokenKind.RegisterC) {
                     // After ')' and ',' succeed, the source register token picks one fixed
                     // two-byte code; no operand value is encoded.
                     if (EngineState.Context.Accept(')') && EngineState.Context.Accept(',')) {
                         token = EngineState.Context.NextToken();
                         switch (token) {
-                            case TokenKind.aF:
-                                seq.A = 31213u;
-                                seq.lq = 2;
+                            case TokenKind.RegisterA:
+                                seq.Bytes = 31213u;
+                                seq.Length = 2;
                                 return seq;
-                            case TokenKind.dU:
-                                seq.A = 16877u;
-                                seq.lq = 2;
+                            case TokenKind.RegisterB:
+                                seq.Bytes = 16877u;
+                                seq.Length = 2;
                                 return seq;
-                            case TokenKind.du:
-                                seq.A = 18925u;
-                                seq.lq = 2;
+                            case TokenKind.RegisterC:
+                                seq.Bytes = 18925u;
+                                seq.Length = 2;
                                 return seq;
-                            case TokenKind.dV:
-                                seq.A = 20973u;
-                                seq.lq = 2;
+                            case TokenKind.RegisterD:
+                                seq.Bytes = 20973u;
+                                seq.Length = 2;
                                 return seq;
-                            case TokenKind.dv:
-                                seq.A = 23021u;
-                                seq.lq = 2;
+                            case TokenKind.RegisterE:
+                                seq.Bytes = 23021u;
+                                seq.Length = 2;
                                 return seq;
-                            case TokenKind.dW:
-                                seq.A = 25069u;
-                                seq.lq = 2;
+                            case TokenKind.RegisterH:
+                                seq.Bytes = 25069u;
+                                seq.Length = 2;
                                 return seq;
-                            case TokenKind.dw:
-                                seq.A = 27117u;
-                                seq.lq = 2;
+                            case TokenKind.RegisterL:
+                                seq.Bytes = 27117u;
+                                seq.Length = 2;
                                 return seq;
                         }
                     }
                 } else {
                     EngineState.Context.UngetToken();
                     long port = EngineState.Context.Evaluate(false);
-                    // Ports outside 0..255 log their own error and return with lq -1 before the
+                    // Ports outside 0..255 log their own error and return with Length -1 before the
                     // closing bracket is checked.
                     if (port < 0L || port > 255L) {
                         Logger.Print(new object[] { StringStore.StringTable.GetString598() });
@@ -1805,15 +1805,15 @@ namespace App {
                     }
                     // The source after the comma must be the aF token; port 0xFE gives 211 |
                     // 0xFE00 = 0xFED3.
-                    if (EngineState.Context.Accept(')') && EngineState.Context.Accept(',') && EngineState.Context.NextToken() == TokenKind.aF) {
-                        seq.A = 211u | (uint)(port << 8);
-                        seq.lq = 2;
+                    if (EngineState.Context.Accept(')') && EngineState.Context.Accept(',') && EngineState.Context.NextToken() == TokenKind.RegisterA) {
+                        seq.Bytes = 211u | (uint)(port << 8);
+                        seq.Length = 2;
                         return seq;
                     }
                 }
             }
             Logger.Print(new object[] { StringStore.StringTable.GetString599() });
-            seq.lq = -1;
+            seq.Length = -1;
             return seq;
         }
 
@@ -1822,42 +1822,42 @@ namespace App {
         /// bracket selects a two-byte code by destination; otherwise, for A only, a port expression
         /// closed by ')' produces 219 followed by the port byte.
         /// </summary>
-        private N EncodeIn() {
-            N seq = new N();
-            seq.lq = -1;
-            seq.A = 0u;
+        private MachineCode EncodeIn() {
+            MachineCode seq = new MachineCode();
+            seq.Length = -1;
+            seq.Bytes = 0u;
             TokenKind target = EngineState.Context.NextToken();
             if (EngineState.Context.Accept(',') && EngineState.Context.Accept('(')) {
-                if (EngineState.Context.NextToken() == TokenKind.du) {
+                if (EngineState.Context.NextToken() == TokenKind.RegisterC) {
                     if (EngineState.Context.Accept(')')) {
                         switch (target) {
-                            case TokenKind.aF:
-                                seq.A = 30957u;
-                                seq.lq = 2;
+                            case TokenKind.RegisterA:
+                                seq.Bytes = 30957u;
+                                seq.Length = 2;
                                 return seq;
-                            case TokenKind.dU:
-                                seq.A = 16621u;
-                                seq.lq = 2;
+                            case TokenKind.RegisterB:
+                                seq.Bytes = 16621u;
+                                seq.Length = 2;
                                 return seq;
-                            case TokenKind.du:
-                                seq.A = 18669u;
-                                seq.lq = 2;
+                            case TokenKind.RegisterC:
+                                seq.Bytes = 18669u;
+                                seq.Length = 2;
                                 return seq;
-                            case TokenKind.dV:
-                                seq.A = 20717u;
-                                seq.lq = 2;
+                            case TokenKind.RegisterD:
+                                seq.Bytes = 20717u;
+                                seq.Length = 2;
                                 return seq;
-                            case TokenKind.dv:
-                                seq.A = 22765u;
-                                seq.lq = 2;
+                            case TokenKind.RegisterE:
+                                seq.Bytes = 22765u;
+                                seq.Length = 2;
                                 return seq;
-                            case TokenKind.dW:
-                                seq.A = 24813u;
-                                seq.lq = 2;
+                            case TokenKind.RegisterH:
+                                seq.Bytes = 24813u;
+                                seq.Length = 2;
                                 return seq;
-                            case TokenKind.dw:
-                                seq.A = 26861u;
-                                seq.lq = 2;
+                            case TokenKind.RegisterL:
+                                seq.Bytes = 26861u;
+                                seq.Length = 2;
                                 return seq;
                         }
                     }
@@ -1867,41 +1867,41 @@ namespace App {
                     // bytes are emitted, so only the port's low eight bits reach the output; for
                     // example, 0x1FE emits 0xDB, 0xFE.
                     long port = EngineState.Context.Evaluate(false);
-                    if (EngineState.Context.Accept(')') && target == TokenKind.aF) {
-                        seq.A = 219u | (uint)(port << 8);
-                        seq.lq = 2;
+                    if (EngineState.Context.Accept(')') && target == TokenKind.RegisterA) {
+                        seq.Bytes = 219u | (uint)(port << 8);
+                        seq.Length = 2;
                         return seq;
                     }
                 }
             }
             Logger.Print(new object[] { StringStore.StringTable.GetString600() });
-            seq.lq = -1;
+            seq.Length = -1;
             return seq;
         }
 
         /// <summary>
         /// The single operand must be an immediate of 0, 1 or 2, each with its own two-byte code.
-        /// Anything else, including an operand that failed to parse, logs an error and returns lq
+        /// Anything else, including an operand that failed to parse, logs an error and returns Length
         /// -1.
         /// </summary>
-        private N EncodeInterruptMode() {
-            N seq = new N();
-            m parm = this.ParseOperandPair();
-            seq.lq = -1;
-            seq.A = 0u;
-            if (parm.A == OperandKind.O) {
-                switch (parm.lo) {
+        private MachineCode EncodeInterruptMode() {
+            MachineCode seq = new MachineCode();
+            OperandPair parm = this.ParseOperandPair();
+            seq.Length = -1;
+            seq.Bytes = 0u;
+            if (parm.First == OperandKind.Immediate) {
+                switch (parm.FirstValue) {
                     case 0:
-                        seq.A = 18157u;
-                        seq.lq = 2;
+                        seq.Bytes = 18157u;
+                        seq.Length = 2;
                         return seq;
                     case 1:
-                        seq.A = 22253u;
-                        seq.lq = 2;
+                        seq.Bytes = 22253u;
+                        seq.Length = 2;
                         return seq;
                     case 2:
-                        seq.A = 24301u;
-                        seq.lq = 2;
+                        seq.Bytes = 24301u;
+                        seq.Length = 2;
                         return seq;
                 }
             }
@@ -1913,56 +1913,56 @@ namespace App {
         /// Shared by the eight shift and rotate statements, each passing its own 29-entry table
         /// indexed by the first kind. Entries whose top byte is zero are emitted as two bytes.
         /// Entries with a nonzero top byte are four-byte displacement templates whose byte 2 is
-        /// zero, ready for the displacement from lo.
+        /// zero, ready for the displacement from FirstValue.
         /// </summary>
-        private N EncodeCbOperation(uint[] opcodes) {
-            N seq = new N();
-            m parm = this.ParseOperandPair();
-            seq.lq = -1;
-            seq.A = 0u;
-            if (parm.A == OperandKind.p) return seq;
-            uint code = opcodes[(int)parm.A];
+        private MachineCode EncodeCbOperation(uint[] opcodes) {
+            MachineCode seq = new MachineCode();
+            OperandPair parm = this.ParseOperandPair();
+            seq.Length = -1;
+            seq.Bytes = 0u;
+            if (parm.First == OperandKind.Error) return seq;
+            uint code = opcodes[(int)parm.First];
             if (code == 0u) {
                 Logger.Print(new object[] { StringStore.StringTable.GetString602() });
                 return seq;
             }
-            // lq is set to 2 for all other entries, e.g. 1995 (0x07CB) emits 0xCB, 0x07; only the
+            // Length is set to 2 for all other entries, e.g. 1995 (0x07CB) emits 0xCB, 0x07; only the
             // top-byte test below can raise it to 4.
-            seq.lq = 2;
-            seq.A = code;
+            seq.Length = 2;
+            seq.Bytes = code;
             // Example: rlcOpcodes[23] is 100715485, i.e. 0x0600CBDD; displacement 4 gives
             // 0x0604CBDD, emitted as 0xDD, 0xCB, 0x04, 0x06.
             if ((code & 4278190080u) != 0u) {
-                seq.A = code | (parm.lo & 255u) << 16;
-                seq.lq = 4;
+                seq.Bytes = code | (parm.FirstValue & 255u) << 16;
+                seq.Length = 4;
             }
             return seq;
         }
 
         /// <summary>
-        /// Shared by the three bit-number statements. The first operand's value lo is the bit
+        /// Shared by the three bit-number statements. The first operand's value FirstValue is the bit
         /// number and selects a 29-entry row; the second operand's kind selects the column, and its
-        /// value lp supplies any displacement.
+        /// value SecondValue supplies any displacement.
         /// </summary>
-        private N EncodeBitOperation(uint[] opcodes) {
-            N seq = new N();
-            m parm = this.ParseOperandPair();
-            seq.lq = -1;
-            seq.A = 0u;
+        private MachineCode EncodeBitOperation(uint[] opcodes) {
+            MachineCode seq = new MachineCode();
+            OperandPair parm = this.ParseOperandPair();
+            seq.Length = -1;
+            seq.Bytes = 0u;
             // Bit numbers above 7 give code 0 and the error, as do a missing or failed second operand
             // and negative values, which the
             // ushort cast in ParseOperand turns into large ones. Example: bit 3 with kind 22 reads
             // index 3 * 29 + 22 = 109 of the bit table, 24267 (0x5ECB), emitted as 0xCB, 0x5E.
-            uint code = parm.lo <= 7 && parm.a > OperandKind.A && parm.a < OperandKind.p ? opcodes[parm.lo * 29 + (int)parm.a] : 0u;
+            uint code = parm.FirstValue <= 7 && parm.Second > OperandKind.None && parm.Second < OperandKind.Error ? opcodes[parm.FirstValue * 29 + (int)parm.Second] : 0u;
             if (code == 0u) {
                 Logger.Print(new object[] { StringStore.StringTable.GetString602() });
                 return seq;
             }
-            seq.lq = 2;
-            seq.A = code;
+            seq.Length = 2;
+            seq.Bytes = code;
             if ((code & 4278190080u) != 0u) {
-                seq.A = code | (parm.lp & 255u) << 16;
-                seq.lq = 4;
+                seq.Bytes = code | (parm.SecondValue & 255u) << 16;
+                seq.Length = 4;
             }
             return seq;
         }
@@ -1972,35 +1972,35 @@ namespace App {
         /// register number. The second is either kind a, giving a three-byte form, or an immediate,
         /// giving a four-byte form with the register byte followed by the value byte.
         /// </summary>
-        private N EncodeNextReg() {
-            N seq = new N();
-            m parm = this.ParseOperandPair();
-            seq.lq = 3;
-            seq.A = 0u;
-            if (parm.A != OperandKind.O || (parm.a != OperandKind.a && parm.a != OperandKind.O)) {
+        private MachineCode EncodeNextReg() {
+            MachineCode seq = new MachineCode();
+            OperandPair parm = this.ParseOperandPair();
+            seq.Length = 3;
+            seq.Bytes = 0u;
+            if (parm.First != OperandKind.Immediate || (parm.Second != OperandKind.A && parm.Second != OperandKind.Immediate)) {
                 Logger.Print(new object[] { StringStore.StringTable.GetString603() });
-                seq.A = 37357u;
-                seq.lq = 3;
+                seq.Bytes = 37357u;
+                seq.Length = 3;
                 return seq;
             }
-            if (parm.a == OperandKind.a) {
+            if (parm.Second == OperandKind.A) {
                 // 37613 is 0x92ED, so register 7 gives 0x0792ED, emitted as 0xED, 0x92, 0x07.
-                seq.A = 37613u | (parm.lo & 255u) << 16;
-                seq.lq = 3;
+                seq.Bytes = 37613u | (parm.FirstValue & 255u) << 16;
+                seq.Length = 3;
                 return seq;
             }
-            // Register numbers or values above 255 are rejected only when EngineState.Phase is 2;
+            // Register numbers or values above 255 are rejected only when EngineState.Pass is 2;
             // otherwise each is cut to its low byte.
-            if (EngineState.Phase == 2) {
-                if (parm.lo > 255 || parm.lp > 255) {
+            if (EngineState.Pass == 2) {
+                if (parm.FirstValue > 255 || parm.SecondValue > 255) {
                     Logger.Print(new object[] { StringStore.StringTable.GetString604() });
                     return seq;
                 }
             }
             // Register 0x15 and value 0x80 with base 37357 (0x91ED) give 0x801591ED, emitted as
             // 0xED, 0x91, 0x15, 0x80.
-            seq.A = 37357u | (parm.lo & 255u) << 16 | (parm.lp & 255u) << 24;
-            seq.lq = 4;
+            seq.Bytes = 37357u | (parm.FirstValue & 255u) << 16 | (parm.SecondValue & 255u) << 24;
+            seq.Length = 4;
             return seq;
         }
 
@@ -2008,17 +2008,17 @@ namespace App {
         /// Accepts only a first operand of kind a and returns the fixed two-byte code 9453; the
         /// second operand is not checked.
         /// </summary>
-        private N EncodeMirror() {
-            m parm = this.ParseOperandPair();
-            N seq = new N();
-            seq.lq = 2;
-            if (parm.A != OperandKind.a) {
+        private MachineCode EncodeMirror() {
+            OperandPair parm = this.ParseOperandPair();
+            MachineCode seq = new MachineCode();
+            seq.Length = 2;
+            if (parm.First != OperandKind.A) {
                 Logger.Print(new object[] { StringStore.StringTable.GetString605() });
-                seq.A = 0u;
+                seq.Bytes = 0u;
                 return seq;
             }
-            seq.A = 9453u;
-            seq.lq = 2;
+            seq.Bytes = 9453u;
+            seq.Length = 2;
             return seq;
         }
 
@@ -2026,33 +2026,33 @@ namespace App {
         /// Takes an immediate whose low byte follows the two-byte base 10221 (0x27ED), so value
         /// 0x0F gives 0x0F27ED.
         /// </summary>
-        private N EncodeTest() {
-            N seq = new N();
-            m parm = this.ParseOperandPair();
-            seq.lq = 2;
-            if (parm.A != OperandKind.O) {
+        private MachineCode EncodeTest() {
+            MachineCode seq = new MachineCode();
+            OperandPair parm = this.ParseOperandPair();
+            seq.Length = 2;
+            if (parm.First != OperandKind.Immediate) {
                 Logger.Print(new object[] { StringStore.StringTable.GetString606() });
-                seq.A = 0u;
-                seq.lq = 3;
+                seq.Bytes = 0u;
+                seq.Length = 3;
                 return seq;
             }
-            seq.A = 10221u | (parm.lo & 255u) << 16;
-            seq.lq = 3;
+            seq.Bytes = 10221u | (parm.FirstValue & 255u) << 16;
+            seq.Length = 3;
             return seq;
         }
 
         /// <summary>
-        /// The caller places the statement's two-byte code in seq.A before calling. This method
+        /// The caller places the statement's two-byte code in seq.Bytes before calling. This method
         /// only checks that the operands are kinds i then B, clears A if they are not, and always
-        /// sets lq to 2.
+        /// sets Length to 2.
         /// </summary>
-        private N EncodeBarrelShift(N seq) {
-            seq.lq = 2;
-            m parm = this.ParseOperandPair();
-            if (parm.A != OperandKind.i || parm.a != OperandKind.B) {
+        private MachineCode EncodeBarrelShift(MachineCode seq) {
+            seq.Length = 2;
+            OperandPair parm = this.ParseOperandPair();
+            if (parm.First != OperandKind.DE || parm.Second != OperandKind.B) {
                 Logger.Print(new object[] { StringStore.StringTable.GetString607() });
-                seq.A = 0u;
-                seq.lq = 2;
+                seq.Bytes = 0u;
+                seq.Length = 2;
             }
             return seq;
         }
@@ -2063,357 +2063,357 @@ namespace App {
         /// EngineState.Sequence (or, for dG, EngineState.Sign) is nonzero; otherwise they break to
         /// the same error as an unlisted token.
         /// </summary>
-        private N EncodeStatement(TokenKind token) {
-            N seq = new N();
-            // The defaults give lq 0, which Emit skips just as it skips a failure.
-            seq.lq = 0;
-            seq.A = 0u;
+        private MachineCode EncodeStatement(TokenKind token) {
+            MachineCode seq = new MachineCode();
+            // The defaults give Length 0, which Emit skips just as it skips a failure.
+            seq.Length = 0;
+            seq.Bytes = 0u;
             switch (token) {
-                case TokenKind.Bu:
+                case TokenKind.Nop:
                     // The Bu token encodes to a single zero byte.
-                    seq.A = 0u;
-                    seq.lq = 1;
+                    seq.Bytes = 0u;
+                    seq.Length = 1;
                     return seq;
-                case TokenKind.cX:
+                case TokenKind.Ld:
                     return this.EncodeLoad();
-                case TokenKind.BQ:
+                case TokenKind.Inc:
                     return this.EncodeInc();
-                case TokenKind.BO:
+                case TokenKind.Dec:
                     return this.EncodeDec();
-                case TokenKind.cY:
+                case TokenKind.Ex:
                     return this.EncodeExchange();
-                case TokenKind.cz:
+                case TokenKind.Djnz:
                     return this.EncodeDjnz();
-                case TokenKind.Da:
+                case TokenKind.Jr:
                     return this.EncodeJr();
-                case TokenKind.cy:
+                case TokenKind.Add:
                     return this.EncodeAdd();
-                case TokenKind.BE:
+                case TokenKind.Adc:
                     return this.EncodeAdc();
-                case TokenKind.DE:
+                case TokenKind.Sub:
                     return this.EncodeSub();
-                case TokenKind.Bz:
+                case TokenKind.Sbc:
                     return this.EncodeSbc();
-                case TokenKind.Be:
+                case TokenKind.And:
                     return this.EncodeAnd();
-                case TokenKind.De:
+                case TokenKind.Xor:
                     return this.EncodeXor();
-                case TokenKind.DF:
+                case TokenKind.Or:
                     return this.EncodeOr();
-                case TokenKind.Df:
+                case TokenKind.Cp:
                     return this.EncodeCp();
-                case TokenKind.Dh:
+                case TokenKind.Ret:
                     return this.EncodeRet();
-                case TokenKind.Dg:
+                case TokenKind.Push:
                     return this.EncodePush();
-                case TokenKind.DG:
+                case TokenKind.Pop:
                     return this.EncodePop();
-                case TokenKind.DI:
+                case TokenKind.Jp:
                     return this.EncodeJp();
-                case TokenKind.Di:
+                case TokenKind.Call:
                     return this.EncodeCall();
-                case TokenKind.DH:
+                case TokenKind.Rst:
                     return this.EncodeRst();
-                case TokenKind.DJ:
+                case TokenKind.Out:
                     return this.EncodeOut();
-                case TokenKind.Dj:
+                case TokenKind.In:
                     return this.EncodeIn();
-                case TokenKind.Dq:
+                case TokenKind.Rlc:
                     // The shift and rotate tokens all use EncodeCbOperation and differ only in the
                     // table passed.
                     return this.EncodeCbOperation(rlcOpcodes);
-                case TokenKind.DQ:
+                case TokenKind.Rrc:
                     return this.EncodeCbOperation(rrcOpcodes);
-                case TokenKind.Dp:
+                case TokenKind.Rl:
                     return this.EncodeCbOperation(rlOpcodes);
-                case TokenKind.DP:
+                case TokenKind.Rr:
                     return this.EncodeCbOperation(rrOpcodes);
-                case TokenKind.Dn:
+                case TokenKind.Sla:
                     return this.EncodeCbOperation(slaOpcodes);
-                case TokenKind.DO:
+                case TokenKind.Sll:
                     return this.EncodeCbOperation(sllOpcodes);
-                case TokenKind.DN:
+                case TokenKind.Sra:
                     return this.EncodeCbOperation(sraOpcodes);
-                case TokenKind.Do:
+                case TokenKind.Srl:
                     return this.EncodeCbOperation(srlOpcodes);
-                case TokenKind.BH:
+                case TokenKind.Bit:
                     // The three bit-number tokens share EncodeBitOperation and differ only in
                     // their eight-row tables.
                     return this.EncodeBitOperation(bitOpcodes);
-                case TokenKind.DM:
+                case TokenKind.Res:
                     return this.EncodeBitOperation(resOpcodes);
                 case TokenKind.Set:
                     return this.EncodeBitOperation(setOpcodes);
-                case TokenKind.DW:
+                case TokenKind.Im:
                     return this.EncodeInterruptMode();
-                case TokenKind.Dr:
+                case TokenKind.Ind:
                     // Fixed two-byte codes are stored low byte first: 43757 is 0xAAED, emitted as
                     // 0xED, 0xAA.
-                    seq.A = 43757u;
-                    seq.lq = 2;
+                    seq.Bytes = 43757u;
+                    seq.Length = 2;
                     return seq;
-                case TokenKind.DS:
-                    seq.A = 47853u;
-                    seq.lq = 2;
+                case TokenKind.Indr:
+                    seq.Bytes = 47853u;
+                    seq.Length = 2;
                     return seq;
-                case TokenKind.Ds:
-                    seq.A = 41709u;
-                    seq.lq = 2;
+                case TokenKind.Ini:
+                    seq.Bytes = 41709u;
+                    seq.Length = 2;
                     return seq;
-                case TokenKind.DT:
-                    seq.A = 45805u;
-                    seq.lq = 2;
+                case TokenKind.Inir:
+                    seq.Bytes = 45805u;
+                    seq.Length = 2;
                     return seq;
-                case TokenKind.Dt:
-                    seq.A = 39u;
-                    seq.lq = 1;
+                case TokenKind.Daa:
+                    seq.Bytes = 39u;
+                    seq.Length = 1;
                     return seq;
-                case TokenKind.cx:
-                    seq.A = 7u;
-                    seq.lq = 1;
+                case TokenKind.Rlca:
+                    seq.Bytes = 7u;
+                    seq.Length = 1;
                     return seq;
-                case TokenKind.Dk:
-                    seq.A = 251u;
-                    seq.lq = 1;
+                case TokenKind.Ei:
+                    seq.Bytes = 251u;
+                    seq.Length = 1;
                     return seq;
-                case TokenKind.DL:
-                    seq.A = 243u;
-                    seq.lq = 1;
+                case TokenKind.Di:
+                    seq.Bytes = 243u;
+                    seq.Length = 1;
                     return seq;
-                case TokenKind.DK:
-                    seq.A = 217u;
-                    seq.lq = 1;
+                case TokenKind.Exx:
+                    seq.Bytes = 217u;
+                    seq.Length = 1;
                     return seq;
-                case TokenKind.Dd:
-                    seq.A = 118u;
-                    seq.lq = 1;
+                case TokenKind.Halt:
+                    seq.Bytes = 118u;
+                    seq.Length = 1;
                     return seq;
-                case TokenKind.cZ:
-                    seq.A = 15u;
-                    seq.lq = 1;
+                case TokenKind.Rrca:
+                    seq.Bytes = 15u;
+                    seq.Length = 1;
                     return seq;
-                case TokenKind.DA:
-                    seq.A = 23u;
-                    seq.lq = 1;
+                case TokenKind.Rla:
+                    seq.Bytes = 23u;
+                    seq.Length = 1;
                     return seq;
-                case TokenKind.DB:
-                    seq.A = 31u;
-                    seq.lq = 1;
+                case TokenKind.Rra:
+                    seq.Bytes = 31u;
+                    seq.Length = 1;
                     return seq;
-                case TokenKind.DC:
-                    seq.A = 47u;
-                    seq.lq = 1;
+                case TokenKind.Cpl:
+                    seq.Bytes = 47u;
+                    seq.Length = 1;
                     return seq;
-                case TokenKind.Dc:
-                    seq.A = 55u;
-                    seq.lq = 1;
+                case TokenKind.Scf:
+                    seq.Bytes = 55u;
+                    seq.Length = 1;
                     return seq;
-                case TokenKind.DD:
-                    seq.A = 63u;
-                    seq.lq = 1;
+                case TokenKind.Ccf:
+                    seq.Bytes = 63u;
+                    seq.Length = 1;
                     return seq;
-                case TokenKind.Du:
-                    seq.A = 19949u;
-                    seq.lq = 2;
+                case TokenKind.Reti:
+                    seq.Bytes = 19949u;
+                    seq.Length = 2;
                     return seq;
-                case TokenKind.DU:
-                    seq.A = 17901u;
-                    seq.lq = 2;
+                case TokenKind.Retn:
+                    seq.Bytes = 17901u;
+                    seq.Length = 2;
                     return seq;
-                case TokenKind.Dv:
-                    seq.A = 41965u;
-                    seq.lq = 2;
+                case TokenKind.Outi:
+                    seq.Bytes = 41965u;
+                    seq.Length = 2;
                     return seq;
-                case TokenKind.DV:
-                    seq.A = 44013u;
-                    seq.lq = 2;
+                case TokenKind.Outd:
+                    seq.Bytes = 44013u;
+                    seq.Length = 2;
                     return seq;
-                case TokenKind.Dw:
-                    seq.A = 43501u;
-                    seq.lq = 2;
+                case TokenKind.Cpd:
+                    seq.Bytes = 43501u;
+                    seq.Length = 2;
                     return seq;
-                case TokenKind.DX:
-                    seq.A = 47597u;
-                    seq.lq = 2;
+                case TokenKind.Cpdr:
+                    seq.Bytes = 47597u;
+                    seq.Length = 2;
                     return seq;
-                case TokenKind.Dx:
-                    seq.A = 41453u;
-                    seq.lq = 2;
+                case TokenKind.Cpi:
+                    seq.Bytes = 41453u;
+                    seq.Length = 2;
                     return seq;
-                case TokenKind.DY:
-                    seq.A = 45549u;
-                    seq.lq = 2;
+                case TokenKind.Cpir:
+                    seq.Bytes = 45549u;
+                    seq.Length = 2;
                     return seq;
-                case TokenKind.Dz:
-                    seq.A = 43245u;
-                    seq.lq = 2;
+                case TokenKind.Ldd:
+                    seq.Bytes = 43245u;
+                    seq.Length = 2;
                     return seq;
-                case TokenKind.DZ:
-                    seq.A = 47341u;
-                    seq.lq = 2;
+                case TokenKind.Lddr:
+                    seq.Bytes = 47341u;
+                    seq.Length = 2;
                     return seq;
-                case TokenKind.Dy:
-                    seq.A = 41197u;
-                    seq.lq = 2;
+                case TokenKind.Ldi:
+                    seq.Bytes = 41197u;
+                    seq.Length = 2;
                     return seq;
-                case TokenKind.DR:
-                    seq.A = 45293u;
-                    seq.lq = 2;
+                case TokenKind.Ldir:
+                    seq.Bytes = 45293u;
+                    seq.Length = 2;
                     return seq;
-                case TokenKind.dA:
-                    seq.A = 17645u;
-                    seq.lq = 2;
+                case TokenKind.Neg:
+                    seq.Bytes = 17645u;
+                    seq.Length = 2;
                     return seq;
-                case TokenKind.dd:
-                    seq.A = 48109u;
-                    seq.lq = 2;
+                case TokenKind.Otdr:
+                    seq.Bytes = 48109u;
+                    seq.Length = 2;
                     return seq;
-                case TokenKind.dE:
-                    seq.A = 46061u;
-                    seq.lq = 2;
+                case TokenKind.Otir:
+                    seq.Bytes = 46061u;
+                    seq.Length = 2;
                     return seq;
-                case TokenKind.de:
-                    seq.A = 28653u;
-                    seq.lq = 2;
+                case TokenKind.Rld:
+                    seq.Bytes = 28653u;
+                    seq.Length = 2;
                     return seq;
-                case TokenKind.dF:
-                    seq.A = 26605u;
-                    seq.lq = 2;
+                case TokenKind.Rrd:
+                    seq.Bytes = 26605u;
+                    seq.Length = 2;
                     return seq;
-                case TokenKind.da:
+                case TokenKind.Ldix:
                     if (EngineState.Sequence != 0) {
-                        seq.A = 42221u;
-                        seq.lq = 2;
+                        seq.Bytes = 42221u;
+                        seq.Length = 2;
                         return seq;
                     }
                     break;
-                case TokenKind.dB:
+                case TokenKind.Ldirx:
                     if (EngineState.Sequence != 0) {
-                        seq.A = 46317u;
-                        seq.lq = 2;
+                        seq.Bytes = 46317u;
+                        seq.Length = 2;
                         return seq;
                     }
                     break;
-                case TokenKind.db:
+                case TokenKind.Lddx:
                     if (EngineState.Sequence != 0) {
-                        seq.A = 44269u;
-                        seq.lq = 2;
+                        seq.Bytes = 44269u;
+                        seq.Length = 2;
                         return seq;
                     }
                     break;
-                case TokenKind.dC:
+                case TokenKind.Lddrx:
                     if (EngineState.Sequence != 0) {
-                        seq.A = 48365u;
-                        seq.lq = 2;
+                        seq.Bytes = 48365u;
+                        seq.Length = 2;
                         return seq;
                     }
                     break;
-                case TokenKind.dc:
+                case TokenKind.Ldpirx:
                     if (EngineState.Sequence != 0) {
-                        seq.A = 47085u;
-                        seq.lq = 2;
+                        seq.Bytes = 47085u;
+                        seq.Length = 2;
                         return seq;
                     }
                     break;
-                case TokenKind.dg:
+                case TokenKind.Mul:
                     if (EngineState.Sequence != 0) {
-                        seq.A = 12525u;
-                        seq.lq = 2;
+                        seq.Bytes = 12525u;
+                        seq.Length = 2;
                         return seq;
                     }
                     break;
-                case TokenKind.dG:
+                case TokenKind.NextReg:
                     if (EngineState.Sign != 0) {
                         return this.EncodeNextReg();
                     }
                     break;
-                case TokenKind.dH:
+                case TokenKind.SwapNib:
                     if (EngineState.Sequence != 0) {
-                        seq.A = 9197u;
-                        seq.lq = 2;
+                        seq.Bytes = 9197u;
+                        seq.Length = 2;
                         return seq;
                     }
                     break;
-                case TokenKind.df:
+                case TokenKind.OutInb:
                     if (EngineState.Sequence != 0) {
-                        seq.A = 37101u;
-                        seq.lq = 2;
+                        seq.Bytes = 37101u;
+                        seq.Length = 2;
                         return seq;
                     }
                     break;
-                case TokenKind.dh:
+                case TokenKind.PixelDn:
                     if (EngineState.Sequence != 0) {
-                        seq.A = 37869u;
-                        seq.lq = 2;
+                        seq.Bytes = 37869u;
+                        seq.Length = 2;
                         return seq;
                     }
                     break;
-                case TokenKind.dI:
+                case TokenKind.PixelAd:
                     if (EngineState.Sequence != 0) {
-                        seq.A = 38125u;
-                        seq.lq = 2;
+                        seq.Bytes = 38125u;
+                        seq.Length = 2;
                         return seq;
                     }
                     break;
-                case TokenKind.di:
+                case TokenKind.SetAE:
                     if (EngineState.Sequence != 0) {
-                        seq.A = 38381u;
-                        seq.lq = 2;
+                        seq.Bytes = 38381u;
+                        seq.Length = 2;
                         return seq;
                     }
                     break;
-                case TokenKind.dJ:
+                case TokenKind.Mirror:
                     if (EngineState.Sequence != 0) {
                         return this.EncodeMirror();
                     }
                     break;
-                case TokenKind.dj:
+                case TokenKind.Test:
                     if (EngineState.Sequence != 0) {
                         return this.EncodeTest();
                     }
                     break;
-                case TokenKind.dD:
+                case TokenKind.Ldws:
                     if (EngineState.Sequence != 0) {
-                        seq.A = 42477u;
-                        seq.lq = 2;
+                        seq.Bytes = 42477u;
+                        seq.Length = 2;
                         return seq;
                     }
                     break;
-                case TokenKind.dk:
+                case TokenKind.Bsla:
                     if (EngineState.Sequence != 0) {
                         // The code is stored before EncodeBarrelShift runs, so a passing operand
                         // check returns it unchanged.
-                        seq.A = 10477u;
+                        seq.Bytes = 10477u;
                         return this.EncodeBarrelShift(seq);
                     }
                     break;
-                case TokenKind.dL:
+                case TokenKind.Bsra:
                     if (EngineState.Sequence != 0) {
-                        seq.A = 10733u;
+                        seq.Bytes = 10733u;
                         return this.EncodeBarrelShift(seq);
                     }
                     break;
-                case TokenKind.dl:
+                case TokenKind.Bsrl:
                     if (EngineState.Sequence != 0) {
-                        seq.A = 10989u;
+                        seq.Bytes = 10989u;
                         return this.EncodeBarrelShift(seq);
                     }
                     break;
-                case TokenKind.dM:
+                case TokenKind.Bsrf:
                     if (EngineState.Sequence != 0) {
-                        seq.A = 11245u;
+                        seq.Bytes = 11245u;
                         return this.EncodeBarrelShift(seq);
                     }
                     break;
-                case TokenKind.dm:
+                case TokenKind.Brlc:
                     if (EngineState.Sequence != 0) {
-                        seq.A = 11501u;
+                        seq.Bytes = 11501u;
                         return this.EncodeBarrelShift(seq);
                     }
                     break;
             }
             // Unknown or disabled tokens log a message formatted with Context.TokenText, then Context.SkipToEndOfLine()
-            // is called; seq still has lq 0.
+            // is called; seq still has Length 0.
             Logger.Print(new object[] { string.Format(StringStore.StringTable.GetString608(), EngineState.Context.TokenText) });
             EngineState.Context.SkipToEndOfLine();
             return seq;
@@ -2421,38 +2421,38 @@ namespace App {
 
         /// <summary>
         /// Encodes the statement and writes its bytes through Driver.EmitByte, starting with the
-        /// low byte of A. For each byte written, EngineState.Limit and EngineState.Line each go up
+        /// low byte of A. For each byte written, EngineState.Address and EngineState.MemoryOffset each go up
         /// by one, so a three-byte result advances both by 3. Returns the token it was given.
         /// </summary>
         public override TokenKind Emit(TokenKind token) {
-            N seq = this.EncodeStatement(token);
+            MachineCode seq = this.EncodeStatement(token);
             // Both a failure (-1) and an empty result (0) skip emission and leave the counters
             // unchanged.
-            if (seq.lq <= 0) {
+            if (seq.Length <= 0) {
                 return token;
             }
-            uint code = seq.A;
-            // Example: A = 0x1234C3 with lq 3 emits 0xC3, 0x34, 0x12; bytes of A beyond lq are
+            uint code = seq.Bytes;
+            // Example: A = 0x1234C3 with Length 3 emits 0xC3, 0x34, 0x12; bytes of A beyond Length are
             // never written.
-            for (int i = 0; i < seq.lq; i++) {
+            for (int i = 0; i < seq.Length; i++) {
                 Driver.EmitByte((int)code & 255);
                 code >>= 8;
-                EngineState.Limit++;
-                EngineState.Line++;
+                EngineState.Address++;
+                EngineState.MemoryOffset++;
             }
             return token;
         }
 
         /// <summary>
         /// Runs the same encoding, including operand parsing and error logging, but writes no
-        /// bytes; EngineState.Limit and EngineState.Line are each increased by seq.lq in a single
+        /// bytes; EngineState.Address and EngineState.MemoryOffset are each increased by seq.Length in a single
         /// step, and left unchanged on a failure (-1), as in Emit.
         /// </summary>
         public override TokenKind Measure(TokenKind token) {
-            N seq = this.EncodeStatement(token);
-            if (seq.lq > 0) {
-                EngineState.Limit += seq.lq;
-                EngineState.Line += seq.lq;
+            MachineCode seq = this.EncodeStatement(token);
+            if (seq.Length > 0) {
+                EngineState.Address += seq.Length;
+                EngineState.MemoryOffset += seq.Length;
             }
             return token;
         }

@@ -3,14 +3,16 @@ using System;
 namespace App
 {
     /// <summary>
-    /// Every token the Tokenizer gives. The short names are the ones the Z80 encoder's switches
-    /// use (Bu NOP, cX LD, aF register A, EA condition NZ and so on, as the keyword table in
-    /// Tokenizer spells them); the 6502 mnemonics that the Z80 set lacks come last.
+    /// Every token the Tokenizer gives: punctuation, directives, device names, the Z80 and Z80N
+    /// mnemonics, registers and conditions, and last the 6502 mnemonics that the Z80 set lacks.
+    /// aj, az, am and aN may begin an expression operand, and dt gives OperandKind.Unused; the
+    /// tokenizer makes none of them.
     /// </summary>
     public enum TokenKind
     {
-        None, EndOfFile, Unsupported, Identifier, d, StringLiteral, Comma, Colon, Assign, HashSign,
-        K, k, l, L, aj, aK, ac, o, Y, az, am, aN,
+        None, EndOfFile, Unsupported, Identifier, Number, StringLiteral, Comma, Colon, Assign,
+        HashSign, LeftParen, RightParen, Plus, Minus, aj, Tilde, Exclamation, LessThan, GreaterThan,
+        az, am, aN,
 
         Equ, Set, ReserveByte, ReserveWord, ReserveBlock, Macro, EndMacro, For, To, Step, Next,
         Print, Display, StructStart, StructEnd, Include, IncludeBinary, IncludeProgram, Command,
@@ -21,13 +23,18 @@ namespace App
         DeviceSequence, DeviceSign, DeviceStride, DeviceCursor, DevicePending, DeviceLevel,
         DeviceAnchor, DeviceStep, DeviceNone,
 
-        Bu, cX, BQ, BO, cY, cz, Da, cy, BE, DE, Bz, Be, De, DF, Df, Dh, Dg, DG, DI, Di, DH, DJ, Dj,
-        Dq, DQ, Dp, DP, Dn, DO, DN, Do, BH, DM, DW, Dr, DS, Ds, DT, Dt, cx, Dk, DL, DK, Dd, cZ, DA,
-        DB, DC, Dc, DD, Du, DU, Dv, DV, Dw, DX, Dx, DY, Dz, DZ, Dy, DR, dA, dd, dE, de, dF,
-        da, dB, db, dC, dc, dD, dg, dG, dH, df, dh, dI, di, dJ, dj, dk, dL, dl, dM, dm,
+        Nop, Ld, Inc, Dec, Ex, Djnz, Jr, Add, Adc, Sub, Sbc, And, Xor, Or, Cp, Ret, Push, Pop, Jp,
+        Call, Rst, Out, In, Rlc, Rrc, Rl, Rr, Sla, Sll, Sra, Srl, Bit, Res, Im, Ind, Indr, Ini,
+        Inir, Daa, Rlca, Ei, Di, Exx, Halt, Rrca, Rla, Rra, Cpl, Scf, Ccf, Reti, Retn, Outi, Outd,
+        Cpd, Cpdr, Cpi, Cpir, Ldd, Lddr, Ldi, Ldir, Neg, Otdr, Otir, Rld, Rrd, Ldix, Ldirx, Lddx,
+        Lddrx, Ldpirx, Ldws, Mul, NextReg, SwapNib, OutInb, PixelDn, PixelAd, SetAE, Mirror, Test,
+        Bsla, Bsra, Bsrl, Bsrf, Brlc,
 
-        aF, dU, du, dV, dv, dW, dw, dX, dx, dY, dy, dZ, dz, dN, dn, dO, @do, dP, dp, dQ, dq, dR, dr,
-        dS, dt, EA, EB, Ea, EC, Eb, Ec, ED,
+        RegisterA, RegisterB, RegisterC, RegisterD, RegisterE, RegisterH, RegisterL, RegisterR,
+        RegisterI, RegisterIXL, RegisterIXH, RegisterIYL, RegisterIYH, RegisterAF, RegisterBC,
+        RegisterDE, RegisterHL, RegisterIX, RegisterIY, RegisterSP, IndirectBC, IndirectDE,
+        IndirectHL, IndirectSP, dt, ConditionNZ, ConditionZ, ConditionNC, ConditionPO, ConditionPE,
+        ConditionP, ConditionM,
 
         RegisterX, RegisterY, Asl, Bcc, Bcs, Beq, Bmi, Bne, Bpl, Brk, Bvc, Bvs, Clc, Cld, Cli, Clv,
         Cmp, Cpx, Cpy, Dex, Dey, Eor, Inx, Iny, Jmp, Jsr, Lda, Ldx, Ldy, Lsr, Ora, Pha, Php, Pla,
@@ -36,29 +43,22 @@ namespace App
 
     /// <summary>
     /// Operand classes; the opcode tables are indexed by these values, so they must not move.
-    /// A marks an absent operand and p one that failed to parse.
+    /// None marks an absent operand, Error one that failed to parse, Address a bracketed (nn) and
+    /// Unused the kind of token dt, which no encoder takes.
     /// </summary>
     public enum OperandKind
     {
-        A = -1, a, B, b, C, c, D, d, E, e, F, f, G, g, H, h, I, i, J, j, K, k, L, l, M, m, N, n, O, o, p
+        None = -1, A, B, C, D, E, H, L, R, I, IXL, IXH, IYL, IYH, Unused, AF, BC, DE, HL, IX, IY,
+        IndirectBC, IndirectDE, IndirectHL, IndexedIX, IndexedIY, SP, IndirectSP, Immediate, Address,
+        Error
     }
 
     /// <summary>
     /// Keyword sets: Standard is the Z80, Alternate and Combined add the Z80N names, Extended is
-    /// the 6502. Each is one bit, as in Sentinel.
-    /// </summary>
-    public enum ScanMode { Standard = 1, Extended = 2, Alternate = 4, Combined = 8 }
-
-    /// <summary>
-    /// The scan modes a keyword belongs to, with the bits of ScanMode; A is none.
+    /// the 6502. Each is one bit, so a keyword's cell holds the modes it belongs to; None is none.
     /// </summary>
     [Flags]
-    public enum Sentinel { A = 0, Standard = 1, Extended = 2, Alternate = 4, Combined = 8 }
-
-    /// <summary>
-    /// A keyword cell's Kind and Tag hold a TokenKind cast to Sigil; A is TokenKind.None, no word.
-    /// </summary>
-    public enum Sigil { A }
+    public enum ScanMode { None = 0, Standard = 1, Extended = 2, Alternate = 4, Combined = 8 }
 
     public enum ConditionalKind { Defined, NotDefined, Expression }
 

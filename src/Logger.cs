@@ -25,21 +25,21 @@ namespace App
             }
 
             file = EngineState.Context.FileName;
-            int position = EngineState.Context.ho;
+            int position = EngineState.Context.IncludeDepth;
             // Only the file name is kept, without its directory part.
             if (EngineState.ShortNames)
                 file = Path.GetFileName(file);
-            // A position of 0 or more picks the longer format, which also reads the tops of ht and
-            // hs.
+            // A position of 0 or more picks the longer format, which also reads the tops of IncludeFiles and
+            // IncludeLines.
             if (position >= 0)
-                line = String.Format(StringTable.GetString427(), file, EngineState.Context.LineNumber, message, EngineState.Context.ht.Peek(), EngineState.Context.hs.Peek());
+                line = String.Format(StringTable.GetString427(), file, EngineState.Context.LineNumber, message, EngineState.Context.IncludeFiles.Peek(), EngineState.Context.IncludeLines.Peek());
             else
                 line = String.Format(StringTable.GetString428(), file, EngineState.Context.LineNumber, message);
 
             Console.WriteLine(line);
             // Each printed line raises Extent by one, so Extent counts lines printed since the
             // last Reset.
-            EngineState.SetExtent(EngineState.GetExtent() + 1);
+            EngineState.SetErrorCount(EngineState.GetErrorCount() + 1);
         }
 
         public static void Note(params object[] list)
@@ -60,7 +60,7 @@ namespace App
             file = EngineState.Context.FileName; // filename
             Console.WriteLine(String.Format(StringTable.GetString429(), file, EngineState.Context.LineNumber, message));
             // Notes raise Dirty rather than Extent.
-            EngineState.Dirty++;
+            EngineState.NoteCount++;
         }
     }
 }

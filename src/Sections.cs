@@ -9,23 +9,23 @@ namespace App
     {
         public EntryKind    Kind;
         public long         Value;
-        public long         Size;
-        public long         Limit;
-        public int          Status;
-        public ByteBuffer   Owner;
-        public string       Group;
-        public int          Revision;
+        public long         End;
+        public long         Step;
+        public int          PagedAddress;
+        public ByteBuffer   Body;
+        public string       FileName;
+        public int          LineNumber;
         public string       Name;
 
         public Entry()
         {
             Kind            = EntryKind.Public;
             Value           = 0;
-            Size            = 0;
-            Limit           = 0;
-            Status          = 0;
-            Group           = StringTable.GetString4();
-            Revision        = 0;
+            End             = 0;
+            Step            = 0;
+            PagedAddress    = 0;
+            FileName        = StringTable.GetString4();
+            LineNumber      = 0;
             Name            = StringTable.GetString4();
         }
     }
@@ -81,8 +81,8 @@ namespace App
                 // nothing.
                 name_exp = string.Copy(Prefix);
                 name_exp += name;
-                if(EngineState.GetFlags() != 0)
-                    name_exp += EngineState.GetFlags().ToString();
+                if(EngineState.GetExpansion() != 0)
+                    name_exp += EngineState.GetExpansion().ToString();
             }
             else
             {
@@ -123,8 +123,8 @@ namespace App
                 }
 
                 name_exp = Prefix + name;
-                if(EngineState.GetFlags() != 0)
-                    name_exp += EngineState.GetFlags().ToString();
+                if(EngineState.GetExpansion() != 0)
+                    name_exp += EngineState.GetExpansion().ToString();
             }
             else
             {
@@ -145,7 +145,7 @@ namespace App
             entry.Name = name_exp;
             entry.Value = loc;
             entry.Kind = kind;
-            entry.Status = 0;
+            entry.PagedAddress = 0;
             Entries.Add(name_exp, entry);
 
             // Not Local Label?
@@ -169,8 +169,8 @@ namespace App
                (name.StartsWith(StringTable.GetString511())))
             {
                 name_exp = Prefix + name;
-                if(EngineState.GetFlags() != 0)
-                    name_exp += EngineState.GetFlags().ToString();
+                if(EngineState.GetExpansion() != 0)
+                    name_exp += EngineState.GetExpansion().ToString();
             }
             else
             {
@@ -188,35 +188,35 @@ namespace App
         }
 
         /// <summary>
-        /// Writes each distinct import name once, then one line per record. A name added several
+        /// Writes each distinct file name once, then one line per record. A name added several
         /// times appears once in the first part and repeatedly in the second.
         /// </summary>
-        public static void AppendSymbols(StringBuilder sb, SymbolTable sly)
+        public static void AppendRecords(StringBuilder sb, LabelRecordTable records)
         {
             sb.AppendLine(StringTable.GetString513());
 
-            // Import Strings + ID
-            foreach(KeyValuePair<string, int> pair3 in sly.IndexByText)
+            // File names
+            foreach(KeyValuePair<string, int> pair in records.FileIndexes)
             {
-                sb.AppendLine(pair3.Key);
+                sb.AppendLine(pair.Key);
             }
 
-            // Imports
+            // Records
             sb.AppendLine(StringTable.GetString514());
 
-            foreach(SymbolRecord im in sly.Records)
+            foreach(LabelRecord record in records.Records)
             {
-                string s_im = string.Format(StringTable.GetString515(),
-                                            im.Line,
-                                            im.Column,
-                                            im.Index);
-                sb.AppendLine(s_im);
+                string s_record = string.Format(StringTable.GetString515(),
+                                                record.Address,
+                                                record.LineNumber,
+                                                record.FileIndex);
+                sb.AppendLine(s_record);
             }
 
             sb.AppendLine(StringTable.GetString516());
         }
 
-        public static void SaveToFile(string dir, string fname, SymbolTable sly)
+        public static void SaveToFile(string dir, string fname, LabelRecordTable records)
         {
             StringBuilder sb = new StringBuilder(65536);
             
@@ -247,15 +247,15 @@ namespace App
 
                 string s_sym = string.Format(StringTable.GetString518(),
                                              sym.Value, 
-                                             sym.Status, 
+                                             sym.PagedAddress, 
                                              sty, 
                                              sym.Name);
                 sb.AppendLine(s_sym);
             }
 
 
-            // Import + Export
-            AppendSymbols(sb, sly);
+            // Label records
+            AppendRecords(sb, records);
 
             // The two parts are joined with no separator, so dir must end with one. An existing
             // file is overwritten.

@@ -4,60 +4,60 @@ using StringStore;
 
 namespace App
 {
-    public class SymbolRecord
+    public class LabelRecord
     {
-        public string  Text;
-        public int     Index;
-        public int     Line;
-        public int     Column;
+        public string  FileName;
+        public int     FileIndex;
+        public int     Address;
+        public int     LineNumber;
 
-        public SymbolRecord()
+        public LabelRecord()
         {
         }
     }
 
     /// <summary>
-    /// Assigns numeric ids to import names. Every add is recorded, including repeated names.
+    /// One record per statement that emits bytes: its paged address, line and file. Each file
+    /// name gets a numeric id. Every add is recorded, including repeated names.
     /// </summary>
-    public class SymbolTable
+    public class LabelRecordTable
     {
-        public Dictionary<string, int>  IndexByText;
-        public List<SymbolRecord>       Records;
-        public int                      NextIndex;
+        public Dictionary<string, int>  FileIndexes;
+        public List<LabelRecord>        Records;
+        public int                      NextFileIndex;
         public bool                     HasChanges;
 
-        public SymbolTable()
+        public LabelRecordTable()
         {
             Reset();
         }
 
         /// <summary>
         /// A repeated name keeps the id from its first add but still appends a new record. Records
-        /// can therefore hold a name several times while IndexByText holds it once. val is stored
-        /// in Line and flags in Column.
+        /// can therefore hold a name several times while FileIndexes holds it once.
         /// </summary>
-        public void AddRecord(int val, int flags, string name)
+        public void AddRecord(int address, int line, string name)
         {
             int id = -1;
 
-            // Look up or create an import ID
-            if(!IndexByText.TryGetValue(name, out id))
+            // Look up or create a file ID
+            if(!FileIndexes.TryGetValue(name, out id))
             {
                 // Ids start at 0 after Reset and rise by one per distinct name. For example,
                 // adding A, B, A gives ids 0, 1, 0.
-                id = NextIndex++;
-                IndexByText.Add(name, id);
+                id = NextFileIndex++;
+                FileIndexes.Add(name, id);
             }
 
-            // Create import
-            SymbolRecord im = new SymbolRecord();
-            im.Text         = name;
-            im.Index        = id;
-            im.Column       = flags;
-            im.Line         = val;
+            // Create record
+            LabelRecord record = new LabelRecord();
+            record.FileName     = name;
+            record.FileIndex    = id;
+            record.LineNumber   = line;
+            record.Address      = address;
 
             // Add
-            Records.Add(im);
+            Records.Add(record);
         }
 
         /// <summary>
@@ -66,72 +66,72 @@ namespace App
         /// </summary>
         public void Reset()
         {
-            IndexByText     = new Dictionary<string, int>();
-            Records         = new List<SymbolRecord>();
-            NextIndex       = 0;
+            FileIndexes     = new Dictionary<string, int>();
+            Records         = new List<LabelRecord>();
+            NextFileIndex   = 0;
             HasChanges      = false;
         }
     }
 
-    public class Cell2
+    public class Bank
     {
-        public int      Address;
-        public int      Group;
-        public int      Code;
+        public int      MemoryOffset;
+        public int      Origin;
+        public int      Page;
+        public int      ActiveOffset;
         public int      ActiveAddress;
-        public int      ActiveGroup;
-        public string   Label;
+        public string   Name;
 
-        public Cell2()
+        public Bank()
         {
-            Address         = 0;
-            Group           = 0;
-            Code            = 0;
+            MemoryOffset    = 0;
+            Origin          = 0;
+            Page            = 0;
+            ActiveOffset    = 0;
             ActiveAddress   = 0;
-            ActiveGroup     = 0;
-            Label           = StringTable.GetString4();
+            Name            = StringTable.GetString4();
         }
     }
 
-    public static class CellRegistry
+    public static class BankRegistry
     {
-        public static Dictionary<string, Cell2>    Cells;
+        public static Dictionary<string, Bank>    Banks;
 
         public static void Initialize()
         {
-            Cells = new Dictionary<string, Cell2>();
+            Banks = new Dictionary<string, Bank>();
         }
 
-        public static Cell2 FindCell(string name)
+        public static Bank FindBank(string name)
         {
-            Cell2 cell = null;
-            if(Cells.TryGetValue(name, out cell))
+            Bank segment = null;
+            if(Banks.TryGetValue(name, out segment))
             {
-                return cell;
+                return segment;
             }
 
             return null;
         }
 
         /// <summary>
-        /// An already registered name is logged and gives null, leaving the existing cell
+        /// An already registered name is logged and gives null, leaving the existing segment
         /// unchanged.
         /// </summary>
-        public static Cell2 CreateCell(string name, int bank, int loc, int group)
+        public static Bank CreateBank(string name, int bank, int offset, int origin)
         {
-            // Error if cell already defined
-            Cell2 cell = FindCell(name);
-            if(cell != null)
+            // Error if segment already defined
+            Bank segment = FindBank(name);
+            if(segment != null)
             {
                 Logger.Print(new object[] { string.Format(StringTable.GetString506(), name) });
                 return null;
             }
 
-            // Setup and add cell
-            cell = new Cell2();
-            Cells.Add(name, cell);
+            // Setup and add segment
+            segment = new Bank();
+            Banks.Add(name, segment);
 
-            // Maps bank 0..15 to a code. Banks 0 and 4 both give 2, and banks 1 and 5 both give 3.
+            // Maps bank 0..15 to a page. Banks 0 and 4 both give 2, and banks 1 and 5 both give 3.
             // Values outside 0..15 are kept as they are.
             switch(bank)
             {
@@ -217,47 +217,47 @@ namespace App
                 }
             }
 
-            cell.Code             = bank;
-            // Each code spans 8192 addresses above 16384. For example, bank 2 gives code 6, and
-            // with loc 256 the address is 6*8192+16384+256 = 65792.
-            cell.Address          = bank * 8192 + 16384 + loc;
-            cell.Group            = group;
-            cell.ActiveAddress    = cell.Address;
-            cell.ActiveGroup      = group;
-            cell.Label            = name;
+            segment.Page            = bank;
+            // Each page spans 8192 bytes of memory above 16384. For example, bank 2 gives page 6,
+            // and with offset 256 the memory offset is 6*8192+16384+256 = 65792.
+            segment.MemoryOffset    = bank * 8192 + 16384 + offset;
+            segment.Origin          = origin;
+            segment.ActiveOffset    = segment.MemoryOffset;
+            segment.ActiveAddress   = origin;
+            segment.Name            = name;
 
-            return cell;
+            return segment;
         }
 
         /// <summary>
-        /// Rewinds every cell's active address and group to their starting values and leaves no
-        /// cell selected.
+        /// Rewinds every segment's active offset and address to their starting values and leaves no
+        /// segment selected.
         /// </summary>
-        public static void CommitCells()
+        public static void RewindBanks()
         {
-            foreach(KeyValuePair<string, Cell2> pair in Cells)
+            foreach(KeyValuePair<string, Bank> pair in Banks)
             {
-                Cell2 cell          = pair.Value;
-                cell.ActiveAddress  = cell.Address;
-                cell.ActiveGroup    = cell.Group;
+                Bank segment            = pair.Value;
+                segment.ActiveOffset    = segment.MemoryOffset;
+                segment.ActiveAddress   = segment.Origin;
             }
 
-            EngineState.Pool = null;
+            EngineState.CurrentBank = null;
         }
 
         /// <summary>
-        /// Before switching, the outgoing cell stores EngineState.Line and Limit as its active
-        /// address and group. Selecting it again resumes from there.
+        /// Before switching, the outgoing segment stores EngineState.MemoryOffset and Address as its
+        /// active offset and address. Selecting it again resumes from there.
         /// </summary>
-        public static Cell2 SelectCell(string name)
+        public static Bank SelectBank(string name)
         {
-            // End now if there was a cell
-            if(EngineState.Pool != null)
+            // End now if there was a segment
+            if(EngineState.CurrentBank != null)
             {
-                EngineState.Position            = EngineState.Limit;
-                EngineState.Pool.ActiveAddress  = EngineState.Line;
-                EngineState.Pool.ActiveGroup    = EngineState.Limit;
-                EngineState.Pool                = null;
+                EngineState.PreviousAddress             = EngineState.Address;
+                EngineState.CurrentBank.ActiveOffset    = EngineState.MemoryOffset;
+                EngineState.CurrentBank.ActiveAddress   = EngineState.Address;
+                EngineState.CurrentBank                 = null;
             }
 
             // This name only deselects, with no lookup and no log.
@@ -266,29 +266,29 @@ namespace App
                 return null;
             }
 
-            // Try to find the new cell
-            Cell2 cell = FindCell(name);
-            // The previous cell is already deselected here, so an unknown name leaves no cell
+            // Try to find the new segment
+            Bank segment = FindBank(name);
+            // The previous segment is already deselected here, so an unknown name leaves no segment
             // selected.
-            if(cell == null)
+            if(segment == null)
             {
                 Logger.Print(new object[] { string.Format(StringTable.GetString507(), name) });
                 return null;
             }
 
-            EngineState.Pool    = cell;
-            EngineState.Line    = EngineState.Pool.ActiveAddress;
-            EngineState.Limit   = EngineState.Pool.ActiveGroup;
-            return cell;
+            EngineState.CurrentBank     = segment;
+            EngineState.MemoryOffset    = EngineState.CurrentBank.ActiveOffset;
+            EngineState.Address         = EngineState.CurrentBank.ActiveAddress;
+            return segment;
         }
 
         /// <summary>
-        /// Pool is cleared as well, so a later SelectCell cannot write back into a removed cell.
+        /// CurrentBank is cleared as well, so a later SelectBank cannot write back into a removed segment.
         /// </summary>
-        public static void ClearCells()
+        public static void ClearBanks()
         {
-            Cells.Clear();
-            EngineState.Pool = null;
+            Banks.Clear();
+            EngineState.CurrentBank = null;
         }
     }
 }

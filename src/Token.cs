@@ -11,10 +11,10 @@ namespace App
         public int End = 0;
         public int Line = 0;
         public int Column = 0;
-        public int Index = 0;
+        public int LinesProcessed = 0;
         public long Timestamp;
-        public Sentinel Owner = Sentinel.A;
-        public string Label = null;
+        public ScanMode Owner = ScanMode.None;
+        public string FileName = null;
 
         /// <summary>
         /// Every field keeps its default value.
@@ -27,12 +27,12 @@ namespace App
         /// <summary>
         /// Stream, Start, End, Line and Column are not set here and keep their defaults.
         /// </summary>
-        public Token(Sentinel owner, long timestamp, string label, int index, string text)
+        public Token(ScanMode owner, long timestamp, string fileName, int linesProcessed, string text)
         {
             Text = text;
-            Index = index;
+            LinesProcessed = linesProcessed;
             Owner = owner;
-            Label = label;
+            FileName = fileName;
             Timestamp = timestamp;
         }
     }

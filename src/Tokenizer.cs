@@ -34,7 +34,7 @@ namespace App
         /// <summary>
         /// Kind of the token last read.
         /// </summary>
-        public TokenKind ie;
+        public TokenKind LastKind;
         /// <summary>
         /// Set when the last Evaluate met a label not defined yet.
         /// </summary>
@@ -42,13 +42,13 @@ namespace App
         /// <summary>
         /// Files and lines the current source frames were entered from, the latest on top.
         /// </summary>
-        public Stack<string> ht = new Stack<string>();
-        public Stack<int> hs = new Stack<int>();
+        public Stack<string> IncludeFiles = new Stack<string>();
+        public Stack<int> IncludeLines = new Stack<int>();
 
         /// <summary>
         /// Include depth: -1 in the outermost source.
         /// </summary>
-        public int ho { get { return ht.Count - 1; } }
+        public int IncludeDepth { get { return IncludeFiles.Count - 1; } }
 
         long tokenValue;
         bool strict;
@@ -58,15 +58,15 @@ namespace App
         public void Reset()
         {
             frames.Clear();
-            ht.Clear();
-            hs.Clear();
+            IncludeFiles.Clear();
+            IncludeLines.Clear();
             Source = null;
             FileName = "";
             TokenText = "";
             LineNumber = 0;
             LinesProcessed = 0;
             mode = ScanMode.Standard;
-            ie = TokenKind.None;
+            LastKind = TokenKind.None;
         }
 
         public void SetScanMode(ScanMode m)
@@ -83,14 +83,14 @@ namespace App
             if (root)
             {
                 frames.Clear();
-                ht.Clear();
-                hs.Clear();
+                IncludeFiles.Clear();
+                IncludeLines.Clear();
             }
             else
             {
                 frames.Push((SaveToken(), null, true));
-                ht.Push(FileName);
-                hs.Push(LineNumber);
+                IncludeFiles.Push(FileName);
+                IncludeLines.Push(LineNumber);
             }
             Source = buffer;
             Offset = TokenStart = offset;
@@ -121,7 +121,7 @@ namespace App
         {
             item = null;
             // NEXT takes only a FOR frame, never the source it stands in.
-            if (frames.Count == 0 || (ie == TokenKind.Next && frames.Peek().source))
+            if (frames.Count == 0 || (LastKind == TokenKind.Next && frames.Peek().source))
             {
                 return -2;
             }
@@ -131,8 +131,8 @@ namespace App
             LinesProcessed = lines;
             if (frame.source)
             {
-                ht.Pop();
-                hs.Pop();
+                IncludeFiles.Pop();
+                IncludeLines.Pop();
             }
             item = frame.item;
             return frames.Count - 1;
@@ -146,8 +146,8 @@ namespace App
             t.Start = TokenStart;
             t.Text = TokenText;
             t.Line = LineNumber;
-            t.Label = FileName;
-            t.Index = LinesProcessed;
+            t.FileName = FileName;
+            t.LinesProcessed = LinesProcessed;
             return t;
         }
 
@@ -158,8 +158,8 @@ namespace App
             TokenStart = t.Start;
             TokenText = t.Text;
             LineNumber = t.Line;
-            FileName = t.Label;
-            LinesProcessed = t.Index;
+            FileName = t.FileName;
+            LinesProcessed = t.LinesProcessed;
         }
 
         char Peek(int ahead = 0)
@@ -234,8 +234,8 @@ namespace App
                 NextLine();
             }
             TokenStart = Offset;
-            ie = Scan();
-            return ie;
+            LastKind = Scan();
+            return LastKind;
         }
 
         TokenKind Scan()
@@ -282,15 +282,15 @@ namespace App
                 case ':': return TokenKind.Colon;
                 case '=': return TokenKind.Assign;
                 case '#': return TokenKind.HashSign;
-                case '(': return TokenKind.K;
-                case ')': return TokenKind.k;
-                case '+': return TokenKind.l;
-                case '-': return TokenKind.L;
-                case '$': tokenValue = EngineState.Limit; return TokenKind.d;
-                case '~': return TokenKind.aK;
-                case '!': return TokenKind.ac;
-                case '<': return TokenKind.o;
-                case '>': return TokenKind.Y;
+                case '(': return TokenKind.LeftParen;
+                case ')': return TokenKind.RightParen;
+                case '+': return TokenKind.Plus;
+                case '-': return TokenKind.Minus;
+                case '$': tokenValue = EngineState.Address; return TokenKind.Number;
+                case '~': return TokenKind.Tilde;
+                case '!': return TokenKind.Exclamation;
+                case '<': return TokenKind.LessThan;
+                case '>': return TokenKind.GreaterThan;
             }
             return TokenKind.Unsupported;
         }
@@ -348,7 +348,7 @@ namespace App
                 }
                 tokenValue = tokenValue * radix + v;
             }
-            return TokenKind.d;
+            return TokenKind.Number;
         }
 
         /// <summary>
@@ -501,7 +501,7 @@ namespace App
         {
             switch (NextToken())
             {
-                case TokenKind.d:
+                case TokenKind.Number:
                     return tokenValue;
                 case TokenKind.Identifier:
                     {
@@ -511,7 +511,7 @@ namespace App
                             return entry.Value;
                         }
                         Unresolved = true;
-                        if (strict || EngineState.Phase == 2)
+                        if (strict || EngineState.Pass == 2)
                         {
                             Logger.Print("undefined label " + TokenText);
                         }
@@ -523,19 +523,19 @@ namespace App
                         return TokenText.Length == 1 ? TokenText[0] : (TokenText[0] << 8) | TokenText[1];
                     }
                     break;
-                case TokenKind.l:
+                case TokenKind.Plus:
                     return Unary();
-                case TokenKind.L:
+                case TokenKind.Minus:
                     return -Unary();
-                case TokenKind.aK:
+                case TokenKind.Tilde:
                     return ~Unary();
-                case TokenKind.ac:
+                case TokenKind.Exclamation:
                     return Unary() == 0 ? 1 : 0;
-                case TokenKind.o:
+                case TokenKind.LessThan:
                     return Unary() & 255;
-                case TokenKind.Y:
+                case TokenKind.GreaterThan:
                     return (Unary() >> 8) & 255;
-                case TokenKind.K:
+                case TokenKind.LeftParen:
                     {
                         long value = Binary(0);
                         if (!Accept(')'))
@@ -569,13 +569,13 @@ namespace App
                 cell = grid.GetCell(c);
                 grid = cell.Grid;
             }
-            if (ie == TokenKind.Device && cell.Tag != Sigil.A)
+            if (LastKind == TokenKind.Device && cell.Device != TokenKind.None)
             {
-                return (TokenKind)cell.Tag;
+                return cell.Device;
             }
-            if (cell.Kind != Sigil.A && (cell.Source & (Sentinel)mode) != 0)
+            if (cell.Kind != TokenKind.None && (cell.Modes & mode) != 0)
             {
-                return (TokenKind)cell.Kind;
+                return cell.Kind;
             }
             return TokenKind.Identifier;
         }
@@ -592,9 +592,9 @@ namespace App
 
         /// <summary>
         /// Adds each space-separated word, with the kinds from kinds at the same places, to the
-        /// keyword grid: as a keyword of the modes in source, or (device true) as a device name.
+        /// keyword grid: as a keyword of the given modes, or (device true) as a device name.
         /// </summary>
-        static void Add(CellGrid root, string words, TokenKind[] kinds, Sentinel source, bool device = false)
+        static void Add(CellGrid root, string words, TokenKind[] kinds, ScanMode modes, bool device = false)
         {
             string[] list = words.Split(' ');
             for (int w = 0; w < list.Length; w++)
@@ -612,12 +612,12 @@ namespace App
                 }
                 if (device)
                 {
-                    cell.Tag = (Sigil)kinds[w];
+                    cell.Device = kinds[w];
                 }
                 else
                 {
-                    cell.Kind = (Sigil)kinds[w];
-                    cell.Source = source;
+                    cell.Kind = kinds[w];
+                    cell.Modes = modes;
                 }
             }
         }
@@ -625,20 +625,20 @@ namespace App
         static CellGrid MakeWords()
         {
             CellGrid root = new CellGrid();
-            Sentinel z80 = Sentinel.Standard | Sentinel.Alternate | Sentinel.Combined;
-            Sentinel all = z80 | Sentinel.Extended;
+            ScanMode z80 = ScanMode.Standard | ScanMode.Alternate | ScanMode.Combined;
+            ScanMode all = z80 | ScanMode.Extended;
             Add(root, "EQU SET RB RW MACRO ENDM FOR TO STEP NEXT PRINT DISPLAY STRUCT ENDS INCLUDE INCBIN INCLUDEPROGRAM COMMAND ORG DISP ALIGN BANK HEX DB DW DS IFDEF IFNDEF IF ELSE ENDIF SAVE SAVESNAPSHOT SAVEIMAGE SAVEPROGRAM DEVICE A NOP INC DEC ADC SBC AND BIT",
-                new[] { TokenKind.Equ, TokenKind.Set, TokenKind.ReserveByte, TokenKind.ReserveWord, TokenKind.Macro, TokenKind.EndMacro, TokenKind.For, TokenKind.To, TokenKind.Step, TokenKind.Next, TokenKind.Print, TokenKind.Display, TokenKind.StructStart, TokenKind.StructEnd, TokenKind.Include, TokenKind.IncludeBinary, TokenKind.IncludeProgram, TokenKind.Command, TokenKind.Org, TokenKind.Disp, TokenKind.Align, TokenKind.Bank, TokenKind.Hex, TokenKind.Byte, TokenKind.Word, TokenKind.Space, TokenKind.IfDef, TokenKind.IfNotDef, TokenKind.If, TokenKind.Else, TokenKind.EndIf, TokenKind.Save, TokenKind.SaveSnapshot, TokenKind.SaveImage, TokenKind.SaveProgram, TokenKind.Device, TokenKind.aF, TokenKind.Bu, TokenKind.BQ, TokenKind.BO, TokenKind.BE, TokenKind.Bz, TokenKind.Be, TokenKind.BH }, all);
+                new[] { TokenKind.Equ, TokenKind.Set, TokenKind.ReserveByte, TokenKind.ReserveWord, TokenKind.Macro, TokenKind.EndMacro, TokenKind.For, TokenKind.To, TokenKind.Step, TokenKind.Next, TokenKind.Print, TokenKind.Display, TokenKind.StructStart, TokenKind.StructEnd, TokenKind.Include, TokenKind.IncludeBinary, TokenKind.IncludeProgram, TokenKind.Command, TokenKind.Org, TokenKind.Disp, TokenKind.Align, TokenKind.Bank, TokenKind.Hex, TokenKind.Byte, TokenKind.Word, TokenKind.Space, TokenKind.IfDef, TokenKind.IfNotDef, TokenKind.If, TokenKind.Else, TokenKind.EndIf, TokenKind.Save, TokenKind.SaveSnapshot, TokenKind.SaveImage, TokenKind.SaveProgram, TokenKind.Device, TokenKind.RegisterA, TokenKind.Nop, TokenKind.Inc, TokenKind.Dec, TokenKind.Adc, TokenKind.Sbc, TokenKind.And, TokenKind.Bit }, all);
             Add(root, "LD EX DJNZ JR ADD SUB XOR OR CP RET PUSH POP JP CALL RST OUT IN RLC RRC RL RR SLA SLL SRA SRL RES IM IND INDR INI INIR DAA RLCA EI DI EXX HALT RRCA RLA RRA CPL SCF CCF RETI RETN OUTI OUTD CPD CPDR CPI CPIR LDD LDDR LDI LDIR NEG OTDR OTIR RLD RRD",
-                new[] { TokenKind.cX, TokenKind.cY, TokenKind.cz, TokenKind.Da, TokenKind.cy, TokenKind.DE, TokenKind.De, TokenKind.DF, TokenKind.Df, TokenKind.Dh, TokenKind.Dg, TokenKind.DG, TokenKind.DI, TokenKind.Di, TokenKind.DH, TokenKind.DJ, TokenKind.Dj, TokenKind.Dq, TokenKind.DQ, TokenKind.Dp, TokenKind.DP, TokenKind.Dn, TokenKind.DO, TokenKind.DN, TokenKind.Do, TokenKind.DM, TokenKind.DW, TokenKind.Dr, TokenKind.DS, TokenKind.Ds, TokenKind.DT, TokenKind.Dt, TokenKind.cx, TokenKind.Dk, TokenKind.DL, TokenKind.DK, TokenKind.Dd, TokenKind.cZ, TokenKind.DA, TokenKind.DB, TokenKind.DC, TokenKind.Dc, TokenKind.DD, TokenKind.Du, TokenKind.DU, TokenKind.Dv, TokenKind.DV, TokenKind.Dw, TokenKind.DX, TokenKind.Dx, TokenKind.DY, TokenKind.Dz, TokenKind.DZ, TokenKind.Dy, TokenKind.DR, TokenKind.dA, TokenKind.dd, TokenKind.dE, TokenKind.de, TokenKind.dF }, z80);
+                new[] { TokenKind.Ld, TokenKind.Ex, TokenKind.Djnz, TokenKind.Jr, TokenKind.Add, TokenKind.Sub, TokenKind.Xor, TokenKind.Or, TokenKind.Cp, TokenKind.Ret, TokenKind.Push, TokenKind.Pop, TokenKind.Jp, TokenKind.Call, TokenKind.Rst, TokenKind.Out, TokenKind.In, TokenKind.Rlc, TokenKind.Rrc, TokenKind.Rl, TokenKind.Rr, TokenKind.Sla, TokenKind.Sll, TokenKind.Sra, TokenKind.Srl, TokenKind.Res, TokenKind.Im, TokenKind.Ind, TokenKind.Indr, TokenKind.Ini, TokenKind.Inir, TokenKind.Daa, TokenKind.Rlca, TokenKind.Ei, TokenKind.Di, TokenKind.Exx, TokenKind.Halt, TokenKind.Rrca, TokenKind.Rla, TokenKind.Rra, TokenKind.Cpl, TokenKind.Scf, TokenKind.Ccf, TokenKind.Reti, TokenKind.Retn, TokenKind.Outi, TokenKind.Outd, TokenKind.Cpd, TokenKind.Cpdr, TokenKind.Cpi, TokenKind.Cpir, TokenKind.Ldd, TokenKind.Lddr, TokenKind.Ldi, TokenKind.Ldir, TokenKind.Neg, TokenKind.Otdr, TokenKind.Otir, TokenKind.Rld, TokenKind.Rrd }, z80);
             Add(root, "B C D E H L R I IXL IXH IYL IYH AF BC DE HL IX IY SP NZ Z NC PO PE P M",
-                new[] { TokenKind.dU, TokenKind.du, TokenKind.dV, TokenKind.dv, TokenKind.dW, TokenKind.dw, TokenKind.dX, TokenKind.dx, TokenKind.dY, TokenKind.dy, TokenKind.dZ, TokenKind.dz, TokenKind.dN, TokenKind.dn, TokenKind.dO, TokenKind.@do, TokenKind.dP, TokenKind.dp, TokenKind.dQ, TokenKind.EA, TokenKind.EB, TokenKind.Ea, TokenKind.EC, TokenKind.Eb, TokenKind.Ec, TokenKind.ED }, z80);
+                new[] { TokenKind.RegisterB, TokenKind.RegisterC, TokenKind.RegisterD, TokenKind.RegisterE, TokenKind.RegisterH, TokenKind.RegisterL, TokenKind.RegisterR, TokenKind.RegisterI, TokenKind.RegisterIXL, TokenKind.RegisterIXH, TokenKind.RegisterIYL, TokenKind.RegisterIYH, TokenKind.RegisterAF, TokenKind.RegisterBC, TokenKind.RegisterDE, TokenKind.RegisterHL, TokenKind.RegisterIX, TokenKind.RegisterIY, TokenKind.RegisterSP, TokenKind.ConditionNZ, TokenKind.ConditionZ, TokenKind.ConditionNC, TokenKind.ConditionPO, TokenKind.ConditionPE, TokenKind.ConditionP, TokenKind.ConditionM }, z80);
             Add(root, "LDIX LDIRX LDDX LDDRX LDPIRX LDWS MUL NEXTREG SWAPNIB OUTINB PIXELDN PIXELAD SETAE MIRROR TEST BSLA BSRA BSRL BSRF BRLC",
-                new[] { TokenKind.da, TokenKind.dB, TokenKind.db, TokenKind.dC, TokenKind.dc, TokenKind.dD, TokenKind.dg, TokenKind.dG, TokenKind.dH, TokenKind.df, TokenKind.dh, TokenKind.dI, TokenKind.di, TokenKind.dJ, TokenKind.dj, TokenKind.dk, TokenKind.dL, TokenKind.dl, TokenKind.dM, TokenKind.dm }, Sentinel.Alternate | Sentinel.Combined);
+                new[] { TokenKind.Ldix, TokenKind.Ldirx, TokenKind.Lddx, TokenKind.Lddrx, TokenKind.Ldpirx, TokenKind.Ldws, TokenKind.Mul, TokenKind.NextReg, TokenKind.SwapNib, TokenKind.OutInb, TokenKind.PixelDn, TokenKind.PixelAd, TokenKind.SetAE, TokenKind.Mirror, TokenKind.Test, TokenKind.Bsla, TokenKind.Bsra, TokenKind.Bsrl, TokenKind.Bsrf, TokenKind.Brlc }, ScanMode.Alternate | ScanMode.Combined);
             Add(root, "X Y ASL BCC BCS BEQ BMI BNE BPL BRK BVC BVS CLC CLD CLI CLV CMP CPX CPY DEX DEY EOR INX INY JMP JSR LDA LDX LDY LSR ORA PHA PHP PLA PLP ROL ROR RTI RTS SEC SED SEI STA STX STY TAX TAY TSX TXA TXS TYA",
-                new[] { TokenKind.RegisterX, TokenKind.RegisterY, TokenKind.Asl, TokenKind.Bcc, TokenKind.Bcs, TokenKind.Beq, TokenKind.Bmi, TokenKind.Bne, TokenKind.Bpl, TokenKind.Brk, TokenKind.Bvc, TokenKind.Bvs, TokenKind.Clc, TokenKind.Cld, TokenKind.Cli, TokenKind.Clv, TokenKind.Cmp, TokenKind.Cpx, TokenKind.Cpy, TokenKind.Dex, TokenKind.Dey, TokenKind.Eor, TokenKind.Inx, TokenKind.Iny, TokenKind.Jmp, TokenKind.Jsr, TokenKind.Lda, TokenKind.Ldx, TokenKind.Ldy, TokenKind.Lsr, TokenKind.Ora, TokenKind.Pha, TokenKind.Php, TokenKind.Pla, TokenKind.Plp, TokenKind.Rol, TokenKind.Ror, TokenKind.Rti, TokenKind.Rts, TokenKind.Sec, TokenKind.Sed, TokenKind.Sei, TokenKind.Sta, TokenKind.Stx, TokenKind.Sty, TokenKind.Tax, TokenKind.Tay, TokenKind.Tsx, TokenKind.Txa, TokenKind.Txs, TokenKind.Tya }, Sentinel.Extended);
+                new[] { TokenKind.RegisterX, TokenKind.RegisterY, TokenKind.Asl, TokenKind.Bcc, TokenKind.Bcs, TokenKind.Beq, TokenKind.Bmi, TokenKind.Bne, TokenKind.Bpl, TokenKind.Brk, TokenKind.Bvc, TokenKind.Bvs, TokenKind.Clc, TokenKind.Cld, TokenKind.Cli, TokenKind.Clv, TokenKind.Cmp, TokenKind.Cpx, TokenKind.Cpy, TokenKind.Dex, TokenKind.Dey, TokenKind.Eor, TokenKind.Inx, TokenKind.Iny, TokenKind.Jmp, TokenKind.Jsr, TokenKind.Lda, TokenKind.Ldx, TokenKind.Ldy, TokenKind.Lsr, TokenKind.Ora, TokenKind.Pha, TokenKind.Php, TokenKind.Pla, TokenKind.Plp, TokenKind.Rol, TokenKind.Ror, TokenKind.Rti, TokenKind.Rts, TokenKind.Sec, TokenKind.Sed, TokenKind.Sei, TokenKind.Sta, TokenKind.Stx, TokenKind.Sty, TokenKind.Tax, TokenKind.Tay, TokenKind.Tsx, TokenKind.Txa, TokenKind.Txs, TokenKind.Tya }, ScanMode.Extended);
             Add(root, "ACTIVE RANK TIER SCALE SLOT WINDOW QUOTA SEQUENCE SIGN STRIDE CURSOR PENDING LEVEL ANCHOR STEP NONE",
-                new[] { TokenKind.DeviceActive, TokenKind.DeviceRank, TokenKind.DeviceTier, TokenKind.DeviceScale, TokenKind.DeviceSlot, TokenKind.DeviceWindow, TokenKind.DeviceQuota, TokenKind.DeviceSequence, TokenKind.DeviceSign, TokenKind.DeviceStride, TokenKind.DeviceCursor, TokenKind.DevicePending, TokenKind.DeviceLevel, TokenKind.DeviceAnchor, TokenKind.DeviceStep, TokenKind.DeviceNone }, Sentinel.A, true);
+                new[] { TokenKind.DeviceActive, TokenKind.DeviceRank, TokenKind.DeviceTier, TokenKind.DeviceScale, TokenKind.DeviceSlot, TokenKind.DeviceWindow, TokenKind.DeviceQuota, TokenKind.DeviceSequence, TokenKind.DeviceSign, TokenKind.DeviceStride, TokenKind.DeviceCursor, TokenKind.DevicePending, TokenKind.DeviceLevel, TokenKind.DeviceAnchor, TokenKind.DeviceStep, TokenKind.DeviceNone }, ScanMode.None, true);
             return root;
         }
     }

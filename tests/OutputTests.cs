@@ -29,7 +29,7 @@ namespace Program.Tests
         {
             byte[] bytes = Assembler.Bytes($" device {device}\n org 6000h\nmul: ld a,1\n dw mul\n");
             Assert.Equal("3E010060", Assembler.Hex(bytes));
-            Assert.Equal(0x6000, EntryStore.Entries["MUL"].Status);
+            Assert.Equal(0x6000, EntryStore.Entries["MUL"].PagedAddress);
         }
 
         [Fact]
@@ -37,7 +37,7 @@ namespace Program.Tests
         {
             byte[] bytes = Assembler.Bytes(" device quota\n org 6000h\nstart: ld a,1\n", out _);
             Assert.Equal("3E01", Assembler.Hex(bytes));
-            Assert.Equal(0x16000, EntryStore.Entries["START"].Status);
+            Assert.Equal(0x16000, EntryStore.Entries["START"].PagedAddress);
 
             string[] errors = Assembler.Errors(" device quota\n ldix\n mul\n nextreg 7,a\n", out int code);
             Assert.Equal(new[] { "2 ;608 LDIX", "3 ;608 MUL", "4 ;608 NEXTREG" }, errors.Select(e => e.Substring(e.IndexOf("prog.asm") + 9)));
@@ -71,17 +71,17 @@ namespace Program.Tests
             Assert.Equal("0001", Assembler.Hex(Assembler.Bytes(" nop\n device slot\n db 1\n")));
             Assert.Equal("00", Assembler.Hex(Assembler.Bytes(" nop\n")));
             Run(" org 6000h\n nop\n device sequence\n nop\n");
-            Assert.Equal(new[] { 0x6000, 0x16001 }, EngineState.Config.Records.Select(r => r.Line));
+            Assert.Equal(new[] { 0x6000, 0x16001 }, EngineState.LabelRecords.Records.Select(r => r.Address));
         }
 
         [Fact]
         public void LabelRecordsHoldPagedAddressLineAndFilePerEmittingStatement()
         {
             Run(" device sequence\n org 6000h\nstart: nop\n db 1,2\nx equ 5\n org 12000h\nbig: nop : ld a,1\n");
-            var records = EngineState.Config.Records;
-            Assert.Equal(new[] { (0x16000, 3), (0x16001, 4), (0x6000, 7), (0x6001, 7) }, records.Select(r => (r.Line, r.Column)));
-            Assert.All(records, r => Assert.EndsWith("prog.asm", r.Text));
-            Assert.Equal((0x12000L, 0x6000), (EntryStore.Entries["BIG"].Value, EntryStore.Entries["BIG"].Status));
+            var records = EngineState.LabelRecords.Records;
+            Assert.Equal(new[] { (0x16000, 3), (0x16001, 4), (0x6000, 7), (0x6001, 7) }, records.Select(r => (r.Address, r.LineNumber)));
+            Assert.All(records, r => Assert.EndsWith("prog.asm", r.FileName));
+            Assert.Equal((0x12000L, 0x6000), (EntryStore.Entries["BIG"].Value, EntryStore.Entries["BIG"].PagedAddress));
         }
 
         [Fact]

@@ -10,7 +10,7 @@ namespace App
     /// 0..255 and records the pick, and pass 2 replays the picks in order, so both passes give a
     /// statement the same size.
     /// </summary>
-    public class MapEmitter : InstructionEmitter
+    public class Mos6502Emitter : InstructionEmitter
     {
         const int Implied = 0, Accumulator = 1, Immediate = 2, ZeroPage = 3, ZeroPageX = 4, ZeroPageY = 5,
             Indirect = 9, IndirectX = 10, IndirectY = 11, Relative = 12;
@@ -26,13 +26,13 @@ namespace App
         /// </summary>
         static readonly Dictionary<TokenKind, int[]> Opcodes = MakeOpcodes(
             //                    imp acc imm zp  zpX zpY abs abX abY ind inX inY rel
-            TokenKind.BE,  /*ADC*/ "-- -- 69 65 75 -- 6D 7D 79 -- 61 71 --",
-            TokenKind.Be,  /*AND*/ "-- -- 29 25 35 -- 2D 3D 39 -- 21 31 --",
+            TokenKind.Adc,  /*ADC*/ "-- -- 69 65 75 -- 6D 7D 79 -- 61 71 --",
+            TokenKind.And,  /*AND*/ "-- -- 29 25 35 -- 2D 3D 39 -- 21 31 --",
             TokenKind.Asl,         "-- 0A -- 06 16 -- 0E 1E -- -- -- -- --",
             TokenKind.Bcc,         "-- -- -- -- -- -- -- -- -- -- -- -- 90",
             TokenKind.Bcs,         "-- -- -- -- -- -- -- -- -- -- -- -- B0",
             TokenKind.Beq,         "-- -- -- -- -- -- -- -- -- -- -- -- F0",
-            TokenKind.BH,  /*BIT*/ "-- -- -- 24 -- -- 2C -- -- -- -- -- --",
+            TokenKind.Bit,  /*BIT*/ "-- -- -- 24 -- -- 2C -- -- -- -- -- --",
             TokenKind.Bmi,         "-- -- -- -- -- -- -- -- -- -- -- -- 30",
             TokenKind.Bne,         "-- -- -- -- -- -- -- -- -- -- -- -- D0",
             TokenKind.Bpl,         "-- -- -- -- -- -- -- -- -- -- -- -- 10",
@@ -46,11 +46,11 @@ namespace App
             TokenKind.Cmp,         "-- -- C9 C5 D5 -- CD DD D9 -- C1 D1 --",
             TokenKind.Cpx,         "-- -- E0 E4 -- -- EC -- -- -- -- -- --",
             TokenKind.Cpy,         "-- -- C0 C4 -- -- CC -- -- -- -- -- --",
-            TokenKind.BO,  /*DEC*/ "-- -- -- C6 D6 -- CE DE -- -- -- -- --",
+            TokenKind.Dec,  /*DEC*/ "-- -- -- C6 D6 -- CE DE -- -- -- -- --",
             TokenKind.Dex,         "CA -- -- -- -- -- -- -- -- -- -- -- --",
             TokenKind.Dey,         "88 -- -- -- -- -- -- -- -- -- -- -- --",
             TokenKind.Eor,         "-- -- 49 45 55 -- 4D 5D 59 -- 41 51 --",
-            TokenKind.BQ,  /*INC*/ "-- -- -- E6 F6 -- EE FE -- -- -- -- --",
+            TokenKind.Inc,  /*INC*/ "-- -- -- E6 F6 -- EE FE -- -- -- -- --",
             TokenKind.Inx,         "E8 -- -- -- -- -- -- -- -- -- -- -- --",
             TokenKind.Iny,         "C8 -- -- -- -- -- -- -- -- -- -- -- --",
             TokenKind.Jmp,         "-- -- -- -- -- -- 4C -- -- 6C -- -- --",
@@ -59,7 +59,7 @@ namespace App
             TokenKind.Ldx,         "-- -- A2 A6 -- B6 AE -- BE -- -- -- --",
             TokenKind.Ldy,         "-- -- A0 A4 B4 -- AC BC -- -- -- -- --",
             TokenKind.Lsr,         "-- 4A -- 46 56 -- 4E 5E -- -- -- -- --",
-            TokenKind.Bu,  /*NOP*/ "EA -- -- -- -- -- -- -- -- -- -- -- --",
+            TokenKind.Nop,  /*NOP*/ "EA -- -- -- -- -- -- -- -- -- -- -- --",
             TokenKind.Ora,         "-- -- 09 05 15 -- 0D 1D 19 -- 01 11 --",
             TokenKind.Pha,         "48 -- -- -- -- -- -- -- -- -- -- -- --",
             TokenKind.Php,         "08 -- -- -- -- -- -- -- -- -- -- -- --",
@@ -69,7 +69,7 @@ namespace App
             TokenKind.Ror,         "-- 6A -- 66 76 -- 6E 7E -- -- -- -- --",
             TokenKind.Rti,         "40 -- -- -- -- -- -- -- -- -- -- -- --",
             TokenKind.Rts,         "60 -- -- -- -- -- -- -- -- -- -- -- --",
-            TokenKind.Bz,  /*SBC*/ "-- -- E9 E5 F5 -- ED FD F9 -- E1 F1 --",
+            TokenKind.Sbc,  /*SBC*/ "-- -- E9 E5 F5 -- ED FD F9 -- E1 F1 --",
             TokenKind.Sec,         "38 -- -- -- -- -- -- -- -- -- -- -- --",
             TokenKind.Sed,         "F8 -- -- -- -- -- -- -- -- -- -- -- --",
             TokenKind.Sei,         "78 -- -- -- -- -- -- -- -- -- -- -- --",
@@ -128,7 +128,7 @@ namespace App
             else if (mode == ZeroPage && row[Relative] >= 0)
             {
                 mode = Relative;
-                value -= EngineState.Limit + 2;
+                value -= EngineState.Address + 2;
             }
             else if (mode >= ZeroPage && mode <= ZeroPageY && row[mode + 3] >= 0 && (row[mode] < 0 || !PickZeroPage(value)))
             {
@@ -139,7 +139,7 @@ namespace App
                 Report("no such addressing mode for " + name);
                 return 0;
             }
-            if (EngineState.Phase == 2)
+            if (EngineState.Pass == 2)
             {
                 if (mode == Relative && (value < -128 || value > 127))
                 {
@@ -171,19 +171,19 @@ namespace App
                 case TokenKind.Colon:
                     EngineState.Context.UngetToken();
                     return Implied;
-                case TokenKind.aF:
+                case TokenKind.RegisterA:
                     return Accumulator;
                 case TokenKind.HashSign:
                     value = EngineState.Context.Evaluate(false) & 255;
                     return Immediate;
-                case TokenKind.K:
+                case TokenKind.LeftParen:
                     value = EngineState.Context.Evaluate(false);
                     t = Next();
                     if (t == TokenKind.Comma)
                     {
-                        return Next() == TokenKind.RegisterX && Next() == TokenKind.k ? IndirectX : Fail();
+                        return Next() == TokenKind.RegisterX && Next() == TokenKind.RightParen ? IndirectX : Fail();
                     }
-                    if (t != TokenKind.k)
+                    if (t != TokenKind.RightParen)
                     {
                         return Fail();
                     }
@@ -193,15 +193,15 @@ namespace App
                     }
                     EngineState.Context.UngetToken();
                     return Indirect;
-                case TokenKind.d:
+                case TokenKind.Number:
                 case TokenKind.Identifier:
                 case TokenKind.StringLiteral:
-                case TokenKind.l:
-                case TokenKind.L:
-                case TokenKind.aK:
-                case TokenKind.ac:
-                case TokenKind.o:
-                case TokenKind.Y:
+                case TokenKind.Plus:
+                case TokenKind.Minus:
+                case TokenKind.Tilde:
+                case TokenKind.Exclamation:
+                case TokenKind.LessThan:
+                case TokenKind.GreaterThan:
                     EngineState.Context.UngetToken();
                     value = EngineState.Context.Evaluate(false);
                     if (Next() != TokenKind.Comma)
@@ -248,7 +248,7 @@ namespace App
         bool PickZeroPage(long value)
         {
             bool zeroPage;
-            if (EngineState.Phase == 1)
+            if (EngineState.Pass == 1)
             {
                 zeroPage = !EngineState.Context.Unresolved && value >= 0 && value <= 255;
                 if (pick < picks.Count)
@@ -289,8 +289,8 @@ namespace App
             {
                 Driver.EmitByte(code & 255);
                 code >>= 8;
-                EngineState.Limit++;
-                EngineState.Line++;
+                EngineState.Address++;
+                EngineState.MemoryOffset++;
             }
             return token;
         }
@@ -301,8 +301,8 @@ namespace App
         public override TokenKind Measure(TokenKind token)
         {
             int size = Encode(token, out _);
-            EngineState.Limit += size;
-            EngineState.Line += size;
+            EngineState.Address += size;
+            EngineState.MemoryOffset += size;
             return token;
         }
 

@@ -6,7 +6,7 @@ namespace Program.Tests
     /// The 6502 emitter through Driver.Main: one source per group of addressing modes, then the
     /// zero-page rule, the range checks of pass 2 and the operand-form errors.
     /// </summary>
-    public class MapEmitterTests
+    public class Mos6502EmitterTests
     {
         const string Head = " DEVICE SLOT\n ORG $C000\n";
 
