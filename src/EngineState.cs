@@ -97,8 +97,8 @@ namespace App
         public static void SetErrorCount(int value) { ErrorCount = value; }
 
         /// <summary>
-        /// Reset leaves Context, LabelRecords, MemoryOffset, NextExpansion, Base, StructOffset, Pass, Mask, Width, Height,
-        /// Index, Slot, SourceName, OutputName and ShortNames as they were.
+        /// Reset leaves Context, LabelRecords, MemoryOffset, NextExpansion, Base, StructOffset, Pass,
+        /// Mask, Width, Height, Index, Slot, SourceName, OutputName and ShortNames as they were.
         /// </summary>
         public static void Reset()
         {
@@ -110,9 +110,9 @@ namespace App
             Address = 0;
             // A fresh buffer of LargeBlockSize ints replaces the old one, so nothing written
             // before survives.
-            SavedExpansions = new int[16384];
+            SavedExpansions = new int[LargeBlockSize];
 
-            // Room for 64 labels, all null until set.
+            // Room for 64 macro arguments, all null until set.
             MacroArguments = new string[64];
             Active = 1;
             Stride = 0;

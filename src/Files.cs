@@ -75,19 +75,19 @@ namespace App
             path = FileCache.ResolveFilePath(path);
 
             // Initialize must run before this, otherwise FilesByPath is null and this throws.
-            Package g = GetCached(path);
+            Package cached = GetCached(path);
 
-            if (g != null) return g;
+            if (cached != null) return cached;
 
             // If not cached yet, load it.
 
             if (File.Exists(path))
             {
-                byte[] da = null;
+                byte[] data = null;
 
                 try
                 {
-                    da = File.ReadAllBytes(path);
+                    data = File.ReadAllBytes(path);
                 }
                 catch (Exception e)
                 {
@@ -97,14 +97,14 @@ namespace App
                     return null;
                 }
 
-                Package g1 = new Package(path, da);
+                Package loaded = new Package(path, data);
 
-                LoadedFiles.Add(g1);
+                LoadedFiles.Add(loaded);
                 // This cannot hit a duplicate key, because GetCached has already returned for any
                 // path that is stored.
-                FilesByPath.Add(path, g1);
+                FilesByPath.Add(path, loaded);
 
-                return g1;
+                return loaded;
             }
 
             return null;
@@ -112,11 +112,11 @@ namespace App
 
         public static Package GetCached(string path)
         {
-            Package g = null;
+            Package cached = null;
 
-            if (FilesByPath.TryGetValue(path, out g))
+            if (FilesByPath.TryGetValue(path, out cached))
             {
-                return g;
+                return cached;
             }
             else
             {
@@ -164,13 +164,13 @@ namespace App
         public byte[] Version;                  //   4 bytes, "V1.0"
 
         public byte ModeByte;                   //   1 byte
-        public byte BankCount;                   //   1 byte
+        public byte BankCount;                  //   1 byte
 
         public byte HeaderFlagsA;               //   1 byte
         public byte HeaderFlagsB;               //   1 byte
 
-        public ushort StackPointer;                //   2 bytes, low byte first
-        public ushort ProgramCounter;               //   2 bytes, low byte first
+        public ushort StackPointer;             //   2 bytes, low byte first
+        public ushort ProgramCounter;           //   2 bytes, low byte first
         public ushort ThirdWord;                //   2 bytes, low byte first
 
         public byte[] Reserved;                 // 112 bytes
@@ -554,8 +554,8 @@ namespace App
         public void Save(string path)
         {
             // The 27-byte header is followed by 49152 bytes of memory (Buffer[0..49151]). The
-            // extension adds the ProgramCounter word, two zero bytes and 81920 more bytes, giving 131103
-            // bytes in total.
+            // extension adds the ProgramCounter word, two zero bytes and 81920 more bytes, giving
+            // 131103 bytes in total.
             int size = 27 + 49152;
 
             if (HasExtension)
@@ -597,11 +597,11 @@ namespace App
 
             if (!HasExtension)
             {
-                // This changes the StackPointer field itself, so every call without the extension moves
-                // it down 2 more and pushes ProgramCounter again. Buffer[0] stands for address 16384. For
-                // example, StackPointer 32768 becomes 32766, with ProgramCounter's low byte at Buffer[16382] and
-                // its high byte at Buffer[16383]. StackPointer must be at least 16386 here, or the
-                // index goes negative and throws outside the try.
+                // This changes the StackPointer field itself, so every call without the extension
+                // moves it down 2 more and pushes ProgramCounter again. Buffer[0] stands for address
+                // 16384. For example, StackPointer 32768 becomes 32766, with ProgramCounter's low byte
+                // at Buffer[16382] and its high byte at Buffer[16383]. StackPointer must be at least
+                // 16386 here, or the index goes negative and throws outside the try.
                 StackPointer -= 2;
                 Buffer[StackPointer - 16384 + 1] = (byte)((ProgramCounter >> 8) & 0xff);
                 Buffer[StackPointer - 16384] = (byte)(ProgramCounter & 0xff);

@@ -29,16 +29,16 @@ namespace App
             // Only the file name is kept, without its directory part.
             if (EngineState.ShortNames)
                 file = Path.GetFileName(file);
-            // A position of 0 or more picks the longer format, which also reads the tops of IncludeFiles and
-            // IncludeLines.
+            // A position of 0 or more picks the longer format, which also reads the tops of
+            // IncludeFiles and IncludeLines.
             if (position >= 0)
                 line = String.Format(StringTable.GetString427(), file, EngineState.Context.LineNumber, message, EngineState.Context.IncludeFiles.Peek(), EngineState.Context.IncludeLines.Peek());
             else
                 line = String.Format(StringTable.GetString428(), file, EngineState.Context.LineNumber, message);
 
             Console.WriteLine(line);
-            // Each printed line raises Extent by one, so Extent counts lines printed since the
-            // last Reset.
+            // Each printed line raises ErrorCount by one, so ErrorCount counts lines printed since
+            // the last Reset.
             EngineState.SetErrorCount(EngineState.GetErrorCount() + 1);
         }
 
@@ -59,7 +59,7 @@ namespace App
 
             file = EngineState.Context.FileName; // filename
             Console.WriteLine(String.Format(StringTable.GetString429(), file, EngineState.Context.LineNumber, message));
-            // Notes raise Dirty rather than Extent.
+            // Notes raise NoteCount rather than ErrorCount.
             EngineState.NoteCount++;
         }
     }

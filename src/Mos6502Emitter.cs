@@ -26,13 +26,13 @@ namespace App
         /// </summary>
         static readonly Dictionary<TokenKind, int[]> Opcodes = MakeOpcodes(
             //                    imp acc imm zp  zpX zpY abs abX abY ind inX inY rel
-            TokenKind.Adc,  /*ADC*/ "-- -- 69 65 75 -- 6D 7D 79 -- 61 71 --",
-            TokenKind.And,  /*AND*/ "-- -- 29 25 35 -- 2D 3D 39 -- 21 31 --",
+            TokenKind.Adc,         "-- -- 69 65 75 -- 6D 7D 79 -- 61 71 --",
+            TokenKind.And,         "-- -- 29 25 35 -- 2D 3D 39 -- 21 31 --",
             TokenKind.Asl,         "-- 0A -- 06 16 -- 0E 1E -- -- -- -- --",
             TokenKind.Bcc,         "-- -- -- -- -- -- -- -- -- -- -- -- 90",
             TokenKind.Bcs,         "-- -- -- -- -- -- -- -- -- -- -- -- B0",
             TokenKind.Beq,         "-- -- -- -- -- -- -- -- -- -- -- -- F0",
-            TokenKind.Bit,  /*BIT*/ "-- -- -- 24 -- -- 2C -- -- -- -- -- --",
+            TokenKind.Bit,         "-- -- -- 24 -- -- 2C -- -- -- -- -- --",
             TokenKind.Bmi,         "-- -- -- -- -- -- -- -- -- -- -- -- 30",
             TokenKind.Bne,         "-- -- -- -- -- -- -- -- -- -- -- -- D0",
             TokenKind.Bpl,         "-- -- -- -- -- -- -- -- -- -- -- -- 10",
@@ -46,11 +46,11 @@ namespace App
             TokenKind.Cmp,         "-- -- C9 C5 D5 -- CD DD D9 -- C1 D1 --",
             TokenKind.Cpx,         "-- -- E0 E4 -- -- EC -- -- -- -- -- --",
             TokenKind.Cpy,         "-- -- C0 C4 -- -- CC -- -- -- -- -- --",
-            TokenKind.Dec,  /*DEC*/ "-- -- -- C6 D6 -- CE DE -- -- -- -- --",
+            TokenKind.Dec,         "-- -- -- C6 D6 -- CE DE -- -- -- -- --",
             TokenKind.Dex,         "CA -- -- -- -- -- -- -- -- -- -- -- --",
             TokenKind.Dey,         "88 -- -- -- -- -- -- -- -- -- -- -- --",
             TokenKind.Eor,         "-- -- 49 45 55 -- 4D 5D 59 -- 41 51 --",
-            TokenKind.Inc,  /*INC*/ "-- -- -- E6 F6 -- EE FE -- -- -- -- --",
+            TokenKind.Inc,         "-- -- -- E6 F6 -- EE FE -- -- -- -- --",
             TokenKind.Inx,         "E8 -- -- -- -- -- -- -- -- -- -- -- --",
             TokenKind.Iny,         "C8 -- -- -- -- -- -- -- -- -- -- -- --",
             TokenKind.Jmp,         "-- -- -- -- -- -- 4C -- -- 6C -- -- --",
@@ -59,7 +59,7 @@ namespace App
             TokenKind.Ldx,         "-- -- A2 A6 -- B6 AE -- BE -- -- -- --",
             TokenKind.Ldy,         "-- -- A0 A4 B4 -- AC BC -- -- -- -- --",
             TokenKind.Lsr,         "-- 4A -- 46 56 -- 4E 5E -- -- -- -- --",
-            TokenKind.Nop,  /*NOP*/ "EA -- -- -- -- -- -- -- -- -- -- -- --",
+            TokenKind.Nop,         "EA -- -- -- -- -- -- -- -- -- -- -- --",
             TokenKind.Ora,         "-- -- 09 05 15 -- 0D 1D 19 -- 01 11 --",
             TokenKind.Pha,         "48 -- -- -- -- -- -- -- -- -- -- -- --",
             TokenKind.Php,         "08 -- -- -- -- -- -- -- -- -- -- -- --",
@@ -69,7 +69,7 @@ namespace App
             TokenKind.Ror,         "-- 6A -- 66 76 -- 6E 7E -- -- -- -- --",
             TokenKind.Rti,         "40 -- -- -- -- -- -- -- -- -- -- -- --",
             TokenKind.Rts,         "60 -- -- -- -- -- -- -- -- -- -- -- --",
-            TokenKind.Sbc,  /*SBC*/ "-- -- E9 E5 F5 -- ED FD F9 -- E1 F1 --",
+            TokenKind.Sbc,         "-- -- E9 E5 F5 -- ED FD F9 -- E1 F1 --",
             TokenKind.Sec,         "38 -- -- -- -- -- -- -- -- -- -- -- --",
             TokenKind.Sed,         "F8 -- -- -- -- -- -- -- -- -- -- -- --",
             TokenKind.Sei,         "78 -- -- -- -- -- -- -- -- -- -- -- --",
@@ -280,7 +280,8 @@ namespace App
         }
 
         /// <summary>
-        /// Stores the statement's bytes through Driver.EmitByte, moving Limit and Line by one each.
+        /// Stores the statement's bytes through Driver.EmitByte, moving Address and MemoryOffset
+        /// by one each.
         /// </summary>
         public override TokenKind Emit(TokenKind token)
         {
@@ -296,7 +297,8 @@ namespace App
         }
 
         /// <summary>
-        /// Parses as Emit does, stores nothing, and moves Limit and Line by the size at once.
+        /// Parses as Emit does, stores nothing, and moves Address and MemoryOffset by the size at
+        /// once.
         /// </summary>
         public override TokenKind Measure(TokenKind token)
         {

@@ -77,8 +77,8 @@ namespace App
                (name.StartsWith(StringTable.GetString510())) ||
                (name.StartsWith(StringTable.GetString511())))
             {
-                // For prefix P, local name N and flags 3, the key is P+N+"3". Flags of 0 add
-                // nothing.
+                // For prefix P, local name N and expansion 3, the key is P+N+"3". Expansion 0
+                // adds nothing.
                 name_exp = string.Copy(Prefix);
                 name_exp += name;
                 if(EngineState.GetExpansion() != 0)
