@@ -58,8 +58,8 @@ namespace App
             TokenReader.Reset();
             ExpansionOffset = 0;
             MacroDepth = 0;
-            // Flag value 0 belongs to code outside any macro, and each expansion takes the next
-            // Depth.
+            // Expansion value 0 belongs to code outside any macro, and each expansion takes the
+            // next value from NextExpansion.
             EngineState.NextExpansion = 1;
             EngineState.SavedExpansions[0] = 0;
             EngineState.Pending = 0;
@@ -74,24 +74,25 @@ namespace App
 
         private static int labelLine;
         /// <summary>
-        /// Every byte ends up here. Floor and Reserve track the lowest and highest addresses
-        /// written, and WriteRawFile and the save routines size their output from them. Neither
-        /// this method nor the Emit methods move Limit or Line; their callers do.
+        /// Every byte ends up here. LowestWritten and HighestWritten track the lowest and highest
+        /// Memory offsets written, and WriteRawFile and the save routines size their output from
+        /// them. Neither this method nor the Emit methods move Address or MemoryOffset; their
+        /// callers do.
         /// </summary>
-        static void StoreByte(int t, int u)
+        static void StoreByte(int offset, int value)
         {
-            // With Active zero, the byte goes to Memory's current position, and t is used only for
-            // the Floor and Reserve bounds.
+            // With Active zero, the byte goes to Memory's current position, and offset is used only
+            // for the LowestWritten and HighestWritten bounds.
             if (EngineState.Active == 0)
             {
-                Memory.WriteByte(u);
+                Memory.WriteByte(value);
             }
             else
             {
-                // An address past Memory's length drops the byte and leaves the bounds unchanged.
-                // The message prints once until Trace is cleared, which Main does before each
-                // pass.
-                if (t >= Memory.GetLength())
+                // An offset past Memory's length drops the byte and leaves the bounds unchanged.
+                // The message prints once until OverflowReported is cleared, which Main does before
+                // each pass.
+                if (offset >= Memory.GetLength())
                 {
                     if (!EngineState.OverflowReported)
                     {
@@ -101,15 +102,15 @@ namespace App
 
                     return;
                 }
-                Memory.WriteByteAt(t, u);
+                Memory.WriteByteAt(offset, value);
             }
-            if (t < EngineState.LowestWritten)
+            if (offset < EngineState.LowestWritten)
             {
-                EngineState.LowestWritten = t;
+                EngineState.LowestWritten = offset;
             }
-            if (t > EngineState.HighestWritten)
+            if (offset > EngineState.HighestWritten)
             {
-                EngineState.HighestWritten = t;
+                EngineState.HighestWritten = offset;
             }
         }
 
@@ -128,41 +129,41 @@ namespace App
         {
             if (!string.IsNullOrEmpty(labelFile) && labelLine != -1)
             {
-                int current_pc = ConvertAddress(EngineState.MemoryOffset);
-                EngineState.LabelRecords.AddRecord(current_pc, labelLine, labelFile);
+                int pagedAddress = ConvertAddress(EngineState.MemoryOffset);
+                EngineState.LabelRecords.AddRecord(pagedAddress, labelLine, labelFile);
                 labelFile = StringStore.StringTable.GetString4();
                 labelLine = -1;
             }
         }
 
-        public static void EmitByte(int t)
+        public static void EmitByte(int value)
         {
             FlushLabel();
-            StoreByte(EngineState.MemoryOffset, t);
+            StoreByte(EngineState.MemoryOffset, value);
         }
 
-        public static void EmitByte(long t)
+        public static void EmitByte(long value)
         {
             FlushLabel();
-            StoreByte(EngineState.MemoryOffset, (int)t);
+            StoreByte(EngineState.MemoryOffset, (int)value);
         }
 
         /// <summary>
-        /// Little-endian: 0x1234 stores 0x34 at Line and 0x12 at Line + 1. Neither counter moves
-        /// here, so the caller adds 2.
+        /// Little-endian: 0x1234 stores 0x34 at MemoryOffset and 0x12 at MemoryOffset + 1. Neither
+        /// counter moves here, so the caller adds 2.
         /// </summary>
-        public static void EmitWord(int t)
+        public static void EmitWord(int value)
         {
             FlushLabel();
-            StoreByte(EngineState.MemoryOffset, t & 255);
-            StoreByte(EngineState.MemoryOffset + 1, (t >> 8) & 255);
+            StoreByte(EngineState.MemoryOffset, value & 255);
+            StoreByte(EngineState.MemoryOffset + 1, (value >> 8) & 255);
         }
 
-        public static void EmitWord(long t)
+        public static void EmitWord(long value)
         {
             FlushLabel();
-            StoreByte(EngineState.MemoryOffset, (int)t & 255);
-            StoreByte(EngineState.MemoryOffset + 1, (int)(t >> 8) & 255);
+            StoreByte(EngineState.MemoryOffset, (int)value & 255);
+            StoreByte(EngineState.MemoryOffset + 1, (int)(value >> 8) & 255);
         }
 
         /// <summary>
@@ -171,8 +172,8 @@ namespace App
         /// </summary>
         public static void ParseDevice()
         {
-            TokenKind t = TokenReader.NextToken();
-            switch (t)
+            TokenKind token = TokenReader.NextToken();
+            switch (token)
             {
                 case TokenKind.DeviceActive:
                     EngineState.Active = 1;
@@ -258,10 +259,10 @@ namespace App
                     EngineState.Stride = 0;
                     EngineState.Step = 0;
                     EngineState.Level = 0;
-                    t = TokenReader.NextToken();
-                    // An optional "= expr[:expr]" sets Anchor, and after the colon Ceiling. The
-                    // save routines and loader bytes use these.
-                    if (t == TokenKind.Assign)
+                    token = TokenReader.NextToken();
+                    // An optional "= expr[:expr]" sets StartAddress, and after the colon
+                    // StackPointer. The save routines and loader bytes use these.
+                    if (token == TokenKind.Assign)
                     {
                         EngineState.StartAddress = (int)(TokenReader.Evaluate(false));
                         if (TokenReader.Accept(':'))
@@ -278,8 +279,8 @@ namespace App
                 case TokenKind.DeviceLevel:
                     EngineState.Level = 1;
                     EngineState.Step = 0;
-                    t = TokenReader.NextToken();
-                    if (t == TokenKind.Assign)
+                    token = TokenReader.NextToken();
+                    if (token == TokenKind.Assign)
                     {
                         EngineState.StartAddress = (int)(TokenReader.Evaluate(false));
                     }
@@ -294,8 +295,8 @@ namespace App
                     EngineState.Rank = 0;
                     EngineState.Tier = 0;
                     EngineState.Window = 0;
-                    t = TokenReader.NextToken();
-                    if (t == TokenKind.Assign)
+                    token = TokenReader.NextToken();
+                    if (token == TokenKind.Assign)
                     {
                         EngineState.StartAddress = (int)(TokenReader.Evaluate(false));
                     }
@@ -303,11 +304,11 @@ namespace App
                         TokenReader.UngetToken();
                     return;
                 // Step, Level and Slot each select one block of loader bytes. ParseSaveProgram
-                // stores them, and so does Main when Anchor is not -1.
+                // stores them, and so does Main when StartAddress is not -1.
                 case TokenKind.DeviceStep:
                     EngineState.Step = 1;
-                    t = TokenReader.NextToken();
-                    if (t == TokenKind.Assign)
+                    token = TokenReader.NextToken();
+                    if (token == TokenKind.Assign)
                     {
                         EngineState.StartAddress = (int)(TokenReader.Evaluate(false));
                     }
@@ -321,30 +322,31 @@ namespace App
         }
 
         /// <summary>
-        /// Limit is the address the source sees, and Line is the index into Memory where bytes
-        /// land. Position keeps the previous Limit.
+        /// Address is the address the source sees, and MemoryOffset is the index into Memory where
+        /// bytes land. PreviousAddress keeps the previous Address.
         /// </summary>
         public static void SetOrigin()
         {
             EngineState.PreviousAddress = EngineState.Address;
             EngineState.Context.NextToken();
             EngineState.Context.UngetToken();
-            long t = EngineState.Context.Evaluate(false);
-            // With no Pool, both counters take the value.
+            long value = EngineState.Context.Evaluate(false);
+            // With no CurrentBank, both counters take the value.
             if (EngineState.CurrentBank == null)
             {
-                EngineState.Address = (int)t;
+                EngineState.Address = (int)value;
                 EngineState.MemoryOffset = EngineState.Address;
                 return;
             }
-            if (t < EngineState.CurrentBank.Origin)
+            if (value < EngineState.CurrentBank.Origin)
             {
                 Logger.Print(StringStore.StringTable.GetString431());
                 return;
             }
-            EngineState.Address = (int)t;
-            // Example: Group 0xC000, Address 0x14000 and an origin of 0xC010 give Line
-            // 0x14010. A value below Group is refused, and the counters stay as they were.
+            EngineState.Address = (int)value;
+            // Example: bank Origin 0xC000, bank MemoryOffset 0x14000 and an origin of 0xC010 give
+            // MemoryOffset 0x14010. A value below Origin is refused, and the counters stay as they
+            // were.
             int offset = EngineState.Address - EngineState.CurrentBank.Origin;
             EngineState.MemoryOffset = EngineState.CurrentBank.MemoryOffset + offset;
         }
@@ -354,26 +356,26 @@ namespace App
             EngineState.PreviousAddress = EngineState.Address;
             EngineState.Context.NextToken();
             EngineState.Context.UngetToken();
-            long t = EngineState.Context.Evaluate(false);
+            long alignment = EngineState.Context.Evaluate(false);
             // Power-of-two test: 256 & 255 is 0, so 256 passes, while 48 & 47 is 32, so 48 fails.
-            if (t <= 0 || (t & (t - 1)) != 0)
+            if (alignment <= 0 || (alignment & (alignment - 1)) != 0)
             {
                 Logger.Print(StringStore.StringTable.GetString432());
                 return;
             }
-            // Rounds up: Position 0x8003 with t = 256 gives 0x8100, and Spare grows by 253, which
-            // Main reports as a total. Line is rounded on its own to its next multiple, so it may
-            // move by a different amount.
-            int im = (EngineState.PreviousAddress + (((int)t) - 1)) & ~(((int)t) - 1);
-            EngineState.AlignPadding += (im - EngineState.PreviousAddress);
-            int pc = (EngineState.MemoryOffset + (((int)t) - 1) & ~(((int)t) - 1));
-            EngineState.Address = im;
-            EngineState.MemoryOffset = pc;
+            // Rounds up: PreviousAddress 0x8003 with alignment 256 gives 0x8100, and AlignPadding
+            // grows by 253, which Main reports as a total. MemoryOffset is rounded on its own to
+            // its next multiple, so it may move by a different amount.
+            int address = (EngineState.PreviousAddress + (((int)alignment) - 1)) & ~(((int)alignment) - 1);
+            EngineState.AlignPadding += (address - EngineState.PreviousAddress);
+            int offset = (EngineState.MemoryOffset + (((int)alignment) - 1) & ~(((int)alignment) - 1));
+            EngineState.Address = address;
+            EngineState.MemoryOffset = offset;
         }
 
         /// <summary>
-        /// A name alone selects an existing cell. "name, address, size" derives page and offset
-        /// from the address. "name, page:offset, size" gives them directly.
+        /// A name alone selects an existing bank. "name, address, origin" derives page and offset
+        /// from the address. "name, page:offset, origin" gives them directly.
         /// </summary>
         public static void ParseBank()
         {
@@ -382,79 +384,79 @@ namespace App
                 Logger.Print(StringStore.StringTable.GetString433());
                 return;
             }
-            string t = string.Copy(EngineState.Context.TokenText);
-            int u = 0;
-            int v = 0;
+            string name = string.Copy(EngineState.Context.TokenText);
+            int page = 0;
+            int offset = 0;
             if (EngineState.Context.Accept(',') == true)
             {
-                u = (int)(EngineState.Context.Evaluate(false));
+                page = (int)(EngineState.Context.Evaluate(false));
                 if (EngineState.Context.Accept(':'))
                 {
                     // A page above 2047 prints a warning, and assembly goes on with the low 11
                     // bits, so 2049 becomes 1.
-                    if (u > 2047)
+                    if (page > 2047)
                     {
                         Logger.Print(StringStore.StringTable.GetString434());
                     }
-                    u &= 2047;
-                    v = (int)(EngineState.Context.Evaluate(false));
+                    page &= 2047;
+                    offset = (int)(EngineState.Context.Evaluate(false));
                 }
                 else
                 {
                     // Example: 0xC000 gives tmp 0x8000, index 4, mapped to 0, offset 0. 0x6000
                     // gives index 1, mapped to 11. Indexes outside 0 to 15 are kept unmapped.
-                    int tmp = u - 16384;
-                    u = ((tmp / 8192) & 255);
-                    v = tmp & 8191;
-                    switch (u)
+                    int tmp = page - 16384;
+                    page = ((tmp / 8192) & 255);
+                    offset = tmp & 8191;
+                    switch (page)
                     {
                         case 0:
-                            u = 10;
+                            page = 10;
                             break;
                         case 1:
-                            u = 11;
+                            page = 11;
                             break;
                         case 2:
-                            u = 4;
+                            page = 4;
                             break;
                         case 3:
-                            u = 5;
+                            page = 5;
                             break;
                         case 4:
-                            u = 0;
+                            page = 0;
                             break;
                         case 5:
-                            u = 1;
+                            page = 1;
                             break;
                         case 6:
-                            u = 2;
+                            page = 2;
                             break;
                         case 7:
-                            u = 3;
+                            page = 3;
                             break;
                         case 8:
-                            u = 6;
+                            page = 6;
                             break;
                         case 9:
-                            u = 7;
+                            page = 7;
                             break;
                         case 10:
-                            u = 8;
+                            page = 8;
                             break;
                         case 11:
-                            u = 9;
+                            page = 9;
                             break;
                         case 12:
-                            u = 12;
+                            page = 12;
                             break;
                         case 13:
-                            u = 13;
+                            page = 13;
                             break;
                         case 14:
-                            u = 14;
+                            page = 14;
                             break;
                         case 15:
-                            u = 15;
+                            page = 15;
                             break;
                     }
                 }
@@ -464,16 +466,17 @@ namespace App
                     Logger.Print(StringStore.StringTable.GetString435());
                     return;
                 }
-                int s = (int)(EngineState.Context.Evaluate(false));
-                BankRegistry.CreateBank(t, u, v, s);
+                int origin = (int)(EngineState.Context.Evaluate(false));
+                BankRegistry.CreateBank(name, page, offset, origin);
                 return;
             }
 
-            BankRegistry.SelectBank(t);
+            BankRegistry.SelectBank(name);
         }
 
         /// <summary>
-        /// Only Limit moves, so labels take the new address while bytes keep landing at Line.
+        /// Only Address moves, so labels take the new address while bytes keep landing at
+        /// MemoryOffset.
         /// </summary>
         public static void SetLocation()
         {
@@ -488,10 +491,10 @@ namespace App
         public static void IncludeSource()
         {
             EngineState.Context.NextToken();
-            Package u = FileCache.LoadFile(EngineState.Context.TokenText);
-            if (u != null)
+            Package package = FileCache.LoadFile(EngineState.Context.TokenText);
+            if (package != null)
             {
-                EngineState.Context.PushSource(u.Key, u.Reader, u.Length(), 0, false);
+                EngineState.Context.PushSource(package.Key, package.Reader, package.Length(), 0, false);
             }
             else
                 Logger.Print(StringStore.StringTable.GetString436() + EngineState.Context.TokenText + StringStore.StringTable.GetString437());
@@ -503,14 +506,14 @@ namespace App
         /// </summary>
         public static void IncludeBinary()
         {
-            string t;
-            long u = 0;
-            long v = -1;
-            int w = 0;
+            string fileName;
+            long offset = 0;
+            long length = -1;
+            int index = 0;
 
             if (EngineState.Context.NextToken() == TokenKind.StringLiteral)
             {
-                t = EngineState.Context.TokenText;
+                fileName = EngineState.Context.TokenText;
             }
             else
             {
@@ -520,15 +523,15 @@ namespace App
             }
             if (EngineState.Context.NextToken() == TokenKind.Comma)
             {
-                u = EngineState.Context.Evaluate(false);
-                if (u < 0)
+                offset = EngineState.Context.Evaluate(false);
+                if (offset < 0)
                 {
                     Logger.Print(StringStore.StringTable.GetString439());
                     return;
                 }
                 if (EngineState.Context.NextToken() == TokenKind.Comma)
                 {
-                    v = EngineState.Context.Evaluate(false);
+                    length = EngineState.Context.Evaluate(false);
                 }
                 else
                     EngineState.Context.UngetToken();
@@ -536,65 +539,64 @@ namespace App
             else
                 EngineState.Context.UngetToken();
 
-            string x = FileCache.ResolveFilePath(t);
-            int y = (int)(FileCache.GetFileSize(x));
+            string path = FileCache.ResolveFilePath(fileName);
+            int size = (int)(FileCache.GetFileSize(path));
 
             // Example with a 1000-byte file: offset 200 alone gives 800 bytes, and offset 200 with
             // length 300 gives 300 bytes. Offset 200 with length 900 is refused.
-            if (v != -1)
+            if (length != -1)
             {
-                if (v + u <= y)
+                if (length + offset <= size)
                 {
-                    y = (int)v;
+                    size = (int)length;
                 }
                 else
                 {
-                    Logger.Print(StringStore.StringTable.GetString440() + t + StringStore.StringTable.GetString441());
+                    Logger.Print(StringStore.StringTable.GetString440() + fileName + StringStore.StringTable.GetString441());
                     return;
                 }
             }
             else
             {
-                if (u > 0)
+                if (offset > 0)
                 {
-                    y -= (int)u;
+                    size -= (int)offset;
                 }
             }
-            if (y < 0)
+            if (size < 0)
             {
-                Logger.Print(StringStore.StringTable.GetString442() + t + StringStore.StringTable.GetString441());
+                Logger.Print(StringStore.StringTable.GetString442() + fileName + StringStore.StringTable.GetString441());
                 return;
             }
-            // Pass 1 must advance by the same y that pass 2 emits, because labels after the
+            // Pass 1 must advance by the same size that pass 2 emits, because labels after the
             // include depend on it.
             if (EngineState.Pass == 2)
             {
-                byte[] iu_ = new byte[y];
+                byte[] data = new byte[size];
                 try
                 {
-                    using (System.IO.FileStream fs = System.IO.File.OpenRead(x))
+                    using (System.IO.FileStream fs = System.IO.File.OpenRead(path))
                     {
-                        fs.Seek(u, System.IO.SeekOrigin.Begin);
-                        fs.Read(iu_, 0, y);
+                        fs.Seek(offset, System.IO.SeekOrigin.Begin);
+                        fs.Read(data, 0, size);
                     }
                 }
-                catch (System.Exception ec)
+                catch (System.Exception e)
                 {
-                    Logger.Print(StringStore.StringTable.GetString442() + t + StringStore.StringTable.GetString443() + ec.Message);
+                    Logger.Print(StringStore.StringTable.GetString442() + fileName + StringStore.StringTable.GetString443() + e.Message);
                     return;
                 }
-                int length = iu_.Length;
-                for (w = 0; w < length; w++)
+                for (index = 0; index < data.Length; index++)
                 {
-                    EmitByte(iu_[w]);
+                    EmitByte(data[index]);
                     EngineState.Address++;
                     EngineState.MemoryOffset++;
                 }
             }
             else
             {
-                EngineState.Address += y;
-                EngineState.MemoryOffset += y;
+                EngineState.Address += size;
+                EngineState.MemoryOffset += size;
             }
         }
 
@@ -604,12 +606,12 @@ namespace App
         /// </summary>
         public static void IncludeProgram()
         {
-            string t;
-            int u = 0;
+            string fileName;
+            int index = 0;
 
-            if (EngineState.Context.NextToken() == TokenKind.StringLiteral) // если идет сплошной текст
+            if (EngineState.Context.NextToken() == TokenKind.StringLiteral)
             {
-                t = EngineState.Context.TokenText; // имя файла
+                fileName = EngineState.Context.TokenText;
             }
             else
             {
@@ -618,30 +620,30 @@ namespace App
                 return;
             }
 
-            t = FileCache.ResolveFilePath(t);
-            int v = (int)(FileCache.GetFileSize(t));
-            if (v == -1)
+            fileName = FileCache.ResolveFilePath(fileName);
+            int size = (int)(FileCache.GetFileSize(fileName));
+            if (size == -1)
             {
-                Logger.Print(StringStore.StringTable.GetString442() + t);
+                Logger.Print(StringStore.StringTable.GetString442() + fileName);
                 return;
             }
 
             if (EngineState.Pass == 2)
             {
-                byte[] iu_;
+                byte[] data;
                 try
                 {
-                    iu_ = System.IO.File.ReadAllBytes(t);
+                    data = System.IO.File.ReadAllBytes(fileName);
                 }
-                catch (System.Exception ec)
+                catch (System.Exception e)
                 {
-                    Logger.Print(StringStore.StringTable.GetString445() + t + StringStore.StringTable.GetString443() + ec.Message);
+                    Logger.Print(StringStore.StringTable.GetString445() + fileName + StringStore.StringTable.GetString443() + e.Message);
                     return;
                 }
 
-                for (u = 2; u < v; u++)
+                for (index = 2; index < size; index++)
                 {
-                    EmitByte(iu_[u]);
+                    EmitByte(data[index]);
 
                     EngineState.Address++;
                     EngineState.MemoryOffset++;
@@ -649,69 +651,69 @@ namespace App
             }
             else
             {
-                EngineState.Address += (v - 2);
-                EngineState.MemoryOffset += (v - 2);
+                EngineState.Address += (size - 2);
+                EngineState.MemoryOffset += (size - 2);
             }
         }
 
         public static int PopSource()
         {
-            object u;
-            return EngineState.Context.PopFrame(out u);
+            object item;
+            return EngineState.Context.PopFrame(out item);
         }
 
         /// <summary>
         /// Reads raw bytes from the reader's offset, skipping spaces, tabs and line breaks and one
         /// byte other than a hex digit that opens the text, such as a quote. It then gathers hex
-        /// digits into Prefix until the first non-hex byte, taken only when it is the opening one,
-        /// and moves the reader's Offset past what it read.
+        /// digits into HexDigits until the first non-hex byte, taken only when it is the opening
+        /// one, and moves the reader's Offset past what it read.
         /// </summary>
         public static void ReadHexText()
         {
-            ByteBuffer u = EngineState.Context.Source;
-            u.Position = EngineState.Context.Offset;
+            ByteBuffer source = EngineState.Context.Source;
+            source.Position = EngineState.Context.Offset;
             EngineState.HexDigits = StringStore.StringTable.GetString4();
-            int v = 0;
+            int opening = 0;
 
-            while (!u.IsAtEnd())
+            while (!source.IsAtEnd())
             {
-                v = u.ReadByte();
-                if (v == 32 || v == 9 || v == 10 || v == 13)
+                opening = source.ReadByte();
+                if (opening == 32 || opening == 9 || opening == 10 || opening == 13)
                 {
                     continue;
                 }
                 else
                 {
-                    if (v < 128 && Tokenizer.HexValues[v] != -1)
+                    if (opening < 128 && Tokenizer.HexValues[opening] != -1)
                     {
-                        u.Position--;
+                        source.Position--;
                     }
                     break;
                 }
             }
 
-            if (u.IsAtEnd())
+            if (source.IsAtEnd())
             {
-                EngineState.Context.Offset = u.Position;
+                EngineState.Context.Offset = source.Position;
                 return;
             }
 
-            int w;
+            int current;
             do
             {
-                w = u.ReadByte();
+                current = source.ReadByte();
                 // Bytes of 128 and above stop the scan before they can index HexValues.
-                if (w >= 128 || Tokenizer.HexValues[w] == -1)
+                if (current >= 128 || Tokenizer.HexValues[current] == -1)
                 {
-                    if (w != v)
+                    if (current != opening)
                     {
-                        u.Position--;
+                        source.Position--;
                     }
                     break;
                 }
-                EngineState.HexDigits += ((char)w).ToString();
-            } while (!u.IsAtEnd());
-            EngineState.Context.Offset = u.Position;
+                EngineState.HexDigits += ((char)current).ToString();
+            } while (!source.IsAtEnd());
+            EngineState.Context.Offset = source.Position;
         }
 
         /// <summary>
@@ -725,30 +727,28 @@ namespace App
 
         public static int EmitHexBytes()
         {
-            int t = 0;
+            int index = 0;
 
             ReadHexText();
-            int u;
-            u = EngineState.HexDigits.Length;
-            t = 0;
+            int digitCount = EngineState.HexDigits.Length;
 
-            while (t != EngineState.HexDigits.Length)
+            while (index != EngineState.HexDigits.Length)
             {
-                int v = Tokenizer.HexValues[EngineState.HexDigits[t++]] << 4;
+                int value = Tokenizer.HexValues[EngineState.HexDigits[index++]] << 4;
                 // An odd final digit is dropped without being emitted, which keeps the count equal
                 // to CountHexBytes.
-                if (t == EngineState.HexDigits.Length)
+                if (index == EngineState.HexDigits.Length)
                 {
                     break;
                 }
-                v |= Tokenizer.HexValues[EngineState.HexDigits[t++]];
+                value |= Tokenizer.HexValues[EngineState.HexDigits[index++]];
 
-                EmitByte(v);
+                EmitByte(value);
                 EngineState.Address++;
                 EngineState.MemoryOffset++;
             }
 
-            return u / 2;
+            return digitCount / 2;
         }
 
         /// <summary>
@@ -758,35 +758,35 @@ namespace App
         /// </summary>
         public static int CountTextBytes()
         {
-            int t = EngineState.Context.LineNumber;
-            int u = 0;
-            while (t == EngineState.Context.LineNumber)
+            int line = EngineState.Context.LineNumber;
+            int count = 0;
+            while (line == EngineState.Context.LineNumber)
             {
                 if (EngineState.Context.NextToken() == TokenKind.StringLiteral)
                 {
-                    u += EngineState.Context.TokenText.Length;
+                    count += EngineState.Context.TokenText.Length;
                     if (EngineState.Context.NextToken() != TokenKind.Comma)
                     {
                         EngineState.Context.UngetToken();
-                        return u;
+                        return count;
                     }
                 }
                 else
                 {
                     EngineState.Context.UngetToken();
                     EngineState.Context.Evaluate(false);
-                    u++;
-                    if (t == EngineState.Context.LineNumber)
+                    count++;
+                    if (line == EngineState.Context.LineNumber)
                     {
                         if (EngineState.Context.NextToken() != TokenKind.Comma)
                         {
                             EngineState.Context.UngetToken();
-                            return u;
+                            return count;
                         }
                     }
                 }
             }
-            return u;
+            return count;
         }
 
         /// <summary>
@@ -795,26 +795,26 @@ namespace App
         /// </summary>
         public static int EmitRepeat()
         {
-            int t, u;
-            int v = 0;
-            u = (int)(EngineState.Context.Evaluate(true));
+            int index, count;
+            int fill = 0;
+            count = (int)(EngineState.Context.Evaluate(true));
             if (EngineState.Context.NextToken() == TokenKind.Comma)
             {
-                v = (int)(EngineState.Context.Evaluate(false));
+                fill = (int)(EngineState.Context.Evaluate(false));
             }
             else
                 EngineState.Context.UngetToken();
 
             if (EngineState.Pass == 2)
             {
-                for (t = 0; t < u; t++)
+                for (index = 0; index < count; index++)
                 {
-                    EmitByte(v & 255);
+                    EmitByte(fill & 255);
                     EngineState.Address++;
                     EngineState.MemoryOffset++;
                 }
             }
-            return u;
+            return count;
         }
 
         /// <summary>
@@ -822,209 +822,206 @@ namespace App
         /// </summary>
         public static int EmitStringBytes()
         {
-            int t = EngineState.Context.LineNumber;
-            int u = 0;
-            while (t == EngineState.Context.LineNumber)
+            int line = EngineState.Context.LineNumber;
+            int count = 0;
+            while (line == EngineState.Context.LineNumber)
             {
                 if (EngineState.Context.NextToken() == TokenKind.StringLiteral)
                 {
-                    string string_ = EngineState.Context.TokenText;
-                    int strlen = string_.Length;
-                    u += strlen;
-                    int t_ = 0;
-                    while (t_ != string_.Length)
+                    string text = EngineState.Context.TokenText;
+                    count += text.Length;
+                    int index = 0;
+                    while (index != text.Length)
                     {
-                        EmitByte((int)string_[t_++]);
+                        EmitByte((int)text[index++]);
                         EngineState.Address++;
                         EngineState.MemoryOffset++;
                     }
                     if (EngineState.Context.NextToken() != TokenKind.Comma)
                     {
                         EngineState.Context.UngetToken();
-                        return u;
+                        return count;
                     }
                 }
                 else
                 {
                     EngineState.Context.UngetToken();
-                    int v = (int)(EngineState.Context.Evaluate(false));
-                    u++;
-                    EmitByte(v);
+                    int value = (int)(EngineState.Context.Evaluate(false));
+                    count++;
+                    EmitByte(value);
                     EngineState.Address++;
                     EngineState.MemoryOffset++;
-                    if (t == EngineState.Context.LineNumber)
+                    if (line == EngineState.Context.LineNumber)
                     {
                         if (EngineState.Context.NextToken() != TokenKind.Comma)
                         {
                             EngineState.Context.UngetToken();
-                            return u;
+                            return count;
                         }
                     }
                 }
             }
-            return u;
+            return count;
         }
 
         public static int EmitWords()
         {
-            int t = EngineState.Context.LineNumber;
-            int u = 0;
-            while (t == EngineState.Context.LineNumber)
+            int line = EngineState.Context.LineNumber;
+            int count = 0;
+            while (line == EngineState.Context.LineNumber)
             {
-                int v = (int)(EngineState.Context.Evaluate(false));
-                u++;
+                int value = (int)(EngineState.Context.Evaluate(false));
+                count++;
                 // The ushort cast keeps the low 16 bits, so -1 is stored as FF FF.
-                EmitWord((ushort)v);
+                EmitWord((ushort)value);
                 EngineState.Address += 2;
                 EngineState.MemoryOffset += 2;
-                if (t == EngineState.Context.LineNumber)
+                if (line == EngineState.Context.LineNumber)
                 {
                     if (EngineState.Context.NextToken() == TokenKind.Comma)
                     {
                         // If the token after a comma is already on the next line, it is put back
                         // and the list ends there.
-                        if (t != EngineState.Context.LineNumber)
+                        if (line != EngineState.Context.LineNumber)
                         {
                             EngineState.Context.UngetToken();
-                            return u;
+                            return count;
                         }
                     }
                     else
                     {
                         EngineState.Context.UngetToken();
-                        return u;
+                        return count;
                     }
                 }
             }
-            return u;
+            return count;
         }
 
-        public static void CaptureMacroBody(Entry t)
+        public static void CaptureMacroBody(Entry macro)
         {
-            TokenKind v;
-            ByteBuffer u = EngineState.Context.Source;
-            u.Position = EngineState.Context.Offset;
-            u.SkipLineBreak();
-            EngineState.Context.Offset = u.Position;
+            TokenKind token;
+            ByteBuffer source = EngineState.Context.Source;
+            source.Position = EngineState.Context.Offset;
+            source.SkipLineBreak();
+            EngineState.Context.Offset = source.Position;
             EngineState.Context.LineNumber++;
             EngineState.Context.LinesProcessed++;
-            // Value is the offset of the first byte after the MACRO line's break, and Owner is the
-            // buffer those offsets index. ExpandMacro reads the body back from Owner between Value
-            // and Size.
-            t.Value = u.Position;
-            t.Body = u;
-            v = EngineState.Context.NextToken();
+            // Value is the offset of the first byte after the MACRO line's break, and Body is the
+            // buffer those offsets index. ExpandMacro reads the body back from Body between Value
+            // and End.
+            macro.Value = source.Position;
+            macro.Body = source;
+            token = EngineState.Context.NextToken();
             // Tokens are read only to find ENDM. Nothing in the body is defined or assembled while
             // it is captured.
-            while (v != TokenKind.EndOfFile)
+            while (token != TokenKind.EndOfFile)
             {
-                u.Position = EngineState.Context.Offset;
-                if (v == TokenKind.EndMacro)
+                source.Position = EngineState.Context.Offset;
+                if (token == TokenKind.EndMacro)
                 {
-                    // Size is taken after the ENDM token has been read, so the stored body ends
-                    // with ENDM itself. When an expansion is replayed, reaching that ENDM is what
-                    // makes the pass loops pop the frame and restore MacroDepth, ExpansionOffset and
-                    // the flags.
-                    t.End = u.Position;
-                    int w = (int)(t.End - t.Value);
-                    byte[] x = new byte[w];
-                    System.Array.Copy(u.Data, t.Value, x, 0L, w);
-                    ByteBuffer.BytesToString(x);
+                    // End is taken after the ENDM token has been read, so the stored body ends with
+                    // ENDM itself. When an expansion is replayed, reaching that ENDM is what makes
+                    // the pass loops pop the frame and restore MacroDepth, ExpansionOffset and
+                    // Expansion.
+                    macro.End = source.Position;
+                    int length = (int)(macro.End - macro.Value);
+                    byte[] body = new byte[length];
+                    System.Array.Copy(source.Data, macro.Value, body, 0L, length);
+                    ByteBuffer.BytesToString(body);
                     return;
                 }
-                v = EngineState.Context.NextToken();
+                token = EngineState.Context.NextToken();
             }
-            // Reaching the end of the source without ENDM reports the error and leaves Size unset.
+            // Reaching the end of the source without ENDM reports the error and leaves End unset.
             Logger.Print(StringStore.StringTable.GetString446());
         }
 
         /// <summary>
-        /// Splits the rest of the line into Labels[0], Labels[1] and so on at commas. Spaces and
-        /// tabs outside quotes are dropped, even inside an argument. Reading stops before a line
-        /// break or ';', so the tokenizer reads that byte again.
+        /// Splits the rest of the line into MacroArguments[0], MacroArguments[1] and so on at
+        /// commas. Spaces and tabs outside quotes are dropped, even inside an argument. Reading
+        /// stops before a line break or ';', so the tokenizer reads that byte again.
         /// </summary>
         public static void ReadArgumentList()
         {
-            ByteBuffer u = EngineState.Context.Source;
-            u.Position = EngineState.Context.Offset;
-            int v;
-            int w = 0;
-            int x;
-            int y = w;
+            ByteBuffer source = EngineState.Context.Source;
+            source.Position = EngineState.Context.Offset;
+            int ch;
+            int argLength;
+            int argIndex = 0;
             System.Array.Clear(EngineState.MacroArguments);
             EngineState.MacroArguments[0] = StringStore.StringTable.GetString4();
-            x = 0;
+            argLength = 0;
 
-            while (!u.IsAtEnd())
+            while (!source.IsAtEnd())
             {
-                v = u.ReadByte();
-                if (v == 32 || v == 9)
+                ch = source.ReadByte();
+                if (ch == 32 || ch == 9)
                 {
                     continue;
                 }
-                if (v == 10 || v == 13 || v == 59)
+                if (ch == 10 || ch == 13 || ch == 59)
                 {
-                    u.Position--;
-                    EngineState.Context.Offset = u.Position;
+                    source.Position--;
+                    EngineState.Context.Offset = source.Position;
                     return;
                 }
-                if (v == 44)
+                if (ch == 44)
                 {
-                    y++;
-                    w++;
-                    EngineState.MacroArguments[y] = StringStore.StringTable.GetString4();
-                    x = 0;
+                    argIndex++;
+                    EngineState.MacroArguments[argIndex] = StringStore.StringTable.GetString4();
+                    argLength = 0;
                     continue;
                 }
                 // Single quotes protect commas and spaces, and the quotes themselves are removed.
                 // Double quotes are kept as part of the argument text.
-                if (v == 39)
+                if (ch == 39)
                 {
-                    v = u.ReadByte();
-                    while (v != 39)
+                    ch = source.ReadByte();
+                    while (ch != 39)
                     {
-                        EngineState.MacroArguments[y] += ((char)v).ToString();
-                        v = u.ReadByte();
-                        x++;
+                        EngineState.MacroArguments[argIndex] += ((char)ch).ToString();
+                        ch = source.ReadByte();
+                        argLength++;
                         // The 4096 count is per argument and is reset at each comma. Passing it
                         // prints a warning, but reading goes on.
-                        if (x == 4096)
+                        if (argLength == 4096)
                         {
                             Logger.Print(StringStore.StringTable.GetString447());
                         }
                     }
                     continue;
                 }
-                if (v == 34)
+                if (ch == 34)
                 {
-                    EngineState.MacroArguments[y] += ((char)v).ToString();
-                    x++;
-                    if (x == 4096)
+                    EngineState.MacroArguments[argIndex] += ((char)ch).ToString();
+                    argLength++;
+                    if (argLength == 4096)
                     {
                         Logger.Print(StringStore.StringTable.GetString447());
                     }
-                    v = u.ReadByte();
-                    while (v != 34)
+                    ch = source.ReadByte();
+                    while (ch != 34)
                     {
-                        EngineState.MacroArguments[y] += ((char)v).ToString();
-                        v = u.ReadByte();
-                        x++;
-                        if (x == 4096)
+                        EngineState.MacroArguments[argIndex] += ((char)ch).ToString();
+                        ch = source.ReadByte();
+                        argLength++;
+                        if (argLength == 4096)
                         {
                             Logger.Print(StringStore.StringTable.GetString447());
                         }
                     }
-                    EngineState.MacroArguments[y] += ((char)v).ToString();
-                    x++;
-                    if (x == 4096)
+                    EngineState.MacroArguments[argIndex] += ((char)ch).ToString();
+                    argLength++;
+                    if (argLength == 4096)
                     {
                         Logger.Print(StringStore.StringTable.GetString447());
                     }
                     continue;
                 }
-                EngineState.MacroArguments[y] += ((char)v).ToString();
-                x++;
-                if (x == 4096)
+                EngineState.MacroArguments[argIndex] += ((char)ch).ToString();
+                argLength++;
+                if (argLength == 4096)
                 {
                     Logger.Print(StringStore.StringTable.GetString447());
                 }
@@ -1037,91 +1034,92 @@ namespace App
         /// Expands a macro by plain text substitution. The arguments on the calling line are read
         /// first, and the result is pushed as a new source that the pass loop reads next.
         /// </summary>
-        public static void ExpandMacro(Entry t)
+        public static void ExpandMacro(Entry macro)
         {
-            int u, v;
-            int w = v = ExpansionOffset;
-            // Each expansion saves the current flag value in Buffer and the ExpansionBuffer offset in
-            // SavedExpansionOffsets at its new depth. The ENDM case in both pass loops restores them on the
-            // way out. SetFlags receives a different Depth value for each expansion.
+            int end, nextOffset;
+            int start = nextOffset = ExpansionOffset;
+            // Each expansion saves its own Expansion value in SavedExpansions and the
+            // ExpansionBuffer offset in SavedExpansionOffsets at its new depth. The ENDM case in
+            // both pass loops restores them on the way out. SetExpansion receives a different
+            // NextExpansion value for each expansion.
             MacroDepth++;
             EngineState.SavedExpansions[MacroDepth] = EngineState.NextExpansion;
             SavedExpansionOffsets[MacroDepth] = ExpansionOffset;
             EngineState.SetExpansion(EngineState.NextExpansion++);
 
             ReadArgumentList();
-            int x, y, z, aa;
+            int ch, position, argument;
 
-            ByteBuffer u_ = t.Body;
-            u_.Position = (int)(t.Value);
-            u = (int)(t.End);
-            z = y = w;
-            string ac = StringStore.StringTable.GetString4();
-            while (u_.Position != u)
+            ByteBuffer body = macro.Body;
+            body.Position = (int)(macro.Value);
+            end = (int)(macro.End);
+            position = start;
+            string text = StringStore.StringTable.GetString4();
+            while (body.Position != end)
             {
-                x = u_.ReadByte();
+                ch = body.ReadByte();
                 // A backslash followed by 0 to 9 or A to F, in either case, inserts argument 0 to
                 // 15. Any other character after a backslash inserts argument 0, and that character
                 // is dropped.
-                if (x == 92)
+                if (ch == 92)
                 {
-                    x = u_.ReadByte();
-                    aa = 0;
-                    switch (x)
+                    ch = body.ReadByte();
+                    argument = 0;
+                    switch (ch)
                     {
                         case 48:
-                            aa = 0;
+                            argument = 0;
                             break;
                         case 49:
-                            aa = 1;
+                            argument = 1;
                             break;
                         case 50:
-                            aa = 2;
+                            argument = 2;
                             break;
                         case 51:
-                            aa = 3;
+                            argument = 3;
                             break;
                         case 52:
-                            aa = 4;
+                            argument = 4;
                             break;
                         case 53:
-                            aa = 5;
+                            argument = 5;
                             break;
                         case 54:
-                            aa = 6;
+                            argument = 6;
                             break;
                         case 55:
-                            aa = 7;
+                            argument = 7;
                             break;
                         case 56:
-                            aa = 8;
+                            argument = 8;
                             break;
                         case 57:
-                            aa = 9;
+                            argument = 9;
                             break;
                         case 65:
                         case 97:
-                            aa = 10;
+                            argument = 10;
                             break;
                         case 66:
                         case 98:
-                            aa = 11;
+                            argument = 11;
                             break;
                         case 67:
                         case 99:
-                            aa = 12;
+                            argument = 12;
                             break;
                         case 68:
                         case 100:
-                            aa = 13;
+                            argument = 13;
                             break;
                         case 69:
                         case 101:
-                            aa = 14;
+                            argument = 14;
                             break;
                         case 70:
                         case 102:
-                            aa = 15;
+                            argument = 15;
                             break;
                         case 58:
                             break;
@@ -1140,25 +1138,25 @@ namespace App
                     }
                     // An argument slot that was never filled is reported with the macro name, and
                     // nothing is inserted for it.
-                    if (EngineState.MacroArguments[aa] == null)
+                    if (EngineState.MacroArguments[argument] == null)
                     {
-                        Logger.Print(StringStore.StringTable.GetString449() + t.Name);
+                        Logger.Print(StringStore.StringTable.GetString449() + macro.Name);
                     }
                     else
                     {
-                        for (int ab = 0; ab < EngineState.MacroArguments[aa].Length; ab++)
+                        for (int i = 0; i < EngineState.MacroArguments[argument].Length; i++)
                         {
-                            ExpansionBuffer[y++] = (byte)(EngineState.MacroArguments[aa][ab]);
-                            ac += EngineState.MacroArguments[aa][ab].ToString();
-                            v++;
+                            ExpansionBuffer[position++] = (byte)(EngineState.MacroArguments[argument][i]);
+                            text += EngineState.MacroArguments[argument][i].ToString();
+                            nextOffset++;
                         }
                     }
                 }
                 else
                 {
-                    ExpansionBuffer[y++] = (byte)x;
-                    ac += ((char)x).ToString();
-                    v++;
+                    ExpansionBuffer[position++] = (byte)ch;
+                    text += ((char)ch).ToString();
+                    nextOffset++;
                 }
             }
 
@@ -1166,29 +1164,29 @@ namespace App
             // last body line is terminated. The copy keeps the pushed source apart from later
             // writes to ExpansionBuffer. For example, 40 bytes of expansion with a two-character line
             // break give a 42-byte buffer.
-            int nn = y - z;
-            nn += System.Environment.NewLine.Length;
-            byte[] newMem = new byte[nn];
-            System.Array.Copy(ExpansionBuffer, z, newMem, 0, nn);
+            int length = position - start;
+            length += System.Environment.NewLine.Length;
+            byte[] newMem = new byte[length];
+            System.Array.Copy(ExpansionBuffer, start, newMem, 0, length);
             if (System.Environment.NewLine.Length == 1)
             {
-                newMem[nn - 1] = (byte)(System.Environment.NewLine[0]);
+                newMem[length - 1] = (byte)(System.Environment.NewLine[0]);
             }
             else
             {
-                newMem[nn - 2] = (byte)(System.Environment.NewLine[0]);
-                newMem[nn - 1] = (byte)(System.Environment.NewLine[1]);
+                newMem[length - 2] = (byte)(System.Environment.NewLine[0]);
+                newMem[length - 1] = (byte)(System.Environment.NewLine[1]);
             }
-            ByteBuffer memb = new ByteBuffer(newMem);
+            ByteBuffer buffer = new ByteBuffer(newMem);
             // Expansions holds every expansion buffer for the rest of the run.
-            Expansions.Add(memb);
+            Expansions.Add(buffer);
 
-            string name = StringStore.StringTable.GetString450() + t.Name + StringStore.StringTable.GetString441();
+            string name = StringStore.StringTable.GetString450() + macro.Name + StringStore.StringTable.GetString441();
             // ExpansionOffset moves past this expansion's text, so a nested expansion writes its text
             // behind it.
-            ExpansionOffset = v;
+            ExpansionOffset = nextOffset;
 
-            EngineState.Context.PushSource(name, memb, memb.GetLength(), 0, false);
+            EngineState.Context.PushSource(name, buffer, buffer.GetLength(), 0, false);
         }
 
         /// <summary>
@@ -1197,52 +1195,52 @@ namespace App
         /// lower half, so 0x8000. 0x6000 gives page 5, then 10, upper half 11, so 0x16000. 0x12000
         /// gives page 1, then 3, so 0x6000.
         /// </summary>
-        public static int ConvertAddress(int t)
+        public static int ConvertAddress(int address)
         {
-            int u = t;
+            int result = address;
             if (EngineState.Mode == BankMode.Paged)
             {
-                int v = 0;
-                int w = t & 16383;
-                if (t >= 16384 && t < 32768)
+                int page = 0;
+                int offset = address & 16383;
+                if (address >= 16384 && address < 32768)
                 {
-                    v = 5;
+                    page = 5;
                 }
-                else if (t >= 32768 && t < 49152)
+                else if (address >= 32768 && address < 49152)
                 {
-                    v = 2;
+                    page = 2;
                 }
-                else if (t >= 49152 && t < 65536)
+                else if (address >= 49152 && address < 65536)
                 {
-                    v = 0;
+                    page = 0;
                 }
-                else if (t >= 65536 && t < 81920)
+                else if (address >= 65536 && address < 81920)
                 {
-                    v = 1;
+                    page = 1;
                 }
-                else if (t >= 81920 && t < 98304)
+                else if (address >= 81920 && address < 98304)
                 {
-                    v = 3;
+                    page = 3;
                 }
-                else if (t >= 98304 && t < 114688)
+                else if (address >= 98304 && address < 114688)
                 {
-                    v = 4;
+                    page = 4;
                 }
                 else
                 {
-                    // Addresses from 0x1C000 upward use (t - 16384) / 16384, so 0x1C000 gives page
-                    // 6. Addresses below 0x4000 give page 0.
-                    v = System.Math.Max(0, (t - 16384) / 16384);
+                    // Addresses from 0x1C000 upward use (address - 16384) / 16384, so 0x1C000 gives
+                    // page 6. Addresses below 0x4000 give page 0.
+                    page = System.Math.Max(0, (address - 16384) / 16384);
                 }
-                v <<= 1;
-                if ((w & 8192) != 0)
+                page <<= 1;
+                if ((offset & 8192) != 0)
                 {
-                    v++;
+                    page++;
                 }
-                w &= 8191;
-                u = v * 8192 + w;
+                offset &= 8191;
+                result = page * 8192 + offset;
             }
-            return u;
+            return result;
         }
 
         /// <summary>
@@ -1250,28 +1248,26 @@ namespace App
         /// </summary>
         public static void DefineLabel()
         {
-            Entry t;
-            TokenKind u;
-            string v = EngineState.Context.TokenText;
-            string w = v;
-            bool x = false;
+            Entry entry;
+            TokenKind token;
+            string name = EngineState.Context.TokenText;
+            bool misplaced = false;
             // '@', '.' and '!' are allowed only as the first character of a name. Anywhere else
             // they are an error.
-            for (int t_ = 1; t_ < w.Length; t_++)
+            for (int i = 1; i < name.Length; i++)
             {
-                if (w[t_] == '@' || w[t_] == '.' || w[t_] == '!')
+                if (name[i] == '@' || name[i] == '.' || name[i] == '!')
                 {
-                    x = true;
+                    misplaced = true;
                     break;
                 }
             }
-            if (x)
+            if (misplaced)
             {
-                Logger.Print(string.Format(StringStore.StringTable.GetString451(), v, EngineState.Context.LineNumber, EngineState.Context.FileName));
+                Logger.Print(string.Format(StringStore.StringTable.GetString451(), name, EngineState.Context.LineNumber, EngineState.Context.FileName));
                 return;
             }
-            string y = v;
-            bool z = false;
+            bool isDefinition = false;
             // The next token is peeked and restored, so the kind of definition is known before
             // AddEntry.
             Token backup = EngineState.Context.SaveToken();
@@ -1280,13 +1276,13 @@ namespace App
             if (next == TokenKind.Equ || next == TokenKind.Assign || next == TokenKind.Set ||
                 next == TokenKind.ReserveByte || next == TokenKind.ReserveWord || next == TokenKind.Macro)
             {
-                z = true;
+                isDefinition = true;
             }
-            t = EntryStore.AddEntry(v, 0L, EntryKind.None, z);
+            entry = EntryStore.AddEntry(name, 0L, EntryKind.None, isDefinition);
             // When AddEntry returns null, LastCreated decides what happens. A macro is expanded
             // here, so its size counts in pass 1. A variable may be reassigned with SET. Anything
             // else is reported.
-            if (t == null)
+            if (entry == null)
             {
                 if (EntryStore.LastCreated == null)
                 {
@@ -1302,9 +1298,9 @@ namespace App
                     Logger.Print(string.Format(StringStore.StringTable.GetString452(), EntryStore.LastCreated.Name, EntryStore.LastCreated.LineNumber, EntryStore.LastCreated.FileName));
                     return;
                 }
-                u = EngineState.Context.NextToken();
+                token = EngineState.Context.NextToken();
 
-                if (u == TokenKind.Set)
+                if (token == TokenKind.Set)
                 {
                     EntryStore.LastCreated.Value = EngineState.Context.Evaluate(false);
                     return;
@@ -1313,60 +1309,60 @@ namespace App
                 Logger.Print(EntryStore.LastCreated.Name);
                 return;
             }
-            t.LineNumber = EngineState.Context.LineNumber;
-            t.FileName = EngineState.Context.FileName;
-            u = EngineState.Context.NextToken();
+            entry.LineNumber = EngineState.Context.LineNumber;
+            entry.FileName = EngineState.Context.FileName;
+            token = EngineState.Context.NextToken();
             // The colon after a label is optional.
-            if (u == TokenKind.Colon)
+            if (token == TokenKind.Colon)
             {
-                u = EngineState.Context.NextToken();
+                token = EngineState.Context.NextToken();
             }
-            if (u == TokenKind.Equ || u == TokenKind.Assign)
+            if (token == TokenKind.Equ || token == TokenKind.Assign)
             {
                 // Only a leading '@', '.' or '!' reaches here, because the loop above rejects them
                 // elsewhere. The name is reported but still defined as a constant.
-                if (y.Contains('@') || y.Contains('.') || y.Contains('!'))
+                if (name.Contains('@') || name.Contains('.') || name.Contains('!'))
                 {
-                    Logger.Print(string.Format(StringStore.StringTable.GetString453(), y, EntryStore.LastCreated.LineNumber, EntryStore.LastCreated.FileName));
+                    Logger.Print(string.Format(StringStore.StringTable.GetString453(), name, EntryStore.LastCreated.LineNumber, EntryStore.LastCreated.FileName));
                 }
-                t.Value = EngineState.Context.Evaluate(true);
-                t.Kind |= EntryKind.Constant;
+                entry.Value = EngineState.Context.Evaluate(true);
+                entry.Kind |= EntryKind.Constant;
                 return;
             }
-            if (u == TokenKind.Set)
+            if (token == TokenKind.Set)
             {
-                t.Value = EngineState.Context.Evaluate(true);
-                t.Kind |= EntryKind.Variable;
+                entry.Value = EngineState.Context.Evaluate(true);
+                entry.Kind |= EntryKind.Variable;
                 return;
             }
-            // Struct fields take the current Mark. With Mark 4, a byte reserve of 3 gives 4 and
-            // moves Mark to 7. A word reserve of 3 would move Mark to 10.
-            if (u == TokenKind.ReserveByte)
+            // Struct fields take the current StructOffset. With StructOffset 4, a byte reserve of 3
+            // gives 4 and moves StructOffset to 7. A word reserve of 3 would move it to 10.
+            if (token == TokenKind.ReserveByte)
             {
-                t.Value = EngineState.StructOffset;
-                t.Kind |= EntryKind.Field;
+                entry.Value = EngineState.StructOffset;
+                entry.Kind |= EntryKind.Field;
                 EngineState.StructOffset += (int)(EngineState.Context.Evaluate(true));
                 return;
             }
-            if (u == TokenKind.ReserveWord)
+            if (token == TokenKind.ReserveWord)
             {
-                t.Value = EngineState.StructOffset;
-                t.Kind |= EntryKind.Field;
+                entry.Value = EngineState.StructOffset;
+                entry.Kind |= EntryKind.Field;
                 EngineState.StructOffset += (int)(EngineState.Context.Evaluate(true) << 1);
                 return;
             }
-            if (u == TokenKind.Macro)
+            if (token == TokenKind.Macro)
             {
-                t.Kind |= EntryKind.Macro;
-                CaptureMacroBody(t);
+                entry.Kind |= EntryKind.Macro;
+                CaptureMacroBody(entry);
                 return;
             }
             // Plain label: the token is put back so the rest of the line is assembled. Value holds
-            // the logical address, and Status holds the paged one.
+            // the logical address, and PagedAddress holds the paged one.
             EngineState.Context.UngetToken();
-            t.Value = EngineState.Address;
-            t.PagedAddress = ConvertAddress(EngineState.MemoryOffset);
-            t.Kind |= EntryKind.Address;
+            entry.Value = EngineState.Address;
+            entry.PagedAddress = ConvertAddress(EngineState.MemoryOffset);
+            entry.Kind |= EntryKind.Address;
         }
 
         /// <summary>
@@ -1374,62 +1370,62 @@ namespace App
         /// </summary>
         public static void ParseLabelReference()
         {
-            Entry t;
-            TokenKind u;
-            ByteBuffer u_ = EngineState.Context.Source;
-            t = EntryStore.FindEntry(EngineState.Context.TokenText);
-            if (t != null)
+            Entry entry;
+            TokenKind token;
+            ByteBuffer source = EngineState.Context.Source;
+            entry = EntryStore.FindEntry(EngineState.Context.TokenText);
+            if (entry != null)
             {
-                t.Kind |= EntryKind.Referenced;
-                if ((t.Kind & EntryKind.Macro) != 0)
+                entry.Kind |= EntryKind.Referenced;
+                if ((entry.Kind & EntryKind.Macro) != 0)
                 {
-                    int w = EngineState.Context.Offset;
-                    u_.Position = EngineState.Context.Offset;
-                    u = EngineState.Context.NextToken();
-                    if (u == TokenKind.Colon)
+                    int offset = EngineState.Context.Offset;
+                    source.Position = EngineState.Context.Offset;
+                    token = EngineState.Context.NextToken();
+                    if (token == TokenKind.Colon)
                     {
-                        u = EngineState.Context.NextToken();
+                        token = EngineState.Context.NextToken();
                     }
                     // At the definition site the body is skipped up to ENDM, so a macro is
                     // assembled only where it is used.
-                    if (u == TokenKind.Macro)
+                    if (token == TokenKind.Macro)
                     {
-                        while (u != TokenKind.EndMacro)
+                        while (token != TokenKind.EndMacro)
                         {
-                            u = EngineState.Context.NextToken();
+                            token = EngineState.Context.NextToken();
                         }
                         return;
                     }
                     // The reader is rewound to just after the name, so ExpandMacro reads the
                     // arguments.
-                    EngineState.Context.Offset = w;
-                    u_.Position = w;
-                    ExpandMacro(t);
+                    EngineState.Context.Offset = offset;
+                    source.Position = offset;
+                    ExpandMacro(entry);
                     return;
                 }
                 // Names starting with '@', '!' or '.' never change the scope. Other names do when
                 // they are addresses.
                 if (EngineState.Context.TokenText[0] != '@' && EngineState.Context.TokenText[0] != '!' && EngineState.Context.TokenText[0] != '.')
                 {
-                    if ((t.Kind & EntryKind.Address) != 0)
+                    if ((entry.Kind & EntryKind.Address) != 0)
                     {
-                        EntryStore.Prefix = string.Copy(t.Name);
+                        EntryStore.Prefix = string.Copy(entry.Name);
                     }
                 }
-                u = EngineState.Context.NextToken();
-                if (u == TokenKind.Colon)
+                token = EngineState.Context.NextToken();
+                if (token == TokenKind.Colon)
                 {
-                    u = EngineState.Context.NextToken();
+                    token = EngineState.Context.NextToken();
                 }
                 // SET is evaluated again in pass 2, so the variable follows source order. Other
                 // definitions were fixed in pass 1, and their lines are skipped.
-                if (u == TokenKind.Set)
+                if (token == TokenKind.Set)
                 {
-                    t.Value = EngineState.Context.Evaluate(false);
-                    t.Kind |= EntryKind.Variable;
+                    entry.Value = EngineState.Context.Evaluate(false);
+                    entry.Kind |= EntryKind.Variable;
                     return;
                 }
-                if (u == TokenKind.Assign || u == TokenKind.Equ || u == TokenKind.ReserveByte || u == TokenKind.ReserveWord || u == TokenKind.ReserveBlock)
+                if (token == TokenKind.Assign || token == TokenKind.Equ || token == TokenKind.ReserveByte || token == TokenKind.ReserveWord || token == TokenKind.ReserveBlock)
                 {
                     EngineState.Context.SkipToEndOfLine();
                     return;
@@ -1439,44 +1435,44 @@ namespace App
         }
 
         /// <summary>
-        /// A struct starts at Mark 0 or at a given start. The expression is read only if it is on
-        /// the same line as the keyword, which is checked by peeking.
+        /// A struct starts at StructOffset 0 or at a given start. The expression is read only if it
+        /// is on the same line as the keyword, which is checked by peeking.
         /// </summary>
         public static void StartStruct()
         {
             EngineState.StructOffset = 0;
-            int t = EngineState.Context.LineNumber;
+            int line = EngineState.Context.LineNumber;
             EngineState.Context.NextToken();
             EngineState.Context.UngetToken();
-            if (t == EngineState.Context.LineNumber)
+            if (line == EngineState.Context.LineNumber)
             {
                 EngineState.StructOffset = (int)(EngineState.Context.Evaluate(false));
             }
         }
 
         /// <summary>
-        /// Handles FOR name = start TO end [STEP step]. The entry holds start in Value, end in Size
-        /// and step in Limit, each truncated to 32 bits. PushFrame marks the point NEXT returns to.
+        /// Handles FOR name = start TO end [STEP step]. The entry holds start in Value, end in End
+        /// and step in Step, each truncated to 32 bits. PushFrame marks the point NEXT returns to.
         /// </summary>
         public static void ParseFor()
         {
-            int t = EngineState.Context.LineNumber;
+            int line = EngineState.Context.LineNumber;
             TokenReader.NextToken();
-            string u = TokenReader.ReadName();
-            EntryStore.FindEntry(u);
+            string name = TokenReader.ReadName();
+            EntryStore.FindEntry(name);
             if (TokenReader.NextToken() != TokenKind.Assign)
             {
-                Logger.Print(StringStore.StringTable.GetString454() + t.ToString());
+                Logger.Print(StringStore.StringTable.GetString454() + line.ToString());
                 return;
             }
-            long v = (int)(EngineState.Context.Evaluate(true));
+            long start = (int)(EngineState.Context.Evaluate(true));
             if (TokenReader.NextToken() != TokenKind.To)
             {
-                Logger.Print(StringStore.StringTable.GetString455() + t.ToString());
+                Logger.Print(StringStore.StringTable.GetString455() + line.ToString());
                 return;
             }
-            long w = (int)(EngineState.Context.Evaluate(true));
-            long x = 1;
+            long end = (int)(EngineState.Context.Evaluate(true));
+            long step = 1;
             // Without STEP, the token just read is put back by rewinding Offset, and the step
             // stays 1.
             if (TokenReader.NextToken() != TokenKind.Step)
@@ -1485,21 +1481,21 @@ namespace App
             }
             else
             {
-                x = (int)(EngineState.Context.Evaluate(true));
+                step = (int)(EngineState.Context.Evaluate(true));
                 TokenReader.Offset = TokenReader.TokenStart;
                 TokenReader.NextLine();
             }
 
-            Entry y = EntryStore.AddEntry(u, (int)v, EntryKind.Loop | EntryKind.Referenced, true);
-            if (y == null)
+            Entry entry = EntryStore.AddEntry(name, (int)start, EntryKind.Loop | EntryKind.Referenced, true);
+            if (entry == null)
             {
-                Logger.Print(StringStore.StringTable.GetString456() + u + StringStore.StringTable.GetString457() + t.ToString());
+                Logger.Print(StringStore.StringTable.GetString456() + name + StringStore.StringTable.GetString457() + line.ToString());
                 return;
             }
-            y.End = w;
-            y.Step = x;
+            entry.End = end;
+            entry.Step = step;
 
-            TokenReader.PushFrame(y);
+            TokenReader.PushFrame(entry);
         }
 
         /// <summary>
@@ -1508,52 +1504,52 @@ namespace App
         /// </summary>
         public static void ParseNext()
         {
-            object u;
-            ByteBuffer u_ = TokenReader.Source;
-            int u__ = TokenReader.LineNumber;
-            int u___ = TokenReader.Offset;
-            string bkp_hw = TokenReader.FileName;
-            int u_u_ = TokenReader.Column;
+            object item;
+            ByteBuffer source = TokenReader.Source;
+            int line = TokenReader.LineNumber;
+            int offset = TokenReader.Offset;
+            string fileName = TokenReader.FileName;
+            int column = TokenReader.Column;
             // A NEXT without a FOR frame, or with a frame that holds no entry, is reported with
             // the line number.
-            if (TokenReader.PopFrame(out u) < -1 || u == null)
+            if (TokenReader.PopFrame(out item) < -1 || item == null)
             {
                 Logger.Print(StringStore.StringTable.GetString458() + EngineState.Context.LineNumber.ToString());
                 return;
             }
 
-            Entry t = (Entry)u;
+            Entry entry = (Entry)item;
 
             // The end test happens only here, so the body always runs once: FOR i = 5 TO 1 runs
             // once with i = 5. With 1 TO 3, the body sees 1, 2 and 3, and the loop ends when i
             // would become 4. With STEP -1, 3 TO 1 sees 3, 2 and 1.
-            long new_adr = t.Value + t.Step;
+            long nextValue = entry.Value + entry.Step;
             bool broke = false;
-            if (t.Step < 0)
+            if (entry.Step < 0)
             {
-                if (new_adr < t.End)
+                if (nextValue < entry.End)
                 {
                     broke = true;
                 }
             }
             else
-                if (new_adr > t.End)
+                if (nextValue > entry.End)
                 broke = true;
 
-            t.Value = new_adr;
+            entry.Value = nextValue;
             if (broke)
             {
-                TokenReader.Source = u_;
-                TokenReader.LineNumber = u__;
-                TokenReader.Offset = u___;
-                TokenReader.FileName = bkp_hw;
-                TokenReader.Column = u_u_;
+                TokenReader.Source = source;
+                TokenReader.LineNumber = line;
+                TokenReader.Offset = offset;
+                TokenReader.FileName = fileName;
+                TokenReader.Column = column;
 
                 // The loop variable is removed on exit, so a later FOR can use the same name.
-                EntryStore.RemoveEntry(t.Name);
+                EntryStore.RemoveEntry(entry.Name);
             }
             else
-                TokenReader.PushFrame(t);
+                TokenReader.PushFrame(entry);
         }
 
         /// <summary>
@@ -1562,27 +1558,27 @@ namespace App
         /// </summary>
         public static void ParsePrint()
         {
-            TokenKind t;
-            int u = EngineState.Context.LineNumber;
-            t = EngineState.Context.NextToken();
-            while (u == EngineState.Context.LineNumber)
+            TokenKind token;
+            int line = EngineState.Context.LineNumber;
+            token = EngineState.Context.NextToken();
+            while (line == EngineState.Context.LineNumber)
             {
-                if (t == TokenKind.StringLiteral)
+                if (token == TokenKind.StringLiteral)
                 {
                     System.Console.Write(EngineState.Context.TokenText);
                 }
-                else if (t != TokenKind.Comma)
+                else if (token != TokenKind.Comma)
                 {
                     EngineState.Context.UngetToken();
-                    int w = EngineState.Context.Offset;
+                    int offset = EngineState.Context.Offset;
                     System.Console.Write(EngineState.Context.Evaluate(false));
                     // Evaluate puts back an item that is no expression; it is passed over.
-                    if (EngineState.Context.Offset == w)
+                    if (EngineState.Context.Offset == offset)
                     {
                         EngineState.Context.NextToken();
                     }
                 }
-                t = EngineState.Context.NextToken();
+                token = EngineState.Context.NextToken();
             }
 
             EngineState.Context.UngetToken();
@@ -1597,57 +1593,57 @@ namespace App
         /// </summary>
         public static void ParseDisplay()
         {
-            TokenKind t;
-            int u = EngineState.Context.LineNumber;
-            long v;
+            TokenKind token;
+            int line = EngineState.Context.LineNumber;
+            long value;
 
             if (EngineState.Pass == 1)
             {
-                t = EngineState.Context.NextToken();
-                bool isDD = false;
-                while (u == EngineState.Context.LineNumber || isDD)
+                token = EngineState.Context.NextToken();
+                bool sawComma = false;
+                while (line == EngineState.Context.LineNumber || sawComma)
                 {
-                    if (t == TokenKind.Comma)
+                    if (token == TokenKind.Comma)
                     {
-                        isDD = true;
+                        sawComma = true;
                     }
                     else
                     {
-                        isDD = false;
+                        sawComma = false;
                     }
-                    t = EngineState.Context.NextToken();
+                    token = EngineState.Context.NextToken();
                 }
 
                 EngineState.Context.UngetToken();
                 return;
             }
 
-            t = EngineState.Context.NextToken();
-            bool isNL = false;
-            while (u == EngineState.Context.LineNumber || isNL)
+            token = EngineState.Context.NextToken();
+            bool afterComma = false;
+            while (line == EngineState.Context.LineNumber || afterComma)
             {
-                if (t == TokenKind.StringLiteral)
+                if (token == TokenKind.StringLiteral)
                 {
-                    isNL = false;
+                    afterComma = false;
                     System.Console.Write(EngineState.Context.TokenText);
                 }
-                else if (t == TokenKind.Comma)
+                else if (token == TokenKind.Comma)
                 {
-                    isNL = true;
+                    afterComma = true;
                 }
                 else
                 {
-                    isNL = false;
+                    afterComma = false;
                     EngineState.Context.UngetToken();
-                    int w = EngineState.Context.Offset;
-                    v = EngineState.Context.Evaluate(false);
-                    System.Console.Write(v);
-                    if (EngineState.Context.Offset == w)
+                    int offset = EngineState.Context.Offset;
+                    value = EngineState.Context.Evaluate(false);
+                    System.Console.Write(value);
+                    if (EngineState.Context.Offset == offset)
                     {
                         EngineState.Context.NextToken();
                     }
                 }
-                t = EngineState.Context.NextToken();
+                token = EngineState.Context.NextToken();
             }
             EngineState.Context.UngetToken();
             {
@@ -1656,95 +1652,94 @@ namespace App
         }
 
         /// <summary>
-        /// Skips a branch that is not taken. With t true, an ELSE at this level starts assembling
-        /// the else part. Nested conditionals are skipped with t false, so their ELSEs are ignored.
-        /// Each ENDIF reached here takes back one Visited increment.
+        /// Skips a branch that is not taken. With allowElse true, an ELSE at this level starts
+        /// assembling the else part. Nested conditionals are skipped with allowElse false, so their
+        /// ELSEs are ignored. Each ENDIF reached here takes back one IfDepth increment.
         /// </summary>
-        public static TokenKind SkipBlock(bool t)
+        public static TokenKind SkipBlock(bool allowElse)
         {
-            TokenKind u;
-            int v = EngineState.Context.LineNumber;
+            TokenKind token;
+            int line = EngineState.Context.LineNumber;
             while (true)
             {
-                u = EngineState.Context.NextToken();
-                if (u == TokenKind.Else && t == true)
+                token = EngineState.Context.NextToken();
+                if (token == TokenKind.Else && allowElse == true)
                 {
-                    u = RunCurrentPass();
-                    if (u != TokenKind.EndIf)
-                        Logger.Print(StringStore.StringTable.GetString459() + v.ToString());
-                    return u;
+                    token = RunCurrentPass();
+                    if (token != TokenKind.EndIf)
+                        Logger.Print(StringStore.StringTable.GetString459() + line.ToString());
+                    return token;
                 }
-                if (u == TokenKind.EndOfFile)
+                if (token == TokenKind.EndOfFile)
                 {
-                    Logger.Print(StringStore.StringTable.GetString460() + v.ToString());
-                    return u;
+                    Logger.Print(StringStore.StringTable.GetString460() + line.ToString());
+                    return token;
                 }
-                if (u == TokenKind.EndIf)
+                if (token == TokenKind.EndIf)
                 {
                     EngineState.IfDepth--;
-                    return u;
+                    return token;
                 }
-                if (u == TokenKind.IfDef || u == TokenKind.IfNotDef || u == TokenKind.If)
+                if (token == TokenKind.IfDef || token == TokenKind.IfNotDef || token == TokenKind.If)
                 {
                     EngineState.IfDepth++;
-                    u = SkipBlock(false);
-                    if (u != TokenKind.EndIf)
-                        Logger.Print(StringStore.StringTable.GetString459() + v.ToString());
+                    token = SkipBlock(false);
+                    if (token != TokenKind.EndIf)
+                        Logger.Print(StringStore.StringTable.GetString459() + line.ToString());
                 }
             }
         }
 
-        public static void ParseConditional(ConditionalKind t)
+        public static void ParseConditional(ConditionalKind kind)
         {
-            bool u = false;
+            bool skip = false;
 
-            bool v;
-            if ((int)(t) < 2) // op == ( 0 || 1 )
+            bool condition;
+            if (kind < ConditionalKind.Expression) // Defined or NotDefined
             {
                 if ((int)(EngineState.Context.EvaluateDefined()) == 0)
                 {
-                    v = false;
+                    condition = false;
                 }
                 else
                 {
-                    v = true;
+                    condition = true;
                 }
             }
             else
             {
                 if (EngineState.Context.EvaluateCondition() == 0)
                 {
-                    v = false;
+                    condition = false;
                 }
                 else
                 {
-                    v = true;
+                    condition = true;
                 }
             }
 
-            // This test relies on Defined having the value 0. Defined and Expression skip on
-            // false, and NotDefined skips on true.
-            if ((int)(t) == 0 || t == ConditionalKind.Expression)
+            // Defined and Expression skip on false, and NotDefined skips on true.
+            if (kind == ConditionalKind.Defined || kind == ConditionalKind.Expression)
             {
-                if (v == false)
+                if (condition == false)
                 {
-                    u = true;
+                    skip = true;
                 }
             }
-            else if (t == ConditionalKind.NotDefined)
+            else if (kind == ConditionalKind.NotDefined)
             {
-                if (v)
+                if (condition)
                 {
-                    u = true;
+                    skip = true;
                 }
             }
 
-            // Epoch keeps the depth outside this IF. The increment is taken back by the matching
-            // ENDIF, either in ParseEndIf or in SkipBlock.
+            // OuterIfDepth keeps the depth outside this IF. The increment is taken back by the
+            // matching ENDIF, either in ParseEndIf or in SkipBlock.
             EngineState.OuterIfDepth = EngineState.IfDepth;
             EngineState.IfDepth++;
 
-            if (u)
+            if (skip)
             {
                 SkipBlock(true);
                 return;
@@ -1755,7 +1750,7 @@ namespace App
         }
 
         /// <summary>
-        /// An ENDIF with no open conditional drives Visited below zero, which is reported.
+        /// An ENDIF with no open conditional drives IfDepth below zero, which is reported.
         /// </summary>
         public static void ParseEndIf()
         {
@@ -1777,22 +1772,22 @@ namespace App
         /// </summary>
         public static void ParseSave()
         {
-            string t;
-            TokenKind u = EngineState.Context.NextToken();
-            t = string.Copy(EngineState.Context.TokenText);
+            string fileName;
+            TokenKind nameToken = EngineState.Context.NextToken();
+            fileName = string.Copy(EngineState.Context.TokenText);
 
-            TokenKind v = EngineState.Context.NextToken();
-            int w = (int)(EngineState.Context.Evaluate(false));
+            TokenKind firstComma = EngineState.Context.NextToken();
+            int start = (int)(EngineState.Context.Evaluate(false));
 
-            TokenKind x = EngineState.Context.NextToken();
-            int y = (int)(EngineState.Context.Evaluate(false));
+            TokenKind secondComma = EngineState.Context.NextToken();
+            int length = (int)(EngineState.Context.Evaluate(false));
 
             if (EngineState.Pass == 2)
             {
-                FileCache.WriteSegment(t, Memory, w, y);
+                FileCache.WriteSegment(fileName, Memory, start, length);
                 return;
             }
-            else if (u == TokenKind.StringLiteral && v == TokenKind.Comma && x == TokenKind.Comma)
+            else if (nameToken == TokenKind.StringLiteral && firstComma == TokenKind.Comma && secondComma == TokenKind.Comma)
             {
                 return;
             }
@@ -1800,79 +1795,77 @@ namespace App
             Logger.Print(StringStore.StringTable.GetString462());
         }
 
-        public static void SaveNextFile(string t)
+        public static void SaveNextFile(string fileName)
         {
-            // No file is written when GetExtent is nonzero, which is the same test Main uses to
+            // No file is written when GetErrorCount is nonzero, which is the same test Main uses to
             // stop.
             if (EngineState.GetErrorCount() > 0)
             {
                 return;
             }
 
-            NextFile u = new NextFile();
+            NextFile file = new NextFile();
 
-            // Example: Reserve 0xFFFF gives (65535 + 16483) >> 14 = 5, and 0x1FFFF gives 9. Any
-            // result below 5 becomes 7, and 48 or more sets ModeByte.
-            int v = (EngineState.HighestWritten + 16483) >> 14;
-            if (v < 5)
+            // Example: HighestWritten 0xFFFF gives (65535 + 16483) >> 14 = 5, and 0x1FFFF gives 9.
+            // Any result below 5 becomes 7, and 48 or more sets ModeByte.
+            int bankCount = (EngineState.HighestWritten + 16483) >> 14;
+            if (bankCount < 5)
             {
-                v = 7;
+                bankCount = 7;
             }
 
-            u.ModeByte = 0;
-            int w = v;
-            if (v >= 48)
+            file.ModeByte = 0;
+            if (bankCount >= 48)
             {
-                u.ModeByte = 1;
+                file.ModeByte = 1;
             }
 
-            u.BankCount = (byte)(w);
-            u.StackPointer = (ushort)(EngineState.StackPointer);
-            u.ProgramCounter = (ushort)(EngineState.StartAddress);
+            file.BankCount = (byte)(bankCount);
+            file.StackPointer = (ushort)(EngineState.StackPointer);
+            file.ProgramCounter = (ushort)(EngineState.StartAddress);
 
-            int x;
-
-            for (int y = 0; y < w; y++)
+            for (int i = 0; i < bankCount; i++)
             {
-                u.Reserved[y] = 255;
+                file.Reserved[i] = 255;
             }
             // With 9 banks, 147456 bytes are written, starting at Memory offset 16384.
-            x = w * 16384;
-            u.WriteFile(t, Memory.Data, 16384, x);
+            int length = bankCount * BankSize;
+            file.WriteFile(fileName, Memory.Data, 16384, length);
         }
 
         /// <summary>
-        /// Takes "file", an anchor and an optional ceiling; an omitted ceiling keeps the current
-        /// Ceiling. Pass 1 checks the name and comma, and pass 2 stores both values and writes.
+        /// Takes "file", a start address and an optional stack pointer; an omitted stack pointer
+        /// keeps the current StackPointer. Pass 1 checks the name and comma, and pass 2 stores both
+        /// values and writes.
         /// </summary>
         public static void ParseSaveImage()
         {
-            string t;
-            TokenKind u = EngineState.Context.NextToken();
-            t = string.Copy(EngineState.Context.TokenText);
+            string fileName;
+            TokenKind nameToken = EngineState.Context.NextToken();
+            fileName = string.Copy(EngineState.Context.TokenText);
 
-            TokenKind v = EngineState.Context.NextToken();
-            int w = (int)(EngineState.Context.Evaluate(false));
+            TokenKind comma = EngineState.Context.NextToken();
+            int startAddress = (int)(EngineState.Context.Evaluate(false));
 
-            TokenKind y = EngineState.Context.NextToken();
-            int x = EngineState.StackPointer;
-            if (y != TokenKind.Comma)
+            TokenKind separator = EngineState.Context.NextToken();
+            int stackPointer = EngineState.StackPointer;
+            if (separator != TokenKind.Comma)
             {
                 EngineState.Context.UngetToken();
             }
             else
             {
-                x = (int)(EngineState.Context.Evaluate(false));
+                stackPointer = (int)(EngineState.Context.Evaluate(false));
             }
 
             if (EngineState.Pass == 2)
             {
-                EngineState.StartAddress = w;
-                EngineState.StackPointer = x;
-                SaveNextFile(t);
+                EngineState.StartAddress = startAddress;
+                EngineState.StackPointer = stackPointer;
+                SaveNextFile(fileName);
                 return;
             }
-            else if (u == TokenKind.StringLiteral && v == TokenKind.Comma)
+            else if (nameToken == TokenKind.StringLiteral && comma == TokenKind.Comma)
             {
                 return;
             }
@@ -1882,85 +1875,85 @@ namespace App
 
         public static void ParseSaveSnapshot()
         {
-            string t;
-            TokenKind u = TokenReader.NextToken();
-            t = TokenReader.TokenText;
+            string fileName;
+            TokenKind nameToken = TokenReader.NextToken();
+            fileName = TokenReader.TokenText;
 
-            TokenKind v = TokenReader.NextToken();
+            TokenKind comma = TokenReader.NextToken();
             // The comma is required in both passes here.
-            if (v != TokenKind.Comma)
+            if (comma != TokenKind.Comma)
             {
                 Logger.Print(StringStore.StringTable.GetString464());
                 return;
             }
-            long w = TokenReader.Evaluate(false);
+            long startAddress = TokenReader.Evaluate(false);
 
-            TokenKind y = TokenReader.NextToken();
-            int x = EngineState.StackPointer;
-            if (y != TokenKind.Comma)
+            TokenKind separator = TokenReader.NextToken();
+            int stackPointer = EngineState.StackPointer;
+            if (separator != TokenKind.Comma)
             {
                 TokenReader.UngetToken();
             }
             else
             {
-                x = (int)(TokenReader.Evaluate(false));
+                stackPointer = (int)(TokenReader.Evaluate(false));
             }
 
             if (EngineState.Pass == 2)
             {
-                EngineState.StartAddress = (int)(w);
-                EngineState.StackPointer = x;
-                SaveSnapshotFile(t);
+                EngineState.StartAddress = (int)(startAddress);
+                EngineState.StackPointer = stackPointer;
+                SaveSnapshotFile(fileName);
                 return;
             }
-            if (u != TokenKind.StringLiteral)
+            if (nameToken != TokenKind.StringLiteral)
             {
                 Logger.Print(StringStore.StringTable.GetString465());
                 return;
             }
-            if (v != TokenKind.Comma)
+            if (comma != TokenKind.Comma)
             {
                 Logger.Print(StringStore.StringTable.GetString466());
                 return;
             }
         }
 
-        public static void SaveSnapshotFile(string t)
+        public static void SaveSnapshotFile(string fileName)
         {
-            // w is the 16K bank of the highest written address: 0xFFFF gives 3 and 0x23FFF gives
-            // 8. Above 8, nothing is written. Up to 3, 48K are copied from offset 16384. From 4 to
-            // 8, HasExtension is set and 128K are copied from the same start.
-            int w = EngineState.HighestWritten >> 14;
-            if (w <= 8)
+            // topBank is the 16K bank of the highest written address: 0xFFFF gives 3 and 0x23FFF
+            // gives 8. Above 8, nothing is written. Up to 3, 48K are copied from offset 16384. From
+            // 4 to 8, HasExtension is set and 128K are copied from the same start.
+            int topBank = EngineState.HighestWritten >> 14;
+            if (topBank <= 8)
             {
-                SnapshotFile z = new SnapshotFile();
-                // Anchor is truncated to 16 bits.
-                z.ProgramCounter = (ushort)EngineState.StartAddress;
-                z.Tail2 = 2;
-                if (w <= 3)
+                SnapshotFile snapshot = new SnapshotFile();
+                // StartAddress is truncated to 16 bits.
+                snapshot.ProgramCounter = (ushort)EngineState.StartAddress;
+                snapshot.Tail2 = 2;
+                if (topBank <= 3)
                 {
-                    for (int x = 0; x < 49152; x++)
+                    for (int i = 0; i < 49152; i++)
                     {
-                        z.Buffer[x] = Memory.Data[16384 + x];
+                        snapshot.Buffer[i] = Memory.Data[16384 + i];
                     }
                 }
                 else
                 {
-                    z.HasExtension = true;
-                    for (int x = 0; x < 131072; x++)
+                    snapshot.HasExtension = true;
+                    for (int i = 0; i < 131072; i++)
                     {
-                        z.Buffer[x] = Memory.Data[16384 + x];
+                        snapshot.Buffer[i] = Memory.Data[16384 + i];
                     }
                 }
-                z.Save(t);
+                snapshot.Save(fileName);
                 return;
             }
             Logger.Print(StringStore.StringTable.GetString467());
         }
 
         /// <summary>
-        /// Footer is replaced, so Main's final output after pass 2 also goes to this name. Pass 1
-        /// only parses.
+        /// OutputName is replaced, so Main's final output after pass 2 also goes to this name.
+        /// Pass 1 only parses.
         /// </summary>
         public static void ParseSaveProgram()
         {
@@ -1988,13 +1981,13 @@ namespace App
                 StoreByte(4100, 0);
                 StoreByte(4101, 158);
                 StoreByte(4102, 32);
-                // Anchor is written as decimal text, so 32768 stores five bytes: '3', '2', '7',
-                // '6', '8'.
-                string gameName = EngineState.StartAddress.ToString();
-                int gameNameLen = gameName.Length;
-                for (int t = 0; t < gameNameLen; t++)
+                // StartAddress is written as decimal text, so 32768 stores five bytes: '3', '2',
+                // '7', '6', '8'.
+                string startDigits = EngineState.StartAddress.ToString();
+                int digitCount = startDigits.Length;
+                for (int i = 0; i < digitCount; i++)
                 {
-                    StoreByte(4103 + t, (int)gameName[t]);
+                    StoreByte(4103 + i, (int)startDigits[i]);
                 }
             }
             if (EngineState.Level != 0)
@@ -2005,11 +1998,11 @@ namespace App
                 StoreByte(2052, 7);
                 StoreByte(2053, 158);
                 StoreByte(2054, 32);
-                string gameName = EngineState.StartAddress.ToString();
-                int gameNameLen = gameName.Length;
-                for (int t = 0; t < gameNameLen; t++)
+                string startDigits = EngineState.StartAddress.ToString();
+                int digitCount = startDigits.Length;
+                for (int i = 0; i < digitCount; i++)
                 {
-                    StoreByte(2055 + t, (int)gameName[t]);
+                    StoreByte(2055 + i, (int)startDigits[i]);
                 }
             }
             if (EngineState.Slot != 0)
@@ -2030,88 +2023,89 @@ namespace App
                 StoreByte(8206, 158);
                 StoreByte(8207, 32);
 
-                string gameName = EngineState.StartAddress.ToString();
-                int gameNameLen = gameName.Length;
-                int xx = 8208;
-                for (int t = 0; t < gameNameLen; t++)
+                string startDigits = EngineState.StartAddress.ToString();
+                int digitCount = startDigits.Length;
+                int address = 8208;
+                for (int i = 0; i < digitCount; i++)
                 {
-                    StoreByte(xx++, (int)gameName[t]);
+                    StoreByte(address++, (int)startDigits[i]);
                 }
-                // After the digits, xx is the address just past them. It is stored little-endian
-                // at 8202 and 8203, followed by two zero bytes. With five digits xx is 8213
-                // (0x2015), which stores 0x15 and 0x20.
-                StoreByte(8202, (xx & 255));
-                StoreByte(8203, ((xx >> 8) & 255));
-                StoreByte(xx++, 0);
-                StoreByte(xx++, 0);
+                // After the digits, address is the address just past them. It is stored
+                // little-endian at 8202 and 8203, followed by two zero bytes. With five digits
+                // address is 8213 (0x2015), which stores 0x15 and 0x20.
+                StoreByte(8202, (address & 255));
+                StoreByte(8203, ((address >> 8) & 255));
+                StoreByte(address++, 0);
+                StoreByte(address++, 0);
             }
-            // The loader bytes went through StoreByte, so Floor and Reserve include them. Stride 1
-            // puts the start address before the data.
+            // The loader bytes went through StoreByte, so LowestWritten and HighestWritten include
+            // them. Stride 1 puts the start address before the data.
             EngineState.Stride = 1;
             WriteRawFile(EngineState.OutputName);
         }
 
         /// <summary>
-        /// Writes Floor to Reserve inclusive. Floor 0x8000 and Reserve 0x80FF give 256 bytes,
-        /// preceded by 00 80 when Stride is 1. The prefix keeps only the low 16 bits of Floor.
+        /// Writes LowestWritten to HighestWritten inclusive. LowestWritten 0x8000 and
+        /// HighestWritten 0x80FF give 256 bytes, preceded by 00 80 when Stride is 1. The prefix
+        /// keeps only the low 16 bits of LowestWritten.
         /// </summary>
-        public static void WriteRawFile(string t)
+        public static void WriteRawFile(string fileName)
         {
-            int u = System.Math.Max(0, EngineState.HighestWritten - EngineState.LowestWritten + 1);
-            ushort v = (ushort)EngineState.LowestWritten;
-            int w = u;
+            int length = System.Math.Max(0, EngineState.HighestWritten - EngineState.LowestWritten + 1);
+            ushort loadAddress = (ushort)EngineState.LowestWritten;
+            int fileSize = length;
             if (EngineState.Stride == 1)
             {
-                w += 2;
+                fileSize += 2;
             }
-            byte[] x = new byte[w];
-            int y = 0;
+            byte[] data = new byte[fileSize];
+            int position = 0;
             if (EngineState.Stride == 1)
             {
-                x[y++] = (byte)(v & 255);
-                x[y++] = (byte)((v >> 8) & 255);
+                data[position++] = (byte)(loadAddress & 255);
+                data[position++] = (byte)((loadAddress >> 8) & 255);
             }
-            int z = EngineState.LowestWritten;
-            for (int aa = 0; aa < u; aa++)
+            int start = EngineState.LowestWritten;
+            for (int i = 0; i < length; i++)
             {
-                x[y++] = Memory.Data[z + aa];
+                data[position++] = Memory.Data[start + i];
             }
             try
             {
-                System.IO.File.WriteAllBytes(t, x);
+                System.IO.File.WriteAllBytes(fileName, data);
             }
-            catch (System.Exception ab)
+            catch (System.Exception e)
             {
-                Logger.Print(StringStore.StringTable.GetString470() + ab.Message);
+                Logger.Print(StringStore.StringTable.GetString470() + e.Message);
                 return;
             }
         }
 
         public static void ParseCommand()
         {
-            string t;
-            // Each use gets its own source name from Total. Main resets Total before each pass, so
-            // the names match between passes.
-            string v = StringStore.StringTable.GetString471() + EngineState.CommandCount.ToString();
-            int u;
-            bool x;
+            string fileName;
+            // Each use gets its own source name from CommandCount. Main resets CommandCount before
+            // each pass, so the names match between passes.
+            string sourceName = StringStore.StringTable.GetString471() + EngineState.CommandCount.ToString();
+            int index;
+            bool accepted;
 
             EngineState.CommandCount++;
-            x = EngineState.Context.Accept('"');
+            accepted = EngineState.Context.Accept('"');
             // Double-quoted form: the text plus a suffix is pushed as source for the pass loop to
-            // read next. Then either '#' sets Ceiling or 'K' moves both counters to a bank.
-            if (x)
+            // read next. Then either '#' sets StackPointer or 'K' moves both counters to a bank.
+            if (accepted)
             {
                 EngineState.Context.ReadDelimited('"');
 
                 EngineState.Context.TokenText += StringStore.StringTable.GetString472();
-                string y = string.Copy(EngineState.Context.TokenText);
-                TokenReader.PushText(v, y);
+                string text = string.Copy(EngineState.Context.TokenText);
+                TokenReader.PushText(sourceName, text);
 
-                x = EngineState.Context.Accept('#');
-                if (x)
+                accepted = EngineState.Context.Accept('#');
+                if (accepted)
                 {
-                    if (!x && EngineState.Context.NextToken() != TokenKind.HashSign)
+                    if (!accepted && EngineState.Context.NextToken() != TokenKind.HashSign)
                     {
                         Logger.Print(StringStore.StringTable.GetString473());
                         return;
@@ -2121,39 +2115,39 @@ namespace App
                 }
                 else if (EngineState.Context.Accept('K') == true)
                 {
-                    int z = (int)(EngineState.Context.Evaluate(false));
+                    int bank = (int)(EngineState.Context.Evaluate(false));
                     // Example: K 0 maps to 2, so the counters become 2 × 16384 + 16384 = 49152. K
                     // 5 maps to 0, giving 16384. Values outside 0 to 7 are not remapped, so 8
                     // gives 147456.
-                    switch (z)
+                    switch (bank)
                     {
                         case 0:
-                            z = 2;
+                            bank = 2;
                             break;
                         case 1:
-                            z = 3;
+                            bank = 3;
                             break;
                         case 2:
-                            z = 1;
+                            bank = 1;
                             break;
                         case 3:
-                            z = 4;
+                            bank = 4;
                             break;
                         case 4:
-                            z = 5;
+                            bank = 5;
                             break;
                         case 5:
-                            z = 0;
+                            bank = 0;
                             break;
                         case 6:
-                            z = 6;
+                            bank = 6;
                             break;
                         case 7:
-                            z = 7;
+                            bank = 7;
                             break;
                     }
                     EngineState.PreviousAddress = EngineState.Address;
-                    EngineState.Address = z * 16384 + 16384;
+                    EngineState.Address = bank * 16384 + 16384;
                     EngineState.MemoryOffset = EngineState.Address;
                     return;
                 }
@@ -2163,20 +2157,20 @@ namespace App
                 return;
             }
 
-            x = EngineState.Context.Accept('\'');
+            accepted = EngineState.Context.Accept('\'');
             // Single-quoted form: it requires L "file", address. Pass 2 stores the file's bytes
-            // from that address through StoreByte, so Limit and Line do not move and no label
-            // record is made. The pushed text is popped again before returning.
-            if (x)
+            // from that address through StoreByte, so Address and MemoryOffset do not move and no
+            // label record is made. The pushed text is popped again before returning.
+            if (accepted)
             {
                 EngineState.Context.ReadDelimited('\'');
 
                 EngineState.Context.TokenText += StringStore.StringTable.GetString475();
-                string y = string.Copy(EngineState.Context.TokenText);
-                EngineState.Context.PushText(v, y);
-                x = EngineState.Context.Accept('L');
+                string text = string.Copy(EngineState.Context.TokenText);
+                EngineState.Context.PushText(sourceName, text);
+                accepted = EngineState.Context.Accept('L');
 
-                if (!x)
+                if (!accepted)
                 {
                     Logger.Print(StringStore.StringTable.GetString476());
                     return;
@@ -2188,45 +2182,45 @@ namespace App
                     return;
                 }
 
-                t = string.Copy(EngineState.Context.TokenText);
+                fileName = string.Copy(EngineState.Context.TokenText);
 
-                x = EngineState.Context.Accept(',');
-                if (!x)
+                accepted = EngineState.Context.Accept(',');
+                if (!accepted)
                 {
                     Logger.Print(StringStore.StringTable.GetString478());
                     return;
                 }
 
-                int aa = (int)(EngineState.Context.Evaluate(false));
+                int address = (int)(EngineState.Context.Evaluate(false));
                 EngineState.Context.NextToken();
 
-                string ab = FileCache.ResolveFilePath(t);
-                if (ab == StringStore.StringTable.GetString4())
+                string path = FileCache.ResolveFilePath(fileName);
+                if (path == StringStore.StringTable.GetString4())
                 {
-                    Logger.Print(StringStore.StringTable.GetString479() + t);
+                    Logger.Print(StringStore.StringTable.GetString479() + fileName);
                     return;
                 }
 
-                int ac = (int)(FileCache.GetFileSize(ab));
-                object ad;
+                int size = (int)(FileCache.GetFileSize(path));
+                object item;
 
                 if (EngineState.Pass == 2)
                 {
-                    Package ae = FileCache.LoadFile(ab);
-                    if (ae != null)
+                    Package package = FileCache.LoadFile(path);
+                    if (package != null)
                     {
-                        for (u = 0; u < ac; u++)
+                        for (index = 0; index < size; index++)
                         {
-                            StoreByte(aa++, (int)(ae.Data[u]));
+                            StoreByte(address++, (int)(package.Data[index]));
                         }
                     }
                     else
                     {
-                        Logger.Print(StringStore.StringTable.GetString479() + t);
+                        Logger.Print(StringStore.StringTable.GetString479() + fileName);
                     }
                 }
 
-                ac = EngineState.Context.PopFrame(out ad);
+                EngineState.Context.PopFrame(out item);
 
                 return;
             }
@@ -2241,19 +2235,19 @@ namespace App
         /// </summary>
         public static TokenKind RunSecondPass()
         {
-            TokenKind t = TokenKind.None;
-            while (t != TokenKind.EndOfFile)
+            TokenKind token = TokenKind.None;
+            while (token != TokenKind.EndOfFile)
             {
                 if (EngineState.TraceAddresses == 1)
                 {
                     System.Console.WriteLine(string.Format(StringStore.StringTable.GetString481(), EngineState.Address, EngineState.Context.LineNumber));
                 }
-                t = EngineState.Context.NextToken();
+                token = EngineState.Context.NextToken();
 
                 // This is recorded before dispatch, so the first byte the statement emits is
                 // tagged with this statement's file and line.
                 CaptureLabel();
-                switch (t)
+                switch (token)
                 {
                     case TokenKind.Identifier:
                         ParseLabelReference();
@@ -2323,22 +2317,22 @@ namespace App
                             {
                                 return TokenKind.None;
                             }
-                            t = TokenKind.None;
+                            token = TokenKind.None;
                             break;
                         }
 
                     case TokenKind.EndMacro:
                         {
-                            object u;
-                            int w = EngineState.Context.PopFrame(out u);
+                            object item;
+                            int result = EngineState.Context.PopFrame(out item);
                             MacroDepth--;
                             ExpansionOffset = SavedExpansionOffsets[MacroDepth];
                             EngineState.SetExpansion(EngineState.SavedExpansions[MacroDepth]);
-                            if (w < -1)
+                            if (result < -1)
                             {
                                 return TokenKind.None;
                             }
-                            t = TokenKind.None;
+                            token = TokenKind.None;
                             break;
                         }
 
@@ -2372,14 +2366,14 @@ namespace App
                     // branch being assembled.
                     case TokenKind.Else:
                         SkipElse();
-                        return t;
+                        return token;
 
                     case TokenKind.EndIf:
                         ParseEndIf();
                         // A stray ENDIF, reported by ParseEndIf, does not end the source.
                         if (EngineState.IfDepth >= 0)
                         {
-                            return t;
+                            return token;
                         }
                         EngineState.IfDepth = 0;
                         break;
@@ -2412,33 +2406,34 @@ namespace App
                         // receive the same instruction token.
                         if (EngineState.Scale != 0 || EngineState.Rank != 0 || EngineState.Tier != 0 || EngineState.Window != 0)
                         {
-                            Z80Output.Emit(t);
+                            Z80Output.Emit(token);
                         }
                         if (EngineState.Slot != 0)
                         {
-                            Mos6502Output.Emit(t);
+                            Mos6502Output.Emit(token);
                         }
                         if (EngineState.Quota != 0)
                         {
-                            Z80NOutput.Emit(t);
+                            Z80NOutput.Emit(token);
                         }
                         break;
                 }
             }
-            return t;
+            return token;
         }
 
         /// <summary>
-        /// Pass 1 loop. Each case must move Limit and Line by exactly the amount its RunSecondPass
-        /// counterpart emits. Otherwise every label after it is off by the difference in pass 2.
+        /// Pass 1 loop. Each case must move Address and MemoryOffset by exactly the amount its
+        /// RunSecondPass counterpart emits. Otherwise every label after it is off by the difference
+        /// in pass 2.
         /// </summary>
         public static TokenKind RunFirstPass()
         {
-            TokenKind t = TokenKind.None;
-            while (t != TokenKind.EndOfFile)
+            TokenKind token = TokenKind.None;
+            while (token != TokenKind.EndOfFile)
             {
-                t = EngineState.Context.NextToken();
-                switch (t)
+                token = EngineState.Context.NextToken();
+                switch (token)
                 {
                     case TokenKind.Identifier:
                         DefineLabel();
@@ -2504,9 +2499,9 @@ namespace App
                         {
                             if (PopSource() < -1)
                             {
-                                return t;
+                                return token;
                             }
-                            t = TokenKind.None;
+                            token = TokenKind.None;
                             break;
                         }
 
@@ -2518,22 +2513,22 @@ namespace App
                                 Logger.Print("ENDM without MACRO");
                                 break;
                             }
-                            object u;
-                            int w = EngineState.Context.PopFrame(out u);
+                            object item;
+                            int result = EngineState.Context.PopFrame(out item);
                             MacroDepth--;
                             ExpansionOffset = SavedExpansionOffsets[MacroDepth];
                             EngineState.SetExpansion(EngineState.SavedExpansions[MacroDepth]);
-                            // Leaving the outermost expansion clears the flags outright in this
+                            // Leaving the outermost expansion clears Expansion outright in this
                             // pass. RunSecondPass only restores the saved value.
                             if (MacroDepth == 0)
                             {
                                 EngineState.SetExpansion(0);
                             }
-                            if (w < -1)
+                            if (result < -1)
                             {
                                 return TokenKind.None;
                             }
-                            t = TokenKind.None;
+                            token = TokenKind.None;
                             break;
                         }
 
@@ -2541,17 +2536,17 @@ namespace App
                         {
                             // This uses the same digit scan as EmitHexBytes and counts whole pairs
                             // only. An odd trailing digit therefore adds nothing in either pass.
-                            int u = CountHexBytes();
-                            EngineState.Address += u;
-                            EngineState.MemoryOffset += u;
+                            int size = CountHexBytes();
+                            EngineState.Address += size;
+                            EngineState.MemoryOffset += size;
                             break;
                         }
 
                     case TokenKind.Byte:
                         {
-                            int u = CountTextBytes();
-                            EngineState.Address += u;
-                            EngineState.MemoryOffset += u;
+                            int size = CountTextBytes();
+                            EngineState.Address += size;
+                            EngineState.MemoryOffset += size;
                             break;
                         }
 
@@ -2559,20 +2554,20 @@ namespace App
                         {
                             // Word reuses the item count of Byte and doubles it, because EmitWords
                             // writes two bytes per item.
-                            int u = CountTextBytes();
-                            EngineState.Address += (u << 1);
-                            EngineState.MemoryOffset += (u << 1);
+                            int size = CountTextBytes();
+                            EngineState.Address += (size << 1);
+                            EngineState.MemoryOffset += (size << 1);
                             break;
                         }
 
                     case TokenKind.Space:
                         {
-                            // EmitRepeat stores nothing in Phase 1 and leaves the counters to this
-                            // caller. In Phase 2 it advances them itself, and RunSecondPass ignores its
-                            // result.
-                            int u = EmitRepeat();
-                            EngineState.Address += u;
-                            EngineState.MemoryOffset += u;
+                            // EmitRepeat stores nothing in pass 1 and leaves the counters to this
+                            // caller. In pass 2 it advances them itself, and RunSecondPass ignores
+                            // its result.
+                            int size = EmitRepeat();
+                            EngineState.Address += size;
+                            EngineState.MemoryOffset += size;
                             break;
                         }
 
@@ -2588,14 +2583,14 @@ namespace App
 
                     case TokenKind.Else:
                         SkipElse();
-                        return t;
+                        return token;
 
                     case TokenKind.EndIf:
                         ParseEndIf();
                         // A stray ENDIF, reported by ParseEndIf, does not end the source.
                         if (EngineState.IfDepth >= 0)
                         {
-                            return t;
+                            return token;
                         }
                         EngineState.IfDepth = 0;
                         break;
@@ -2631,27 +2626,27 @@ namespace App
                     default:
                         if (EngineState.Scale != 0 || EngineState.Rank != 0 || EngineState.Tier != 0 || EngineState.Window != 0)
                         {
-                            // t takes the result of Measure, so a measurer can replace the token.
-                            // Returning EndOfFile ends this loop.
-                            t = Z80Output.Measure(t);
+                            // token takes the result of Measure, so a measurer can replace the
+                            // token. Returning EndOfFile ends this loop.
+                            token = Z80Output.Measure(token);
                         }
                         if (EngineState.Slot != 0)
                         {
-                            t = Mos6502Output.Measure(t);
+                            token = Mos6502Output.Measure(token);
                         }
                         if (EngineState.Quota != 0)
                         {
-                            t = Z80NOutput.Measure(t);
+                            token = Z80NOutput.Measure(token);
                         }
                         break;
                 }
             }
-            return t;
+            return token;
         }
 
         /// <summary>
-        /// Lets a conditional assemble its branch with the loop of the current pass. Phase 1 goes
-        /// to RunFirstPass, and any other phase goes to RunSecondPass.
+        /// Lets a conditional assemble its branch with the loop of the current pass. Pass 1 goes
+        /// to RunFirstPass, and any other pass goes to RunSecondPass.
         /// </summary>
         public static TokenKind RunCurrentPass()
         {
@@ -2667,76 +2662,75 @@ namespace App
         /// '$' after that switches to hex: "X=$1F" gives 31 and "Y=-$10" gives -16. Letters A to F
         /// without '$' print a message and define nothing. Other characters are skipped.
         /// </summary>
-        public static void ParseDefine(string t)
+        public static void ParseDefine(string definition)
         {
-            int u = 0;
-            int v = t.Length;
-            while (u < v && t[u] != '=')
+            int index = 0;
+            int length = definition.Length;
+            while (index < length && definition[index] != '=')
             {
-                u++;
+                index++;
             }
-            if (u == v && u != 0)
+            if (index == length && index != 0)
             {
-                Entry w = EntryStore.AddEntry(t, 1, EntryKind.Constant, false);
-                w.End = 0;
-                w.FileName = StringStore.StringTable.GetString483();
-                w.LineNumber = 0;
+                Entry entry = EntryStore.AddEntry(definition, 1, EntryKind.Constant, false);
+                entry.End = 0;
+                entry.FileName = StringStore.StringTable.GetString483();
+                entry.LineNumber = 0;
             }
-            else if (u < v && t[u] == '=')
+            else if (index < length && definition[index] == '=')
             {
-                u++;
-                string x = StringStore.StringTable.GetString4();
-                x = t.Substring(0, u - 1);
-                int y = 0;
-                bool z = false;
-                if (t[u] == '-')
+                index++;
+                string name = definition.Substring(0, index - 1);
+                int value = 0;
+                bool negative = false;
+                if (definition[index] == '-')
                 {
-                    z = true;
-                    u++;
+                    negative = true;
+                    index++;
                 }
-                int aa = 10;
-                if (t[u] == '$')
+                int radix = 10;
+                if (definition[index] == '$')
                 {
-                    aa = 16;
-                    u++;
+                    radix = 16;
+                    index++;
                 }
 
-                while (u < v)
+                while (index < length)
                 {
-                    char ac = t[u];
-                    if (ac >= '0' && ac <= '9')
+                    char digit = definition[index];
+                    if (digit >= '0' && digit <= '9')
                     {
-                        y = y * aa + ac - '0';
+                        value = value * radix + digit - '0';
                     }
-                    else if (ac >= 'A' && ac <= 'F')
+                    else if (digit >= 'A' && digit <= 'F')
                     {
-                        if (aa != 16)
+                        if (radix != 16)
                         {
                             System.Console.WriteLine(StringStore.StringTable.GetString484());
                             return;
                         }
-                        y = y * aa + ac - 'A' + 10;
+                        value = value * radix + digit - 'A' + 10;
                     }
-                    else if (ac >= 'a' && ac <= 'f')
+                    else if (digit >= 'a' && digit <= 'f')
                     {
-                        if (aa != 16)
+                        if (radix != 16)
                         {
                             System.Console.WriteLine(StringStore.StringTable.GetString484());
                             return;
                         }
-                        y = y * aa + ac - 'a' + 10;
+                        value = value * radix + digit - 'a' + 10;
                     }
-                    u++;
+                    index++;
                 }
-                if (z)
+                if (negative)
                 {
-                    y = -y;
+                    value = -value;
                 }
 
-                Entry ad = EntryStore.AddEntry(x, y, EntryKind.Constant, false);
-                ad.End = 0;
-                ad.FileName = StringStore.StringTable.GetString483();
-                ad.LineNumber = 0;
+                Entry entry = EntryStore.AddEntry(name, value, EntryKind.Constant, false);
+                entry.End = 0;
+                entry.FileName = StringStore.StringTable.GetString483();
+                entry.LineNumber = 0;
             }
         }
 
@@ -2745,43 +2739,43 @@ namespace App
         /// second, the output name is the source name plus a fixed suffix. The define option
         /// consumes the argument after it.
         /// </summary>
-        public static void ParseCommandLine(string[] t)
+        public static void ParseCommandLine(string[] args)
         {
-            int u = 0;
-            int v = t.Length;
-            while (u < v)
+            int index = 0;
+            int count = args.Length;
+            while (index < count)
             {
-                if (t[u][0] == '-')
+                if (args[index][0] == '-')
                 {
                     // This option also makes Main save the symbol list after pass 2.
-                    if (t[u] == StringStore.StringTable.GetString485())
+                    if (args[index] == StringStore.StringTable.GetString485())
                     {
                         EngineState.WriteSymbolList = 1;
                         EngineState.Version = 3;
                     }
-                    if (t[u] == StringStore.StringTable.GetString487())
+                    if (args[index] == StringStore.StringTable.GetString487())
                     {
                         EngineState.Sequence = 1;
                     }
-                    if (t[u] == StringStore.StringTable.GetString488())
+                    if (args[index] == StringStore.StringTable.GetString488())
                     {
-                        u++;
-                        ParseDefine(t[u]);
+                        index++;
+                        ParseDefine(args[index]);
                     }
-                    u++;
+                    index++;
                 }
                 else
                 {
-                    if (u > v)
+                    if (index > count)
                     {
                         EngineState.SourceName = StringStore.StringTable.GetString4();
                         EngineState.OutputName = StringStore.StringTable.GetString4();
                         break;
                     }
-                    EngineState.SourceName = t[u++];
-                    if (u < v)
+                    EngineState.SourceName = args[index++];
+                    if (index < count)
                     {
-                        EngineState.OutputName = t[u++];
+                        EngineState.OutputName = args[index++];
                     }
                     else
                     {
@@ -2792,13 +2786,13 @@ namespace App
             }
         }
 
-        static void Main(string[] t)
+        static void Main(string[] args)
         {
             System.Console.WriteLine(StringStore.StringTable.GetString490() + GetVersion() + StringStore.StringTable.GetString491());
             System.Console.WriteLine(StringStore.StringTable.GetString492());
 
             Initialize();
-            if (t.Length < 1)
+            if (args.Length < 1)
             {
                 System.Console.WriteLine();
                 System.Console.WriteLine(StringStore.StringTable.GetString493());
@@ -2811,7 +2805,7 @@ namespace App
                 System.Console.WriteLine(StringStore.StringTable.GetString4());
                 return;
             }
-            ParseCommandLine(t);
+            ParseCommandLine(args);
             int sequence = EngineState.Sequence;
 
             Z80Output.Prepare();
@@ -2843,8 +2837,8 @@ namespace App
             EngineState.Sign = 0;
 
             EngineState.NextExpansion = 1;
-            Package u = FileCache.LoadFile(EngineState.SourceName);
-            if (u == null)
+            Package package = FileCache.LoadFile(EngineState.SourceName);
+            if (package == null)
             {
                 System.Console.WriteLine(StringStore.StringTable.GetString501() + EngineState.SourceName);
                 System.Console.WriteLine();
@@ -2852,9 +2846,9 @@ namespace App
                 return;
             }
 
-            EngineState.Context.PushSource(u.Key, u.Reader, u.Length(), 0, true);
-            // Pass 1 runs with Phase 1 through RunFirstPass. It defines every label and advances
-            // the counters by instruction and data sizes without storing a byte.
+            EngineState.Context.PushSource(package.Key, package.Reader, package.Length(), 0, true);
+            // Pass 1 runs with Pass set to 1 through RunFirstPass. It defines every label and
+            // advances the counters by instruction and data sizes without storing a byte.
             RunFirstPass();
             // Errors in pass 1 stop the run before pass 2, with exit code -1.
             if (EngineState.GetErrorCount() != 0)
@@ -2893,12 +2887,12 @@ namespace App
             EngineState.NextExpansion = 1;
 
             // Memory exists only from here on. It is null during pass 1, so every path that stores
-            // bytes must be guarded by Phase == 2 or be reachable only from RunSecondPass.
+            // bytes must be guarded by Pass == 2 or be reachable only from RunSecondPass.
             Memory = new ByteBuffer(4194304);
 
             EngineState.Context.LinesProcessed = 0;
-            u = FileCache.LoadFile(EngineState.SourceName);
-            EngineState.Context.PushSource(u.Key, u.Reader, u.Length(), 0, true);
+            package = FileCache.LoadFile(EngineState.SourceName);
+            EngineState.Context.PushSource(package.Key, package.Reader, package.Length(), 0, true);
             RunSecondPass();
 
             System.Console.WriteLine(StringStore.StringTable.GetString503(), EngineState.Context.LinesProcessed, EngineState.GetErrorCount(), EngineState.NoteCount);
@@ -2913,7 +2907,7 @@ namespace App
             }
 
             // These are the same loader bytes as in ParseSaveProgram, stored after all source has
-            // been assembled and only when Anchor is not -1.
+            // been assembled and only when StartAddress is not -1.
             if (EngineState.StartAddress != -1)
             {
                 if (EngineState.Step != 0)
@@ -2924,11 +2918,11 @@ namespace App
                     StoreByte(4100, 0);
                     StoreByte(4101, 158);
                     StoreByte(4102, 32);
-                    string gameName = EngineState.StartAddress.ToString();
-                    int gameNameLen = gameName.Length;
-                    for (int v = 0; v < gameNameLen; v++)
+                    string startDigits = EngineState.StartAddress.ToString();
+                    int digitCount = startDigits.Length;
+                    for (int i = 0; i < digitCount; i++)
                     {
-                        StoreByte(4103 + v, (int)gameName[v]);
+                        StoreByte(4103 + i, (int)startDigits[i]);
                     }
                 }
                 if (EngineState.Level != 0)
@@ -2939,11 +2933,11 @@ namespace App
                     StoreByte(2052, 7);
                     StoreByte(2053, 158);
                     StoreByte(2054, 32);
-                    string gameName = EngineState.StartAddress.ToString();
-                    int gameNameLen = gameName.Length;
-                    for (int v = 0; v < gameNameLen; v++)
+                    string startDigits = EngineState.StartAddress.ToString();
+                    int digitCount = startDigits.Length;
+                    for (int i = 0; i < digitCount; i++)
                     {
-                        StoreByte(2055 + v, (int)gameName[v]);
+                        StoreByte(2055 + i, (int)startDigits[i]);
                     }
                 }
                 if (EngineState.Slot != 0)
@@ -2964,17 +2958,17 @@ namespace App
                     StoreByte(8206, 158);
                     StoreByte(8207, 32);
 
-                    string gameName = EngineState.StartAddress.ToString();
-                    int gameNameLen = gameName.Length;
-                    int xx = 8208;
-                    for (int v = 0; v < gameNameLen; v++)
+                    string startDigits = EngineState.StartAddress.ToString();
+                    int digitCount = startDigits.Length;
+                    int address = 8208;
+                    for (int i = 0; i < digitCount; i++)
                     {
-                        StoreByte(xx++, (int)gameName[v]);
+                        StoreByte(address++, (int)startDigits[i]);
                     }
-                    StoreByte(8202, (xx & 255));
-                    StoreByte(8203, ((xx >> 8) & 255));
-                    StoreByte(xx++, 0);
-                    StoreByte(xx++, 0);
+                    StoreByte(8202, (address & 255));
+                    StoreByte(8203, ((address >> 8) & 255));
+                    StoreByte(address++, 0);
+                    StoreByte(address++, 0);
                 }
             }
 
@@ -2997,7 +2991,7 @@ namespace App
 
             if (EngineState.GetErrorCount() != 0)
             {
-                // A nonzero extent sets exit code -1, even if files were already written.
+                // A nonzero error count sets exit code -1, even if files were already written.
                 System.Environment.ExitCode = -1;
             }
         }
