@@ -1807,17 +1807,17 @@ namespace App
             NextFile file = new NextFile();
 
             // Example: HighestWritten 0xFFFF gives (65535 + 16483) >> 14 = 5, and 0x1FFFF gives 9.
-            // Any result below 5 becomes 7, and 48 or more sets ModeByte.
+            // Any result below 5 becomes 7, and 48 or more sets RamRequired.
             int bankCount = (EngineState.HighestWritten + 16483) >> 14;
             if (bankCount < 5)
             {
                 bankCount = 7;
             }
 
-            file.ModeByte = 0;
+            file.RamRequired = 0;
             if (bankCount >= 48)
             {
-                file.ModeByte = 1;
+                file.RamRequired = 1;
             }
 
             file.BankCount = (byte)(bankCount);
@@ -1826,7 +1826,7 @@ namespace App
 
             for (int i = 0; i < bankCount; i++)
             {
-                file.Reserved[i] = 255;
+                file.BankFlags[i] = 255;
             }
             // With 9 banks, 147456 bytes are written, starting at Memory offset 16384.
             int length = bankCount * BankSize;
@@ -1929,7 +1929,7 @@ namespace App
                 SnapshotFile snapshot = new SnapshotFile();
                 // StartAddress is truncated to 16 bits.
                 snapshot.ProgramCounter = (ushort)EngineState.StartAddress;
-                snapshot.Tail2 = 2;
+                snapshot.Border = 2;
                 if (topBank <= 3)
                 {
                     for (int i = 0; i < 49152; i++)

@@ -163,7 +163,7 @@ namespace App
         public byte[] Magic;                    //   4 bytes, "Next"
         public byte[] Version;                  //   4 bytes, "V1.0"
 
-        public byte ModeByte;                   //   1 byte
+        public byte RamRequired;                //   1 byte
         public byte BankCount;                  //   1 byte
 
         public byte HeaderFlagsA;               //   1 byte
@@ -173,7 +173,7 @@ namespace App
         public ushort ProgramCounter;           //   2 bytes, low byte first
         public ushort ThirdWord;                //   2 bytes, low byte first
 
-        public byte[] Reserved;                 // 112 bytes
+        public byte[] BankFlags;                // 112 bytes
 
         public byte Tag1;                       //   1 byte
         public byte Tag2;                       //   1 byte
@@ -187,7 +187,7 @@ namespace App
             Magic = new byte[4];
             Version = new byte[4];
 
-            Reserved = new byte[112];
+            BankFlags = new byte[112];
             TrailerData = new byte[378];
 
             Magic[0] = (byte)'N';
@@ -213,7 +213,7 @@ namespace App
 
         public void WriteFile(string path, byte[] buffer, int bufferstart, int bytecount)
         {
-            // The header is 512 bytes: 4 + 4 + 1 + 1 + 1 + 1 + 6 + 112 + 4 + 378. Reserved must
+            // The header is 512 bytes: 4 + 4 + 1 + 1 + 1 + 1 + 6 + 112 + 4 + 378. BankFlags must
             // stay 112 long and TrailerData 378 long for the header to end exactly where the code
             // copy starts at offset 512.
             byte[] data = new byte[512 + bytecount];
@@ -232,7 +232,7 @@ namespace App
             data[k++] = Version[2];
             data[k++] = Version[3];
 
-            data[k++] = ModeByte;
+            data[k++] = RamRequired;
             data[k++] = BankCount;
 
             data[k++] = HeaderFlagsA;
@@ -249,7 +249,7 @@ namespace App
             data[k++] = (byte)(ThirdWord & 0xff);
             data[k++] = (byte)((ThirdWord >> 8) & 0xff);
 
-            for (int i = 0; i < 112; i++) data[k++] = Reserved[i];
+            for (int i = 0; i < 112; i++) data[k++] = BankFlags[i];
 
             data[k++] = Tag1;
             data[k++] = Tag2;
@@ -508,42 +508,42 @@ namespace App
     public class SnapshotFile // Memory snapshot file.
     {
         public bool HasExtension;               // Extended format with additional memory banks.
-        public byte Marker;
-        public ushort Checksum1;
-        public ushort Checksum2;
-        public ushort Checksum3;
-        public ushort Id1;
-        public ushort Counter1;
-        public ushort Counter2;
-        public ushort Counter3;
-        public ushort Counter4;
-        public ushort Limit;
-        public byte Flag1;
-        public byte Flag2;
-        public ushort Offset;
+        public byte RegisterI;
+        public ushort ShadowHL;
+        public ushort ShadowDE;
+        public ushort ShadowBC;
+        public ushort ShadowAF;
+        public ushort RegisterHL;
+        public ushort RegisterDE;
+        public ushort RegisterBC;
+        public ushort RegisterIY;
+        public ushort RegisterIX;
+        public byte Interrupts;
+        public byte RegisterR;
+        public ushort RegisterAF;
         public ushort StackPointer;
-        public byte Tail1;
-        public byte Tail2;
+        public byte InterruptMode;
+        public byte Border;
         public ushort ProgramCounter;
         public byte[] Buffer;
 
         public SnapshotFile()
         {
             HasExtension = false;
-            Checksum1 = 10072;
-            Checksum2 = 13979;
-            Checksum3 = 0;
-            Id1 = 68;
-            Offset = 84;
-            Flag2 = 0;
-            Flag1 = 0;
-            Counter1 = 11563;
-            Counter2 = 23772;
-            Counter3 = 32768;
-            Counter4 = 23610;
-            Limit = 65340;
-            Tail2 = 7;
-            Tail1 = 1;
+            ShadowHL = 10072;
+            ShadowDE = 13979;
+            ShadowBC = 0;
+            ShadowAF = 68;
+            RegisterAF = 84;
+            RegisterR = 0;
+            Interrupts = 0;
+            RegisterHL = 11563;
+            RegisterDE = 23772;
+            RegisterBC = 32768;
+            RegisterIY = 23610;
+            RegisterIX = 65340;
+            Border = 7;
+            InterruptMode = 1;
             StackPointer = (ushort)EngineState.StackPointer;
             // 49152 bytes of base memory plus 81920 bytes for the extension.
             Buffer = new byte[131072];
@@ -569,29 +569,29 @@ namespace App
 
             int k = 0;
 
-            data[k++] = Marker;
-            data[k++] = (byte)(Checksum1 & 0xff);
-            data[k++] = (byte)((Checksum1 >> 8) & 0xff);
-            data[k++] = (byte)(Checksum2 & 0xff);
-            data[k++] = (byte)((Checksum2 >> 8) & 0xff);
-            data[k++] = (byte)(Checksum3 & 0xff);
-            data[k++] = (byte)((Checksum3 >> 8) & 0xff);
-            data[k++] = (byte)(Id1 & 0xff);
-            data[k++] = (byte)((Id1 >> 8) & 0xff);
-            data[k++] = (byte)(Counter1 & 0xff);
-            data[k++] = (byte)((Counter1 >> 8) & 0xff);
-            data[k++] = (byte)(Counter2 & 0xff);
-            data[k++] = (byte)((Counter2 >> 8) & 0xff);
-            data[k++] = (byte)(Counter3 & 0xff);
-            data[k++] = (byte)((Counter3 >> 8) & 0xff);
-            data[k++] = (byte)(Counter4 & 0xff);
-            data[k++] = (byte)((Counter4 >> 8) & 0xff);
-            data[k++] = (byte)(Limit & 0xff);
-            data[k++] = (byte)((Limit >> 8) & 0xff);
-            data[k++] = Flag1;
-            data[k++] = Flag2;
-            data[k++] = (byte)(Offset & 0xff);
-            data[k++] = (byte)((Offset >> 8) & 0xff);
+            data[k++] = RegisterI;
+            data[k++] = (byte)(ShadowHL & 0xff);
+            data[k++] = (byte)((ShadowHL >> 8) & 0xff);
+            data[k++] = (byte)(ShadowDE & 0xff);
+            data[k++] = (byte)((ShadowDE >> 8) & 0xff);
+            data[k++] = (byte)(ShadowBC & 0xff);
+            data[k++] = (byte)((ShadowBC >> 8) & 0xff);
+            data[k++] = (byte)(ShadowAF & 0xff);
+            data[k++] = (byte)((ShadowAF >> 8) & 0xff);
+            data[k++] = (byte)(RegisterHL & 0xff);
+            data[k++] = (byte)((RegisterHL >> 8) & 0xff);
+            data[k++] = (byte)(RegisterDE & 0xff);
+            data[k++] = (byte)((RegisterDE >> 8) & 0xff);
+            data[k++] = (byte)(RegisterBC & 0xff);
+            data[k++] = (byte)((RegisterBC >> 8) & 0xff);
+            data[k++] = (byte)(RegisterIY & 0xff);
+            data[k++] = (byte)((RegisterIY >> 8) & 0xff);
+            data[k++] = (byte)(RegisterIX & 0xff);
+            data[k++] = (byte)((RegisterIX >> 8) & 0xff);
+            data[k++] = Interrupts;
+            data[k++] = RegisterR;
+            data[k++] = (byte)(RegisterAF & 0xff);
+            data[k++] = (byte)((RegisterAF >> 8) & 0xff);
 
             // Without the extension, ProgramCounter is pushed into memory below StackPointer.
 
@@ -610,8 +610,8 @@ namespace App
             // This is written after any push, so the file records the lowered StackPointer.
             data[k++] = (byte)(StackPointer & 0xff);
             data[k++] = (byte)((StackPointer >> 8) & 0xff);
-            data[k++] = Tail1;
-            data[k++] = Tail2;
+            data[k++] = InterruptMode;
+            data[k++] = Border;
 
             for (int i = 0; i < 49152; i++) data[k++] = Buffer[i];
 
