@@ -49,8 +49,8 @@ namespace App
             Z80Output = new InstructionEncoder();
             Z80NOutput = new InstructionEncoder();
             Mos6502Output = new Mos6502Emitter();
-            // ExpansionBuffer is scratch space for expansion text. SavedExpansionOffsets is indexed by
-            // MacroDepth, so expansions nest at most 16383 deep.
+            // ExpansionBuffer is scratch space for expansion text. SavedExpansionOffsets is indexed
+            // by MacroDepth, so expansions nest at most 16383 deep.
             ExpansionBuffer = new byte[2097152];
             SavedExpansionOffsets = new int[16384];
             Expansions = new List<ByteBuffer>();
@@ -247,9 +247,9 @@ namespace App
                     EngineState.Tier = 0;
                     EngineState.Mode = BankMode.Paged;
                     return;
-                // Stride and Cursor choose the final output in Main. Cursor selects SaveSnapshotFile;
-                // otherwise WriteRawFile runs, and it puts the start address first when Stride is
-                // 1.
+                // Stride and Cursor choose the final output in Main. Cursor selects
+                // SaveSnapshotFile; otherwise WriteRawFile runs, and it puts the start address
+                // first when Stride is 1.
                 case TokenKind.DeviceStride:
                     EngineState.Stride = 1;
                     EngineState.Cursor = 0;
@@ -1160,10 +1160,10 @@ namespace App
                 }
             }
 
-            // The text is copied out of ExpansionBuffer with the platform line break appended, so the
-            // last body line is terminated. The copy keeps the pushed source apart from later
-            // writes to ExpansionBuffer. For example, 40 bytes of expansion with a two-character line
-            // break give a 42-byte buffer.
+            // The text is copied out of ExpansionBuffer with the platform line break appended, so
+            // the last body line is terminated. The copy keeps the pushed source apart from later
+            // writes to ExpansionBuffer. For example, 40 bytes of expansion with a two-character
+            // line break give a 42-byte buffer.
             int length = position - start;
             length += System.Environment.NewLine.Length;
             byte[] newMem = new byte[length];
@@ -1182,8 +1182,8 @@ namespace App
             Expansions.Add(buffer);
 
             string name = StringStore.StringTable.GetString450() + macro.Name + StringStore.StringTable.GetString441();
-            // ExpansionOffset moves past this expansion's text, so a nested expansion writes its text
-            // behind it.
+            // ExpansionOffset moves past this expansion's text, so a nested expansion writes its
+            // text behind it.
             ExpansionOffset = nextOffset;
 
             EngineState.Context.PushSource(name, buffer, buffer.GetLength(), 0, false);
@@ -2972,8 +2972,8 @@ namespace App
                 }
             }
 
-            // Cursor chooses SaveSnapshotFile. Otherwise a raw file is written, with the address prefix
-            // when Stride is 1.
+            // Cursor chooses SaveSnapshotFile. Otherwise a raw file is written, with the address
+            // prefix when Stride is 1.
             if (EngineState.Cursor != 0)
             {
                 SaveSnapshotFile(EngineState.OutputName);

@@ -5,10 +5,10 @@
  * ParseOperandPair and ParseOperand, which classify the tokens coming from EngineState.Context
  * into an OperandKind plus a 16-bit value. Each encoder then either finds the code in a fixed
  * table indexed by operand kinds or ORs immediates, displacements and addresses into a base value.
- * It returns an N whose A holds the bytes and whose Length holds the byte count, or -1 after logging
- * an error. Emit writes those bytes and advances EngineState.Address and Line once per byte,
- * and the relative-branch encoders take offsets from Limit + 2, so Limit must not be advanced for
- * a statement before it is encoded.
+ * It returns a MachineCode whose Bytes holds the bytes and whose Length holds the byte count, or -1
+ * after logging an error. Emit writes those bytes and advances EngineState.Address and MemoryOffset
+ * once per byte, and the relative-branch encoders take offsets from Address + 2, so Address must not
+ * be advanced for a statement before it is encoded.
  */
 namespace App {
     /// <summary>
@@ -18,79 +18,79 @@ namespace App {
     public class InstructionEncoder : InstructionEmitter {
 
         /// <summary>
-        /// Classifies one operand into an m, setting A to an OperandKind and FirstValue to its value,
-        /// address or displacement, and leaving a and SecondValue at their starting values. Any token
-        /// sequence it does not recognise ends at the shared exit, which sets A to OperandKind.Error
-        /// and logs one message.
+        /// Classifies one operand into an OperandPair, setting First to an OperandKind and
+        /// FirstValue to its value, address or displacement, and leaving Second and SecondValue at
+        /// their starting values. Any token sequence it does not recognise ends at the shared exit,
+        /// which sets First to OperandKind.Error and logs one message.
         /// </summary>
         private OperandPair ParseOperand() {
-            OperandPair parm = new OperandPair();
-            // This file uses OperandKind.None to mark an absent operand: ParseOperandPair leaves a at
-            // this value when no second operand follows, and the single-operand encoders reject
-            // any other value in a.
-            parm.First = OperandKind.None;
-            parm.FirstValue = 0;
-            parm.Second = OperandKind.None;
-            parm.SecondValue = 0;
-            // LineNumber is saved here and compared after the Context.NextToken() call; every accepted path
-            // requires it to be unchanged, and a changed LineNumber goes straight to the OperandKind.Error
-            // error at the end.
+            OperandPair operands = new OperandPair();
+            // This file uses OperandKind.None to mark an absent operand: ParseOperandPair leaves
+            // Second at this value when no second operand follows, and the single-operand encoders
+            // reject any other value in Second.
+            operands.First = OperandKind.None;
+            operands.FirstValue = 0;
+            operands.Second = OperandKind.None;
+            operands.SecondValue = 0;
+            // LineNumber is saved here and compared after the Context.NextToken() call; every
+            // accepted path requires it to be unchanged, and a changed LineNumber goes straight to
+            // the OperandKind.Error error at the end.
             int start = EngineState.Context.LineNumber;
             TokenKind token = EngineState.Context.NextToken();
             if (EngineState.Context.LineNumber == start) {
                 // For these twelve token kinds, Context.UngetToken() is called and the long from
-                // Context.Evaluate(false) becomes an immediate; the cast to ushort keeps it modulo 65536,
-                // so 70000 becomes 4464 and -1 becomes 65535.
+                // Context.Evaluate(false) becomes an immediate; the cast to ushort keeps it modulo
+                // 65536, so 70000 becomes 4464 and -1 becomes 65535.
                 if (token == TokenKind.Number || token == TokenKind.Identifier || token == TokenKind.Plus || token == TokenKind.Minus || token == TokenKind.aj || token == TokenKind.Tilde || token == TokenKind.Exclamation || token == TokenKind.LessThan || token == TokenKind.GreaterThan || token == TokenKind.az || token == TokenKind.am || token == TokenKind.aN) {
                     EngineState.Context.UngetToken();
                     long value = EngineState.Context.Evaluate(false);
-                    parm.First = OperandKind.Immediate;
-                    parm.FirstValue = (ushort)value;
-                    return parm;
+                    operands.First = OperandKind.Immediate;
+                    operands.FirstValue = (ushort)value;
+                    return operands;
                 } else if (token == TokenKind.StringLiteral) {
-                    parm.First = OperandKind.Immediate;
-                    parm.FirstValue = 0;
+                    operands.First = OperandKind.Immediate;
+                    operands.FirstValue = 0;
                     int length = EngineState.Context.TokenText.Length;
                     if (length == 1) {
-                        parm.FirstValue = EngineState.Context.TokenText[0];
+                        operands.FirstValue = EngineState.Context.TokenText[0];
                     } else if (length == 2) {
-                        parm.FirstValue = (ushort)(EngineState.Context.TokenText[0] << 8);
-                        parm.FirstValue |= EngineState.Context.TokenText[1];
+                        operands.FirstValue = (ushort)(EngineState.Context.TokenText[0] << 8);
+                        operands.FirstValue |= EngineState.Context.TokenText[1];
                     } else {
-                        // Any other length, including zero, logs an error but still returns kind O
-                        // with value 0, so callers see an ordinary immediate of 0 rather than
-                        // OperandKind.Error.
+                        // Any other length, including zero, logs an error but still returns kind
+                        // Immediate with value 0, so callers see an ordinary immediate of 0 rather
+                        // than OperandKind.Error.
                         Logger.Print(new object[] { StringStore.StringTable.GetString568() });
                     }
-                    return parm;
+                    return operands;
                 } else if (token == TokenKind.LeftParen) {
                     TokenKind inner = EngineState.Context.NextToken();
                     if (inner == TokenKind.RegisterBC) {
                         if (EngineState.Context.Accept(')')) {
-                            parm.First = OperandKind.IndirectBC;
-                            return parm;
+                            operands.First = OperandKind.IndirectBC;
+                            return operands;
                         }
                     } else if (inner == TokenKind.RegisterDE) {
                         if (EngineState.Context.Accept(')')) {
-                            parm.First = OperandKind.IndirectDE;
-                            return parm;
+                            operands.First = OperandKind.IndirectDE;
+                            return operands;
                         }
                     } else if (inner == TokenKind.RegisterHL) {
                         if (EngineState.Context.Accept(')')) {
-                            parm.First = OperandKind.IndirectHL;
-                            return parm;
+                            operands.First = OperandKind.IndirectHL;
+                            return operands;
                         }
                     } else if (inner == TokenKind.RegisterSP) {
                         if (EngineState.Context.Accept(')')) {
-                            parm.First = OperandKind.IndirectSP;
-                            return parm;
+                            operands.First = OperandKind.IndirectSP;
+                            return operands;
                         }
                     } else if (inner == TokenKind.RegisterIX || inner == TokenKind.RegisterIY) {
                         long offset = 0L;
                         TokenKind next = EngineState.Context.NextToken();
                         if (next == TokenKind.Plus || next == TokenKind.Minus) {
                             offset = EngineState.Context.Evaluate(false);
-                            // Example: an L token followed by 3 gives an offset of -3, which the
+                            // Example: a Minus token followed by 3 gives an offset of -3, which the
                             // masking below stores as 253.
                             if (next == TokenKind.Minus) {
                                 offset = -offset;
@@ -100,155 +100,156 @@ namespace App {
                         // Only the low eight bits of the displacement are kept and no range check
                         // is made here, so 300 would be stored as 44.
                         if (next == TokenKind.RightParen && EngineState.Context.LineNumber == start) {
-                            parm.FirstValue = (ushort)(offset & 255L);
-                            // dP yields OperandKind.IndexedIX and dp yields m; the encoders place FirstValue as
-                            // byte 2 of the instruction for these kinds.
+                            operands.FirstValue = (ushort)(offset & 255L);
+                            // RegisterIX yields OperandKind.IndexedIX and RegisterIY yields
+                            // IndexedIY; the encoders place FirstValue as byte 2 of the instruction
+                            // for these kinds.
                             if (inner == TokenKind.RegisterIX) {
-                                parm.First = OperandKind.IndexedIX;
+                                operands.First = OperandKind.IndexedIX;
                             }
                             if (inner == TokenKind.RegisterIY) {
-                                parm.First = OperandKind.IndexedIY;
+                                operands.First = OperandKind.IndexedIY;
                             }
-                            return parm;
+                            return operands;
                         }
                     } else if ((inner == TokenKind.Number || inner == TokenKind.Identifier) && EngineState.Context.LineNumber == start) {
                         EngineState.Context.UngetToken();
                         long address = EngineState.Context.Evaluate(false);
                         inner = EngineState.Context.NextToken();
                         if (inner == TokenKind.RightParen && EngineState.Context.LineNumber == start) {
-                            parm.FirstValue = (ushort)(address & 65535L);
-                            parm.First = OperandKind.Address;
-                            return parm;
+                            operands.FirstValue = (ushort)(address & 65535L);
+                            operands.First = OperandKind.Address;
+                            return operands;
                         }
                     }
                 } else {
                     // Unbracketed register tokens map one-to-one onto OperandKind values with no
                     // value attached. Any token not listed, and any bracketed form whose closing
-                    // check failed, falls through to the p error.
+                    // check failed, falls through to the OperandKind.Error error.
                     switch (token) {
                         case TokenKind.RegisterAF:
-                            parm.First = OperandKind.AF;
-                            return parm;
+                            operands.First = OperandKind.AF;
+                            return operands;
                         case TokenKind.RegisterBC:
-                            parm.First = OperandKind.BC;
-                            return parm;
+                            operands.First = OperandKind.BC;
+                            return operands;
                         case TokenKind.RegisterDE:
-                            parm.First = OperandKind.DE;
-                            return parm;
+                            operands.First = OperandKind.DE;
+                            return operands;
                         case TokenKind.RegisterHL:
-                            parm.First = OperandKind.HL;
-                            return parm;
+                            operands.First = OperandKind.HL;
+                            return operands;
                         case TokenKind.RegisterIX:
-                            parm.First = OperandKind.IX;
-                            return parm;
+                            operands.First = OperandKind.IX;
+                            return operands;
                         case TokenKind.RegisterIY:
-                            parm.First = OperandKind.IY;
-                            return parm;
+                            operands.First = OperandKind.IY;
+                            return operands;
                         case TokenKind.RegisterSP:
-                            parm.First = OperandKind.SP;
-                            return parm;
+                            operands.First = OperandKind.SP;
+                            return operands;
                         case TokenKind.IndirectBC:
-                            parm.First = OperandKind.IndirectBC;
-                            return parm;
+                            operands.First = OperandKind.IndirectBC;
+                            return operands;
                         case TokenKind.IndirectDE:
-                            parm.First = OperandKind.IndirectDE;
-                            return parm;
+                            operands.First = OperandKind.IndirectDE;
+                            return operands;
                         case TokenKind.IndirectHL:
-                            parm.First = OperandKind.IndirectHL;
-                            return parm;
+                            operands.First = OperandKind.IndirectHL;
+                            return operands;
                         case TokenKind.IndirectSP:
-                            parm.First = OperandKind.IndirectSP;
-                            return parm;
+                            operands.First = OperandKind.IndirectSP;
+                            return operands;
                         case TokenKind.RegisterA:
-                            parm.First = OperandKind.A;
-                            return parm;
+                            operands.First = OperandKind.A;
+                            return operands;
                         case TokenKind.dt:
-                            parm.First = OperandKind.Unused;
-                            return parm;
+                            operands.First = OperandKind.Unused;
+                            return operands;
                         case TokenKind.RegisterB:
-                            parm.First = OperandKind.B;
-                            return parm;
+                            operands.First = OperandKind.B;
+                            return operands;
                         case TokenKind.RegisterC:
-                            parm.First = OperandKind.C;
-                            return parm;
+                            operands.First = OperandKind.C;
+                            return operands;
                         case TokenKind.RegisterD:
-                            parm.First = OperandKind.D;
-                            return parm;
+                            operands.First = OperandKind.D;
+                            return operands;
                         case TokenKind.RegisterE:
-                            parm.First = OperandKind.E;
-                            return parm;
+                            operands.First = OperandKind.E;
+                            return operands;
                         case TokenKind.RegisterH:
-                            parm.First = OperandKind.H;
-                            return parm;
+                            operands.First = OperandKind.H;
+                            return operands;
                         case TokenKind.RegisterL:
-                            parm.First = OperandKind.L;
-                            return parm;
+                            operands.First = OperandKind.L;
+                            return operands;
                         case TokenKind.RegisterI:
-                            parm.First = OperandKind.I;
-                            return parm;
+                            operands.First = OperandKind.I;
+                            return operands;
                         case TokenKind.RegisterIXL:
-                            parm.First = OperandKind.IXL;
-                            return parm;
+                            operands.First = OperandKind.IXL;
+                            return operands;
                         case TokenKind.RegisterIXH:
-                            parm.First = OperandKind.IXH;
-                            return parm;
+                            operands.First = OperandKind.IXH;
+                            return operands;
                         case TokenKind.RegisterIYL:
-                            parm.First = OperandKind.IYL;
-                            return parm;
+                            operands.First = OperandKind.IYL;
+                            return operands;
                         case TokenKind.RegisterIYH:
-                            parm.First = OperandKind.IYH;
-                            return parm;
+                            operands.First = OperandKind.IYH;
+                            return operands;
                         case TokenKind.RegisterR:
-                            parm.First = OperandKind.R;
-                            return parm;
+                            operands.First = OperandKind.R;
+                            return operands;
                     }
                 }
             }
-            // Single failure exit. Kind p is what ParseOperandPair tests to stop before trying a
-            // second operand.
-            parm.First = OperandKind.Error;
+            // Single failure exit. Kind Error is what ParseOperandPair tests to stop before trying
+            // a second operand.
+            operands.First = OperandKind.Error;
             Logger.Print(new object[] { StringStore.StringTable.GetString529() });
-            return parm;
+            return operands;
         }
 
         /// <summary>
-        /// Reads one or two operands and merges them into one m: A and FirstValue describe the first
-        /// operand, a and SecondValue the second. With one operand, a stays OperandKind.None, which
-        /// single-operand encoders test to reject extra operands and which the two-kind tables use
-        /// as a column index.
+        /// Reads one or two operands and merges them into one OperandPair: First and FirstValue
+        /// describe the first operand, Second and SecondValue the second. With one operand, Second
+        /// stays OperandKind.None, which single-operand encoders test to reject extra operands and
+        /// which the two-kind tables use as a column index.
         /// </summary>
         private OperandPair ParseOperandPair() {
             OperandPair first;
             OperandPair second = new OperandPair();
             OperandPair pair = new OperandPair();
-            // The presets ensure that a one-operand or failed parse still returns a defined second
-            // kind and a value of zero.
+            // A one-operand or failed parse returns first, whose Second and SecondValue keep the
+            // None and 0 that ParseOperand preset; pair's presets are all overwritten below.
             pair.First = OperandKind.None; pair.FirstValue = 0; pair.Second = OperandKind.None; pair.SecondValue = 0;
             int start = EngineState.Context.LineNumber;
             first = this.ParseOperand();
-            // A failed first operand is returned at once with kind p, already logged, so no second
-            // operand is attempted.
+            // A failed first operand is returned at once with kind Error, already logged, so no
+            // second operand is attempted.
             if (first.First == OperandKind.Error) {
                 return first;
             }
             TokenKind token = EngineState.Context.NextToken();
-            // A second operand is read only if LineNumber still equals its value from before the first
-            // operand, and either this token is Comma or Context.LastKind is dQ. Otherwise Context.UngetToken() is
-            // called and the first operand is returned alone.
+            // A second operand is read only if LineNumber still equals its value from before the
+            // first operand, and either this token is Comma or Context.LastKind is RegisterSP.
+            // Otherwise Context.UngetToken() is called and the first operand is returned alone.
             if (EngineState.Context.LineNumber != start || token != TokenKind.Comma && EngineState.Context.LastKind != TokenKind.RegisterSP) {
                 EngineState.Context.UngetToken();
                 return first;
             }
-            // When Context.LastKind is dQ, the second operand is set to kind N with value 0 without
-            // calling ParseOperand again.
+            // When Context.LastKind is RegisterSP, the second operand is set to kind SP with value
+            // 0 without calling ParseOperand again.
             if (EngineState.Context.LastKind == TokenKind.RegisterSP) {
                 second.First = OperandKind.SP;
                 second.FirstValue = 0;
             } else {
                 second = this.ParseOperand();
             }
-            // The second operand's kind and value move into a and SecondValue; the second parse's own a and
-            // SecondValue are discarded.
+            // The second operand's kind and value move into Second and SecondValue; the second
+            // parse's own Second and SecondValue are discarded.
             pair.First = first.First;
             pair.FirstValue = first.FirstValue;
             pair.Second = second.First;
@@ -263,498 +264,501 @@ namespace App {
         /// neither place logs an error and returns Length -1.
         /// </summary>
         private MachineCode EncodeLoad() {
-            MachineCode seq = new MachineCode();
-            OperandPair parm = this.ParseOperandPair();
-            seq.Length = -1;
+            MachineCode result = new MachineCode();
+            OperandPair operands = this.ParseOperandPair();
+            result.Length = -1;
             // Example: kinds 2 and 5 read loadOpcodes[2 * 13 + 5], index 31, which holds 76 as a
             // one-byte code. A zero entry does not fall into the switch; it goes straight to the
             // error at the end.
-            if ((int)parm.First >= 0 && (int)parm.First <= 12 && (int)parm.Second >= 0 && (int)parm.Second <= 12) {
-                seq.Bytes = loadOpcodes[(int)parm.First * 13 + (int)parm.Second];
-                if (seq.Bytes != 0u) {
-                    seq.Length = 1;
+            if ((int)operands.First >= 0 && (int)operands.First <= 12 && (int)operands.Second >= 0 && (int)operands.Second <= 12) {
+                result.Bytes = loadOpcodes[(int)operands.First * 13 + (int)operands.Second];
+                if (result.Bytes != 0u) {
+                    result.Length = 1;
                     // A nonzero second byte makes the code two bytes long; for example, 24557 is
                     // 0x5FED and is emitted as 0xED, then 0x5F.
-                    if ((seq.Bytes & 65280u) != 0u) {
-                        seq.Length++;
+                    if ((result.Bytes & 65280u) != 0u) {
+                        result.Length++;
                     }
-                    return seq;
+                    return result;
                 }
             } else {
                 // Reached when either kind lies outside 0..12. Each inner case fixes the byte
                 // count that Emit will write, and an unmatched inner case breaks out to the
                 // error.
-                switch (parm.First) {
+                switch (operands.First) {
                     case OperandKind.A:
-                        switch (parm.Second) {
+                        switch (operands.Second) {
                             case OperandKind.IndirectBC:
-                                seq.Bytes = 10u;
-                                seq.Length = 1;
-                                return seq;
+                                result.Bytes = 10u;
+                                result.Length = 1;
+                                return result;
                             case OperandKind.IndirectDE:
-                                seq.Bytes = 26u;
-                                seq.Length = 1;
-                                return seq;
+                                result.Bytes = 26u;
+                                result.Length = 1;
+                                return result;
                             case OperandKind.IndirectHL:
-                                seq.Bytes = 126u;
-                                seq.Length = 1;
-                                return seq;
+                                result.Bytes = 126u;
+                                result.Length = 1;
+                                return result;
                             case OperandKind.IndexedIX:
-                                // Displacement form: the two base bytes come first and the low
-                                // byte of SecondValue goes into byte 2, so 32477 (0x7EDD) with displacement
-                                // 5 becomes 0x057EDD, emitted as 0xDD, 0x7E, 0x05.
-                                seq.Bytes = 32477u | (parm.SecondValue & 255u) << 16;
-                                seq.Length = 3;
-                                return seq;
+                                // Displacement form: the two base bytes come first and the low byte
+                                // of SecondValue goes into byte 2, so 32477 (0x7EDD) with
+                                // displacement 5 becomes 0x057EDD, emitted as 0xDD, 0x7E, 0x05.
+                                result.Bytes = 32477u | (operands.SecondValue & 255u) << 16;
+                                result.Length = 3;
+                                return result;
                             case OperandKind.IndexedIY:
-                                seq.Bytes = 32509u | (parm.SecondValue & 255u) << 16;
-                                seq.Length = 3;
-                                return seq;
+                                result.Bytes = 32509u | (operands.SecondValue & 255u) << 16;
+                                result.Length = 3;
+                                return result;
                             case OperandKind.Immediate:
-                                // Immediate form: only the low byte of SecondValue follows the one-byte
-                                // base, so 0x1234 gives 0x343E; no range check is made.
-                                seq.Bytes = 62u | (parm.SecondValue & 255u) << 8;
-                                seq.Length = 2;
-                                return seq;
+                                // Immediate form: only the low byte of SecondValue follows the
+                                // one-byte base, so 0x1234 gives 0x343E; no range check is made.
+                                result.Bytes = 62u | (operands.SecondValue & 255u) << 8;
+                                result.Length = 2;
+                                return result;
                             case OperandKind.Address:
-                                // Address form: SecondValue's low byte moves to byte 1 and its high byte to
-                                // byte 2, so address 0x4000 gives 0x40003A, emitted as 0x3A, 0x00,
-                                // 0x40.
-                                seq.Bytes = 58u | (parm.SecondValue & 255u) << 8 | (parm.SecondValue & 65280u) << 8;
-                                seq.Length = 3;
-                                return seq;
+                                // Address form: SecondValue's low byte moves to byte 1 and its high
+                                // byte to byte 2, so address 0x4000 gives 0x40003A, emitted as
+                                // 0x3A, 0x00, 0x40.
+                                result.Bytes = 58u | (operands.SecondValue & 255u) << 8 | (operands.SecondValue & 65280u) << 8;
+                                result.Length = 3;
+                                return result;
                         }
                         break;
-                    // The register cases B through d all follow one pattern: the bracketed l kind
-                    // as one byte, the two displacement kinds with SecondValue in byte 2, and an immediate
-                    // with SecondValue's low byte in byte 1. Only the base values differ.
+                    // The register cases B through L all follow one pattern: the bracketed
+                    // IndirectHL kind as one byte, the two displacement kinds with SecondValue in
+                    // byte 2, and an immediate with SecondValue's low byte in byte 1. Only the base
+                    // values differ.
                     case OperandKind.B:
-                        switch (parm.Second) {
+                        switch (operands.Second) {
                             case OperandKind.IndirectHL:
-                                seq.Bytes = 70u;
-                                seq.Length = 1;
-                                return seq;
+                                result.Bytes = 70u;
+                                result.Length = 1;
+                                return result;
                             case OperandKind.IndexedIX:
-                                seq.Bytes = 18141u | (parm.SecondValue & 255u) << 16;
-                                seq.Length = 3;
-                                return seq;
+                                result.Bytes = 18141u | (operands.SecondValue & 255u) << 16;
+                                result.Length = 3;
+                                return result;
                             case OperandKind.IndexedIY:
-                                seq.Bytes = 18173u | (parm.SecondValue & 255u) << 16;
-                                seq.Length = 3;
-                                return seq;
+                                result.Bytes = 18173u | (operands.SecondValue & 255u) << 16;
+                                result.Length = 3;
+                                return result;
                             case OperandKind.Immediate:
-                                seq.Bytes = 6u | (parm.SecondValue & 255u) << 8;
-                                seq.Length = 2;
-                                return seq;
+                                result.Bytes = 6u | (operands.SecondValue & 255u) << 8;
+                                result.Length = 2;
+                                return result;
                         }
                         break;
                     case OperandKind.C:
-                        switch (parm.Second) {
+                        switch (operands.Second) {
                             case OperandKind.IndirectHL:
-                                seq.Bytes = 78u;
-                                seq.Length = 1;
-                                return seq;
+                                result.Bytes = 78u;
+                                result.Length = 1;
+                                return result;
                             case OperandKind.IndexedIX:
-                                seq.Bytes = 20189u | (parm.SecondValue & 255u) << 16;
-                                seq.Length = 3;
-                                return seq;
+                                result.Bytes = 20189u | (operands.SecondValue & 255u) << 16;
+                                result.Length = 3;
+                                return result;
                             case OperandKind.IndexedIY:
-                                seq.Bytes = 20221u | (parm.SecondValue & 255u) << 16;
-                                seq.Length = 3;
-                                return seq;
+                                result.Bytes = 20221u | (operands.SecondValue & 255u) << 16;
+                                result.Length = 3;
+                                return result;
                             case OperandKind.Immediate:
-                                seq.Bytes = 14u | (parm.SecondValue & 255u) << 8;
-                                seq.Length = 2;
-                                return seq;
+                                result.Bytes = 14u | (operands.SecondValue & 255u) << 8;
+                                result.Length = 2;
+                                return result;
                         }
                         break;
                     case OperandKind.D:
-                        switch (parm.Second) {
+                        switch (operands.Second) {
                             case OperandKind.IndirectHL:
-                                seq.Bytes = 86u;
-                                seq.Length = 1;
-                                return seq;
+                                result.Bytes = 86u;
+                                result.Length = 1;
+                                return result;
                             case OperandKind.IndexedIX:
-                                seq.Bytes = 22237u | (parm.SecondValue & 255u) << 16;
-                                seq.Length = 3;
-                                return seq;
+                                result.Bytes = 22237u | (operands.SecondValue & 255u) << 16;
+                                result.Length = 3;
+                                return result;
                             case OperandKind.IndexedIY:
-                                seq.Bytes = 22269u | (parm.SecondValue & 255u) << 16;
-                                seq.Length = 3;
-                                return seq;
+                                result.Bytes = 22269u | (operands.SecondValue & 255u) << 16;
+                                result.Length = 3;
+                                return result;
                             case OperandKind.Immediate:
-                                seq.Bytes = 22u | (parm.SecondValue & 255u) << 8;
-                                seq.Length = 2;
-                                return seq;
+                                result.Bytes = 22u | (operands.SecondValue & 255u) << 8;
+                                result.Length = 2;
+                                return result;
                         }
                         break;
                     case OperandKind.E:
-                        switch (parm.Second) {
+                        switch (operands.Second) {
                             case OperandKind.IndirectHL:
-                                seq.Bytes = 94u;
-                                seq.Length = 1;
-                                return seq;
+                                result.Bytes = 94u;
+                                result.Length = 1;
+                                return result;
                             case OperandKind.IndexedIX:
-                                seq.Bytes = 24285u | (parm.SecondValue & 255u) << 16;
-                                seq.Length = 3;
-                                return seq;
+                                result.Bytes = 24285u | (operands.SecondValue & 255u) << 16;
+                                result.Length = 3;
+                                return result;
                             case OperandKind.IndexedIY:
-                                seq.Bytes = 24317u | (parm.SecondValue & 255u) << 16;
-                                seq.Length = 3;
-                                return seq;
+                                result.Bytes = 24317u | (operands.SecondValue & 255u) << 16;
+                                result.Length = 3;
+                                return result;
                             case OperandKind.Immediate:
-                                seq.Bytes = 30u | (parm.SecondValue & 255u) << 8;
-                                seq.Length = 2;
-                                return seq;
+                                result.Bytes = 30u | (operands.SecondValue & 255u) << 8;
+                                result.Length = 2;
+                                return result;
                         }
                         break;
                     case OperandKind.H:
-                        switch (parm.Second) {
+                        switch (operands.Second) {
                             case OperandKind.IndirectHL:
-                                seq.Bytes = 102u;
-                                seq.Length = 1;
-                                return seq;
+                                result.Bytes = 102u;
+                                result.Length = 1;
+                                return result;
                             case OperandKind.IndexedIX:
-                                seq.Bytes = 26333u | (parm.SecondValue & 255u) << 16;
-                                seq.Length = 3;
-                                return seq;
+                                result.Bytes = 26333u | (operands.SecondValue & 255u) << 16;
+                                result.Length = 3;
+                                return result;
                             case OperandKind.IndexedIY:
-                                seq.Bytes = 26365u | (parm.SecondValue & 255u) << 16;
-                                seq.Length = 3;
-                                return seq;
+                                result.Bytes = 26365u | (operands.SecondValue & 255u) << 16;
+                                result.Length = 3;
+                                return result;
                             case OperandKind.Immediate:
-                                seq.Bytes = 38u | (parm.SecondValue & 255u) << 8;
-                                seq.Length = 2;
-                                return seq;
+                                result.Bytes = 38u | (operands.SecondValue & 255u) << 8;
+                                result.Length = 2;
+                                return result;
                         }
                         break;
                     case OperandKind.L:
-                        switch (parm.Second) {
+                        switch (operands.Second) {
                             case OperandKind.IndirectHL:
-                                seq.Bytes = 110u;
-                                seq.Length = 1;
-                                return seq;
+                                result.Bytes = 110u;
+                                result.Length = 1;
+                                return result;
                             case OperandKind.IndexedIX:
-                                seq.Bytes = 28381u | (parm.SecondValue & 255u) << 16;
-                                seq.Length = 3;
-                                return seq;
+                                result.Bytes = 28381u | (operands.SecondValue & 255u) << 16;
+                                result.Length = 3;
+                                return result;
                             case OperandKind.IndexedIY:
-                                seq.Bytes = 28413u | (parm.SecondValue & 255u) << 16;
-                                seq.Length = 3;
-                                return seq;
+                                result.Bytes = 28413u | (operands.SecondValue & 255u) << 16;
+                                result.Length = 3;
+                                return result;
                             case OperandKind.Immediate:
-                                seq.Bytes = 46u | (parm.SecondValue & 255u) << 8;
-                                seq.Length = 2;
-                                return seq;
+                                result.Bytes = 46u | (operands.SecondValue & 255u) << 8;
+                                result.Length = 2;
+                                return result;
                         }
                         break;
                     case OperandKind.IXL:
                         // These four first kinds accept only an immediate, whose low byte is
                         // placed after the two-byte base, making three bytes.
-                        if (parm.Second == OperandKind.Immediate) {
-                            seq.Bytes = 11997u | (parm.SecondValue & 255u) << 16;
-                            seq.Length = 3;
-                            return seq;
+                        if (operands.Second == OperandKind.Immediate) {
+                            result.Bytes = 11997u | (operands.SecondValue & 255u) << 16;
+                            result.Length = 3;
+                            return result;
                         }
                         break;
                     case OperandKind.IXH:
-                        if (parm.Second == OperandKind.Immediate) {
-                            seq.Bytes = 9949u | (parm.SecondValue & 255u) << 16;
-                            seq.Length = 3;
-                            return seq;
+                        if (operands.Second == OperandKind.Immediate) {
+                            result.Bytes = 9949u | (operands.SecondValue & 255u) << 16;
+                            result.Length = 3;
+                            return result;
                         }
                         break;
                     case OperandKind.IYL:
-                        if (parm.Second == OperandKind.Immediate) {
-                            seq.Bytes = 12029u | (parm.SecondValue & 255u) << 16;
-                            seq.Length = 3;
-                            return seq;
+                        if (operands.Second == OperandKind.Immediate) {
+                            result.Bytes = 12029u | (operands.SecondValue & 255u) << 16;
+                            result.Length = 3;
+                            return result;
                         }
                         break;
                     case OperandKind.IYH:
-                        if (parm.Second == OperandKind.Immediate) {
-                            seq.Bytes = 9981u | (parm.SecondValue & 255u) << 16;
-                            seq.Length = 3;
-                            return seq;
+                        if (operands.Second == OperandKind.Immediate) {
+                            result.Bytes = 9981u | (operands.SecondValue & 255u) << 16;
+                            result.Length = 3;
+                            return result;
                         }
                         break;
                     case OperandKind.BC:
-                        switch (parm.Second) {
+                        switch (operands.Second) {
                             case OperandKind.Immediate:
                                 // A 16-bit immediate after a one-byte base: 0xABCD gives 0xABCD01,
                                 // emitted as 0x01, 0xCD, 0xAB.
-                                seq.Bytes = 1u | (parm.SecondValue & 255u) << 8 | (parm.SecondValue & 65280u) << 8;
-                                seq.Length = 3;
-                                return seq;
+                                result.Bytes = 1u | (operands.SecondValue & 255u) << 8 | (operands.SecondValue & 65280u) << 8;
+                                result.Length = 3;
+                                return result;
                             case OperandKind.Address:
                                 // With a two-byte base the address is shifted by 16 rather than 8,
                                 // giving four bytes: 19437 (0x4BED) with address 0x1234 becomes
                                 // 0x12344BED.
-                                seq.Bytes = 19437u | (parm.SecondValue & 255u) << 16 | (parm.SecondValue & 65280u) << 16;
-                                seq.Length = 4;
-                                return seq;
+                                result.Bytes = 19437u | (operands.SecondValue & 255u) << 16 | (operands.SecondValue & 65280u) << 16;
+                                result.Length = 4;
+                                return result;
                         }
                         break;
                     case OperandKind.DE:
-                        switch (parm.Second) {
+                        switch (operands.Second) {
                             case OperandKind.Immediate:
-                                seq.Bytes = 17u | (parm.SecondValue & 255u) << 8 | (parm.SecondValue & 65280u) << 8;
-                                seq.Length = 3;
-                                return seq;
+                                result.Bytes = 17u | (operands.SecondValue & 255u) << 8 | (operands.SecondValue & 65280u) << 8;
+                                result.Length = 3;
+                                return result;
                             case OperandKind.Address:
-                                seq.Bytes = 23533u | (parm.SecondValue & 255u) << 16 | (parm.SecondValue & 65280u) << 16;
-                                seq.Length = 4;
-                                return seq;
+                                result.Bytes = 23533u | (operands.SecondValue & 255u) << 16 | (operands.SecondValue & 65280u) << 16;
+                                result.Length = 4;
+                                return result;
                         }
                         break;
                     case OperandKind.HL:
-                        switch (parm.Second) {
+                        switch (operands.Second) {
                             case OperandKind.SP:
                                 // This pair encodes only when EngineState.Sequence is 0, unlike
                                 // the other Sequence checks in this file, which require a nonzero
                                 // value; otherwise the case breaks out to the error.
                                 if (EngineState.Sequence == 0) {
-                                    seq.Bytes = 9709u;
-                                    seq.Length = 2;
-                                    return seq;
+                                    result.Bytes = 9709u;
+                                    result.Length = 2;
+                                    return result;
                                 }
                                 break;
                             case OperandKind.Immediate:
-                                seq.Bytes = 33u | (parm.SecondValue & 255u) << 8 | (parm.SecondValue & 65280u) << 8;
-                                seq.Length = 3;
-                                return seq;
+                                result.Bytes = 33u | (operands.SecondValue & 255u) << 8 | (operands.SecondValue & 65280u) << 8;
+                                result.Length = 3;
+                                return result;
                             case OperandKind.Address:
-                                seq.Bytes = 42u | (parm.SecondValue & 255u) << 8 | (parm.SecondValue & 65280u) << 8;
-                                seq.Length = 3;
-                                return seq;
+                                result.Bytes = 42u | (operands.SecondValue & 255u) << 8 | (operands.SecondValue & 65280u) << 8;
+                                result.Length = 3;
+                                return result;
                         }
                         break;
-                    // Kinds j and K take their immediate or address after a two-byte base, so both
-                    // of their forms are four bytes long.
+                    // Kinds IX and IY take their immediate or address after a two-byte base, so
+                    // both of their forms are four bytes long.
                     case OperandKind.IX:
-                        switch (parm.Second) {
+                        switch (operands.Second) {
                             case OperandKind.Immediate:
-                                seq.Bytes = 8669u | (parm.SecondValue & 255u) << 16 | (parm.SecondValue & 65280u) << 16;
-                                seq.Length = 4;
-                                return seq;
+                                result.Bytes = 8669u | (operands.SecondValue & 255u) << 16 | (operands.SecondValue & 65280u) << 16;
+                                result.Length = 4;
+                                return result;
                             case OperandKind.Address:
-                                seq.Bytes = 10973u | (parm.SecondValue & 255u) << 16 | (parm.SecondValue & 65280u) << 16;
-                                seq.Length = 4;
-                                return seq;
+                                result.Bytes = 10973u | (operands.SecondValue & 255u) << 16 | (operands.SecondValue & 65280u) << 16;
+                                result.Length = 4;
+                                return result;
                         }
                         break;
                     case OperandKind.IY:
-                        switch (parm.Second) {
+                        switch (operands.Second) {
                             case OperandKind.Immediate:
-                                seq.Bytes = 8701u | (parm.SecondValue & 255u) << 16 | (parm.SecondValue & 65280u) << 16;
-                                seq.Length = 4;
-                                return seq;
+                                result.Bytes = 8701u | (operands.SecondValue & 255u) << 16 | (operands.SecondValue & 65280u) << 16;
+                                result.Length = 4;
+                                return result;
                             case OperandKind.Address:
-                                seq.Bytes = 11005u | (parm.SecondValue & 255u) << 16 | (parm.SecondValue & 65280u) << 16;
-                                seq.Length = 4;
-                                return seq;
+                                result.Bytes = 11005u | (operands.SecondValue & 255u) << 16 | (operands.SecondValue & 65280u) << 16;
+                                result.Length = 4;
+                                return result;
                         }
                         break;
-                    // Kinds k and L as the first operand accept only kind a as the second, as a
-                    // single byte.
+                    // Kinds IndirectBC and IndirectDE as the first operand accept only kind A as
+                    // the second, as a single byte.
                     case OperandKind.IndirectBC:
-                        if (parm.Second == OperandKind.A) {
-                            seq.Bytes = 2u;
-                            seq.Length = 1;
-                            return seq;
+                        if (operands.Second == OperandKind.A) {
+                            result.Bytes = 2u;
+                            result.Length = 1;
+                            return result;
                         }
                         break;
                     case OperandKind.IndirectDE:
-                        if (parm.Second == OperandKind.A) {
-                            seq.Bytes = 18u;
-                            seq.Length = 1;
-                            return seq;
+                        if (operands.Second == OperandKind.A) {
+                            result.Bytes = 18u;
+                            result.Length = 1;
+                            return result;
                         }
                         break;
-                    // First kind l accepts the seven register kinds a, B, b, C, c, D and d as
-                    // single-byte codes, or an immediate byte taken from SecondValue.
+                    // First kind IndirectHL accepts the seven register kinds A, B, C, D, E, H and L
+                    // as single-byte codes, or an immediate byte taken from SecondValue.
                     case OperandKind.IndirectHL:
-                        switch (parm.Second) {
+                        switch (operands.Second) {
                             case OperandKind.A:
-                                seq.Bytes = 119u;
-                                seq.Length = 1;
-                                return seq;
+                                result.Bytes = 119u;
+                                result.Length = 1;
+                                return result;
                             case OperandKind.B:
-                                seq.Bytes = 112u;
-                                seq.Length = 1;
-                                return seq;
+                                result.Bytes = 112u;
+                                result.Length = 1;
+                                return result;
                             case OperandKind.C:
-                                seq.Bytes = 113u;
-                                seq.Length = 1;
-                                return seq;
+                                result.Bytes = 113u;
+                                result.Length = 1;
+                                return result;
                             case OperandKind.D:
-                                seq.Bytes = 114u;
-                                seq.Length = 1;
-                                return seq;
+                                result.Bytes = 114u;
+                                result.Length = 1;
+                                return result;
                             case OperandKind.E:
-                                seq.Bytes = 115u;
-                                seq.Length = 1;
-                                return seq;
+                                result.Bytes = 115u;
+                                result.Length = 1;
+                                return result;
                             case OperandKind.H:
-                                seq.Bytes = 116u;
-                                seq.Length = 1;
-                                return seq;
+                                result.Bytes = 116u;
+                                result.Length = 1;
+                                return result;
                             case OperandKind.L:
-                                seq.Bytes = 117u;
-                                seq.Length = 1;
-                                return seq;
+                                result.Bytes = 117u;
+                                result.Length = 1;
+                                return result;
                             case OperandKind.Immediate:
-                                seq.Bytes = 54u | (parm.SecondValue & 255u) << 8;
-                                seq.Length = 2;
-                                return seq;
+                                result.Bytes = 54u | (operands.SecondValue & 255u) << 8;
+                                result.Length = 2;
+                                return result;
                         }
                         break;
                     case OperandKind.IndexedIX:
-                        switch (parm.Second) {
+                        switch (operands.Second) {
                             case OperandKind.A:
-                                // For first kinds M and m the displacement belongs to the first
-                                // operand, so FirstValue is used here instead of SecondValue.
-                                seq.Bytes = 30685u | (parm.FirstValue & 255u) << 16;
-                                seq.Length = 3;
-                                return seq;
+                                // For first kinds IndexedIX and IndexedIY the displacement belongs
+                                // to the first operand, so FirstValue is used here instead of
+                                // SecondValue.
+                                result.Bytes = 30685u | (operands.FirstValue & 255u) << 16;
+                                result.Length = 3;
+                                return result;
                             case OperandKind.B:
-                                seq.Bytes = 28893u | (parm.FirstValue & 255u) << 16;
-                                seq.Length = 3;
-                                return seq;
+                                result.Bytes = 28893u | (operands.FirstValue & 255u) << 16;
+                                result.Length = 3;
+                                return result;
                             case OperandKind.C:
-                                seq.Bytes = 29149u | (parm.FirstValue & 255u) << 16;
-                                seq.Length = 3;
-                                return seq;
+                                result.Bytes = 29149u | (operands.FirstValue & 255u) << 16;
+                                result.Length = 3;
+                                return result;
                             case OperandKind.D:
-                                seq.Bytes = 29405u | (parm.FirstValue & 255u) << 16;
-                                seq.Length = 3;
-                                return seq;
+                                result.Bytes = 29405u | (operands.FirstValue & 255u) << 16;
+                                result.Length = 3;
+                                return result;
                             case OperandKind.E:
-                                seq.Bytes = 29661u | (parm.FirstValue & 255u) << 16;
-                                seq.Length = 3;
-                                return seq;
+                                result.Bytes = 29661u | (operands.FirstValue & 255u) << 16;
+                                result.Length = 3;
+                                return result;
                             case OperandKind.H:
-                                seq.Bytes = 29917u | (parm.FirstValue & 255u) << 16;
-                                seq.Length = 3;
-                                return seq;
+                                result.Bytes = 29917u | (operands.FirstValue & 255u) << 16;
+                                result.Length = 3;
+                                return result;
                             case OperandKind.L:
-                                seq.Bytes = 30173u | (parm.FirstValue & 255u) << 16;
-                                seq.Length = 3;
-                                return seq;
+                                result.Bytes = 30173u | (operands.FirstValue & 255u) << 16;
+                                result.Length = 3;
+                                return result;
                             case OperandKind.Immediate:
-                                // Both operands carry values here: displacement FirstValue goes into byte
-                                // 2 and immediate SecondValue into byte 3, so displacement 2 and value 0x80
-                                // with base 14045 (0x36DD) give 0x800236DD.
-                                seq.Bytes = 14045u | (parm.FirstValue & 255u) << 16 | (parm.SecondValue & 255u) << 24;
-                                seq.Length = 4;
-                                return seq;
+                                // Both operands carry values here: displacement FirstValue goes
+                                // into byte 2 and immediate SecondValue into byte 3, so
+                                // displacement 2 and value 0x80 with base 14045 (0x36DD) give
+                                // 0x800236DD.
+                                result.Bytes = 14045u | (operands.FirstValue & 255u) << 16 | (operands.SecondValue & 255u) << 24;
+                                result.Length = 4;
+                                return result;
                         }
                         break;
                     case OperandKind.IndexedIY:
-                        switch (parm.Second) {
+                        switch (operands.Second) {
                             case OperandKind.A:
-                                seq.Bytes = 30717u | (parm.FirstValue & 255u) << 16;
-                                seq.Length = 3;
-                                return seq;
+                                result.Bytes = 30717u | (operands.FirstValue & 255u) << 16;
+                                result.Length = 3;
+                                return result;
                             case OperandKind.B:
-                                seq.Bytes = 28925u | (parm.FirstValue & 255u) << 16;
-                                seq.Length = 3;
-                                return seq;
+                                result.Bytes = 28925u | (operands.FirstValue & 255u) << 16;
+                                result.Length = 3;
+                                return result;
                             case OperandKind.C:
-                                seq.Bytes = 29181u | (parm.FirstValue & 255u) << 16;
-                                seq.Length = 3;
-                                return seq;
+                                result.Bytes = 29181u | (operands.FirstValue & 255u) << 16;
+                                result.Length = 3;
+                                return result;
                             case OperandKind.D:
-                                seq.Bytes = 29437u | (parm.FirstValue & 255u) << 16;
-                                seq.Length = 3;
-                                return seq;
+                                result.Bytes = 29437u | (operands.FirstValue & 255u) << 16;
+                                result.Length = 3;
+                                return result;
                             case OperandKind.E:
-                                seq.Bytes = 29693u | (parm.FirstValue & 255u) << 16;
-                                seq.Length = 3;
-                                return seq;
+                                result.Bytes = 29693u | (operands.FirstValue & 255u) << 16;
+                                result.Length = 3;
+                                return result;
                             case OperandKind.H:
-                                seq.Bytes = 29949u | (parm.FirstValue & 255u) << 16;
-                                seq.Length = 3;
-                                return seq;
+                                result.Bytes = 29949u | (operands.FirstValue & 255u) << 16;
+                                result.Length = 3;
+                                return result;
                             case OperandKind.L:
-                                seq.Bytes = 30205u | (parm.FirstValue & 255u) << 16;
-                                seq.Length = 3;
-                                return seq;
+                                result.Bytes = 30205u | (operands.FirstValue & 255u) << 16;
+                                result.Length = 3;
+                                return result;
                             case OperandKind.Immediate:
-                                seq.Bytes = 14077u | (parm.FirstValue & 255u) << 16 | (parm.SecondValue & 255u) << 24;
-                                seq.Length = 4;
-                                return seq;
+                                result.Bytes = 14077u | (operands.FirstValue & 255u) << 16 | (operands.SecondValue & 255u) << 24;
+                                result.Length = 4;
+                                return result;
                         }
                         break;
-                    // First kind N accepts three register kinds with fixed codes, a 16-bit
+                    // First kind SP accepts three register kinds with fixed codes, a 16-bit
                     // immediate in three bytes, or a bracketed address in four.
                     case OperandKind.SP:
-                        switch (parm.Second) {
+                        switch (operands.Second) {
                             case OperandKind.HL:
-                                seq.Bytes = 249u;
-                                seq.Length = 1;
-                                return seq;
+                                result.Bytes = 249u;
+                                result.Length = 1;
+                                return result;
                             case OperandKind.IX:
-                                seq.Bytes = 63965u;
-                                seq.Length = 2;
-                                return seq;
+                                result.Bytes = 63965u;
+                                result.Length = 2;
+                                return result;
                             case OperandKind.IY:
-                                seq.Bytes = 63997u;
-                                seq.Length = 2;
-                                return seq;
+                                result.Bytes = 63997u;
+                                result.Length = 2;
+                                return result;
                             case OperandKind.Immediate:
-                                seq.Bytes = 49u | (parm.SecondValue & 255u) << 8 | (parm.SecondValue & 65280u) << 8;
-                                seq.Length = 3;
-                                return seq;
+                                result.Bytes = 49u | (operands.SecondValue & 255u) << 8 | (operands.SecondValue & 65280u) << 8;
+                                result.Length = 3;
+                                return result;
                             case OperandKind.Address:
-                                seq.Bytes = 31725u | (parm.SecondValue & 255u) << 16 | (parm.SecondValue & 65280u) << 16;
-                                seq.Length = 4;
-                                return seq;
+                                result.Bytes = 31725u | (operands.SecondValue & 255u) << 16 | (operands.SecondValue & 65280u) << 16;
+                                result.Length = 4;
+                                return result;
                         }
                         break;
                     // With an address as the first operand, the address is the first operand's
-                    // value FirstValue. It is packed low byte first after a one- or two-byte base, the
-                    // same way as the address loads above.
+                    // value FirstValue. It is packed low byte first after a one- or two-byte base,
+                    // the same way as the address loads above.
                     case OperandKind.Address:
-                        switch (parm.Second) {
+                        switch (operands.Second) {
                             case OperandKind.A:
-                                seq.Bytes = 50u | (parm.FirstValue & 255u) << 8 | (parm.FirstValue & 65280u) << 8;
-                                seq.Length = 3;
-                                return seq;
+                                result.Bytes = 50u | (operands.FirstValue & 255u) << 8 | (operands.FirstValue & 65280u) << 8;
+                                result.Length = 3;
+                                return result;
                             case OperandKind.BC:
-                                seq.Bytes = 17389u | (parm.FirstValue & 255u) << 16 | (parm.FirstValue & 65280u) << 16;
-                                seq.Length = 4;
-                                return seq;
+                                result.Bytes = 17389u | (operands.FirstValue & 255u) << 16 | (operands.FirstValue & 65280u) << 16;
+                                result.Length = 4;
+                                return result;
                             case OperandKind.DE:
-                                seq.Bytes = 21485u | (parm.FirstValue & 255u) << 16 | (parm.FirstValue & 65280u) << 16;
-                                seq.Length = 4;
-                                return seq;
+                                result.Bytes = 21485u | (operands.FirstValue & 255u) << 16 | (operands.FirstValue & 65280u) << 16;
+                                result.Length = 4;
+                                return result;
                             case OperandKind.HL:
-                                seq.Bytes = 34u | (parm.FirstValue & 255u) << 8 | (parm.FirstValue & 65280u) << 8;
-                                seq.Length = 3;
-                                return seq;
+                                result.Bytes = 34u | (operands.FirstValue & 255u) << 8 | (operands.FirstValue & 65280u) << 8;
+                                result.Length = 3;
+                                return result;
                             case OperandKind.SP:
-                                seq.Bytes = 29677u | (parm.FirstValue & 255u) << 16 | (parm.FirstValue & 65280u) << 16;
-                                seq.Length = 4;
-                                return seq;
+                                result.Bytes = 29677u | (operands.FirstValue & 255u) << 16 | (operands.FirstValue & 65280u) << 16;
+                                result.Length = 4;
+                                return result;
                             case OperandKind.IX:
-                                seq.Bytes = 8925u | (parm.FirstValue & 255u) << 16 | (parm.FirstValue & 65280u) << 16;
-                                seq.Length = 4;
-                                return seq;
+                                result.Bytes = 8925u | (operands.FirstValue & 255u) << 16 | (operands.FirstValue & 65280u) << 16;
+                                result.Length = 4;
+                                return result;
                             case OperandKind.IY:
-                                seq.Bytes = 8957u | (parm.FirstValue & 255u) << 16 | (parm.FirstValue & 65280u) << 16;
-                                seq.Length = 4;
-                                return seq;
+                                result.Bytes = 8957u | (operands.FirstValue & 255u) << 16 | (operands.FirstValue & 65280u) << 16;
+                                result.Length = 4;
+                                return result;
                         }
                         break;
                 }
             }
-            // Reached by a zero table entry, an unmatched switch case or an unlisted first kind; A
-            // is reset to 0 so no partial code is returned.
+            // Reached by a zero table entry, an unmatched switch case or an unlisted first kind;
+            // Bytes is reset to 0 so no partial code is returned.
             Logger.Print(new object[] { StringStore.StringTable.GetString569() });
-            seq.Bytes = 0u;
-            seq.Length = -1;
-            return seq;
+            result.Bytes = 0u;
+            result.Length = -1;
+            return result;
         }
 
         /// <summary>
@@ -763,31 +767,31 @@ namespace App {
         /// error.
         /// </summary>
         private MachineCode EncodeExchange() {
-            MachineCode seq = new MachineCode();
-            seq.Bytes = 0u;
-            seq.Length = 0;
-            OperandPair parm = this.ParseOperandPair();
-            seq.Length = -1;
-            if (parm.First == OperandKind.AF && parm.Second == OperandKind.AF) {
-                seq.Bytes = 8u;
-                seq.Length = 1;
-            } else if (parm.First == OperandKind.DE && parm.Second == OperandKind.HL) {
-                seq.Bytes = 235u;
-                seq.Length = 1;
-            } else if (parm.First == OperandKind.IndirectSP && parm.Second == OperandKind.HL) {
-                seq.Bytes = 227u;
-                seq.Length = 1;
-            } else if (parm.First == OperandKind.IndirectSP && parm.Second == OperandKind.IX) {
-                seq.Bytes = 58333u;
-                seq.Length = 2;
-            } else if (parm.First == OperandKind.IndirectSP && parm.Second == OperandKind.IY) {
-                seq.Bytes = 58365u;
-                seq.Length = 2;
+            MachineCode result = new MachineCode();
+            result.Bytes = 0u;
+            result.Length = 0;
+            OperandPair operands = this.ParseOperandPair();
+            result.Length = -1;
+            if (operands.First == OperandKind.AF && operands.Second == OperandKind.AF) {
+                result.Bytes = 8u;
+                result.Length = 1;
+            } else if (operands.First == OperandKind.DE && operands.Second == OperandKind.HL) {
+                result.Bytes = 235u;
+                result.Length = 1;
+            } else if (operands.First == OperandKind.IndirectSP && operands.Second == OperandKind.HL) {
+                result.Bytes = 227u;
+                result.Length = 1;
+            } else if (operands.First == OperandKind.IndirectSP && operands.Second == OperandKind.IX) {
+                result.Bytes = 58333u;
+                result.Length = 2;
+            } else if (operands.First == OperandKind.IndirectSP && operands.Second == OperandKind.IY) {
+                result.Bytes = 58365u;
+                result.Length = 2;
             } else {
                 Logger.Print(new object[] { StringStore.StringTable.GetString570() });
-                seq.Length = -1;
+                result.Length = -1;
             }
-            return seq;
+            return result;
         }
 
         /// <summary>
@@ -796,34 +800,34 @@ namespace App {
         /// has already been cut to 16 bits by ParseOperand.
         /// </summary>
         private MachineCode EncodeDjnz() {
-            MachineCode seq = new MachineCode();
-            seq.Bytes = 0u;
+            MachineCode result = new MachineCode();
+            result.Bytes = 0u;
             int start = EngineState.Context.LineNumber;
-            seq.Length = 0;
-            OperandPair parm = this.ParseOperandPair();
-            seq.Length = -1;
-            if (parm.First == OperandKind.Immediate) {
-                // Example: with Limit 0x8000 (32768), target 0x8010 (32784) gives 32784 - 32770 =
+            result.Length = 0;
+            OperandPair operands = this.ParseOperandPair();
+            result.Length = -1;
+            if (operands.First == OperandKind.Immediate) {
+                // Example: with Address 0x8000 (32768), target 0x8010 (32784) gives 32784 - 32770 =
                 // 14, and target 0x7FF0 gives -18.
-                int offset = parm.FirstValue - (EngineState.Address + 2);
+                int offset = operands.FirstValue - (EngineState.Address + 2);
                 // The -128..127 range is enforced only when EngineState.Pass is 2; with any other
-                // Phase an out-of-range offset is truncated to eight bits below.
+                // Pass an out-of-range offset is truncated to eight bits below.
                 if (offset < -128 || offset > 127) {
                     if (EngineState.Pass == 2) {
-                        // LineNumber is set back to its value from before the operand for the duration of
-                        // Logger.Print and then restored, so processing continues from where
-                        // parsing stopped.
+                        // LineNumber is set back to its value from before the operand for the
+                        // duration of Logger.Print and then restored, so processing continues from
+                        // where parsing stopped.
                         int end = EngineState.Context.LineNumber;
                         EngineState.Context.LineNumber = start;
                         Logger.Print(new object[] { StringStore.StringTable.GetString571() });
                         EngineState.Context.LineNumber = end;
-                        return seq;
+                        return result;
                     }
                 }
                 // The offset keeps its low eight bits in byte 1: -18 & 255 is 238, so the result
                 // is 0xEE10, emitted as 0x10, 0xEE.
-                seq.Bytes = (uint)(16 | (offset & 255) << 8);
-                seq.Length = 2;
+                result.Bytes = (uint)(16 | (offset & 255) << 8);
+                result.Length = 2;
             } else {
                 // A non-immediate operand, including one that ParseOperand already reported, logs
                 // this further message using the same LineNumber save and restore.
@@ -832,132 +836,133 @@ namespace App {
                 Logger.Print(new object[] { StringStore.StringTable.GetString572() });
                 EngineState.Context.LineNumber = end;
             }
-            return seq;
+            return result;
         }
 
         /// <summary>
         /// Encodes a relative jump with an optional condition. A condition token picks the base
-        /// code and must be followed by a comma. The target must then start with a d or Identifier token and
-        /// is turned into an offset from EngineState.Address + 2, as in EncodeDjnz.
+        /// code and must be followed by a comma. The target must then start with a Number or
+        /// Identifier token and is turned into an offset from EngineState.Address + 2, as in
+        /// EncodeDjnz.
         /// </summary>
         private MachineCode EncodeJr() {
             bool conditional = false;
-            MachineCode seq = new MachineCode();
-            seq.Bytes = 0u;
-            seq.Length = -1;
+            MachineCode result = new MachineCode();
+            result.Bytes = 0u;
+            result.Length = -1;
             int start = EngineState.Context.LineNumber;
             // Four tokens act as conditions, with bases 56, 48, 40 and 32. For any other token,
             // Context.UngetToken() is called and the unconditional base 24 is used.
             TokenKind token = EngineState.Context.NextToken();
             switch (token) {
                 case TokenKind.RegisterC:
-                    seq.Bytes = 56u;
+                    result.Bytes = 56u;
                     conditional = true;
                     break;
                 case TokenKind.ConditionNC:
-                    seq.Bytes = 48u;
+                    result.Bytes = 48u;
                     conditional = true;
                     break;
                 case TokenKind.ConditionZ:
-                    seq.Bytes = 40u;
+                    result.Bytes = 40u;
                     conditional = true;
                     break;
                 case TokenKind.ConditionNZ:
-                    seq.Bytes = 32u;
+                    result.Bytes = 32u;
                     conditional = true;
                     break;
                 default:
                     EngineState.Context.UngetToken();
-                    seq.Bytes = 24u;
+                    result.Bytes = 24u;
                     break;
             }
-            // A condition with no comma after it is an error; Length is still -1 here, so nothing is
-            // emitted.
+            // A condition with no comma after it is an error; Length is still -1 here, so nothing
+            // is emitted.
             if (conditional && !EngineState.Context.Accept(',')) {
                 int end = EngineState.Context.LineNumber;
                 EngineState.Context.LineNumber = start;
                 Logger.Print(new object[] { StringStore.StringTable.GetString573() });
                 EngineState.Context.LineNumber = end;
-                return seq;
+                return result;
             }
             token = EngineState.Context.NextToken();
-            // The target is taken from Context.Evaluate(false) directly rather than through ParseOperand,
-            // so it is not cut to 16 bits before the subtraction; the long difference is then cast
-            // to int.
+            // The target is taken from Context.Evaluate(false) directly rather than through
+            // ParseOperand, so it is not cut to 16 bits before the subtraction; the long difference
+            // is then cast to int.
             if (token == TokenKind.Number || token == TokenKind.Identifier) {
                 EngineState.Context.UngetToken();
                 int offset = (int)(EngineState.Context.Evaluate(false) - (EngineState.Address + 2));
                 // As in EncodeDjnz, the range check applies only when EngineState.Pass is 2.
-                // Example: Limit 100 and target 90 give 90 - 102 = -12, stored as 244 in byte 1.
+                // Example: Address 100 and target 90 give 90 - 102 = -12, stored as 244 in byte 1.
                 if (EngineState.Pass == 2) {
                     if (offset > 127 || offset < -128) {
                         int end = EngineState.Context.LineNumber;
                         EngineState.Context.LineNumber = start;
                         Logger.Print(new object[] { StringStore.StringTable.GetString574() });
                         EngineState.Context.LineNumber = end;
-                        return seq;
+                        return result;
                     }
                 }
                 // The offset is ORed into byte 1 on top of the base already chosen, so conditional
                 // and plain jumps share this path.
-                seq.Bytes |= (uint)((offset & 255) << 8);
-                seq.Length = 2;
+                result.Bytes |= (uint)((offset & 255) << 8);
+                result.Length = 2;
             } else {
                 int end = EngineState.Context.LineNumber;
                 EngineState.Context.LineNumber = start;
                 Logger.Print(new object[] { StringStore.StringTable.GetString575() });
                 EngineState.Context.LineNumber = end;
             }
-            return seq;
+            return result;
         }
 
         /// <summary>
         /// Single-operand increment. A second operand is rejected, then incOpcodes is indexed by
-        /// the first kind. Zero entries are either the displacement kinds M and m, built from FirstValue,
-        /// or errors.
+        /// the first kind. Zero entries are either the displacement kinds IndexedIX and IndexedIY,
+        /// built from FirstValue, or errors.
         /// </summary>
         private MachineCode EncodeInc() {
-            MachineCode seq = new MachineCode();
-            OperandPair parm = this.ParseOperandPair();
-            seq.Bytes = 0u;
-            seq.Length = -1;
-            if (parm.Second != OperandKind.None) {
+            MachineCode result = new MachineCode();
+            OperandPair operands = this.ParseOperandPair();
+            result.Bytes = 0u;
+            result.Length = -1;
+            if (operands.Second != OperandKind.None) {
                 Logger.Print(new object[] { StringStore.StringTable.GetString576() });
-                seq.Bytes = 0u;
-                seq.Length = -1;
-                return seq;
+                result.Bytes = 0u;
+                result.Length = -1;
+                return result;
             }
             // Example: first kind 1 reads incOpcodes[1] = 4, one byte; kind 9 reads 11485
             // (0x2CDD), whose nonzero high byte makes it two bytes.
-            if (parm.First == OperandKind.Error) return seq;
-            uint code = incOpcodes[(int)parm.First];
+            if (operands.First == OperandKind.Error) return result;
+            uint code = incOpcodes[(int)operands.First];
             if (code == 0u) {
-                switch (parm.First) {
+                switch (operands.First) {
                     case OperandKind.IndexedIX:
                         // 13533 is 0x34DD, and the displacement from FirstValue fills byte 2, so
                         // displacement 0xFE gives 0xFE34DD.
-                        seq.Bytes = 13533u | (parm.FirstValue & 255u) << 16;
-                        seq.Length = 3;
+                        result.Bytes = 13533u | (operands.FirstValue & 255u) << 16;
+                        result.Length = 3;
                         break;
                     case OperandKind.IndexedIY:
-                        seq.Bytes = 13565u | (parm.FirstValue & 255u) << 16;
-                        seq.Length = 3;
+                        result.Bytes = 13565u | (operands.FirstValue & 255u) << 16;
+                        result.Length = 3;
                         break;
                     default:
                         Logger.Print(new object[] { StringStore.StringTable.GetString577() });
-                        seq.Length = -1;
+                        result.Length = -1;
                         break;
                 }
-                return seq;
+                return result;
             }
             // The cast to ushort keeps the two low bytes; no entry in incOpcodes is longer than
             // two bytes.
-            seq.Bytes = (ushort)code;
-            seq.Length = 1;
+            result.Bytes = (ushort)code;
+            result.Length = 1;
             if ((code & 65280u) != 0u) {
-                seq.Length = 2;
+                result.Length = 2;
             }
-            return seq;
+            return result;
         }
 
         /// <summary>
@@ -966,178 +971,178 @@ namespace App {
         /// two-byte codes.
         /// </summary>
         private MachineCode EncodeDec() {
-            MachineCode seq = new MachineCode();
-            OperandPair parm = this.ParseOperandPair();
-            seq.Length = -1;
-            seq.Bytes = 0u;
-            if (parm.Second != OperandKind.None) {
+            MachineCode result = new MachineCode();
+            OperandPair operands = this.ParseOperandPair();
+            result.Length = -1;
+            result.Bytes = 0u;
+            if (operands.Second != OperandKind.None) {
                 Logger.Print(new object[] { StringStore.StringTable.GetString578() });
-                seq.Length = -1;
-                return seq;
+                result.Length = -1;
+                return result;
             }
-            if (parm.First == OperandKind.Error) return seq;
-            uint code = decOpcodes[(int)parm.First];
+            if (operands.First == OperandKind.Error) return result;
+            uint code = decOpcodes[(int)operands.First];
             if (code == 0u) {
-                switch (parm.First) {
+                switch (operands.First) {
                     case OperandKind.IndexedIX:
-                        seq.Bytes = 13789u | (parm.FirstValue & 255u) << 16;
-                        seq.Length = 3;
+                        result.Bytes = 13789u | (operands.FirstValue & 255u) << 16;
+                        result.Length = 3;
                         break;
                     case OperandKind.IndexedIY:
-                        seq.Bytes = 13821u | (parm.FirstValue & 255u) << 16;
-                        seq.Length = 3;
+                        result.Bytes = 13821u | (operands.FirstValue & 255u) << 16;
+                        result.Length = 3;
                         break;
                     default:
                         Logger.Print(new object[] { StringStore.StringTable.GetString579() });
-                        seq.Length = -1;
+                        result.Length = -1;
                         break;
                 }
-                return seq;
+                return result;
             }
-            seq.Bytes = code;
-            seq.Length = 1;
+            result.Bytes = code;
+            result.Length = 1;
             if ((code & 65280u) != 0u) {
-                seq.Length = 2;
+                result.Length = 2;
             }
-            return seq;
+            return result;
         }
 
         /// <summary>
         /// Tries the operand shapes in order: a lone immediate, then the extended pairs allowed
         /// when EngineState.Sequence is nonzero, then a 29 by 29 table indexed by both kinds, and
-        /// finally a displacement or immediate second operand after a first operand of kind a.
+        /// finally a displacement or immediate second operand after a first operand of kind A.
         /// </summary>
         private MachineCode EncodeAdd() {
-            MachineCode seq = new MachineCode();
-            OperandPair parm = this.ParseOperandPair();
-            seq.Length = -1;
-            // A lone immediate uses the first operand's value FirstValue as the byte after 198 (0xC6), so
-            // 5 gives 0x05C6.
-            if (parm.First == OperandKind.Immediate && parm.Second == OperandKind.None) {
-                seq.Bytes = 198u | (parm.FirstValue & 255u) << 8;
-                seq.Length = 2;
-                return seq;
+            MachineCode result = new MachineCode();
+            OperandPair operands = this.ParseOperandPair();
+            result.Length = -1;
+            // A lone immediate uses the first operand's value FirstValue as the byte after 198
+            // (0xC6), so 5 gives 0x05C6.
+            if (operands.First == OperandKind.Immediate && operands.Second == OperandKind.None) {
+                result.Bytes = 198u | (operands.FirstValue & 255u) << 8;
+                result.Length = 2;
+                return result;
             }
             // These six pairs exist only when EngineState.Sequence is nonzero; with Sequence 0
             // they continue to the table lookup.
             if (EngineState.Sequence != 0) {
-                if (parm.First == OperandKind.HL && parm.Second == OperandKind.A) {
-                    seq.Bytes = 12781u;
-                    seq.Length = 2;
-                    return seq;
+                if (operands.First == OperandKind.HL && operands.Second == OperandKind.A) {
+                    result.Bytes = 12781u;
+                    result.Length = 2;
+                    return result;
                 }
-                if (parm.First == OperandKind.DE && parm.Second == OperandKind.A) {
-                    seq.Bytes = 13037u;
-                    seq.Length = 2;
-                    return seq;
+                if (operands.First == OperandKind.DE && operands.Second == OperandKind.A) {
+                    result.Bytes = 13037u;
+                    result.Length = 2;
+                    return result;
                 }
-                if (parm.First == OperandKind.BC && parm.Second == OperandKind.A) {
-                    seq.Bytes = 13293u;
-                    seq.Length = 2;
-                    return seq;
+                if (operands.First == OperandKind.BC && operands.Second == OperandKind.A) {
+                    result.Bytes = 13293u;
+                    result.Length = 2;
+                    return result;
                 }
-                if (parm.First == OperandKind.HL && parm.Second == OperandKind.Immediate) {
+                if (operands.First == OperandKind.HL && operands.Second == OperandKind.Immediate) {
                     // A 16-bit immediate from the second operand follows the two-byte base, low
                     // byte first: value 0x0100 with 13549 (0x34ED) gives 0x010034ED.
-                    seq.Bytes = 13549u | (parm.SecondValue & 255u) << 16 | (parm.SecondValue & 65280u) << 16;
-                    seq.Length = 4;
-                    return seq;
+                    result.Bytes = 13549u | (operands.SecondValue & 255u) << 16 | (operands.SecondValue & 65280u) << 16;
+                    result.Length = 4;
+                    return result;
                 }
-                if (parm.First == OperandKind.DE && parm.Second == OperandKind.Immediate) {
-                    seq.Bytes = 13805u | (parm.SecondValue & 255u) << 16 | (parm.SecondValue & 65280u) << 16;
-                    seq.Length = 4;
-                    return seq;
+                if (operands.First == OperandKind.DE && operands.Second == OperandKind.Immediate) {
+                    result.Bytes = 13805u | (operands.SecondValue & 255u) << 16 | (operands.SecondValue & 65280u) << 16;
+                    result.Length = 4;
+                    return result;
                 }
-                if (parm.First == OperandKind.BC && parm.Second == OperandKind.Immediate) {
-                    seq.Bytes = 14061u | (parm.SecondValue & 255u) << 16 | (parm.SecondValue & 65280u) << 16;
-                    seq.Length = 4;
-                    return seq;
+                if (operands.First == OperandKind.BC && operands.Second == OperandKind.Immediate) {
+                    result.Bytes = 14061u | (operands.SecondValue & 255u) << 16 | (operands.SecondValue & 65280u) << 16;
+                    result.Length = 4;
+                    return result;
                 }
             }
-            // The table is skipped only for kind a with no second operand. Every other pair is
+            // The table is skipped only for kind A with no second operand. Every other pair is
             // looked up at row first kind, column second kind.
-            if (parm.First != OperandKind.A || parm.Second != OperandKind.None) {
+            if (operands.First != OperandKind.A || operands.Second != OperandKind.None) {
                 // Index is first * 29 + second; for example, kinds 0 and 22 give index 22, which
                 // holds 134, a one-byte code.
-                uint code = addOpcodes[(int)parm.First * 29 + (int)parm.Second];
+                uint code = addOpcodes[(int)operands.First * 29 + (int)operands.Second];
                 if (code != 0u) {
-                    seq.Bytes = code;
-                    seq.Length = 1;
+                    result.Bytes = code;
+                    result.Length = 1;
                     if ((code & 65280u) != 0u) {
-                        seq.Length = 2;
+                        result.Length = 2;
                     }
-                    return seq;
+                    return result;
                 }
-                // If the table entry is zero and the first kind is a, the displacement and
+                // If the table entry is zero and the first kind is A, the displacement and
                 // immediate forms take their value from the second operand's SecondValue.
-                if (parm.First == OperandKind.A) {
-                    switch (parm.Second) {
+                if (operands.First == OperandKind.A) {
+                    switch (operands.Second) {
                         case OperandKind.IndexedIX:
-                            seq.Bytes = 34525u | (parm.SecondValue & 255u) << 16;
-                            seq.Length = 3;
-                            return seq;
+                            result.Bytes = 34525u | (operands.SecondValue & 255u) << 16;
+                            result.Length = 3;
+                            return result;
                         case OperandKind.IndexedIY:
-                            seq.Bytes = 34557u | (parm.SecondValue & 255u) << 16;
-                            seq.Length = 3;
-                            return seq;
+                            result.Bytes = 34557u | (operands.SecondValue & 255u) << 16;
+                            result.Length = 3;
+                            return result;
                         case OperandKind.Immediate:
-                            seq.Bytes = 198u | (parm.SecondValue & 255u) << 8;
-                            seq.Length = 2;
-                            return seq;
+                            result.Bytes = 198u | (operands.SecondValue & 255u) << 8;
+                            result.Length = 2;
+                            return result;
                     }
                 }
             }
             Logger.Print(new object[] { StringStore.StringTable.GetString580() });
-            seq.Bytes = 0u;
-            seq.Length = -1;
-            return seq;
+            result.Bytes = 0u;
+            result.Length = -1;
+            return result;
         }
 
         /// <summary>
         /// Same order of attempts as EncodeAdd without the Sequence-gated pairs: a lone immediate,
         /// then adcOpcodes at first * 29 + second, then displacement or immediate second operands
-        /// after a first operand of kind a.
+        /// after a first operand of kind A.
         /// </summary>
         private MachineCode EncodeAdc() {
-            MachineCode seq = new MachineCode();
-            OperandPair parm = this.ParseOperandPair();
-            seq.Length = -1;
-            if (parm.First == OperandKind.Immediate && parm.Second == OperandKind.None) {
-                seq.Bytes = 206u | (parm.FirstValue & 255u) << 8;
-                seq.Length = 2;
-                return seq;
+            MachineCode result = new MachineCode();
+            OperandPair operands = this.ParseOperandPair();
+            result.Length = -1;
+            if (operands.First == OperandKind.Immediate && operands.Second == OperandKind.None) {
+                result.Bytes = 206u | (operands.FirstValue & 255u) << 8;
+                result.Length = 2;
+                return result;
             }
-            if (parm.First != OperandKind.A || parm.Second != OperandKind.None) {
-                uint code = adcOpcodes[(int)parm.First * 29 + (int)parm.Second];
+            if (operands.First != OperandKind.A || operands.Second != OperandKind.None) {
+                uint code = adcOpcodes[(int)operands.First * 29 + (int)operands.Second];
                 if (code != 0u) {
-                    seq.Bytes = code;
-                    seq.Length = 1;
+                    result.Bytes = code;
+                    result.Length = 1;
                     if ((code & 65280u) != 0u) {
-                        seq.Length = 2;
+                        result.Length = 2;
                     }
-                    return seq;
+                    return result;
                 }
-                if (parm.First == OperandKind.A) {
-                    switch (parm.Second) {
+                if (operands.First == OperandKind.A) {
+                    switch (operands.Second) {
                         case OperandKind.IndexedIX:
-                            seq.Bytes = 36573u | (parm.SecondValue & 255u) << 16;
-                            seq.Length = 3;
-                            return seq;
+                            result.Bytes = 36573u | (operands.SecondValue & 255u) << 16;
+                            result.Length = 3;
+                            return result;
                         case OperandKind.IndexedIY:
-                            seq.Bytes = 36605u | (parm.SecondValue & 255u) << 16;
-                            seq.Length = 3;
-                            return seq;
+                            result.Bytes = 36605u | (operands.SecondValue & 255u) << 16;
+                            result.Length = 3;
+                            return result;
                         case OperandKind.Immediate:
-                            seq.Bytes = 206u | (parm.SecondValue & 255u) << 8;
-                            seq.Length = 2;
-                            return seq;
+                            result.Bytes = 206u | (operands.SecondValue & 255u) << 8;
+                            result.Length = 2;
+                            return result;
                     }
                 }
             }
             Logger.Print(new object[] { StringStore.StringTable.GetString581() });
-            seq.Length = -1;
-            seq.Bytes = 0u;
-            return seq;
+            result.Length = -1;
+            result.Bytes = 0u;
+            return result;
         }
 
         /// <summary>
@@ -1145,157 +1150,157 @@ namespace App {
         /// an immediate, the subOpcodes entry for the first kind, or a displacement form.
         /// </summary>
         private MachineCode EncodeSub() {
-            MachineCode seq = new MachineCode();
-            OperandPair parm = this.ParseOperandPair();
-            seq.Length = -1;
-            seq.Bytes = 0u;
-            if (parm.Second != OperandKind.None) {
+            MachineCode result = new MachineCode();
+            OperandPair operands = this.ParseOperandPair();
+            result.Length = -1;
+            result.Bytes = 0u;
+            if (operands.Second != OperandKind.None) {
                 Logger.Print(new object[] { StringStore.StringTable.GetString582() });
-                seq.Length = -1;
-                return seq;
+                result.Length = -1;
+                return result;
             }
-            // parm.Second is already known to be OperandKind.None here, so only the first kind is tested;
-            // immediate 0x20 gives 0x20D6.
-            if (parm.First == OperandKind.Immediate && parm.Second == OperandKind.None) {
-                seq.Bytes = 214u | (parm.FirstValue & 255u) << 8;
-                seq.Length = 2;
-                return seq;
+            // operands.Second is already known to be OperandKind.None here, so only the first kind
+            // decides; immediate 0x20 gives 0x20D6.
+            if (operands.First == OperandKind.Immediate && operands.Second == OperandKind.None) {
+                result.Bytes = 214u | (operands.FirstValue & 255u) << 8;
+                result.Length = 2;
+                return result;
             }
-            if (parm.First == OperandKind.Error) return seq;
-            uint code = subOpcodes[(int)parm.First];
+            if (operands.First == OperandKind.Error) return result;
+            uint code = subOpcodes[(int)operands.First];
             if (code == 0u) {
-                switch (parm.First) {
+                switch (operands.First) {
                     case OperandKind.IndexedIX:
-                        seq.Bytes = 38621u | (parm.FirstValue & 255u) << 16;
-                        seq.Length = 3;
-                        return seq;
+                        result.Bytes = 38621u | (operands.FirstValue & 255u) << 16;
+                        result.Length = 3;
+                        return result;
                     case OperandKind.IndexedIY:
-                        seq.Bytes = 38653u | (parm.FirstValue & 255u) << 16;
-                        seq.Length = 3;
-                        return seq;
+                        result.Bytes = 38653u | (operands.FirstValue & 255u) << 16;
+                        result.Length = 3;
+                        return result;
                 }
                 Logger.Print(new object[] { StringStore.StringTable.GetString583() });
-                seq.Length = -1;
-                return seq;
+                result.Length = -1;
+                return result;
             }
-            seq.Bytes = code;
-            seq.Length = 1;
+            result.Bytes = code;
+            result.Length = 1;
             if ((code & 65280u) != 0u) {
-                seq.Length = 2;
+                result.Length = 2;
             }
-            return seq;
+            return result;
         }
 
         /// <summary>
-        /// Accepts three shapes: a lone immediate; a first operand of kind a followed by a
-        /// register, displacement or immediate; and a first operand of kind J followed by one of
+        /// Accepts three shapes: a lone immediate; a first operand of kind A followed by a
+        /// register, displacement or immediate; and a first operand of kind HL followed by one of
         /// four kinds with fixed two-byte codes. sbcOpcodes is indexed by the second kind, unlike
         /// the single-operand tables.
         /// </summary>
         private MachineCode EncodeSbc() {
-            MachineCode seq = new MachineCode();
-            OperandPair parm = this.ParseOperandPair();
-            seq.Bytes = 0u;
-            seq.Length = -1;
-            if (parm.First == OperandKind.Immediate && parm.Second == OperandKind.None) {
-                seq.Bytes = 222u | (parm.FirstValue & 255u) << 8;
-                seq.Length = 2;
-                return seq;
+            MachineCode result = new MachineCode();
+            OperandPair operands = this.ParseOperandPair();
+            result.Bytes = 0u;
+            result.Length = -1;
+            if (operands.First == OperandKind.Immediate && operands.Second == OperandKind.None) {
+                result.Bytes = 222u | (operands.FirstValue & 255u) << 8;
+                result.Length = 2;
+                return result;
             }
-            // parm.Second must not be the empty marker, so kind a on its own does not enter this branch
-            // and ends at the error.
-            if (parm.First == OperandKind.A && parm.Second != OperandKind.None) {
-                if (parm.Second == OperandKind.Error) return seq;
-                uint code = sbcOpcodes[(int)parm.Second];
+            // operands.Second must not be the empty marker, so kind A on its own does not enter
+            // this branch and ends at the error.
+            if (operands.First == OperandKind.A && operands.Second != OperandKind.None) {
+                if (operands.Second == OperandKind.Error) return result;
+                uint code = sbcOpcodes[(int)operands.Second];
                 if (code != 0u) {
-                    seq.Bytes = code;
-                    seq.Length = 1;
+                    result.Bytes = code;
+                    result.Length = 1;
                     if ((code & 65280u) != 0u) {
-                        seq.Length = 2;
+                        result.Length = 2;
                     }
-                    return seq;
+                    return result;
                 }
-                switch (parm.Second) {
+                switch (operands.Second) {
                     case OperandKind.IndexedIX:
-                        seq.Bytes = 40669u | (parm.SecondValue & 255u) << 16;
-                        seq.Length = 3;
-                        return seq;
+                        result.Bytes = 40669u | (operands.SecondValue & 255u) << 16;
+                        result.Length = 3;
+                        return result;
                     case OperandKind.IndexedIY:
-                        seq.Bytes = 40701u | (parm.SecondValue & 255u) << 16;
-                        seq.Length = 3;
-                        return seq;
+                        result.Bytes = 40701u | (operands.SecondValue & 255u) << 16;
+                        result.Length = 3;
+                        return result;
                     case OperandKind.Immediate:
-                        seq.Bytes = 222u | (parm.SecondValue & 255u) << 8;
-                        seq.Length = 2;
-                        return seq;
+                        result.Bytes = 222u | (operands.SecondValue & 255u) << 8;
+                        result.Length = 2;
+                        return result;
                 }
-            } else if (parm.First == OperandKind.HL) {
-                switch (parm.Second) {
+            } else if (operands.First == OperandKind.HL) {
+                switch (operands.Second) {
                     case OperandKind.BC:
-                        seq.Bytes = 17133u;
-                        seq.Length = 2;
-                        return seq;
+                        result.Bytes = 17133u;
+                        result.Length = 2;
+                        return result;
                     case OperandKind.DE:
-                        seq.Bytes = 21229u;
-                        seq.Length = 2;
-                        return seq;
+                        result.Bytes = 21229u;
+                        result.Length = 2;
+                        return result;
                     case OperandKind.HL:
-                        seq.Bytes = 25325u;
-                        seq.Length = 2;
-                        return seq;
+                        result.Bytes = 25325u;
+                        result.Length = 2;
+                        return result;
                     case OperandKind.SP:
-                        seq.Bytes = 29421u;
-                        seq.Length = 2;
-                        return seq;
+                        result.Bytes = 29421u;
+                        result.Length = 2;
+                        return result;
                 }
             }
             Logger.Print(new object[] { StringStore.StringTable.GetString584() });
-            seq.Length = -1;
-            return seq;
+            result.Length = -1;
+            return result;
         }
 
         /// <summary>
         /// andOpcodes is indexed by the first kind after any second operand is rejected. On a zero
-        /// entry, M and m take their displacement from FirstValue, an immediate takes its low byte from FirstValue,
-        /// and anything else is an error.
+        /// entry, IndexedIX and IndexedIY take their displacement from FirstValue, an immediate
+        /// takes its low byte from FirstValue, and anything else is an error.
         /// </summary>
         private MachineCode EncodeAnd() {
-            MachineCode seq = new MachineCode();
-            OperandPair parm = this.ParseOperandPair();
-            seq.Length = -1;
-            seq.Bytes = 0u;
-            if (parm.Second != OperandKind.None) {
+            MachineCode result = new MachineCode();
+            OperandPair operands = this.ParseOperandPair();
+            result.Length = -1;
+            result.Bytes = 0u;
+            if (operands.Second != OperandKind.None) {
                 Logger.Print(new object[] { StringStore.StringTable.GetString585() });
-                seq.Length = -1;
-                return seq;
+                result.Length = -1;
+                return result;
             }
-            if (parm.First == OperandKind.Error) return seq;
-            uint code = andOpcodes[(int)parm.First];
+            if (operands.First == OperandKind.Error) return result;
+            uint code = andOpcodes[(int)operands.First];
             if (code == 0u) {
-                switch (parm.First) {
+                switch (operands.First) {
                     case OperandKind.IndexedIX:
-                        seq.Bytes = 42717u | (parm.FirstValue & 255u) << 16;
-                        seq.Length = 3;
-                        return seq;
+                        result.Bytes = 42717u | (operands.FirstValue & 255u) << 16;
+                        result.Length = 3;
+                        return result;
                     case OperandKind.IndexedIY:
-                        seq.Bytes = 42749u | (parm.FirstValue & 255u) << 16;
-                        seq.Length = 3;
-                        return seq;
+                        result.Bytes = 42749u | (operands.FirstValue & 255u) << 16;
+                        result.Length = 3;
+                        return result;
                     case OperandKind.Immediate:
-                        seq.Bytes = 230u | (parm.FirstValue & 255u) << 8;
-                        seq.Length = 2;
-                        return seq;
+                        result.Bytes = 230u | (operands.FirstValue & 255u) << 8;
+                        result.Length = 2;
+                        return result;
                 }
                 Logger.Print(new object[] { StringStore.StringTable.GetString586() });
-                seq.Length = -1;
-                return seq;
+                result.Length = -1;
+                return result;
             }
-            seq.Bytes = code;
-            seq.Length = 1;
+            result.Bytes = code;
+            result.Length = 1;
             if ((code & 65280u) != 0u) {
-                seq.Length = 2;
+                result.Length = 2;
             }
-            return seq;
+            return result;
         }
 
         /// <summary>
@@ -1303,153 +1308,154 @@ namespace App {
         /// 0x0FEE.
         /// </summary>
         private MachineCode EncodeXor() {
-            MachineCode seq = new MachineCode();
-            OperandPair parm = this.ParseOperandPair();
-            seq.Length = -1;
-            seq.Bytes = 0u;
-            if (parm.Second != OperandKind.None) {
+            MachineCode result = new MachineCode();
+            OperandPair operands = this.ParseOperandPair();
+            result.Length = -1;
+            result.Bytes = 0u;
+            if (operands.Second != OperandKind.None) {
                 Logger.Print(new object[] { StringStore.StringTable.GetString587() });
-                seq.Length = -1;
-                return seq;
+                result.Length = -1;
+                return result;
             }
-            if (parm.First == OperandKind.Error) return seq;
-            uint code = xorOpcodes[(int)parm.First];
+            if (operands.First == OperandKind.Error) return result;
+            uint code = xorOpcodes[(int)operands.First];
             if (code == 0u) {
-                switch (parm.First) {
+                switch (operands.First) {
                     case OperandKind.IndexedIX:
-                        seq.Bytes = 44765u | (parm.FirstValue & 255u) << 16;
-                        seq.Length = 3;
-                        return seq;
+                        result.Bytes = 44765u | (operands.FirstValue & 255u) << 16;
+                        result.Length = 3;
+                        return result;
                     case OperandKind.IndexedIY:
-                        seq.Bytes = 44797u | (parm.FirstValue & 255u) << 16;
-                        seq.Length = 3;
-                        return seq;
+                        result.Bytes = 44797u | (operands.FirstValue & 255u) << 16;
+                        result.Length = 3;
+                        return result;
                     case OperandKind.Immediate:
-                        seq.Bytes = 238u | (parm.FirstValue & 255u) << 8;
-                        seq.Length = 2;
-                        return seq;
+                        result.Bytes = 238u | (operands.FirstValue & 255u) << 8;
+                        result.Length = 2;
+                        return result;
                 }
                 Logger.Print(new object[] { StringStore.StringTable.GetString588() });
-                seq.Length = -1;
-                return seq;
+                result.Length = -1;
+                return result;
             }
-            seq.Bytes = code;
-            seq.Length = 1;
+            result.Bytes = code;
+            result.Length = 1;
             if ((code & 65280u) != 0u) {
-                seq.Length = 2;
+                result.Length = 2;
             }
-            return seq;
+            return result;
         }
 
         /// <summary>
         /// Same shape as EncodeAnd, using orOpcodes; immediate 1 gives 0x01F6.
         /// </summary>
         private MachineCode EncodeOr() {
-            MachineCode seq = new MachineCode();
-            OperandPair parm = this.ParseOperandPair();
-            seq.Length = -1;
-            seq.Bytes = 0u;
-            if (parm.Second != OperandKind.None) {
+            MachineCode result = new MachineCode();
+            OperandPair operands = this.ParseOperandPair();
+            result.Length = -1;
+            result.Bytes = 0u;
+            if (operands.Second != OperandKind.None) {
                 Logger.Print(new object[] { StringStore.StringTable.GetString589() });
-                seq.Length = -1;
-                return seq;
+                result.Length = -1;
+                return result;
             }
-            if (parm.First == OperandKind.Error) return seq;
-            uint code = orOpcodes[(int)parm.First];
+            if (operands.First == OperandKind.Error) return result;
+            uint code = orOpcodes[(int)operands.First];
             if (code == 0u) {
-                switch (parm.First) {
+                switch (operands.First) {
                     case OperandKind.IndexedIX:
-                        seq.Bytes = 46813u | (parm.FirstValue & 255u) << 16;
-                        seq.Length = 3;
-                        return seq;
+                        result.Bytes = 46813u | (operands.FirstValue & 255u) << 16;
+                        result.Length = 3;
+                        return result;
                     case OperandKind.IndexedIY:
-                        seq.Bytes = 46845u | (parm.FirstValue & 255u) << 16;
-                        seq.Length = 3;
-                        return seq;
+                        result.Bytes = 46845u | (operands.FirstValue & 255u) << 16;
+                        result.Length = 3;
+                        return result;
                     case OperandKind.Immediate:
-                        seq.Bytes = 246u | (parm.FirstValue & 255u) << 8;
-                        seq.Length = 2;
-                        return seq;
+                        result.Bytes = 246u | (operands.FirstValue & 255u) << 8;
+                        result.Length = 2;
+                        return result;
                 }
                 Logger.Print(new object[] { StringStore.StringTable.GetString590() });
-                seq.Length = -1;
-                return seq;
+                result.Length = -1;
+                return result;
             }
-            seq.Bytes = code;
-            seq.Length = 1;
+            result.Bytes = code;
+            result.Length = 1;
             if ((code & 65280u) != 0u) {
-                seq.Length = 2;
+                result.Length = 2;
             }
-            return seq;
+            return result;
         }
 
         /// <summary>
         /// Like EncodeAnd, but with no check on the second operand: whatever ParseOperandPair
-        /// placed in a is ignored, and only the first kind selects the code.
+        /// placed in Second is ignored, and only the first kind selects the code.
         /// </summary>
         private MachineCode EncodeCp() {
-            MachineCode seq = new MachineCode();
-            OperandPair parm = this.ParseOperandPair();
-            seq.Length = -1;
-            seq.Bytes = 0u;
-            if (parm.First == OperandKind.Error) return seq;
-            uint code = cpOpcodes[(int)parm.First];
+            MachineCode result = new MachineCode();
+            OperandPair operands = this.ParseOperandPair();
+            result.Length = -1;
+            result.Bytes = 0u;
+            if (operands.First == OperandKind.Error) return result;
+            uint code = cpOpcodes[(int)operands.First];
             if (code == 0u) {
-                switch (parm.First) {
+                switch (operands.First) {
                     case OperandKind.IndexedIX:
-                        seq.Bytes = 48861u | (parm.FirstValue & 255u) << 16;
-                        seq.Length = 3;
-                        return seq;
+                        result.Bytes = 48861u | (operands.FirstValue & 255u) << 16;
+                        result.Length = 3;
+                        return result;
                     case OperandKind.IndexedIY:
-                        seq.Bytes = 48893u | (parm.FirstValue & 255u) << 16;
-                        seq.Length = 3;
-                        return seq;
+                        result.Bytes = 48893u | (operands.FirstValue & 255u) << 16;
+                        result.Length = 3;
+                        return result;
                     case OperandKind.Immediate:
-                        seq.Bytes = 254u | (parm.FirstValue & 255u) << 8;
-                        seq.Length = 2;
-                        return seq;
+                        result.Bytes = 254u | (operands.FirstValue & 255u) << 8;
+                        result.Length = 2;
+                        return result;
                 }
                 Logger.Print(new object[] { StringStore.StringTable.GetString591() });
-                seq.Length = -1;
-                return seq;
+                result.Length = -1;
+                return result;
             }
-            seq.Bytes = code;
-            seq.Length = 1;
+            result.Bytes = code;
+            result.Length = 1;
             if ((code & 65280u) != 0u) {
-                seq.Length = 2;
+                result.Length = 2;
             }
-            return seq;
+            return result;
         }
 
         /// <summary>
         /// Looks up pushOpcodes by the first kind. A zero entry is valid only for an immediate,
-        /// which gives a four-byte code; any other zero entry logs an error and leaves Length at -1.
+        /// which gives a four-byte code; any other zero entry logs an error and leaves Length at
+        /// -1.
         /// </summary>
         private MachineCode EncodePush() {
-            MachineCode seq = new MachineCode();
-            OperandPair parm = this.ParseOperandPair();
-            seq.Length = -1;
-            seq.Bytes = 0u;
-            if (parm.First == OperandKind.Error) return seq;
-            uint code = pushOpcodes[(int)parm.First];
+            MachineCode result = new MachineCode();
+            OperandPair operands = this.ParseOperandPair();
+            result.Length = -1;
+            result.Bytes = 0u;
+            if (operands.First == OperandKind.Error) return result;
+            uint code = pushOpcodes[(int)operands.First];
             if (code == 0u) {
-                if (parm.First == OperandKind.Immediate) {
+                if (operands.First == OperandKind.Immediate) {
                     // This immediate is packed high byte first: 0x1234 with base 35565 (0x8AED)
                     // gives 0x34128AED, emitted as 0xED, 0x8A, 0x12, 0x34. That is the reverse of
                     // the order used for the other 16-bit operands in this file.
-                    seq.Bytes = 35565u | (parm.FirstValue & 255u) << 24 | (parm.FirstValue & 65280u) << 8;
-                    seq.Length = 4;
-                    return seq;
+                    result.Bytes = 35565u | (operands.FirstValue & 255u) << 24 | (operands.FirstValue & 65280u) << 8;
+                    result.Length = 4;
+                    return result;
                 }
                 Logger.Print(new object[] { StringStore.StringTable.GetString592() });
             } else {
-                seq.Bytes = code;
-                seq.Length = 1;
+                result.Bytes = code;
+                result.Length = 1;
                 if ((code & 65280u) != 0u) {
-                    seq.Length = 2;
+                    result.Length = 2;
                 }
             }
-            return seq;
+            return result;
         }
 
         /// <summary>
@@ -1457,105 +1463,106 @@ namespace App {
         /// byte, and an error for a zero entry.
         /// </summary>
         private MachineCode EncodePop() {
-            MachineCode seq = new MachineCode();
-            OperandPair parm = this.ParseOperandPair();
-            seq.Length = -1;
-            seq.Bytes = 0u;
-            if (parm.First == OperandKind.Error) return seq;
-            uint code = popOpcodes[(int)parm.First];
+            MachineCode result = new MachineCode();
+            OperandPair operands = this.ParseOperandPair();
+            result.Length = -1;
+            result.Bytes = 0u;
+            if (operands.First == OperandKind.Error) return result;
+            uint code = popOpcodes[(int)operands.First];
             if (code == 0u) {
                 Logger.Print(new object[] { StringStore.StringTable.GetString593() });
             } else {
-                seq.Bytes = code;
-                seq.Length = 1;
+                result.Bytes = code;
+                result.Length = 1;
                 if ((code & 65280u) != 0u) {
-                    seq.Length = 2;
+                    result.Length = 2;
                 }
             }
-            return seq;
+            return result;
         }
 
         /// <summary>
         /// Encodes a return that is either unconditional or guarded by one of eight condition
-        /// tokens. If LineNumber changes across the Context.NextToken() call, Context.UngetToken() is called and the single
-        /// byte 201 is returned without examining the token.
+        /// tokens. If LineNumber changes across the Context.NextToken() call, Context.UngetToken()
+        /// is called and the single byte 201 is returned without examining the token.
         /// </summary>
         private MachineCode EncodeRet() {
-            MachineCode seq = new MachineCode();
-            seq.Length = -1;
-            seq.Bytes = 0u;
+            MachineCode result = new MachineCode();
+            result.Length = -1;
+            result.Bytes = 0u;
             int start = EngineState.Context.LineNumber;
             TokenKind token = EngineState.Context.NextToken();
             if (EngineState.Context.LineNumber != start) {
                 EngineState.Context.UngetToken();
-                seq.Bytes = 201u;
-                seq.Length = 1;
-                return seq;
+                result.Bytes = 201u;
+                result.Length = 1;
+                return result;
             }
             // Each condition token maps to one of the eight single-byte codes from 192 to 248 in
             // steps of 8.
             switch (token) {
                 case TokenKind.ConditionNZ:
-                    seq.Bytes = 192u;
-                    seq.Length = 1;
-                    return seq;
+                    result.Bytes = 192u;
+                    result.Length = 1;
+                    return result;
                 case TokenKind.ConditionZ:
-                    seq.Bytes = 200u;
-                    seq.Length = 1;
-                    return seq;
+                    result.Bytes = 200u;
+                    result.Length = 1;
+                    return result;
                 case TokenKind.ConditionNC:
-                    seq.Bytes = 208u;
-                    seq.Length = 1;
-                    return seq;
+                    result.Bytes = 208u;
+                    result.Length = 1;
+                    return result;
                 case TokenKind.RegisterC:
-                    seq.Bytes = 216u;
-                    seq.Length = 1;
-                    return seq;
+                    result.Bytes = 216u;
+                    result.Length = 1;
+                    return result;
                 case TokenKind.ConditionPE:
-                    seq.Bytes = 232u;
-                    seq.Length = 1;
-                    return seq;
+                    result.Bytes = 232u;
+                    result.Length = 1;
+                    return result;
                 case TokenKind.ConditionPO:
-                    seq.Bytes = 224u;
-                    seq.Length = 1;
-                    return seq;
+                    result.Bytes = 224u;
+                    result.Length = 1;
+                    return result;
                 case TokenKind.ConditionP:
-                    seq.Bytes = 240u;
-                    seq.Length = 1;
-                    return seq;
+                    result.Bytes = 240u;
+                    result.Length = 1;
+                    return result;
                 case TokenKind.ConditionM:
-                    seq.Bytes = 248u;
-                    seq.Length = 1;
-                    return seq;
+                    result.Bytes = 248u;
+                    result.Length = 1;
+                    return result;
             }
-            // An unrecognised token with LineNumber unchanged calls Context.UngetToken() and logs an error.
+            // An unrecognised token with LineNumber unchanged calls Context.UngetToken() and logs
+            // an error.
             EngineState.Context.UngetToken();
             Logger.Print(new object[] { StringStore.StringTable.GetString594() });
-            seq.Length = -1;
-            return seq;
+            result.Length = -1;
+            return result;
         }
 
         /// <summary>
         /// Three shapes: an absolute target, a bracketed indirect target, and a condition, comma
-        /// and target. A d or Identifier token starts the absolute form; otherwise a true Context.Accept(',')
-        /// selects the conditional form and a false one the bracketed form.
+        /// and target. A Number or Identifier token starts the absolute form; otherwise a true
+        /// Context.Accept(',') selects the conditional form and a false one the bracketed form.
         /// </summary>
         private MachineCode EncodeJp() {
-            MachineCode seq = new MachineCode();
-            seq.Length = -1;
-            seq.Bytes = 0u;
+            MachineCode result = new MachineCode();
+            result.Length = -1;
+            result.Bytes = 0u;
             TokenKind token = EngineState.Context.NextToken();
             if (token == TokenKind.Number || token == TokenKind.Identifier) {
                 EngineState.Context.UngetToken();
                 long address = EngineState.Context.Evaluate(false);
                 // Only the low 16 bits of the long are used: address 0x1234 gives 195 | 0x3400 |
                 // 0x120000 = 0x1234C3, emitted as 0xC3, 0x34, 0x12.
-                seq.Bytes = 195u | (uint)((address & 255L) << 8) | (uint)((address & 65280L) << 8);
-                seq.Length = 3;
-                return seq;
+                result.Bytes = 195u | (uint)((address & 255L) << 8) | (uint)((address & 65280L) << 8);
+                result.Length = 3;
+                return result;
             }
             if (!EngineState.Context.Accept(',')) {
-                // Bracketed form: after token K, the inner token must be followed by a true
+                // Bracketed form: after token LeftParen, the inner token must be followed by a true
                 // Context.Accept(')'), and it picks a one- or two-byte code that carries no operand
                 // value.
                 if (token == TokenKind.LeftParen) {
@@ -1563,26 +1570,26 @@ namespace App {
                     if (EngineState.Context.Accept(')')) {
                         switch (target) {
                             case TokenKind.RegisterHL:
-                                seq.Bytes = 233u;
-                                seq.Length = 1;
-                                return seq;
+                                result.Bytes = 233u;
+                                result.Length = 1;
+                                return result;
                             case TokenKind.RegisterIX:
-                                seq.Bytes = 59869u;
-                                seq.Length = 2;
+                                result.Bytes = 59869u;
+                                result.Length = 2;
                                 // A second Context.Accept(')') call follows the two-byte forms; its
                                 // result is ignored, so the code is returned either way.
                                 EngineState.Context.Accept(')');
-                                return seq;
+                                return result;
                             case TokenKind.RegisterIY:
-                                seq.Bytes = 59901u;
-                                seq.Length = 2;
+                                result.Bytes = 59901u;
+                                result.Length = 2;
                                 EngineState.Context.Accept(')');
-                                return seq;
+                                return result;
                             case TokenKind.RegisterC:
-                                seq.Bytes = 39149u;
-                                seq.Length = 2;
+                                result.Bytes = 39149u;
+                                result.Length = 2;
                                 EngineState.Context.Accept(')');
-                                return seq;
+                                return result;
                         }
                     }
                 }
@@ -1593,46 +1600,47 @@ namespace App {
                 long address = EngineState.Context.Evaluate(false);
                 switch (token) {
                     case TokenKind.ConditionNZ:
-                        seq.Bytes = 194u | (uint)((address & 255L) << 8) | (uint)((address & 65280L) << 8);
-                        seq.Length = 3;
-                        return seq;
+                        result.Bytes = 194u | (uint)((address & 255L) << 8) | (uint)((address & 65280L) << 8);
+                        result.Length = 3;
+                        return result;
                     case TokenKind.ConditionZ:
-                        seq.Bytes = 202u | (uint)((address & 255L) << 8) | (uint)((address & 65280L) << 8);
-                        seq.Length = 3;
-                        return seq;
+                        result.Bytes = 202u | (uint)((address & 255L) << 8) | (uint)((address & 65280L) << 8);
+                        result.Length = 3;
+                        return result;
                     case TokenKind.ConditionNC:
-                        seq.Bytes = 210u | (uint)((address & 255L) << 8) | (uint)((address & 65280L) << 8);
-                        seq.Length = 3;
-                        return seq;
+                        result.Bytes = 210u | (uint)((address & 255L) << 8) | (uint)((address & 65280L) << 8);
+                        result.Length = 3;
+                        return result;
                     case TokenKind.RegisterC:
-                        seq.Bytes = 218u | (uint)((address & 255L) << 8) | (uint)((address & 65280L) << 8);
-                        seq.Length = 3;
-                        return seq;
+                        result.Bytes = 218u | (uint)((address & 255L) << 8) | (uint)((address & 65280L) << 8);
+                        result.Length = 3;
+                        return result;
                     case TokenKind.ConditionPE:
-                        seq.Bytes = 234u | (uint)((address & 255L) << 8) | (uint)((address & 65280L) << 8);
-                        seq.Length = 3;
-                        return seq;
+                        result.Bytes = 234u | (uint)((address & 255L) << 8) | (uint)((address & 65280L) << 8);
+                        result.Length = 3;
+                        return result;
                     case TokenKind.ConditionPO:
-                        seq.Bytes = 226u | (uint)((address & 255L) << 8) | (uint)((address & 65280L) << 8);
-                        seq.Length = 3;
-                        return seq;
+                        result.Bytes = 226u | (uint)((address & 255L) << 8) | (uint)((address & 65280L) << 8);
+                        result.Length = 3;
+                        return result;
                     case TokenKind.ConditionP:
-                        seq.Bytes = 242u | (uint)((address & 255L) << 8) | (uint)((address & 65280L) << 8);
-                        seq.Length = 3;
-                        return seq;
+                        result.Bytes = 242u | (uint)((address & 255L) << 8) | (uint)((address & 65280L) << 8);
+                        result.Length = 3;
+                        return result;
                     case TokenKind.ConditionM:
-                        seq.Bytes = 250u | (uint)((address & 255L) << 8) | (uint)((address & 65280L) << 8);
-                        seq.Length = 3;
-                        return seq;
+                        result.Bytes = 250u | (uint)((address & 255L) << 8) | (uint)((address & 65280L) << 8);
+                        result.Length = 3;
+                        return result;
                     default:
-                        // An unknown condition calls Context.UngetToken() and falls through to the error.
+                        // An unknown condition calls Context.UngetToken() and falls through to the
+                        // error.
                         EngineState.Context.UngetToken();
                         break;
                 }
             }
             Logger.Print(new object[] { StringStore.StringTable.GetString595() });
-            seq.Length = -1;
-            return seq;
+            result.Length = -1;
+            return result;
         }
 
         /// <summary>
@@ -1641,60 +1649,60 @@ namespace App {
         /// is an error.
         /// </summary>
         private MachineCode EncodeCall() {
-            MachineCode seq = new MachineCode();
-            seq.Length = -1;
-            seq.Bytes = 0u;
+            MachineCode result = new MachineCode();
+            result.Length = -1;
+            result.Bytes = 0u;
             TokenKind token = EngineState.Context.NextToken();
             if (token == TokenKind.Number || token == TokenKind.Identifier) {
                 EngineState.Context.UngetToken();
                 long address = EngineState.Context.Evaluate(false);
-                seq.Bytes = 205u | (uint)((address & 255L) << 8) | (uint)((address & 65280L) << 8);
-                seq.Length = 3;
-                return seq;
+                result.Bytes = 205u | (uint)((address & 255L) << 8) | (uint)((address & 65280L) << 8);
+                result.Length = 3;
+                return result;
             }
             if (EngineState.Context.Accept(',')) {
                 long address = EngineState.Context.Evaluate(false);
                 switch (token) {
                     case TokenKind.ConditionNZ:
-                        seq.Bytes = 196u | (uint)((address & 255L) << 8) | (uint)((address & 65280L) << 8);
-                        seq.Length = 3;
-                        return seq;
+                        result.Bytes = 196u | (uint)((address & 255L) << 8) | (uint)((address & 65280L) << 8);
+                        result.Length = 3;
+                        return result;
                     case TokenKind.ConditionZ:
-                        seq.Bytes = 204u | (uint)((address & 255L) << 8) | (uint)((address & 65280L) << 8);
-                        seq.Length = 3;
-                        return seq;
+                        result.Bytes = 204u | (uint)((address & 255L) << 8) | (uint)((address & 65280L) << 8);
+                        result.Length = 3;
+                        return result;
                     case TokenKind.ConditionNC:
-                        seq.Bytes = 212u | (uint)((address & 255L) << 8) | (uint)((address & 65280L) << 8);
-                        seq.Length = 3;
-                        return seq;
+                        result.Bytes = 212u | (uint)((address & 255L) << 8) | (uint)((address & 65280L) << 8);
+                        result.Length = 3;
+                        return result;
                     case TokenKind.RegisterC:
-                        seq.Bytes = 220u | (uint)((address & 255L) << 8) | (uint)((address & 65280L) << 8);
-                        seq.Length = 3;
-                        return seq;
+                        result.Bytes = 220u | (uint)((address & 255L) << 8) | (uint)((address & 65280L) << 8);
+                        result.Length = 3;
+                        return result;
                     case TokenKind.ConditionPE:
-                        seq.Bytes = 236u | (uint)((address & 255L) << 8) | (uint)((address & 65280L) << 8);
-                        seq.Length = 3;
-                        return seq;
+                        result.Bytes = 236u | (uint)((address & 255L) << 8) | (uint)((address & 65280L) << 8);
+                        result.Length = 3;
+                        return result;
                     case TokenKind.ConditionPO:
-                        seq.Bytes = 228u | (uint)((address & 255L) << 8) | (uint)((address & 65280L) << 8);
-                        seq.Length = 3;
-                        return seq;
+                        result.Bytes = 228u | (uint)((address & 255L) << 8) | (uint)((address & 65280L) << 8);
+                        result.Length = 3;
+                        return result;
                     case TokenKind.ConditionP:
-                        seq.Bytes = 244u | (uint)((address & 255L) << 8) | (uint)((address & 65280L) << 8);
-                        seq.Length = 3;
-                        return seq;
+                        result.Bytes = 244u | (uint)((address & 255L) << 8) | (uint)((address & 65280L) << 8);
+                        result.Length = 3;
+                        return result;
                     case TokenKind.ConditionM:
-                        seq.Bytes = 252u | (uint)((address & 255L) << 8) | (uint)((address & 65280L) << 8);
-                        seq.Length = 3;
-                        return seq;
+                        result.Bytes = 252u | (uint)((address & 255L) << 8) | (uint)((address & 65280L) << 8);
+                        result.Length = 3;
+                        return result;
                     default:
                         EngineState.Context.UngetToken();
                         break;
                 }
             }
             Logger.Print(new object[] { StringStore.StringTable.GetString596() });
-            seq.Length = -1;
-            return seq;
+            result.Length = -1;
+            return result;
         }
 
         /// <summary>
@@ -1702,60 +1710,60 @@ namespace App {
         /// the value, so 24 gives 223.
         /// </summary>
         private MachineCode EncodeRst() {
-            MachineCode seq = new MachineCode();
-            // Length starts at 1 so the matching cases only need to set A; the failure path resets it
-            // to -1.
-            seq.Length = 1;
-            seq.Bytes = 0u;
+            MachineCode result = new MachineCode();
+            // Length starts at 1 so the matching cases only need to set Bytes; the failure path
+            // resets it to -1.
+            result.Length = 1;
+            result.Bytes = 0u;
             TokenKind token = EngineState.Context.NextToken();
             if (token == TokenKind.Number || token == TokenKind.Identifier) {
                 EngineState.Context.UngetToken();
                 long vector = EngineState.Context.Evaluate(false);
                 switch (vector) {
                     case 0L:
-                        seq.Bytes = 199u;
-                        return seq;
+                        result.Bytes = 199u;
+                        return result;
                     case 8L:
-                        seq.Bytes = 207u;
-                        return seq;
+                        result.Bytes = 207u;
+                        return result;
                     case 16L:
-                        seq.Bytes = 215u;
-                        return seq;
+                        result.Bytes = 215u;
+                        return result;
                     case 24L:
-                        seq.Bytes = 223u;
-                        return seq;
+                        result.Bytes = 223u;
+                        return result;
                     case 32L:
-                        seq.Bytes = 231u;
-                        return seq;
+                        result.Bytes = 231u;
+                        return result;
                     case 40L:
-                        seq.Bytes = 239u;
-                        return seq;
+                        result.Bytes = 239u;
+                        return result;
                     case 48L:
-                        seq.Bytes = 247u;
-                        return seq;
+                        result.Bytes = 247u;
+                        return result;
                     case 56L:
-                        seq.Bytes = 255u;
-                        return seq;
+                        result.Bytes = 255u;
+                        return result;
                 }
             } else {
-                // A token that does not start an expression calls Context.UngetToken() and reports the same
-                // error as an unlisted value.
+                // A token that does not start an expression calls Context.UngetToken() and reports
+                // the same error as an unlisted value.
                 EngineState.Context.UngetToken();
             }
             Logger.Print(new object[] { StringStore.StringTable.GetString597() });
-            seq.Length = -1;
-            return seq;
+            result.Length = -1;
+            return result;
         }
 
         /// <summary>
-        /// Requires a true Context.Accept('(') first. Inside the bracket, a du token leads to the
-        /// register-source forms, and anything else is treated as a port expression for the
+        /// Requires a true Context.Accept('(') first. Inside the bracket, a RegisterC token leads
+        /// to the register-source forms, and anything else is treated as a port expression for the
         /// two-byte immediate-port form.
         /// </summary>
         private MachineCode EncodeOut() {
-            MachineCode seq = new MachineCode();
-            seq.Length = -1;
-            seq.Bytes = 0u;
+            MachineCode result = new MachineCode();
+            result.Length = -1;
+            result.Bytes = 0u;
             if (EngineState.Context.Accept('(')) {
                 TokenKind token = EngineState.Context.NextToken();
                 if (token == TokenKind.RegisterC) {
@@ -1765,33 +1773,33 @@ namespace App {
                         token = EngineState.Context.NextToken();
                         switch (token) {
                             case TokenKind.RegisterA:
-                                seq.Bytes = 31213u;
-                                seq.Length = 2;
-                                return seq;
+                                result.Bytes = 31213u;
+                                result.Length = 2;
+                                return result;
                             case TokenKind.RegisterB:
-                                seq.Bytes = 16877u;
-                                seq.Length = 2;
-                                return seq;
+                                result.Bytes = 16877u;
+                                result.Length = 2;
+                                return result;
                             case TokenKind.RegisterC:
-                                seq.Bytes = 18925u;
-                                seq.Length = 2;
-                                return seq;
+                                result.Bytes = 18925u;
+                                result.Length = 2;
+                                return result;
                             case TokenKind.RegisterD:
-                                seq.Bytes = 20973u;
-                                seq.Length = 2;
-                                return seq;
+                                result.Bytes = 20973u;
+                                result.Length = 2;
+                                return result;
                             case TokenKind.RegisterE:
-                                seq.Bytes = 23021u;
-                                seq.Length = 2;
-                                return seq;
+                                result.Bytes = 23021u;
+                                result.Length = 2;
+                                return result;
                             case TokenKind.RegisterH:
-                                seq.Bytes = 25069u;
-                                seq.Length = 2;
-                                return seq;
+                                result.Bytes = 25069u;
+                                result.Length = 2;
+                                return result;
                             case TokenKind.RegisterL:
-                                seq.Bytes = 27117u;
-                                seq.Length = 2;
-                                return seq;
+                                result.Bytes = 27117u;
+                                result.Length = 2;
+                                return result;
                         }
                     }
                 } else {
@@ -1801,64 +1809,64 @@ namespace App {
                     // closing bracket is checked.
                     if (port < 0L || port > 255L) {
                         Logger.Print(new object[] { StringStore.StringTable.GetString598() });
-                        return seq;
+                        return result;
                     }
-                    // The source after the comma must be the aF token; port 0xFE gives 211 |
+                    // The source after the comma must be the RegisterA token; port 0xFE gives 211 |
                     // 0xFE00 = 0xFED3.
                     if (EngineState.Context.Accept(')') && EngineState.Context.Accept(',') && EngineState.Context.NextToken() == TokenKind.RegisterA) {
-                        seq.Bytes = 211u | (uint)(port << 8);
-                        seq.Length = 2;
-                        return seq;
+                        result.Bytes = 211u | (uint)(port << 8);
+                        result.Length = 2;
+                        return result;
                     }
                 }
             }
             Logger.Print(new object[] { StringStore.StringTable.GetString599() });
-            seq.Length = -1;
-            return seq;
+            result.Length = -1;
+            return result;
         }
 
         /// <summary>
-        /// Takes the destination TokenKind first, then requires ',' and '('. A du token inside the
-        /// bracket selects a two-byte code by destination; otherwise, for A only, a port expression
-        /// closed by ')' produces 219 followed by the port byte.
+        /// Takes the destination TokenKind first, then requires ',' and '('. A RegisterC token
+        /// inside the bracket selects a two-byte code by destination; otherwise, for RegisterA
+        /// only, a port expression closed by ')' produces 219 followed by the port byte.
         /// </summary>
         private MachineCode EncodeIn() {
-            MachineCode seq = new MachineCode();
-            seq.Length = -1;
-            seq.Bytes = 0u;
+            MachineCode result = new MachineCode();
+            result.Length = -1;
+            result.Bytes = 0u;
             TokenKind target = EngineState.Context.NextToken();
             if (EngineState.Context.Accept(',') && EngineState.Context.Accept('(')) {
                 if (EngineState.Context.NextToken() == TokenKind.RegisterC) {
                     if (EngineState.Context.Accept(')')) {
                         switch (target) {
                             case TokenKind.RegisterA:
-                                seq.Bytes = 30957u;
-                                seq.Length = 2;
-                                return seq;
+                                result.Bytes = 30957u;
+                                result.Length = 2;
+                                return result;
                             case TokenKind.RegisterB:
-                                seq.Bytes = 16621u;
-                                seq.Length = 2;
-                                return seq;
+                                result.Bytes = 16621u;
+                                result.Length = 2;
+                                return result;
                             case TokenKind.RegisterC:
-                                seq.Bytes = 18669u;
-                                seq.Length = 2;
-                                return seq;
+                                result.Bytes = 18669u;
+                                result.Length = 2;
+                                return result;
                             case TokenKind.RegisterD:
-                                seq.Bytes = 20717u;
-                                seq.Length = 2;
-                                return seq;
+                                result.Bytes = 20717u;
+                                result.Length = 2;
+                                return result;
                             case TokenKind.RegisterE:
-                                seq.Bytes = 22765u;
-                                seq.Length = 2;
-                                return seq;
+                                result.Bytes = 22765u;
+                                result.Length = 2;
+                                return result;
                             case TokenKind.RegisterH:
-                                seq.Bytes = 24813u;
-                                seq.Length = 2;
-                                return seq;
+                                result.Bytes = 24813u;
+                                result.Length = 2;
+                                return result;
                             case TokenKind.RegisterL:
-                                seq.Bytes = 26861u;
-                                seq.Length = 2;
-                                return seq;
+                                result.Bytes = 26861u;
+                                result.Length = 2;
+                                return result;
                         }
                     }
                 } else {
@@ -1868,45 +1876,45 @@ namespace App {
                     // example, 0x1FE emits 0xDB, 0xFE.
                     long port = EngineState.Context.Evaluate(false);
                     if (EngineState.Context.Accept(')') && target == TokenKind.RegisterA) {
-                        seq.Bytes = 219u | (uint)(port << 8);
-                        seq.Length = 2;
-                        return seq;
+                        result.Bytes = 219u | (uint)(port << 8);
+                        result.Length = 2;
+                        return result;
                     }
                 }
             }
             Logger.Print(new object[] { StringStore.StringTable.GetString600() });
-            seq.Length = -1;
-            return seq;
+            result.Length = -1;
+            return result;
         }
 
         /// <summary>
         /// The single operand must be an immediate of 0, 1 or 2, each with its own two-byte code.
-        /// Anything else, including an operand that failed to parse, logs an error and returns Length
-        /// -1.
+        /// Anything else, including an operand that failed to parse, logs an error and returns
+        /// Length -1.
         /// </summary>
         private MachineCode EncodeInterruptMode() {
-            MachineCode seq = new MachineCode();
-            OperandPair parm = this.ParseOperandPair();
-            seq.Length = -1;
-            seq.Bytes = 0u;
-            if (parm.First == OperandKind.Immediate) {
-                switch (parm.FirstValue) {
+            MachineCode result = new MachineCode();
+            OperandPair operands = this.ParseOperandPair();
+            result.Length = -1;
+            result.Bytes = 0u;
+            if (operands.First == OperandKind.Immediate) {
+                switch (operands.FirstValue) {
                     case 0:
-                        seq.Bytes = 18157u;
-                        seq.Length = 2;
-                        return seq;
+                        result.Bytes = 18157u;
+                        result.Length = 2;
+                        return result;
                     case 1:
-                        seq.Bytes = 22253u;
-                        seq.Length = 2;
-                        return seq;
+                        result.Bytes = 22253u;
+                        result.Length = 2;
+                        return result;
                     case 2:
-                        seq.Bytes = 24301u;
-                        seq.Length = 2;
-                        return seq;
+                        result.Bytes = 24301u;
+                        result.Length = 2;
+                        return result;
                 }
             }
             Logger.Print(new object[] { StringStore.StringTable.GetString601() });
-            return seq;
+            return result;
         }
 
         /// <summary>
@@ -1916,110 +1924,110 @@ namespace App {
         /// zero, ready for the displacement from FirstValue.
         /// </summary>
         private MachineCode EncodeCbOperation(uint[] opcodes) {
-            MachineCode seq = new MachineCode();
-            OperandPair parm = this.ParseOperandPair();
-            seq.Length = -1;
-            seq.Bytes = 0u;
-            if (parm.First == OperandKind.Error) return seq;
-            uint code = opcodes[(int)parm.First];
+            MachineCode result = new MachineCode();
+            OperandPair operands = this.ParseOperandPair();
+            result.Length = -1;
+            result.Bytes = 0u;
+            if (operands.First == OperandKind.Error) return result;
+            uint code = opcodes[(int)operands.First];
             if (code == 0u) {
                 Logger.Print(new object[] { StringStore.StringTable.GetString602() });
-                return seq;
+                return result;
             }
-            // Length is set to 2 for all other entries, e.g. 1995 (0x07CB) emits 0xCB, 0x07; only the
-            // top-byte test below can raise it to 4.
-            seq.Length = 2;
-            seq.Bytes = code;
+            // Length is set to 2 for all other entries, e.g. 1995 (0x07CB) emits 0xCB, 0x07; only
+            // the top-byte test below can raise it to 4.
+            result.Length = 2;
+            result.Bytes = code;
             // Example: rlcOpcodes[23] is 100715485, i.e. 0x0600CBDD; displacement 4 gives
             // 0x0604CBDD, emitted as 0xDD, 0xCB, 0x04, 0x06.
             if ((code & 4278190080u) != 0u) {
-                seq.Bytes = code | (parm.FirstValue & 255u) << 16;
-                seq.Length = 4;
+                result.Bytes = code | (operands.FirstValue & 255u) << 16;
+                result.Length = 4;
             }
-            return seq;
+            return result;
         }
 
         /// <summary>
-        /// Shared by the three bit-number statements. The first operand's value FirstValue is the bit
-        /// number and selects a 29-entry row; the second operand's kind selects the column, and its
-        /// value SecondValue supplies any displacement.
+        /// Shared by the three bit-number statements. The first operand's value FirstValue is the
+        /// bit number and selects a 29-entry row; the second operand's kind selects the column, and
+        /// its value SecondValue supplies any displacement.
         /// </summary>
         private MachineCode EncodeBitOperation(uint[] opcodes) {
-            MachineCode seq = new MachineCode();
-            OperandPair parm = this.ParseOperandPair();
-            seq.Length = -1;
-            seq.Bytes = 0u;
-            // Bit numbers above 7 give code 0 and the error, as do a missing or failed second operand
-            // and negative values, which the
-            // ushort cast in ParseOperand turns into large ones. Example: bit 3 with kind 22 reads
-            // index 3 * 29 + 22 = 109 of the bit table, 24267 (0x5ECB), emitted as 0xCB, 0x5E.
-            uint code = parm.FirstValue <= 7 && parm.Second > OperandKind.None && parm.Second < OperandKind.Error ? opcodes[parm.FirstValue * 29 + (int)parm.Second] : 0u;
+            MachineCode result = new MachineCode();
+            OperandPair operands = this.ParseOperandPair();
+            result.Length = -1;
+            result.Bytes = 0u;
+            // Bit numbers above 7 give code 0 and the error, as do a missing or failed second
+            // operand and negative values, which the ushort cast in ParseOperand turns into large
+            // ones. Example: bit 3 with kind 22 reads index 3 * 29 + 22 = 109 of the bit table,
+            // 24267 (0x5ECB), emitted as 0xCB, 0x5E.
+            uint code = operands.FirstValue <= 7 && operands.Second > OperandKind.None && operands.Second < OperandKind.Error ? opcodes[operands.FirstValue * 29 + (int)operands.Second] : 0u;
             if (code == 0u) {
                 Logger.Print(new object[] { StringStore.StringTable.GetString602() });
-                return seq;
+                return result;
             }
-            seq.Length = 2;
-            seq.Bytes = code;
+            result.Length = 2;
+            result.Bytes = code;
             if ((code & 4278190080u) != 0u) {
-                seq.Bytes = code | (parm.SecondValue & 255u) << 16;
-                seq.Length = 4;
+                result.Bytes = code | (operands.SecondValue & 255u) << 16;
+                result.Length = 4;
             }
-            return seq;
+            return result;
         }
 
         /// <summary>
         /// Reached only when EngineState.Sign is nonzero. The first operand must be an immediate
-        /// register number. The second is either kind a, giving a three-byte form, or an immediate,
+        /// register number. The second is either kind A, giving a three-byte form, or an immediate,
         /// giving a four-byte form with the register byte followed by the value byte.
         /// </summary>
         private MachineCode EncodeNextReg() {
-            MachineCode seq = new MachineCode();
-            OperandPair parm = this.ParseOperandPair();
-            seq.Length = 3;
-            seq.Bytes = 0u;
-            if (parm.First != OperandKind.Immediate || (parm.Second != OperandKind.A && parm.Second != OperandKind.Immediate)) {
+            MachineCode result = new MachineCode();
+            OperandPair operands = this.ParseOperandPair();
+            result.Length = 3;
+            result.Bytes = 0u;
+            if (operands.First != OperandKind.Immediate || (operands.Second != OperandKind.A && operands.Second != OperandKind.Immediate)) {
                 Logger.Print(new object[] { StringStore.StringTable.GetString603() });
-                seq.Bytes = 37357u;
-                seq.Length = 3;
-                return seq;
+                result.Bytes = 37357u;
+                result.Length = 3;
+                return result;
             }
-            if (parm.Second == OperandKind.A) {
+            if (operands.Second == OperandKind.A) {
                 // 37613 is 0x92ED, so register 7 gives 0x0792ED, emitted as 0xED, 0x92, 0x07.
-                seq.Bytes = 37613u | (parm.FirstValue & 255u) << 16;
-                seq.Length = 3;
-                return seq;
+                result.Bytes = 37613u | (operands.FirstValue & 255u) << 16;
+                result.Length = 3;
+                return result;
             }
             // Register numbers or values above 255 are rejected only when EngineState.Pass is 2;
             // otherwise each is cut to its low byte.
             if (EngineState.Pass == 2) {
-                if (parm.FirstValue > 255 || parm.SecondValue > 255) {
+                if (operands.FirstValue > 255 || operands.SecondValue > 255) {
                     Logger.Print(new object[] { StringStore.StringTable.GetString604() });
-                    return seq;
+                    return result;
                 }
             }
             // Register 0x15 and value 0x80 with base 37357 (0x91ED) give 0x801591ED, emitted as
             // 0xED, 0x91, 0x15, 0x80.
-            seq.Bytes = 37357u | (parm.FirstValue & 255u) << 16 | (parm.SecondValue & 255u) << 24;
-            seq.Length = 4;
-            return seq;
+            result.Bytes = 37357u | (operands.FirstValue & 255u) << 16 | (operands.SecondValue & 255u) << 24;
+            result.Length = 4;
+            return result;
         }
 
         /// <summary>
-        /// Accepts only a first operand of kind a and returns the fixed two-byte code 9453; the
+        /// Accepts only a first operand of kind A and returns the fixed two-byte code 9453; the
         /// second operand is not checked.
         /// </summary>
         private MachineCode EncodeMirror() {
-            OperandPair parm = this.ParseOperandPair();
-            MachineCode seq = new MachineCode();
-            seq.Length = 2;
-            if (parm.First != OperandKind.A) {
+            OperandPair operands = this.ParseOperandPair();
+            MachineCode result = new MachineCode();
+            result.Length = 2;
+            if (operands.First != OperandKind.A) {
                 Logger.Print(new object[] { StringStore.StringTable.GetString605() });
-                seq.Bytes = 0u;
-                return seq;
+                result.Bytes = 0u;
+                return result;
             }
-            seq.Bytes = 9453u;
-            seq.Length = 2;
-            return seq;
+            result.Bytes = 9453u;
+            result.Length = 2;
+            return result;
         }
 
         /// <summary>
@@ -2027,53 +2035,53 @@ namespace App {
         /// 0x0F gives 0x0F27ED.
         /// </summary>
         private MachineCode EncodeTest() {
-            MachineCode seq = new MachineCode();
-            OperandPair parm = this.ParseOperandPair();
-            seq.Length = 2;
-            if (parm.First != OperandKind.Immediate) {
+            MachineCode result = new MachineCode();
+            OperandPair operands = this.ParseOperandPair();
+            result.Length = 2;
+            if (operands.First != OperandKind.Immediate) {
                 Logger.Print(new object[] { StringStore.StringTable.GetString606() });
-                seq.Bytes = 0u;
-                seq.Length = 3;
-                return seq;
+                result.Bytes = 0u;
+                result.Length = 3;
+                return result;
             }
-            seq.Bytes = 10221u | (parm.FirstValue & 255u) << 16;
-            seq.Length = 3;
-            return seq;
+            result.Bytes = 10221u | (operands.FirstValue & 255u) << 16;
+            result.Length = 3;
+            return result;
         }
 
         /// <summary>
-        /// The caller places the statement's two-byte code in seq.Bytes before calling. This method
-        /// only checks that the operands are kinds i then B, clears A if they are not, and always
-        /// sets Length to 2.
+        /// The caller places the statement's two-byte code in result.Bytes before calling. This
+        /// method only checks that the operands are kinds DE then B, clears Bytes if they are not,
+        /// and always sets Length to 2.
         /// </summary>
-        private MachineCode EncodeBarrelShift(MachineCode seq) {
-            seq.Length = 2;
-            OperandPair parm = this.ParseOperandPair();
-            if (parm.First != OperandKind.DE || parm.Second != OperandKind.B) {
+        private MachineCode EncodeBarrelShift(MachineCode result) {
+            result.Length = 2;
+            OperandPair operands = this.ParseOperandPair();
+            if (operands.First != OperandKind.DE || operands.Second != OperandKind.B) {
                 Logger.Print(new object[] { StringStore.StringTable.GetString607() });
-                seq.Bytes = 0u;
-                seq.Length = 2;
+                result.Bytes = 0u;
+                result.Length = 2;
             }
-            return seq;
+            return result;
         }
 
         /// <summary>
         /// Dispatches on the statement token. Instructions with operands go to their encoders, and
         /// operand-free ones return a fixed code here. Cases inside if blocks exist only when
-        /// EngineState.Sequence (or, for dG, EngineState.Sign) is nonzero; otherwise they break to
-        /// the same error as an unlisted token.
+        /// EngineState.Sequence (or, for NextReg, EngineState.Sign) is nonzero; otherwise they
+        /// break to the same error as an unlisted token.
         /// </summary>
         private MachineCode EncodeStatement(TokenKind token) {
-            MachineCode seq = new MachineCode();
+            MachineCode result = new MachineCode();
             // The defaults give Length 0, which Emit skips just as it skips a failure.
-            seq.Length = 0;
-            seq.Bytes = 0u;
+            result.Length = 0;
+            result.Bytes = 0u;
             switch (token) {
                 case TokenKind.Nop:
-                    // The Bu token encodes to a single zero byte.
-                    seq.Bytes = 0u;
-                    seq.Length = 1;
-                    return seq;
+                    // The Nop token encodes to a single zero byte.
+                    result.Bytes = 0u;
+                    result.Length = 1;
+                    return result;
                 case TokenKind.Ld:
                     return this.EncodeLoad();
                 case TokenKind.Inc:
@@ -2149,177 +2157,177 @@ namespace App {
                 case TokenKind.Ind:
                     // Fixed two-byte codes are stored low byte first: 43757 is 0xAAED, emitted as
                     // 0xED, 0xAA.
-                    seq.Bytes = 43757u;
-                    seq.Length = 2;
-                    return seq;
+                    result.Bytes = 43757u;
+                    result.Length = 2;
+                    return result;
                 case TokenKind.Indr:
-                    seq.Bytes = 47853u;
-                    seq.Length = 2;
-                    return seq;
+                    result.Bytes = 47853u;
+                    result.Length = 2;
+                    return result;
                 case TokenKind.Ini:
-                    seq.Bytes = 41709u;
-                    seq.Length = 2;
-                    return seq;
+                    result.Bytes = 41709u;
+                    result.Length = 2;
+                    return result;
                 case TokenKind.Inir:
-                    seq.Bytes = 45805u;
-                    seq.Length = 2;
-                    return seq;
+                    result.Bytes = 45805u;
+                    result.Length = 2;
+                    return result;
                 case TokenKind.Daa:
-                    seq.Bytes = 39u;
-                    seq.Length = 1;
-                    return seq;
+                    result.Bytes = 39u;
+                    result.Length = 1;
+                    return result;
                 case TokenKind.Rlca:
-                    seq.Bytes = 7u;
-                    seq.Length = 1;
-                    return seq;
+                    result.Bytes = 7u;
+                    result.Length = 1;
+                    return result;
                 case TokenKind.Ei:
-                    seq.Bytes = 251u;
-                    seq.Length = 1;
-                    return seq;
+                    result.Bytes = 251u;
+                    result.Length = 1;
+                    return result;
                 case TokenKind.Di:
-                    seq.Bytes = 243u;
-                    seq.Length = 1;
-                    return seq;
+                    result.Bytes = 243u;
+                    result.Length = 1;
+                    return result;
                 case TokenKind.Exx:
-                    seq.Bytes = 217u;
-                    seq.Length = 1;
-                    return seq;
+                    result.Bytes = 217u;
+                    result.Length = 1;
+                    return result;
                 case TokenKind.Halt:
-                    seq.Bytes = 118u;
-                    seq.Length = 1;
-                    return seq;
+                    result.Bytes = 118u;
+                    result.Length = 1;
+                    return result;
                 case TokenKind.Rrca:
-                    seq.Bytes = 15u;
-                    seq.Length = 1;
-                    return seq;
+                    result.Bytes = 15u;
+                    result.Length = 1;
+                    return result;
                 case TokenKind.Rla:
-                    seq.Bytes = 23u;
-                    seq.Length = 1;
-                    return seq;
+                    result.Bytes = 23u;
+                    result.Length = 1;
+                    return result;
                 case TokenKind.Rra:
-                    seq.Bytes = 31u;
-                    seq.Length = 1;
-                    return seq;
+                    result.Bytes = 31u;
+                    result.Length = 1;
+                    return result;
                 case TokenKind.Cpl:
-                    seq.Bytes = 47u;
-                    seq.Length = 1;
-                    return seq;
+                    result.Bytes = 47u;
+                    result.Length = 1;
+                    return result;
                 case TokenKind.Scf:
-                    seq.Bytes = 55u;
-                    seq.Length = 1;
-                    return seq;
+                    result.Bytes = 55u;
+                    result.Length = 1;
+                    return result;
                 case TokenKind.Ccf:
-                    seq.Bytes = 63u;
-                    seq.Length = 1;
-                    return seq;
+                    result.Bytes = 63u;
+                    result.Length = 1;
+                    return result;
                 case TokenKind.Reti:
-                    seq.Bytes = 19949u;
-                    seq.Length = 2;
-                    return seq;
+                    result.Bytes = 19949u;
+                    result.Length = 2;
+                    return result;
                 case TokenKind.Retn:
-                    seq.Bytes = 17901u;
-                    seq.Length = 2;
-                    return seq;
+                    result.Bytes = 17901u;
+                    result.Length = 2;
+                    return result;
                 case TokenKind.Outi:
-                    seq.Bytes = 41965u;
-                    seq.Length = 2;
-                    return seq;
+                    result.Bytes = 41965u;
+                    result.Length = 2;
+                    return result;
                 case TokenKind.Outd:
-                    seq.Bytes = 44013u;
-                    seq.Length = 2;
-                    return seq;
+                    result.Bytes = 44013u;
+                    result.Length = 2;
+                    return result;
                 case TokenKind.Cpd:
-                    seq.Bytes = 43501u;
-                    seq.Length = 2;
-                    return seq;
+                    result.Bytes = 43501u;
+                    result.Length = 2;
+                    return result;
                 case TokenKind.Cpdr:
-                    seq.Bytes = 47597u;
-                    seq.Length = 2;
-                    return seq;
+                    result.Bytes = 47597u;
+                    result.Length = 2;
+                    return result;
                 case TokenKind.Cpi:
-                    seq.Bytes = 41453u;
-                    seq.Length = 2;
-                    return seq;
+                    result.Bytes = 41453u;
+                    result.Length = 2;
+                    return result;
                 case TokenKind.Cpir:
-                    seq.Bytes = 45549u;
-                    seq.Length = 2;
-                    return seq;
+                    result.Bytes = 45549u;
+                    result.Length = 2;
+                    return result;
                 case TokenKind.Ldd:
-                    seq.Bytes = 43245u;
-                    seq.Length = 2;
-                    return seq;
+                    result.Bytes = 43245u;
+                    result.Length = 2;
+                    return result;
                 case TokenKind.Lddr:
-                    seq.Bytes = 47341u;
-                    seq.Length = 2;
-                    return seq;
+                    result.Bytes = 47341u;
+                    result.Length = 2;
+                    return result;
                 case TokenKind.Ldi:
-                    seq.Bytes = 41197u;
-                    seq.Length = 2;
-                    return seq;
+                    result.Bytes = 41197u;
+                    result.Length = 2;
+                    return result;
                 case TokenKind.Ldir:
-                    seq.Bytes = 45293u;
-                    seq.Length = 2;
-                    return seq;
+                    result.Bytes = 45293u;
+                    result.Length = 2;
+                    return result;
                 case TokenKind.Neg:
-                    seq.Bytes = 17645u;
-                    seq.Length = 2;
-                    return seq;
+                    result.Bytes = 17645u;
+                    result.Length = 2;
+                    return result;
                 case TokenKind.Otdr:
-                    seq.Bytes = 48109u;
-                    seq.Length = 2;
-                    return seq;
+                    result.Bytes = 48109u;
+                    result.Length = 2;
+                    return result;
                 case TokenKind.Otir:
-                    seq.Bytes = 46061u;
-                    seq.Length = 2;
-                    return seq;
+                    result.Bytes = 46061u;
+                    result.Length = 2;
+                    return result;
                 case TokenKind.Rld:
-                    seq.Bytes = 28653u;
-                    seq.Length = 2;
-                    return seq;
+                    result.Bytes = 28653u;
+                    result.Length = 2;
+                    return result;
                 case TokenKind.Rrd:
-                    seq.Bytes = 26605u;
-                    seq.Length = 2;
-                    return seq;
+                    result.Bytes = 26605u;
+                    result.Length = 2;
+                    return result;
                 case TokenKind.Ldix:
                     if (EngineState.Sequence != 0) {
-                        seq.Bytes = 42221u;
-                        seq.Length = 2;
-                        return seq;
+                        result.Bytes = 42221u;
+                        result.Length = 2;
+                        return result;
                     }
                     break;
                 case TokenKind.Ldirx:
                     if (EngineState.Sequence != 0) {
-                        seq.Bytes = 46317u;
-                        seq.Length = 2;
-                        return seq;
+                        result.Bytes = 46317u;
+                        result.Length = 2;
+                        return result;
                     }
                     break;
                 case TokenKind.Lddx:
                     if (EngineState.Sequence != 0) {
-                        seq.Bytes = 44269u;
-                        seq.Length = 2;
-                        return seq;
+                        result.Bytes = 44269u;
+                        result.Length = 2;
+                        return result;
                     }
                     break;
                 case TokenKind.Lddrx:
                     if (EngineState.Sequence != 0) {
-                        seq.Bytes = 48365u;
-                        seq.Length = 2;
-                        return seq;
+                        result.Bytes = 48365u;
+                        result.Length = 2;
+                        return result;
                     }
                     break;
                 case TokenKind.Ldpirx:
                     if (EngineState.Sequence != 0) {
-                        seq.Bytes = 47085u;
-                        seq.Length = 2;
-                        return seq;
+                        result.Bytes = 47085u;
+                        result.Length = 2;
+                        return result;
                     }
                     break;
                 case TokenKind.Mul:
                     if (EngineState.Sequence != 0) {
-                        seq.Bytes = 12525u;
-                        seq.Length = 2;
-                        return seq;
+                        result.Bytes = 12525u;
+                        result.Length = 2;
+                        return result;
                     }
                     break;
                 case TokenKind.NextReg:
@@ -2329,37 +2337,37 @@ namespace App {
                     break;
                 case TokenKind.SwapNib:
                     if (EngineState.Sequence != 0) {
-                        seq.Bytes = 9197u;
-                        seq.Length = 2;
-                        return seq;
+                        result.Bytes = 9197u;
+                        result.Length = 2;
+                        return result;
                     }
                     break;
                 case TokenKind.OutInb:
                     if (EngineState.Sequence != 0) {
-                        seq.Bytes = 37101u;
-                        seq.Length = 2;
-                        return seq;
+                        result.Bytes = 37101u;
+                        result.Length = 2;
+                        return result;
                     }
                     break;
                 case TokenKind.PixelDn:
                     if (EngineState.Sequence != 0) {
-                        seq.Bytes = 37869u;
-                        seq.Length = 2;
-                        return seq;
+                        result.Bytes = 37869u;
+                        result.Length = 2;
+                        return result;
                     }
                     break;
                 case TokenKind.PixelAd:
                     if (EngineState.Sequence != 0) {
-                        seq.Bytes = 38125u;
-                        seq.Length = 2;
-                        return seq;
+                        result.Bytes = 38125u;
+                        result.Length = 2;
+                        return result;
                     }
                     break;
                 case TokenKind.SetAE:
                     if (EngineState.Sequence != 0) {
-                        seq.Bytes = 38381u;
-                        seq.Length = 2;
-                        return seq;
+                        result.Bytes = 38381u;
+                        result.Length = 2;
+                        return result;
                     }
                     break;
                 case TokenKind.Mirror:
@@ -2374,67 +2382,68 @@ namespace App {
                     break;
                 case TokenKind.Ldws:
                     if (EngineState.Sequence != 0) {
-                        seq.Bytes = 42477u;
-                        seq.Length = 2;
-                        return seq;
+                        result.Bytes = 42477u;
+                        result.Length = 2;
+                        return result;
                     }
                     break;
                 case TokenKind.Bsla:
                     if (EngineState.Sequence != 0) {
                         // The code is stored before EncodeBarrelShift runs, so a passing operand
                         // check returns it unchanged.
-                        seq.Bytes = 10477u;
-                        return this.EncodeBarrelShift(seq);
+                        result.Bytes = 10477u;
+                        return this.EncodeBarrelShift(result);
                     }
                     break;
                 case TokenKind.Bsra:
                     if (EngineState.Sequence != 0) {
-                        seq.Bytes = 10733u;
-                        return this.EncodeBarrelShift(seq);
+                        result.Bytes = 10733u;
+                        return this.EncodeBarrelShift(result);
                     }
                     break;
                 case TokenKind.Bsrl:
                     if (EngineState.Sequence != 0) {
-                        seq.Bytes = 10989u;
-                        return this.EncodeBarrelShift(seq);
+                        result.Bytes = 10989u;
+                        return this.EncodeBarrelShift(result);
                     }
                     break;
                 case TokenKind.Bsrf:
                     if (EngineState.Sequence != 0) {
-                        seq.Bytes = 11245u;
-                        return this.EncodeBarrelShift(seq);
+                        result.Bytes = 11245u;
+                        return this.EncodeBarrelShift(result);
                     }
                     break;
                 case TokenKind.Brlc:
                     if (EngineState.Sequence != 0) {
-                        seq.Bytes = 11501u;
-                        return this.EncodeBarrelShift(seq);
+                        result.Bytes = 11501u;
+                        return this.EncodeBarrelShift(result);
                     }
                     break;
             }
-            // Unknown or disabled tokens log a message formatted with Context.TokenText, then Context.SkipToEndOfLine()
-            // is called; seq still has Length 0.
+            // Unknown or disabled tokens log a message formatted with Context.TokenText, then
+            // Context.SkipToEndOfLine() is called; result still has Length 0.
             Logger.Print(new object[] { string.Format(StringStore.StringTable.GetString608(), EngineState.Context.TokenText) });
             EngineState.Context.SkipToEndOfLine();
-            return seq;
+            return result;
         }
 
         /// <summary>
         /// Encodes the statement and writes its bytes through Driver.EmitByte, starting with the
-        /// low byte of A. For each byte written, EngineState.Address and EngineState.MemoryOffset each go up
-        /// by one, so a three-byte result advances both by 3. Returns the token it was given.
+        /// low byte of Bytes. For each byte written, EngineState.Address and
+        /// EngineState.MemoryOffset each go up by one, so a three-byte result advances both by 3.
+        /// Returns the token it was given.
         /// </summary>
         public override TokenKind Emit(TokenKind token) {
-            MachineCode seq = this.EncodeStatement(token);
+            MachineCode result = this.EncodeStatement(token);
             // Both a failure (-1) and an empty result (0) skip emission and leave the counters
             // unchanged.
-            if (seq.Length <= 0) {
+            if (result.Length <= 0) {
                 return token;
             }
-            uint code = seq.Bytes;
-            // Example: A = 0x1234C3 with Length 3 emits 0xC3, 0x34, 0x12; bytes of A beyond Length are
-            // never written.
-            for (int i = 0; i < seq.Length; i++) {
+            uint code = result.Bytes;
+            // Example: Bytes = 0x1234C3 with Length 3 emits 0xC3, 0x34, 0x12; bytes of Bytes beyond
+            // Length are never written.
+            for (int i = 0; i < result.Length; i++) {
                 Driver.EmitByte((int)code & 255);
                 code >>= 8;
                 EngineState.Address++;
@@ -2445,14 +2454,14 @@ namespace App {
 
         /// <summary>
         /// Runs the same encoding, including operand parsing and error logging, but writes no
-        /// bytes; EngineState.Address and EngineState.MemoryOffset are each increased by seq.Length in a single
-        /// step, and left unchanged on a failure (-1), as in Emit.
+        /// bytes; EngineState.Address and EngineState.MemoryOffset are each increased by
+        /// result.Length in a single step, and left unchanged on a failure (-1), as in Emit.
         /// </summary>
         public override TokenKind Measure(TokenKind token) {
-            MachineCode seq = this.EncodeStatement(token);
-            if (seq.Length > 0) {
-                EngineState.Address += seq.Length;
-                EngineState.MemoryOffset += seq.Length;
+            MachineCode result = this.EncodeStatement(token);
+            if (result.Length > 0) {
+                EngineState.Address += result.Length;
+                EngineState.MemoryOffset += result.Length;
             }
             return token;
         }
@@ -2545,7 +2554,7 @@ namespace App {
         uint[] subOpcodes = new uint[] { 151u, 144u, 145u, 146u, 147u, 148u, 149u, 0u, 0u, 38365u, 38109u, 38397u, 38141u, 0u, 0u, 0u, 0u, 0u, 0u, 0u, 0u, 0u, 150u, 0u, 0u, 0u, 0u, 0u, 0u };
         /// <summary>
         /// Same positions as subOpcodes, but EncodeSbc indexes it by the second kind, since it is
-        /// read after a first operand of kind a.
+        /// read after a first operand of kind A.
         /// </summary>
         uint[] sbcOpcodes = new uint[] { 159u, 152u, 153u, 154u, 155u, 156u, 157u, 0u, 0u, 40413u, 40157u, 40445u, 40189u, 0u, 0u, 0u, 0u, 0u, 0u, 0u, 0u, 0u, 158u, 0u, 0u, 0u, 0u, 0u, 0u };
         uint[] andOpcodes = new uint[] { 167u, 160u, 161u, 162u, 163u, 164u, 165u, 0u, 0u, 42461u, 42205u, 42493u, 42237u, 0u, 0u, 0u, 0u, 0u, 0u, 0u, 0u, 0u, 166u, 0u, 0u, 0u, 0u, 0u, 0u };
