@@ -384,10 +384,10 @@ namespace App
                 Logger.Print(StringStore.StringTable.GetString433());
                 return;
             }
-            string name = string.Copy(EngineState.Context.TokenText);
+            string name = EngineState.Context.TokenText;
             int page = 0;
             int offset = 0;
-            if (EngineState.Context.Accept(',') == true)
+            if (EngineState.Context.Accept(','))
             {
                 page = (int)(EngineState.Context.Evaluate(false));
                 if (EngineState.Context.Accept(':'))
@@ -1409,7 +1409,7 @@ namespace App
                 {
                     if ((entry.Kind & EntryKind.Address) != 0)
                     {
-                        EntryStore.Prefix = string.Copy(entry.Name);
+                        EntryStore.Prefix = entry.Name;
                     }
                 }
                 token = EngineState.Context.NextToken();
@@ -1663,7 +1663,7 @@ namespace App
             while (true)
             {
                 token = EngineState.Context.NextToken();
-                if (token == TokenKind.Else && allowElse == true)
+                if (token == TokenKind.Else && allowElse)
                 {
                     token = RunCurrentPass();
                     if (token != TokenKind.EndIf)
@@ -1774,7 +1774,7 @@ namespace App
         {
             string fileName;
             TokenKind nameToken = EngineState.Context.NextToken();
-            fileName = string.Copy(EngineState.Context.TokenText);
+            fileName = EngineState.Context.TokenText;
 
             TokenKind firstComma = EngineState.Context.NextToken();
             int start = (int)(EngineState.Context.Evaluate(false));
@@ -1842,7 +1842,7 @@ namespace App
         {
             string fileName;
             TokenKind nameToken = EngineState.Context.NextToken();
-            fileName = string.Copy(EngineState.Context.TokenText);
+            fileName = EngineState.Context.TokenText;
 
             TokenKind comma = EngineState.Context.NextToken();
             int startAddress = (int)(EngineState.Context.Evaluate(false));
@@ -2099,7 +2099,7 @@ namespace App
                 EngineState.Context.ReadDelimited('"');
 
                 EngineState.Context.TokenText += StringStore.StringTable.GetString472();
-                string text = string.Copy(EngineState.Context.TokenText);
+                string text = EngineState.Context.TokenText;
                 TokenReader.PushText(sourceName, text);
 
                 accepted = EngineState.Context.Accept('#');
@@ -2113,7 +2113,7 @@ namespace App
                     EngineState.StackPointer = (int)(EngineState.Context.Evaluate(false));
                     return;
                 }
-                else if (EngineState.Context.Accept('K') == true)
+                else if (EngineState.Context.Accept('K'))
                 {
                     int bank = (int)(EngineState.Context.Evaluate(false));
                     // Example: K 0 maps to 2, so the counters become 2 × 16384 + 16384 = 49152. K
@@ -2166,7 +2166,7 @@ namespace App
                 EngineState.Context.ReadDelimited('\'');
 
                 EngineState.Context.TokenText += StringStore.StringTable.GetString475();
-                string text = string.Copy(EngineState.Context.TokenText);
+                string text = EngineState.Context.TokenText;
                 EngineState.Context.PushText(sourceName, text);
                 accepted = EngineState.Context.Accept('L');
 
@@ -2182,7 +2182,7 @@ namespace App
                     return;
                 }
 
-                fileName = string.Copy(EngineState.Context.TokenText);
+                fileName = EngineState.Context.TokenText;
 
                 accepted = EngineState.Context.Accept(',');
                 if (!accepted)

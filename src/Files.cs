@@ -52,7 +52,7 @@ namespace App
                     // stale or null DirectoryFiles.
                     LastDirectory = null;
 
-                    Logger.Print(new object[] { StringTable.GetString2() + directory + StringTable.GetString3() + e.Message });
+                    Logger.Print(StringTable.GetString2() + directory + StringTable.GetString3() + e.Message);
 
                     return StringTable.GetString4();
                 }
@@ -91,7 +91,7 @@ namespace App
                 }
                 catch (Exception e)
                 {
-                    Logger.Print(new object[] { StringTable.GetString5() + e.Message });
+                    Logger.Print(StringTable.GetString5() + e.Message);
 
                     // A failed read caches nothing, so a later call tries to read the file again.
                     return null;
@@ -138,7 +138,7 @@ namespace App
             }
             catch (Exception e)
             {
-                Logger.Print(new object[] { StringTable.GetString6() + path + StringTable.GetString7() + e.Message });
+                Logger.Print(StringTable.GetString6() + path + StringTable.GetString7() + e.Message);
             }
         }
 
@@ -273,7 +273,7 @@ namespace App
             }
             catch (Exception e)
             {
-                Logger.Print(new object[] { StringTable.GetString8() + e.Message });
+                Logger.Print(StringTable.GetString8() + e.Message);
             }
         }
     }
@@ -500,7 +500,7 @@ namespace App
             }
             catch (Exception e)
             {
-                Logger.Print(new object[] { StringTable.GetString6() + path + StringTable.GetString7() + e.Message });
+                Logger.Print(StringTable.GetString6() + path + StringTable.GetString7() + e.Message);
             }
         }
     }
@@ -637,7 +637,7 @@ namespace App
             }
             catch (Exception e)
             {
-                Logger.Print(new object[] { StringTable.GetString9() + e.Message });
+                Logger.Print(StringTable.GetString9() + e.Message);
             }
         }
     }

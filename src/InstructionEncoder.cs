@@ -60,7 +60,7 @@ namespace App {
                         // Any other length, including zero, logs an error but still returns kind
                         // Immediate with value 0, so callers see an ordinary immediate of 0 rather
                         // than OperandKind.Error.
-                        Logger.Print(new object[] { StringStore.StringTable.GetString568() });
+                        Logger.Print(StringStore.StringTable.GetString568());
                     }
                     return operands;
                 } else if (token == TokenKind.LeftParen) {
@@ -208,7 +208,7 @@ namespace App {
             // Single failure exit. Kind Error is what ParseOperandPair tests to stop before trying
             // a second operand.
             operands.First = OperandKind.Error;
-            Logger.Print(new object[] { StringStore.StringTable.GetString529() });
+            Logger.Print(StringStore.StringTable.GetString529());
             return operands;
         }
 
@@ -755,7 +755,7 @@ namespace App {
             }
             // Reached by a zero table entry, an unmatched switch case or an unlisted first kind;
             // Bytes is reset to 0 so no partial code is returned.
-            Logger.Print(new object[] { StringStore.StringTable.GetString569() });
+            Logger.Print(StringStore.StringTable.GetString569());
             result.Bytes = 0u;
             result.Length = -1;
             return result;
@@ -788,7 +788,7 @@ namespace App {
                 result.Bytes = 58365u;
                 result.Length = 2;
             } else {
-                Logger.Print(new object[] { StringStore.StringTable.GetString570() });
+                Logger.Print(StringStore.StringTable.GetString570());
                 result.Length = -1;
             }
             return result;
@@ -819,7 +819,7 @@ namespace App {
                         // where parsing stopped.
                         int end = EngineState.Context.LineNumber;
                         EngineState.Context.LineNumber = start;
-                        Logger.Print(new object[] { StringStore.StringTable.GetString571() });
+                        Logger.Print(StringStore.StringTable.GetString571());
                         EngineState.Context.LineNumber = end;
                         return result;
                     }
@@ -833,7 +833,7 @@ namespace App {
                 // this further message using the same LineNumber save and restore.
                 int end = EngineState.Context.LineNumber;
                 EngineState.Context.LineNumber = start;
-                Logger.Print(new object[] { StringStore.StringTable.GetString572() });
+                Logger.Print(StringStore.StringTable.GetString572());
                 EngineState.Context.LineNumber = end;
             }
             return result;
@@ -881,7 +881,7 @@ namespace App {
             if (conditional && !EngineState.Context.Accept(',')) {
                 int end = EngineState.Context.LineNumber;
                 EngineState.Context.LineNumber = start;
-                Logger.Print(new object[] { StringStore.StringTable.GetString573() });
+                Logger.Print(StringStore.StringTable.GetString573());
                 EngineState.Context.LineNumber = end;
                 return result;
             }
@@ -898,7 +898,7 @@ namespace App {
                     if (offset > 127 || offset < -128) {
                         int end = EngineState.Context.LineNumber;
                         EngineState.Context.LineNumber = start;
-                        Logger.Print(new object[] { StringStore.StringTable.GetString574() });
+                        Logger.Print(StringStore.StringTable.GetString574());
                         EngineState.Context.LineNumber = end;
                         return result;
                     }
@@ -910,7 +910,7 @@ namespace App {
             } else {
                 int end = EngineState.Context.LineNumber;
                 EngineState.Context.LineNumber = start;
-                Logger.Print(new object[] { StringStore.StringTable.GetString575() });
+                Logger.Print(StringStore.StringTable.GetString575());
                 EngineState.Context.LineNumber = end;
             }
             return result;
@@ -927,7 +927,7 @@ namespace App {
             result.Bytes = 0u;
             result.Length = -1;
             if (operands.Second != OperandKind.None) {
-                Logger.Print(new object[] { StringStore.StringTable.GetString576() });
+                Logger.Print(StringStore.StringTable.GetString576());
                 result.Bytes = 0u;
                 result.Length = -1;
                 return result;
@@ -949,7 +949,7 @@ namespace App {
                         result.Length = 3;
                         break;
                     default:
-                        Logger.Print(new object[] { StringStore.StringTable.GetString577() });
+                        Logger.Print(StringStore.StringTable.GetString577());
                         result.Length = -1;
                         break;
                 }
@@ -976,7 +976,7 @@ namespace App {
             result.Length = -1;
             result.Bytes = 0u;
             if (operands.Second != OperandKind.None) {
-                Logger.Print(new object[] { StringStore.StringTable.GetString578() });
+                Logger.Print(StringStore.StringTable.GetString578());
                 result.Length = -1;
                 return result;
             }
@@ -993,7 +993,7 @@ namespace App {
                         result.Length = 3;
                         break;
                     default:
-                        Logger.Print(new object[] { StringStore.StringTable.GetString579() });
+                        Logger.Print(StringStore.StringTable.GetString579());
                         result.Length = -1;
                         break;
                 }
@@ -1092,7 +1092,7 @@ namespace App {
                     }
                 }
             }
-            Logger.Print(new object[] { StringStore.StringTable.GetString580() });
+            Logger.Print(StringStore.StringTable.GetString580());
             result.Bytes = 0u;
             result.Length = -1;
             return result;
@@ -1139,7 +1139,7 @@ namespace App {
                     }
                 }
             }
-            Logger.Print(new object[] { StringStore.StringTable.GetString581() });
+            Logger.Print(StringStore.StringTable.GetString581());
             result.Length = -1;
             result.Bytes = 0u;
             return result;
@@ -1155,7 +1155,7 @@ namespace App {
             result.Length = -1;
             result.Bytes = 0u;
             if (operands.Second != OperandKind.None) {
-                Logger.Print(new object[] { StringStore.StringTable.GetString582() });
+                Logger.Print(StringStore.StringTable.GetString582());
                 result.Length = -1;
                 return result;
             }
@@ -1179,7 +1179,7 @@ namespace App {
                         result.Length = 3;
                         return result;
                 }
-                Logger.Print(new object[] { StringStore.StringTable.GetString583() });
+                Logger.Print(StringStore.StringTable.GetString583());
                 result.Length = -1;
                 return result;
             }
@@ -1254,7 +1254,7 @@ namespace App {
                         return result;
                 }
             }
-            Logger.Print(new object[] { StringStore.StringTable.GetString584() });
+            Logger.Print(StringStore.StringTable.GetString584());
             result.Length = -1;
             return result;
         }
@@ -1270,7 +1270,7 @@ namespace App {
             result.Length = -1;
             result.Bytes = 0u;
             if (operands.Second != OperandKind.None) {
-                Logger.Print(new object[] { StringStore.StringTable.GetString585() });
+                Logger.Print(StringStore.StringTable.GetString585());
                 result.Length = -1;
                 return result;
             }
@@ -1291,7 +1291,7 @@ namespace App {
                         result.Length = 2;
                         return result;
                 }
-                Logger.Print(new object[] { StringStore.StringTable.GetString586() });
+                Logger.Print(StringStore.StringTable.GetString586());
                 result.Length = -1;
                 return result;
             }
@@ -1313,7 +1313,7 @@ namespace App {
             result.Length = -1;
             result.Bytes = 0u;
             if (operands.Second != OperandKind.None) {
-                Logger.Print(new object[] { StringStore.StringTable.GetString587() });
+                Logger.Print(StringStore.StringTable.GetString587());
                 result.Length = -1;
                 return result;
             }
@@ -1334,7 +1334,7 @@ namespace App {
                         result.Length = 2;
                         return result;
                 }
-                Logger.Print(new object[] { StringStore.StringTable.GetString588() });
+                Logger.Print(StringStore.StringTable.GetString588());
                 result.Length = -1;
                 return result;
             }
@@ -1355,7 +1355,7 @@ namespace App {
             result.Length = -1;
             result.Bytes = 0u;
             if (operands.Second != OperandKind.None) {
-                Logger.Print(new object[] { StringStore.StringTable.GetString589() });
+                Logger.Print(StringStore.StringTable.GetString589());
                 result.Length = -1;
                 return result;
             }
@@ -1376,7 +1376,7 @@ namespace App {
                         result.Length = 2;
                         return result;
                 }
-                Logger.Print(new object[] { StringStore.StringTable.GetString590() });
+                Logger.Print(StringStore.StringTable.GetString590());
                 result.Length = -1;
                 return result;
             }
@@ -1414,7 +1414,7 @@ namespace App {
                         result.Length = 2;
                         return result;
                 }
-                Logger.Print(new object[] { StringStore.StringTable.GetString591() });
+                Logger.Print(StringStore.StringTable.GetString591());
                 result.Length = -1;
                 return result;
             }
@@ -1447,7 +1447,7 @@ namespace App {
                     result.Length = 4;
                     return result;
                 }
-                Logger.Print(new object[] { StringStore.StringTable.GetString592() });
+                Logger.Print(StringStore.StringTable.GetString592());
             } else {
                 result.Bytes = code;
                 result.Length = 1;
@@ -1470,7 +1470,7 @@ namespace App {
             if (operands.First == OperandKind.Error) return result;
             uint code = popOpcodes[(int)operands.First];
             if (code == 0u) {
-                Logger.Print(new object[] { StringStore.StringTable.GetString593() });
+                Logger.Print(StringStore.StringTable.GetString593());
             } else {
                 result.Bytes = code;
                 result.Length = 1;
@@ -1537,7 +1537,7 @@ namespace App {
             // An unrecognised token with LineNumber unchanged calls Context.UngetToken() and logs
             // an error.
             EngineState.Context.UngetToken();
-            Logger.Print(new object[] { StringStore.StringTable.GetString594() });
+            Logger.Print(StringStore.StringTable.GetString594());
             result.Length = -1;
             return result;
         }
@@ -1638,7 +1638,7 @@ namespace App {
                         break;
                 }
             }
-            Logger.Print(new object[] { StringStore.StringTable.GetString595() });
+            Logger.Print(StringStore.StringTable.GetString595());
             result.Length = -1;
             return result;
         }
@@ -1700,7 +1700,7 @@ namespace App {
                         break;
                 }
             }
-            Logger.Print(new object[] { StringStore.StringTable.GetString596() });
+            Logger.Print(StringStore.StringTable.GetString596());
             result.Length = -1;
             return result;
         }
@@ -1750,7 +1750,7 @@ namespace App {
                 // the same error as an unlisted value.
                 EngineState.Context.UngetToken();
             }
-            Logger.Print(new object[] { StringStore.StringTable.GetString597() });
+            Logger.Print(StringStore.StringTable.GetString597());
             result.Length = -1;
             return result;
         }
@@ -1808,7 +1808,7 @@ namespace App {
                     // Ports outside 0..255 log their own error and return with Length -1 before the
                     // closing bracket is checked.
                     if (port < 0L || port > 255L) {
-                        Logger.Print(new object[] { StringStore.StringTable.GetString598() });
+                        Logger.Print(StringStore.StringTable.GetString598());
                         return result;
                     }
                     // The source after the comma must be the RegisterA token; port 0xFE gives 211 |
@@ -1820,7 +1820,7 @@ namespace App {
                     }
                 }
             }
-            Logger.Print(new object[] { StringStore.StringTable.GetString599() });
+            Logger.Print(StringStore.StringTable.GetString599());
             result.Length = -1;
             return result;
         }
@@ -1882,7 +1882,7 @@ namespace App {
                     }
                 }
             }
-            Logger.Print(new object[] { StringStore.StringTable.GetString600() });
+            Logger.Print(StringStore.StringTable.GetString600());
             result.Length = -1;
             return result;
         }
@@ -1913,7 +1913,7 @@ namespace App {
                         return result;
                 }
             }
-            Logger.Print(new object[] { StringStore.StringTable.GetString601() });
+            Logger.Print(StringStore.StringTable.GetString601());
             return result;
         }
 
@@ -1931,7 +1931,7 @@ namespace App {
             if (operands.First == OperandKind.Error) return result;
             uint code = opcodes[(int)operands.First];
             if (code == 0u) {
-                Logger.Print(new object[] { StringStore.StringTable.GetString602() });
+                Logger.Print(StringStore.StringTable.GetString602());
                 return result;
             }
             // Length is set to 2 for all other entries, e.g. 1995 (0x07CB) emits 0xCB, 0x07; only
@@ -1963,7 +1963,7 @@ namespace App {
             // 24267 (0x5ECB), emitted as 0xCB, 0x5E.
             uint code = operands.FirstValue <= 7 && operands.Second > OperandKind.None && operands.Second < OperandKind.Error ? opcodes[operands.FirstValue * 29 + (int)operands.Second] : 0u;
             if (code == 0u) {
-                Logger.Print(new object[] { StringStore.StringTable.GetString602() });
+                Logger.Print(StringStore.StringTable.GetString602());
                 return result;
             }
             result.Length = 2;
@@ -1986,7 +1986,7 @@ namespace App {
             result.Length = 3;
             result.Bytes = 0u;
             if (operands.First != OperandKind.Immediate || (operands.Second != OperandKind.A && operands.Second != OperandKind.Immediate)) {
-                Logger.Print(new object[] { StringStore.StringTable.GetString603() });
+                Logger.Print(StringStore.StringTable.GetString603());
                 result.Bytes = 37357u;
                 result.Length = 3;
                 return result;
@@ -2001,7 +2001,7 @@ namespace App {
             // otherwise each is cut to its low byte.
             if (EngineState.Pass == 2) {
                 if (operands.FirstValue > 255 || operands.SecondValue > 255) {
-                    Logger.Print(new object[] { StringStore.StringTable.GetString604() });
+                    Logger.Print(StringStore.StringTable.GetString604());
                     return result;
                 }
             }
@@ -2021,7 +2021,7 @@ namespace App {
             MachineCode result = new MachineCode();
             result.Length = 2;
             if (operands.First != OperandKind.A) {
-                Logger.Print(new object[] { StringStore.StringTable.GetString605() });
+                Logger.Print(StringStore.StringTable.GetString605());
                 result.Bytes = 0u;
                 return result;
             }
@@ -2039,7 +2039,7 @@ namespace App {
             OperandPair operands = this.ParseOperandPair();
             result.Length = 2;
             if (operands.First != OperandKind.Immediate) {
-                Logger.Print(new object[] { StringStore.StringTable.GetString606() });
+                Logger.Print(StringStore.StringTable.GetString606());
                 result.Bytes = 0u;
                 result.Length = 3;
                 return result;
@@ -2058,7 +2058,7 @@ namespace App {
             result.Length = 2;
             OperandPair operands = this.ParseOperandPair();
             if (operands.First != OperandKind.DE || operands.Second != OperandKind.B) {
-                Logger.Print(new object[] { StringStore.StringTable.GetString607() });
+                Logger.Print(StringStore.StringTable.GetString607());
                 result.Bytes = 0u;
                 result.Length = 2;
             }
@@ -2422,7 +2422,7 @@ namespace App {
             }
             // Unknown or disabled tokens log a message formatted with Context.TokenText, then
             // Context.SkipToEndOfLine() is called; result still has Length 0.
-            Logger.Print(new object[] { string.Format(StringStore.StringTable.GetString608(), EngineState.Context.TokenText) });
+            Logger.Print(string.Format(StringStore.StringTable.GetString608(), EngineState.Context.TokenText));
             EngineState.Context.SkipToEndOfLine();
             return result;
         }

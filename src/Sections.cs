@@ -79,7 +79,7 @@ namespace App
             {
                 // For prefix P, local name N and expansion 3, the key is P+N+"3". Expansion 0
                 // adds nothing.
-                name_exp = string.Copy(Prefix);
+                name_exp = Prefix;
                 name_exp += name;
                 if(EngineState.GetExpansion() != 0)
                     name_exp += EngineState.GetExpansion().ToString();
@@ -115,9 +115,9 @@ namespace App
             {
                 if(Prefix == StringTable.GetString508())
                 {
-                    Logger.Print(new object[] { string.Format(StringTable.GetString512(), name, 
-                                                             EngineState.Context.LineNumber,
-                                                             EngineState.Context.FileName) });
+                    Logger.Print(string.Format(StringTable.GetString512(), name,
+                                               EngineState.Context.LineNumber,
+                                               EngineState.Context.FileName));
                     LastCreated = null;
                     return null;
                 }

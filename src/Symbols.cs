@@ -123,7 +123,7 @@ namespace App
             Bank segment = FindBank(name);
             if(segment != null)
             {
-                Logger.Print(new object[] { string.Format(StringTable.GetString506(), name) });
+                Logger.Print(string.Format(StringTable.GetString506(), name));
                 return null;
             }
 
@@ -272,7 +272,7 @@ namespace App
             // selected.
             if(segment == null)
             {
-                Logger.Print(new object[] { string.Format(StringTable.GetString507(), name) });
+                Logger.Print(string.Format(StringTable.GetString507(), name));
                 return null;
             }
 
