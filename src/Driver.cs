@@ -1166,18 +1166,18 @@ namespace App
             // line break give a 42-byte buffer.
             int length = position - start;
             length += System.Environment.NewLine.Length;
-            byte[] newMem = new byte[length];
-            System.Array.Copy(ExpansionBuffer, start, newMem, 0, length);
+            byte[] expansion = new byte[length];
+            System.Array.Copy(ExpansionBuffer, start, expansion, 0, length);
             if (System.Environment.NewLine.Length == 1)
             {
-                newMem[length - 1] = (byte)(System.Environment.NewLine[0]);
+                expansion[length - 1] = (byte)(System.Environment.NewLine[0]);
             }
             else
             {
-                newMem[length - 2] = (byte)(System.Environment.NewLine[0]);
-                newMem[length - 1] = (byte)(System.Environment.NewLine[1]);
+                expansion[length - 2] = (byte)(System.Environment.NewLine[0]);
+                expansion[length - 1] = (byte)(System.Environment.NewLine[1]);
             }
-            ByteBuffer buffer = new ByteBuffer(newMem);
+            ByteBuffer buffer = new ByteBuffer(expansion);
             // Expansions holds every expansion buffer for the rest of the run.
             Expansions.Add(buffer);
 
